@@ -1,0 +1,357 @@
+using UnityEngine;
+using System;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+using System.Xml.Serialization;
+namespace Api4
+{
+    public class APIUser_Ctrl_v4 : MonoBehaviour
+    {
+        public APIConnector_v4 api;
+        #region Singleton
+        static APIUser_Ctrl_v4 m_instance = null;
+
+        public static APIUser_Ctrl_v4 instance
+        {
+            get { return m_instance; }
+        }
+
+        void Awake()
+        {
+
+
+            if (m_instance != null && m_instance != this)
+            {
+                Destroy(this.gameObject);
+                return;
+            }
+            else
+            {
+                m_instance = this;
+            }
+            DontDestroyOnLoad(this.gameObject);
+        }
+        #endregion
+        #region Error
+        APIErrorMessageModel GetErrorMessage(string apiResult)
+        {
+            APIErrorMessageModel final = new APIErrorMessageModel();
+            if (apiResult == string.Empty || apiResult == null)
+            {
+                final.status = false;
+                final.message = "Network Error";
+            }
+            else if (apiResult[0] != '{' && apiResult[0] != '[')
+            {
+                final.status = false;
+                final.message = apiResult;
+            }
+            else
+            {
+                final = JsonUtility.FromJson<APIErrorMessageModel>(apiResult);
+            }
+            return final;
+        }
+        #endregion
+        #region Api User Validate login
+        public delegate void OnGetUserData
+        (APIErrorMessageModel error, APIModelUserData_Res res);
+        public event OnGetUserData onValidateUserData;
+
+        public void APIUserCtrlValidateUser_Req(APIModelUserValidateLogin_Req req)
+        {
+
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = APIUserCtrlValidateUser_Res;
+            api.POST(api.serverUrl + "user/login", jsonData, oasd);
+        }
+
+        public void APIUserCtrlValidateUser_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+
+            if (apiErrorMsg.message != null)
+            {
+                onValidateUserData.Invoke(apiErrorMsg, null);
+
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIModelUserData_Res helperRes = new APIModelUserData_Res();
+                helperRes = JsonUtility.FromJson<APIModelUserData_Res>(result);
+
+                onValidateUserData.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+
+
+        #endregion
+
+        #region GetRankings
+
+        public delegate void OnGetRanking(APIErrorMessageModel err, Ranking_Res res);
+        public event OnGetRanking onGetRanking;
+
+        public void ADTAPIRanking_Req()
+        {
+            string jsonData = string.Empty;
+            Action<string> oasd = ADTAPIRanking_Res;
+            api.POST(api.serverUrl + "ranking/get-ranking", jsonData, oasd);
+        }
+
+        public void ADTAPIRanking_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onGetRanking.Invoke(apiErrorMsg, null);
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                Ranking_Res helperRes = new Ranking_Res();
+                helperRes = JsonUtility.FromJson<Ranking_Res>(result);
+                onGetRanking.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+
+
+        #endregion
+
+        #region Api User Create User
+        public delegate void OnCreateUser
+(APIErrorMessageModel err, APIModelUserData_Res res);
+        public event OnCreateUser onCreateUser;
+
+        public void APIUserCtrlCreateUser_Req(APIModelUserCreate_Req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = APIUserCtrlCreateUser_Res;
+            api.POST(api.serverUrl + "user/register", jsonData, oasd);
+        }
+
+        public void APIUserCtrlCreateUser_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+
+            if (apiErrorMsg.message != null)
+            {
+                onCreateUser.Invoke(apiErrorMsg, null);
+
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIModelUserData_Res helperRes = new APIModelUserData_Res();
+                helperRes = JsonUtility.FromJson<APIModelUserData_Res>(result);
+                onCreateUser.Invoke(apiErrorMsg, helperRes);
+
+
+
+            }
+
+        }
+
+
+        #endregion
+
+        #region Api User Update Data User
+        public delegate void OnUpdateUserData
+(APIErrorMessageModel err, APIModelUpdateUser_Res res);
+        public event OnUpdateUserData onUpdateUserData;
+
+        public void APIUserCtrlUpdateUserData_Req(APIModelUserUpdateData_Req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = APIUserCtrlUpdateUserData_Res;
+            api.POST(api.serverUrl + "user/update-profile", jsonData, oasd);
+        }
+
+        public void APIUserCtrlUpdateUserData_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+
+            if (apiErrorMsg.message != null)
+            {
+                onUpdateUserData.Invoke(apiErrorMsg, null);
+
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIModelUpdateUser_Res helperRes = new APIModelUpdateUser_Res();
+                helperRes = JsonUtility.FromJson<APIModelUpdateUser_Res>(result);
+                onUpdateUserData.Invoke(apiErrorMsg, helperRes);
+
+
+            }
+
+
+        }
+
+
+        #endregion
+
+        #region Api Buy InApps
+        public delegate void OnGetInApp
+(APIErrorMessageModel err, APIInApps_Res res);
+        public event OnGetInApp onGetInApp;
+
+        public void GetApiInApp_Req(APIInApps_Req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = GetApiInApp_Res;
+            api.POST(api.serverUrl + "store/buy-inapp", jsonData, oasd);
+        }
+
+        public void GetApiInApp_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onGetInApp.Invoke(apiErrorMsg, null);
+
+
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIInApps_Res helperRes = new APIInApps_Res();
+                helperRes = JsonUtility.FromJson<APIInApps_Res>(result);
+                onGetInApp.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+        #endregion
+
+        #region
+        public delegate void OnUpgradePowerUp(APIErrorMessageModel err, PowerUpUpgrade_res res);
+        public event OnUpgradePowerUp onUpgradePowerUp;
+        public void UpgradePowerUp_Req(PowerUpUpgrade_req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = UpgradePowerUp_Res;
+            api.POST(api.serverUrl + "powerup/upgrade", jsonData, oasd);
+        }
+
+
+        public void UpgradePowerUp_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onUpgradePowerUp.Invoke(apiErrorMsg, null);
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                PowerUpUpgrade_res helperRes = new PowerUpUpgrade_res();
+                helperRes = JsonUtility.FromJson<PowerUpUpgrade_res>(result);
+                onUpgradePowerUp.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+        #endregion
+        #region Api Get Videos Win Coins
+        public delegate void OnGetVideoCoins
+(APIErrorMessageModel err, APIInApps_Res res);
+        public event OnGetVideoCoins onGetVideoCoins;
+
+        public void GetApiVideoCoins_Req(string req)
+        {
+            Action<string> oasd = GetApiVideoCoins_Res;
+            api.POST(api.serverUrl + "store/i_need_two_hundred_coins", req, oasd);
+        }
+
+        public void GetApiVideoCoins_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+
+            if (apiErrorMsg.message != null)
+            {
+                onGetVideoCoins.Invoke(apiErrorMsg, null);
+
+
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIInApps_Res helperRes = new APIInApps_Res();
+                helperRes = JsonUtility.FromJson<APIInApps_Res>(result);
+                onGetVideoCoins.Invoke(apiErrorMsg, helperRes);
+
+
+            }
+        }
+
+
+        #endregion
+
+        #region Api Get Videos Win Coins Gameplay Race
+        public delegate void OnGetVideoCoinsGameplay
+(APIErrorMessageModel err, APICoinsVideoGameplay_Res res);
+        public event OnGetVideoCoinsGameplay onGetVideoCoinsGameplay;
+
+        public void GetApiVideoCoinsGameplay_Req(APICoinsVideoGameplay_Req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = GetApiVideoCoinsGameplay_Res;
+            api.POST(api.serverUrl + "store/add-coins-by-ad", jsonData, oasd);
+        }
+
+        public void GetApiVideoCoinsGameplay_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+
+            if (apiErrorMsg.message != null)
+            {
+                onGetVideoCoinsGameplay.Invoke(apiErrorMsg, null);
+
+
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APICoinsVideoGameplay_Res helperRes = new APICoinsVideoGameplay_Res();
+                helperRes = JsonUtility.FromJson<APICoinsVideoGameplay_Res>(result);
+                onGetVideoCoinsGameplay.Invoke(apiErrorMsg, helperRes);
+
+
+            }
+        }
+
+
+        #endregion
+    }
+}
