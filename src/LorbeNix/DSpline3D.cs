@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;		//Needed to use Lists.
-using LorbeNix.Serialization;
 
 namespace LorbeNix
 {
