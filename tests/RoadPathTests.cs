@@ -75,5 +75,18 @@ namespace Tests
             Assert.Equal(1, point.nodeLower);
             Near(new Vector3(1.5f, 0.5f, 0), point.localOffset, 0.05f);
         }
+
+        [Fact]
+        public void NodeWidthIsItsScaleOfTheParentRoadsBaseWidth()
+        {
+            RoadPath_model road = new GameObject("Road").AddComponent<RoadPath_model>();
+            road.baseWidth = 10;
+            RoadNode_model node = new GameObject("Node").AddComponent<RoadNode_model>();
+            SetField(node, "m_widthScale", 1.5f);
+            node.transform.SetParent(road.transform);
+
+            Assert.Same(road, node.parentPath);
+            Assert.Equal(15f, node.width, 3);
+        }
     }
 }

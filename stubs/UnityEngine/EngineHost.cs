@@ -43,6 +43,21 @@ namespace UnityEngine
             return true;
         }
 
+        #region INPUT
+        /// <summary>Held from the next frame on (GetKeyDown true in that frame); KeyCode.Mouse0.. are the mouse buttons.</summary>
+        public static void PressKey(KeyCode key) { Input.Queue(key, true); }
+
+        public static void ReleaseKey(KeyCode key) { Input.Queue(key, false); }
+
+        /// <summary>What GetAxis and GetButton read for that name until set again.</summary>
+        public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
+
+        public static void MoveMouse(Vector2 position) { Input.mousePosition = position; }
+
+        /// <summary>The touches of the next frame; in later frames they stand still, ended ones gone.</summary>
+        public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
+        #endregion
+
         /// <summary>Everything gone and the clock at zero, for a new start.</summary>
         public static void Reset()
         {
@@ -51,6 +66,8 @@ namespace UnityEngine
             Scenes.Clear();
             SceneManager.ClearEvents();
             Time.Reset();
+            PhysicsWorld.Clear();
+            Input.Clear();
             quitRequested = false;
         }
 
@@ -58,6 +75,7 @@ namespace UnityEngine
         {
             World.ProcessDestroys();
             Scenes.ProcessPending();
+            Input.NextFrame();
 
             Time.frameCount++;
             Time.unscaledDeltaTime = Time.FrameSeconds;
