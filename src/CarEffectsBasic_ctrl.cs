@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityStandardAssets.Vehicles.Ball;
 using BWGameUtilities;
 
 public class CarEffectsBasic_ctrl : MonoBehaviour

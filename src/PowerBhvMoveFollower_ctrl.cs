@@ -2,7 +2,6 @@ using UnityEngine;
 using BWRoadPath3;
 using LorbeNix;
 using RSP;
-using StringTable;
 
 /// <summary>
 /// Projectile that travels along the road path at a fixed speed from the owner's start distance

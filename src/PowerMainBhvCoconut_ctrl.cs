@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 
 /// <summary>

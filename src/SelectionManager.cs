@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using P31.Utils;
 using RSP;
 using Lean;
 

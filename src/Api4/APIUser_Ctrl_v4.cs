@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using System.Xml.Serialization;
 namespace Api4
 {

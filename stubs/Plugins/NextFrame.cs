@@ -1,0 +1,34 @@
+// Plugin stand-in helper (not a plugin maker's code): the plugins answer their callers in a later
+// frame, as the real ones answer from the device; this runs those answers.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PluginStandIns
+{
+    internal sealed class NextFrame : MonoBehaviour
+    {
+        static NextFrame s_runner;
+        readonly List<KeyValuePair<int, Action>> m_queue = new List<KeyValuePair<int, Action>>();
+
+        internal static void Run(Action action)
+        {
+            if (s_runner == null)
+            {
+                GameObject go = new GameObject("Plugins (stand-in)");
+                DontDestroyOnLoad(go);
+                s_runner = go.AddComponent<NextFrame>();
+            }
+            s_runner.m_queue.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
+        }
+
+        void Update()
+        {
+            foreach (var due in m_queue.FindAll(p => p.Key < Time.frameCount))
+            {
+                m_queue.Remove(due);
+                due.Value();
+            }
+        }
+    }
+}

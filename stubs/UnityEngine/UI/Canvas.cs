@@ -1,0 +1,20 @@
+// Engine stand-in (not Unity's code): the canvas that holds a UI and the raycaster that lets taps
+// reach it; both are switched on and off, nothing is drawn or cast.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    [RequireComponent(typeof(RectTransform))]
+    public sealed class Canvas : Behaviour { }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class BaseRaycaster : UIBehaviour { }
+}
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(Canvas))]
+    public class GraphicRaycaster : BaseRaycaster { }
+}
