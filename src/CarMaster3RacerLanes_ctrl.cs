@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using BELTARIA;
+using RSP;
 
 public class CarMaster3RacerLanes_ctrl : CarMaster3_ctrl, IPlayerStatus, ISpawnable, ICrashable, ICarGameOrders, IPowerTurbo, IPowerSideSlip, IPowerStunnable, IPowerShield, IPowerIce, IPowerKinematicSpeed
 {

@@ -1,5 +1,5 @@
 using Api4;
-using BELTARIA;
+using RSP;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;

@@ -235,7 +235,7 @@ public class Home_Ctrl : MonoBehaviour
     {
         // The local info is shown before the server confirms. The server callback then refreshes
         // the panels.
-        UserEnvelop_smodel l_userEnvelope = CurrSession_persist.userData.userEnvelopes.tutorialEnvelope;
+        Api4.UserEnvelop_smodel l_userEnvelope = CurrSession_persist.userData.userEnvelopes.tutorialEnvelope;
         int l_tutorialEnvelopOpenId = l_userEnvelope.openId;
 
         DDebug.Log("HomeCtrl: Obteniendo informacion del sobre", Color.red);

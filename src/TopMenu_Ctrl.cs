@@ -10,7 +10,7 @@ using UnityEngine.Advertisements;
 public class TopMenu_Ctrl : MonoBehaviour
 {
     [Header("Components")]
-    [SerializeField][ReadOnly] private BELTARIA.EnvelopInfo_smodel m_lastEnvelopeInfo;
+    [SerializeField][ReadOnly] private RSP.EnvelopInfo_smodel m_lastEnvelopeInfo;
     [SerializeField] private EnvelopContent_ctrl openEnvelopCtrl;
     [SerializeField] private Home_Ctrl home_ctrl;
     [SerializeField] private AppFocusManager appFocusManager;
@@ -55,7 +55,7 @@ public class TopMenu_Ctrl : MonoBehaviour
         
         DDebug.Log("TopMenu: userFreeEnvelope ID: " + userFreeEnvelope.openId, Color.cyan);
 
-        BELTARIA.EnvelopInfo_smodel envelopInfo;
+        RSP.EnvelopInfo_smodel envelopInfo;
         if (CurrSession_persist.GetFreeEnvelopInfo(envelopeID, out envelopInfo))
         {
             DDebug.Log("TopMenu: FreeEnvelope Encontrado", Color.cyan);
@@ -88,7 +88,7 @@ public class TopMenu_Ctrl : MonoBehaviour
     }
 
     // Muestra VideoUnityAds ANTES de la apertura del Envelope Free
-    private void OnShowVideoFreeEnvelope(BELTARIA.EnvelopInfo_smodel envelopInfo)
+    private void OnShowVideoFreeEnvelope(RSP.EnvelopInfo_smodel envelopInfo)
     {
         // Kept so that the open request, and any retry after it, use the envelope the video was
         // shown for.
@@ -124,7 +124,7 @@ public class TopMenu_Ctrl : MonoBehaviour
 
         if (status)
         {
-            BELTARIAGameAnalytics_EventNames.NewDesignEventWithCategory(BELTARIAGameAnalytics_EventNames.BTN_ENVELOPE_OPEN_FREE);
+            RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.BTN_ENVELOPE_OPEN_FREE);
 
             // Re-reads the user's free envelope, then refreshes the envelope, powerup and garage
             // views with the new data.
@@ -177,7 +177,7 @@ public class TopMenu_Ctrl : MonoBehaviour
 
             DDebug.Log("Video completed - Offer a reward to the player  Unity Ads", LorbeNix.DHTMLColor.Orange_Tomato);
             OnOpenFreeEnvelope();
-            BELTARIAGameAnalytics_EventNames.NewDesignEventWithCategory(BELTARIAGameAnalytics_EventNames.VIDEO_UNITYADS);
+            RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.VIDEO_UNITYADS);
         }
         else if (result == ShowResult.Skipped)
         {

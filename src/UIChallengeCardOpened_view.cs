@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using BELTARIA;
+using RSP;
 
 /// <summary>
 /// Challenge card from an opened envelope. It shows the bet and the boss car, offers accept or
