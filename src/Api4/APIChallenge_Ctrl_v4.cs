@@ -1,0 +1,180 @@
+using UnityEngine;
+using System;
+namespace Api4
+{
+    public class APIChallenge_Ctrl_v4 : MonoBehaviour
+    {
+        public APIConnector_v4 api;
+        #region Singleton
+        static APIChallenge_Ctrl_v4 m_instance = null;
+
+        public static APIChallenge_Ctrl_v4 Instance
+        {
+            get { return m_instance; }
+        }
+
+        void Awake()
+        {
+            if (m_instance != null && m_instance != this)
+            {
+                Destroy(this.gameObject);
+                return;
+            }
+            else
+            {
+                m_instance = this;
+            }
+            DontDestroyOnLoad(this.gameObject);
+        }
+        #endregion
+        #region Error
+        APIErrorMessageModel GetErrorMessage(string apiResult)
+        {
+            APIErrorMessageModel final = new APIErrorMessageModel();
+            if (apiResult == string.Empty || apiResult == null)
+            {
+                final.status = false;
+                final.message = "Network Error";
+            }
+            else if (apiResult[0] != '{' && apiResult[0] != '[')
+            {
+                final.status = false;
+                final.message = apiResult;
+            }
+            else
+            {
+                final = JsonUtility.FromJson<APIErrorMessageModel>(apiResult);
+            }
+            return final;
+        }
+        #endregion
+
+        #region Api Challenge Get Opponents
+        public delegate void OnGetOpponent(APIErrorMessageModel err, APIModelChallengeGetOpponent_Res res);
+        public event OnGetOpponent onGetOpponent;
+
+        public void GetOpponentData_Req()
+        {
+            string jsonData = string.Empty;
+            Action<string> oasd = GetOpponentData_Res;
+            api.POST(api.serverUrl + "challenge/get-opponent", jsonData, oasd);
+        }
+
+        public void GetOpponentData_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onGetOpponent.Invoke(apiErrorMsg, null);
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIModelChallengeGetOpponent_Res helperRes = new APIModelChallengeGetOpponent_Res();
+                helperRes = JsonUtility.FromJson<APIModelChallengeGetOpponent_Res>(result);
+                onGetOpponent.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+        #endregion
+
+        #region Api Challenge After Race
+        public delegate void OnResultAfterRace(APIErrorMessageModel err, APIModelChallengeResultAfterRace_Res res);
+        public event OnResultAfterRace onResultAfterRace;
+
+        public void AfterRace_Req(APIModelChallengeAfterRace_Req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = AfterRace_Res;
+            api.POST(api.serverUrl + "challenge/after-race", jsonData, oasd);
+        }
+
+        public void AfterRace_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onResultAfterRace.Invoke(apiErrorMsg, null);
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIModelChallengeResultAfterRace_Res helperRes = new APIModelChallengeResultAfterRace_Res();
+                helperRes = JsonUtility.FromJson<APIModelChallengeResultAfterRace_Res>(result);
+                onResultAfterRace.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+        #endregion
+
+        #region Api Challenge Tutorial After Race
+        public delegate void OnTutorialResultAfterRace(APIErrorMessageModel err, APITutorialRaceResult_res res);
+        public event OnTutorialResultAfterRace onTutorialResultAfterRace;
+
+        public void TutorialAfterRace_Req(APITutorialRaceResult_req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = TutorialAfterRace_Res;
+            api.POST(api.serverUrl + "challenge/tutorial-after-race", jsonData, oasd);
+        }
+
+        public void TutorialAfterRace_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onTutorialResultAfterRace.Invoke(apiErrorMsg, null);
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APITutorialRaceResult_res helperRes = new APITutorialRaceResult_res();
+                helperRes = JsonUtility.FromJson<APITutorialRaceResult_res>(result);
+                onTutorialResultAfterRace.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+        #endregion
+
+        #region Api Envelope Unlock / Open
+        public delegate void OnEnvelopOpen(APIErrorMessageModel err, APIModelEnvelopContent_Res res);
+        public event OnEnvelopOpen onEnvelopOpen;
+
+        public void EnvelopOpen_Req(APIOpenEnvelop_Req req)
+        {
+            string jsonData = JsonUtility.ToJson(req);
+            Action<string> oasd = EnvelopOpen_Res;
+            api.POST(api.serverUrl + "envelope/open", jsonData, oasd);
+        }
+
+        public void EnvelopOpen_Res(string result)
+        {
+            APIErrorMessageModel apiErrorMsg = GetErrorMessage(result);
+            if (apiErrorMsg.message != null)
+            {
+                onEnvelopOpen.Invoke(apiErrorMsg, null);
+            }
+            else
+            {
+                if (apiErrorMsg.message == null)
+                {
+                    apiErrorMsg.message = "sussefull";
+                    apiErrorMsg.status = true;
+                }
+                APIModelEnvelopContent_Res helperRes = new APIModelEnvelopContent_Res();
+                helperRes = JsonUtility.FromJson<APIModelEnvelopContent_Res>(result);
+                onEnvelopOpen.Invoke(apiErrorMsg, helperRes);
+            }
+        }
+        #endregion
+    }
+}
