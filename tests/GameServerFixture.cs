@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Api4;
+using UnityEngine;
+
+namespace Tests
+{
+    /// <summary>
+    /// The game server stand-in, started once on a free loopback port with its own players file
+    /// and game parameters fit for tests (race envelopes always dropped, a cheap wood envelope, a
+    /// cheap first upgrade); and the launcher's API objects pointing at it.
+    /// </summary>
+    public static class GameServerFixture
+    {
+        static readonly Lazy<string> s_url = new Lazy<string>(Start);
+        static int s_device;
+
+        public static string url { get { return s_url.Value; } }
+
+        /// <summary>A device id the server has never seen.</summary>
+        public static string NewDeviceId() { return "test-device-" + Interlocked.Increment(ref s_device) + "-" + Guid.NewGuid().ToString("N"); }
+
+        static string Start()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "gameserver-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            JsonNode gameParams = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gameparams.json")));
+            gameParams["raceEnvelopeDrops"] = JsonNode.Parse("[{\"code\": 1, \"weight\": 100}]");
+            gameParams["generalParameters"]["gameEnvelopes"][0]["timeUnlock"] = 60;
+            gameParams["generalParameters"]["gameEnvelopes"][0]["costUnlock"] = 100;
+            gameParams["generalParameters"]["gamePowerUpRarities"][0]["levels"][1]["xpNeeded"] = 0;
+            gameParams["generalParameters"]["gamePowerUpRarities"][0]["levels"][1]["coinsNeeded"] = 300;
+            string paramsPath = Path.Combine(folder, "gameparams.json");
+            File.WriteAllText(paramsPath, gameParams.ToJsonString());
+            Environment.SetEnvironmentVariable("GAME_SERVER_DATA", Path.Combine(folder, "players.json"));
+            Environment.SetEnvironmentVariable("GAME_SERVER_PARAMS", paramsPath);
+
+            int port = FreePort();
+            Thread server = new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true };
+            server.Start();
+            string url = "http://127.0.0.1:" + port + "/api/";
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (TcpClient probe = new TcpClient("127.0.0.1", port))
+                    {
+                        return url;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+            throw new InvalidOperationException("The game server stand-in did not start.");
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>The launcher's API objects, as the launcher scene holds them.</summary>
+        public static APIConnector_v4 CreateApi(string serverUrl)
+        {
+            GameObject api = new GameObject("API");
+            APIConnector_v4 connector = api.AddComponent<APIConnector_v4>();
+            connector.serverUrl = serverUrl;
+            api.AddComponent<APIUser_Ctrl_v4>().api = connector;
+            api.AddComponent<APIChallenge_Ctrl_v4>().api = connector;
+            return connector;
+        }
+    }
+}
