@@ -150,6 +150,9 @@ public class Login_Ctrl : MonoBehaviour
             RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.PAGE_LOGIN);
 
             home_Ctrl.GoToIdle();
+            // Connected: SceneManager_Ctrl loads the home UI scene and unloads the launcher.
+            UI_persist.SetCurrentScreen(RSP.ScreenName.Connect);
+            UI_persist.onLoginComplete();
 
             ResolvePendings();
         }

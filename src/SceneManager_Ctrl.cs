@@ -117,7 +117,7 @@ public class SceneManager_Ctrl : MonoBehaviour
         // The max is excluded, so the level is 1 to 3, unlike 1 to 9 in Rival_Search_Ctrl.
         CurrSession_persist.currentLevel = Random.Range(1, 4);
 
-        levelManager.LoadTrack(CurrSession_persist.currentLevel);
+        levelManager.LoadTrack(CurrSession_persist.currentLevel, null);
     }
 
     public void LoadGameplaySceneComplete()

@@ -58,6 +58,14 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
         #endregion
 
+        /// <summary>The app leaves (false) or comes back to (true) the foreground:
+        /// OnApplicationFocus and OnApplicationPause, in Unity's order.</summary>
+        public static void SetApplicationFocus(bool focused)
+        {
+            World.Broadcast(focused ? "OnApplicationPause" : "OnApplicationFocus", false);
+            World.Broadcast(focused ? "OnApplicationFocus" : "OnApplicationPause", true);
+        }
+
         /// <summary>Everything gone and the clock at zero, for a new start.</summary>
         public static void Reset()
         {

@@ -1,0 +1,86 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// What a player can do, one typed line each:
+    ///   tap NAME                  a tap on the named active object (its pointer handlers: a button's onClick)
+    ///   type NAME TEXT            text into the named object's input field
+    ///   call NAME COMPONENT.METHOD [ARG]  a component's public method, as a button or an animation event in the scene calls it
+    ///   key KEYCODE               a key pressed for one frame
+    ///   wait SECONDS              the game runs on for that long
+    ///   background SECONDS        the app goes to the background for that long, then comes back
+    ///   quit
+    /// NAME may be a path's tail ("Popup/btnClose").
+    /// </summary>
+    public static class Commands
+    {
+        public static void Run(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return;
+            string arg = parts.Length > 1 ? parts[1] : "";
+            string rest = parts.Length > 2 ? parts[2] : "";
+            switch (parts[0])
+            {
+                case "tap": Tap(Find(arg)); break;
+                case "type": Find(arg).GetComponentInChildren<InputField>(true).text = rest; break;
+                case "call": Call(Find(arg), rest); break;
+                case "key":
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+                    EngineHost.PressKey(key);
+                    EngineHost.Step();
+                    EngineHost.ReleaseKey(key);
+                    break;
+                case "wait": EngineHost.Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "background":
+                    EngineHost.SetApplicationFocus(false);
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg, CultureInfo.InvariantCulture)));
+                    EngineHost.SetApplicationFocus(true);
+                    break;
+                case "quit": Application.Quit(); break;
+                default: throw new ArgumentException("unknown command '" + parts[0] + "'");
+            }
+            EngineHost.Step();
+        }
+
+        /// <summary>The active object with that name, or whose path ends with it.</summary>
+        public static GameObject Find(string name)
+        {
+            GameObject found = GameObject.FindObjectsOfType<Transform>()
+                .Select(t => t.gameObject)
+                .FirstOrDefault(g => g.activeInHierarchy && ("/" + PathOf(g.transform)).EndsWith("/" + name));
+            if (found == null) throw new ArgumentException("no active object '" + name + "'");
+            return found;
+        }
+
+        static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+        public static void Tap(GameObject target)
+        {
+            PointerEventData tap = new PointerEventData(EventSystem.current);
+            foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(tap);
+            foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(tap);
+            foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(tap);
+        }
+
+        static void Call(GameObject target, string what)
+        {
+            string[] parts = what.Split(new[] { ' ' }, 2);
+            string[] names = parts[0].Split('.');
+            Component component = target.GetComponents<Component>().First(c => c.GetType().Name == names[0]);
+            MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .First(m => m.Name == names[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+            object[] args = parts.Length > 1
+                ? new[] { Convert.ChangeType(parts[1], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) }
+                : null;
+            method.Invoke(component, args);
+        }
+    }
+}
