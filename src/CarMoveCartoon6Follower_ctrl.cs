@@ -10,7 +10,7 @@ using LorbeNix;
 /// with diferent rotations. In the end, it calculate the velocity in order to get the car in the next position.
 /// Inspired in the psydoCode algorithm: https://forum.unity.com/threads/ai-control-in-racing-games-chase-style-case.215255/
 /// </summary>
-public class CarMoveCartoon6Follower_ctrl : MonoBehaviour, ICarPhysics, ICarStats, ICarInputFollower
+public class CarMoveCartoon6Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStats, ICarInputFollower
 {
     //----------------------------------------------
     //--------------Editor Variables----------------

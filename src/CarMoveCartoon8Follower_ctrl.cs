@@ -5,7 +5,7 @@ using UnityEngine;
 using LorbeNix;
 
 [RequireComponent(typeof(Rigidbody))]
-public class CarMoveCartoon8Follower_ctrl : MonoBehaviour, ICarPhysics, ICarStats, ICarInputFollower, ITeleportable
+public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStats, ICarInputFollower, ITeleportable
 {
     #region SERIALIZED FIELDS
 
