@@ -14,5 +14,19 @@ namespace LorbeNix
         {
             return Vector3.ClampMagnitude(targetVelocity - currentVelocity, maxChange);
         }
+
+        /// <summary>
+        /// A wheel friction curve with the points and stiffness given.
+        /// </summary>
+        public static WheelFrictionCurve WheelFrictionCurve(float extremumSlip, float extremumValue, float asymptoteSlip, float asymptoteValue, float stiffness)
+        {
+            WheelFrictionCurve curve = new WheelFrictionCurve();
+            curve.extremumSlip = extremumSlip;
+            curve.extremumValue = extremumValue;
+            curve.asymptoteSlip = asymptoteSlip;
+            curve.asymptoteValue = asymptoteValue;
+            curve.stiffness = stiffness;
+            return curve;
+        }
     }
 }
