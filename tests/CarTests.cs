@@ -1,0 +1,291 @@
+using System.Collections.Generic;
+using BWRoadPath3;
+using LorbeNix;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The lane-race car on the engine stand-in: a follower physics car (CarMoveCartoon8Follower_ctrl)
+    /// with its place over the road, the lane assist and the lane driver, put together as the car
+    /// prefab has them, on a straight road over a box ground.
+    /// </summary>
+    public class CarTests : EngineTest
+    {
+        /// <summary>
+        /// The car's root as the race finds it (CarMaster3RacerLanes_ctrl waits for the power classes).
+        /// </summary>
+        class TestCarMaster : CarMaster3_ctrl
+        {
+            public PositionOverPath_model pos;
+            string m_name = "TestCar";
+            public override PositionOverPath_model carPos { get { return pos; } }
+            public override System.Type vehicleType { get { return GetType(); } }
+            public override string vehicleName { get { return m_name; } set { m_name = value; } }
+        }
+
+        class LaneCar
+        {
+            public GameObject go;
+            public Rigidbody body;
+            public CarMoveCartoon8Follower_ctrl move;
+            public PositionOverPath_model pos;
+            public CarMoveAssistLanes_ctrl assist;
+            public CarDriverLanes_ctrl driver;
+            public CarSpecialMoveToon_ctrl special;
+            public TestCarMaster master;
+        }
+
+        RoadPath_model m_road;
+
+        /// <summary>
+        /// A straight road along +z, 9 m wide (three 3 m lanes), over a flat box ground.
+        /// </summary>
+        RoadPath_model Road(float length = 400f)
+        {
+            GameObject ground = new GameObject("Ground");
+            BoxCollider box = ground.AddComponent<BoxCollider>();
+            box.size = new Vector3(60f, 1f, length + 100f);
+            ground.transform.position = new Vector3(0f, -0.5f, length / 2f - 20f);
+
+            int n = 9;
+            DVirtualTransform[] nodes = new DVirtualTransform[n];
+            List<float> widths = new List<float>();
+            for (int i = 0; i < n; i++)
+            {
+                nodes[i] = new DVirtualTransform(new Vector3(0f, 0f, -20f + i * (length / (n - 1))), Quaternion.identity);
+                widths.Add(1f);
+            }
+            RoadPath_model road = new GameObject("Road").AddComponent<RoadPath_model>();
+            road.baseWidth = 9f;
+            SetField(road, "m_mainPath", new DSpline3D(nodes, 2f / 3f));
+            SetField(road, "m_widthScale", widths);
+            m_road = road;
+            return road;
+        }
+
+        LaneCar BuildCar(RoadPath_model road, Vector3 position, float standardSpeedKmh = 54f)
+        {
+            LaneCar car = new LaneCar();
+            car.go = new GameObject("Car");
+            car.go.SetActive(false);
+            car.go.transform.position = position;
+            car.body = car.go.AddComponent<Rigidbody>();
+            car.body.mass = 1000f;
+            BoxCollider bodyBox = car.go.AddComponent<BoxCollider>();
+            bodyBox.center = new Vector3(0f, 0.9f, 0f);
+            bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
+
+            Transform com = new GameObject("CenterOfMass").transform;
+            com.SetParent(car.go.transform, false);
+            com.localPosition = new Vector3(0f, 0.3f, 0f);
+
+            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
+            for (int i = 0; i < 4; i++)
+            {
+                bool front = i < 2;
+                GameObject w = new GameObject("Wheel" + i);
+                w.transform.SetParent(car.go.transform, false);
+                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, front ? 1.2f : -1.2f);
+                WheelCollider wc = w.AddComponent<WheelCollider>();
+                wc.radius = 0.35f;
+                wc.suspensionDistance = 0.2f;
+                GameObject graphic = new GameObject("WheelGraphic" + i);
+                graphic.transform.SetParent(w.transform, false);
+                wheels[i] = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel
+                {
+                    m_wCollid = wc,
+                    m_graphicTransform = graphic.transform,
+                    m_isFront = front,
+                    m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
+                };
+            }
+
+            car.move = car.go.AddComponent<CarMoveCartoon8Follower_ctrl>();
+            car.move.centerOfMass = com;
+            SetField(car.move, "wheels", wheels);
+
+            car.pos = car.go.AddComponent<PositionOverPath_model>();
+            SetField(car.pos, "m_roadPath", road);
+
+            car.assist = car.go.AddComponent<CarMoveAssistLanes_ctrl>();
+            SetField(car.assist, "m_carMoveCtrl", (CarMove3_ctrl)car.move);
+            SetField(car.assist, "m_posOverPath", car.pos);
+
+            car.driver = car.go.AddComponent<CarDriverLanes_ctrl>();
+            SetField(car.driver, "m_moveAssist", car.assist);
+
+            car.special = car.go.AddComponent<CarSpecialMoveToon_ctrl>();
+            car.master = car.go.AddComponent<TestCarMaster>();
+            car.master.pos = car.pos;
+
+            car.go.SetActive(true);
+            car.driver.InitDriver(standardSpeedKmh);
+            car.special.InitCarSpecialMove(car.move, car.move, standardSpeedKmh);
+            return car;
+        }
+
+        static float LaneX(int lane)
+        {
+            // Three 3 m lanes over a 9 m road centred on x = 0.
+            return -3f + 3f * lane;
+        }
+
+        [Fact]
+        public void LaneCarDrivesAlongItsLaneAtTheSpeedGiven()
+        {
+            RoadPath_model road = Road();
+            LaneCar car = BuildCar(road, new Vector3(LaneX(1), 0.6f, 0f));
+            car.assist.currLaneIx = 1;
+            EngineHost.Step(30);
+            car.driver.StartMarch(0f, 0f, 0f);
+
+            EngineHost.Wait(6f);
+
+            Assert.InRange(car.move.speedKmh, 45f, 63f);
+            Assert.InRange(car.go.transform.position.x, LaneX(1) - 0.5f, LaneX(1) + 0.5f);
+            Assert.True(car.pos.fromStartMeters > 60f, "metres from start " + car.pos.fromStartMeters);
+        }
+
+        LaneCar MarchingCar(int lane = 1)
+        {
+            RoadPath_model road = Road();
+            LaneCar car = BuildCar(road, new Vector3(LaneX(lane), 0.6f, 0f));
+            car.assist.currLaneIx = lane;
+            EngineHost.Step(30);
+            car.driver.StartMarch(0f, 0f, 0f);
+            EngineHost.Wait(2f);
+            return car;
+        }
+
+        [Fact]
+        public void TapOnTheRightArrowMovesTheCarOneLaneRight()
+        {
+            LaneCar car = MarchingCar(1);
+            CarInputHuTap_ctrl tap = new GameObject("Input").AddComponent<CarInputHuTap_ctrl>();
+            car.driver.SetHumanInputUpdate(tap.HuInputUpdate);
+
+            EngineHost.PressKey(KeyCode.RightArrow);
+            EngineHost.Step(2);
+            EngineHost.ReleaseKey(KeyCode.RightArrow);
+            EngineHost.Wait(3f);
+
+            Assert.Equal(2, car.assist.currLaneIx);
+            Assert.InRange(car.go.transform.position.x, LaneX(2) - 0.5f, LaneX(2) + 0.5f);
+        }
+
+        [Fact]
+        public void AutopilotChangesLanesAndStaysOnTheRoad()
+        {
+            LaneCar car = MarchingCar(1);
+            car.driver.SetDriverReaction(0.5f, 0f);
+            car.driver.SetDriverSkills(0f, 1f);
+            car.driver.SetAutoPilot(true);
+
+            HashSet<int> lanes = new HashSet<int>();
+            for (int i = 0; i < 40; i++)
+            {
+                EngineHost.Wait(0.25f);
+                lanes.Add(car.assist.currLaneIx);
+                Assert.InRange(car.go.transform.position.x, -4.5f, 4.5f);
+            }
+            Assert.True(lanes.Count >= 2, "lanes taken: " + lanes.Count);
+            Assert.InRange(car.move.speedKmh, 40f, 65f);
+        }
+
+        [Fact]
+        public void StunSpinsTheCarAlongTheRoadThenGivesItBackToPhysics()
+        {
+            LaneCar car = MarchingCar(1);
+            float zBefore = car.go.transform.position.z;
+
+            car.special.StartStun(RSP.StunType.Spinning, 1f, 2f, 0.5f, 0f, false);
+            EngineHost.Wait(0.4f);
+            Assert.True(car.special.isUnderSpecialMove);
+            Assert.True(car.body.isKinematic);
+            Assert.False(car.move.enabled);
+            Assert.True(Quaternion.Angle(Quaternion.identity, car.go.transform.rotation) > 20f);
+
+            EngineHost.Wait(1f);
+            Assert.False(car.special.isUnderSpecialMove);
+            Assert.False(car.body.isKinematic);
+            Assert.True(car.move.enabled);
+            Assert.True(Quaternion.Angle(Quaternion.identity, car.go.transform.rotation) < 10f);
+            Assert.True(car.go.transform.position.z > zBefore + 5f);
+
+            // The driver takes the car back to speed.
+            EngineHost.Wait(3f);
+            Assert.InRange(car.move.speedKmh, 40f, 65f);
+        }
+
+        [Fact]
+        public void KinematicJumpFliesHighAndFastAndLands()
+        {
+            LaneCar car = MarchingCar(1);
+            float zBefore = car.go.transform.position.z;
+
+            car.special.StartKinematicSpeed(2f, 2f, 4f);
+            EngineHost.Wait(1f);
+            Assert.True(car.go.transform.position.y > 3f, "height " + car.go.transform.position.y);
+            EngineHost.Wait(1.1f);
+
+            Assert.False(car.special.isUnderSpecialMove);
+            Assert.True(car.go.transform.position.y < 1.5f);
+            // Twice the standard 15 m/s for 2 s.
+            Assert.InRange(car.go.transform.position.z - zBefore, 55f, 70f);
+        }
+
+        [Fact]
+        public void IceCubeSlidesTheCarSidewaysAndMelts()
+        {
+            LaneCar car = MarchingCar(1);
+            GameObject ice = new GameObject("Ice");
+            SetField(car.special, "m_iceCubeObj", ice);
+            float xBefore = car.go.transform.position.x;
+
+            car.special.StartIceCube(1f, Vector3.right);
+            EngineHost.Wait(0.5f);
+            Assert.True(ice.activeSelf);
+            EngineHost.Wait(0.6f);
+
+            Assert.False(ice.activeSelf);
+            Assert.False(car.special.isUnderSpecialMove);
+            Assert.True(car.go.transform.position.x > xBefore + 1.5f);
+        }
+
+        [Fact]
+        public void ShieldLastsItsTime()
+        {
+            LaneCar car = MarchingCar(1);
+            car.special.StartShield(1f);
+            EngineHost.Wait(0.9f);
+            Assert.True(car.special.isShieldOn);
+            EngineHost.Wait(0.2f);
+            Assert.False(car.special.isShieldOn);
+        }
+
+        [Fact]
+        public void FallenCarIsPutBackOnTheRoad()
+        {
+            RoadPath_model road = Road();
+            GameObject detectorGo = new GameObject("Respawn");
+            detectorGo.transform.position = new Vector3(0f, -30f, 100f);
+            BoxCollider volume = detectorGo.AddComponent<BoxCollider>();
+            volume.isTrigger = true;
+            volume.size = new Vector3(300f, 20f, 600f);
+            RespawnDetector_ctrl detector = detectorGo.AddComponent<RespawnDetector_ctrl>();
+            SetField(detector, "m_detectableElements", (LayerMask)(~0));
+
+            LaneCar car = BuildCar(road, new Vector3(40f, -25f, 50f));
+            EngineHost.Step(10);
+
+            Vector3 p = car.go.transform.position;
+            Assert.InRange(p.x, -0.5f, 0.5f);
+            Assert.InRange(p.z, 45f, 55f);
+            Assert.True(p.y > 0f, "height " + p.y);
+            Assert.False(car.body.isKinematic);
+            Assert.True(car.move.enabled);
+        }
+    }
+}
