@@ -8,11 +8,12 @@ namespace LorbeNix
     public static class DTime
     {
         /// <summary>
-        /// A countdown in its two largest units: "1h 05m", "4m 09s", "30s".
+        /// A countdown in its two largest units: "1h 05m", "4m 09s", "30s". The envelope views
+        /// keep their time left as a float: fractions of a second are dropped.
         /// </summary>
-        public static string SecondsToWaitTimeText(int seconds)
+        public static string SecondsToWaitTimeText(float timeLeft)
         {
-            seconds = Math.Max(0, seconds);
+            int seconds = Math.Max(0, (int)timeLeft);
             int hours = seconds / 3600;
             int minutes = (seconds % 3600) / 60;
             int secs = seconds % 60;
