@@ -2,41 +2,58 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// A HUD object that bounces once: its scale grows and comes back over the duration. (Only the
-/// member that the coins HUD calls.)
+/// Makes an object bounce once: its scale swells by bounceScale and comes back to its rest scale
+/// over the given duration. A new bounce restarts from the rest scale.
 /// </summary>
 public class DTweenBouncingObj_view : MonoBehaviour
 {
-    [SerializeField]
-    private float m_bounceScale = 1.3f;
+    #region Parameters
+    [Header("Parameters")]
+    [SerializeField] private float m_bounceScale = 0.3f;     // Crecimiento maximo (0.3 = 30%)
+    #endregion
 
-    private Vector3 m_baseScale = Vector3.one;
-    private Coroutine m_bounce;
+    private Vector3 m_restScale;
+    private IEnumerator c_bounce;
 
     private void Awake()
     {
-        m_baseScale = transform.localScale;
+        m_restScale = transform.localScale;
     }
 
+    #region Bounce
     public void PlayBounceOneShot(float duration)
     {
-        if (m_bounce != null)
-            StopCoroutine(m_bounce);
-        m_bounce = StartCoroutine(Bounce(duration));
+        if (c_bounce != null)
+        {
+            StopCoroutine(c_bounce);
+        }
+        transform.localScale = m_restScale;
+        if (!gameObject.activeInHierarchy || duration <= 0f)
+        {
+            return;
+        }
+        c_bounce = Bounce(duration);
+        StartCoroutine(c_bounce);
     }
 
     private IEnumerator Bounce(float duration)
     {
-        float elapsed = 0f;
-        while (elapsed < duration)
+        for (float t = 0f; t < duration; t += Time.deltaTime)
         {
-            elapsed += Time.deltaTime;
-            // Up and back down: the peak half way through.
-            float t = Mathf.Clamp01(elapsed / duration);
-            transform.localScale = m_baseScale * Mathf.Lerp(1f, m_bounceScale, 1f - Mathf.Abs(2f * t - 1f));
+            transform.localScale = m_restScale * (1f + m_bounceScale * Mathf.Sin(Mathf.PI * t / duration));
             yield return null;
         }
-        transform.localScale = m_baseScale;
-        m_bounce = null;
+        transform.localScale = m_restScale;
+        c_bounce = null;
+    }
+    #endregion
+
+    private void OnDisable()
+    {
+        if (c_bounce != null)
+        {
+            c_bounce = null;
+            transform.localScale = m_restScale;
+        }
     }
 }
