@@ -71,5 +71,6 @@ public class Highlight_ctrl : MonoBehaviour {
 
 	private void OnDisable() {
 		StopAllCoroutines();
+		coroutine = null;
 	}
 }
