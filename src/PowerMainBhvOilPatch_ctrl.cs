@@ -1,0 +1,211 @@
+using UnityEngine;
+
+/// <summary>
+/// Pooled oil patch: thrown ahead of the owner car onto the road, where it lies as a patch until its
+/// lifetime ends; every rival that drives over it gets the car effect (a side slip) and the hit
+/// effect.
+/// </summary>
+public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
+{
+    #region Members
+    [Header("Oil behaviour")]
+    [SerializeField] private float m_oilLifetime;
+    [SerializeField] private float m_timeToLocate = 0.5f;
+    [SerializeField] private PowerBhvMoveLocate_ctrl m_powerBhvMove;
+    [SerializeField] private RemoteTrigger_Ctrl m_collDetector;
+    [SerializeField] private RemoteTrigger_Ctrl m_collTarget;
+    [SerializeField] private GameObject m_prefabVFXOilBody;
+    [SerializeField] private GameObject m_prefabVFXOilPatch;
+    [SerializeField] private GameObject m_prefabVFXOilPatchHit;
+
+    [Header("Car effect")]
+    [SerializeField] private PowerBhvCarEffect_ctrl m_prefabBhvCarEffect;
+    [SerializeField] private GameObject m_prefabVFXStartCarfx;
+    [SerializeField] private GameObject m_prefabVFXIdleCarfx;
+    [SerializeField] private GameObject m_prefabVFXStopCarfx;
+
+    [Header("Inhibit")]
+    [SerializeField] private GameObject m_prefabVFXInhibit;
+
+    [Header("Current status")]
+    [SerializeField, ReadOnly] private bool m_isAlive;
+    [SerializeField, ReadOnly] private bool m_isBhvRunning;
+
+    private RSP.PowerSharedStats_smodel m_powerStats;
+    private CarMaster3_ctrl m_carOwner;
+    private PowerMaster_ctrl m_powerMaster;
+    private Transform m_projectileParent;
+
+    private IVFXPlayable m_vfxProjBody;
+    private IVFXPlayable m_vfxProjPatch;
+    private IVFXPlayable m_vfxProjHit;
+    private IVFXPlayable m_vfxProjInhibit;
+    #endregion
+
+    #region Implementation
+    private void Awake()
+    {
+        // Subscribed once; pool reuse does not run Awake again.
+        m_collDetector.onTriggerEnter += OnTriggerEnterRemote;
+    }
+
+    public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float timeToLocate, float oilLifetime, GameObject prefabVFXOilBody, GameObject prefabVFXOilPatch, GameObject prefabVFXOilPatchHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
+    {
+        m_powerStats = powerStats;
+        m_carOwner = carOwner;
+        m_powerMaster = powerMaster;
+        m_projectileParent = projectileParent;
+        m_timeToLocate = timeToLocate;
+        m_oilLifetime = oilLifetime;
+
+        m_prefabVFXOilBody = prefabVFXOilBody;
+        m_prefabVFXOilPatch = prefabVFXOilPatch;
+        m_prefabVFXOilPatchHit = prefabVFXOilPatchHit;
+        m_prefabBhvCarEffect = prefabBhvCarEffect;
+        m_prefabVFXStartCarfx = prefabVFXStartCarfx;
+        m_prefabVFXIdleCarfx = prefabVFXIdleCarfx;
+        m_prefabVFXStopCarfx = prefabVFXStopCarfx;
+        m_prefabVFXInhibit = prefabVFXInhibit;
+
+        m_powerBhvMove.InitPowerBhv(raceStatus, carOwner, m_timeToLocate);
+
+        // Starts hidden; only VirtualCreateBhv shows it.
+        gameObject.SetActive(false);
+
+        if (m_prefabVFXOilBody != null)
+            m_vfxProjBody = PowerUtil.InstantiateVFX(m_prefabVFXOilBody, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXOilPatch != null)
+            m_vfxProjPatch = PowerUtil.InstantiateVFX(m_prefabVFXOilPatch, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXOilPatchHit != null)
+            m_vfxProjHit = PowerUtil.InstantiateVFX(m_prefabVFXOilPatchHit, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXInhibit != null)
+            m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
+    }
+
+    private void OnTriggerEnterRemote(Collider coll)
+    {
+        MainObjectsAccess objAccess = coll.GetComponent<MainObjectsAccess>();
+        if (objAccess == null)
+            return;
+
+        CarMaster3_ctrl carTarget = objAccess.GetComponentOptim<CarMaster3_ctrl>();
+        if (carTarget == null || carTarget == m_carOwner)
+            return;
+
+        IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
+        if (playerStatus != null && (playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove))
+            return;
+
+        StunRacerAccomplished(m_carOwner, carTarget);
+        PowerUtil.CreateCarEffect(true, m_prefabBhvCarEffect, carTarget, m_powerStats, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx);
+
+        // The patch stays on the road for the cars behind.
+        if (m_vfxProjHit != null)
+            m_vfxProjHit.PlayVFX();
+    }
+
+    private void StunRacerAccomplished(CarMaster3_ctrl carOwner, CarMaster3_ctrl carTarget)
+    {
+        if (Gameplay_events.onStunRacer != null)
+            Gameplay_events.onStunRacer(carOwner, carTarget, m_powerMaster);
+    }
+
+    public void LaunchBhv(float distance)
+    {
+        m_isBhvRunning = true;
+        transform.SetParent(null);
+
+        // Thrown from the owner's speed, so the patch lands the distance given ahead of a moving
+        // car; OnCompleteLocation runs once it lies on the road.
+        float ownerSpeedMs = 0f;
+        ICarPhysics carPhysics = m_carOwner.GetComponent<ICarPhysics>();
+        if (carPhysics != null)
+            ownerSpeedMs = carPhysics.speedMs;
+        m_powerBhvMove.StartPowerBhv(transform.position, transform.rotation, ownerSpeedMs, distance, 0f, OnCompleteLocation);
+
+        // Asleep while it flies, so no car slips before it lands.
+        m_collDetector.SleepTrigger();
+
+        if (m_vfxProjHit != null)
+            m_vfxProjHit.StopVFX();
+        if (m_vfxProjPatch != null)
+            m_vfxProjPatch.StopVFX();
+        if (m_vfxProjBody != null)
+            m_vfxProjBody.PlayVFX();
+
+        // The lifetime counts from launch, the flight included.
+        CancelInvoke();
+        if (m_oilLifetime > 0f)
+        {
+            Invoke("StopBhv", m_oilLifetime);
+            Invoke("VirtualDestroyBhv", m_oilLifetime + 0.2f);
+        }
+    }
+
+    private void OnCompleteLocation()
+    {
+        if (m_vfxProjBody != null)
+            m_vfxProjBody.StopVFX();
+        if (m_vfxProjPatch != null)
+            m_vfxProjPatch.PlayVFX();
+
+        m_collDetector.WakeupTrigger(0.05f);
+        m_collTarget.WakeupTrigger();
+    }
+
+    public void StopBhv()
+    {
+        m_powerBhvMove.StopMove();
+        m_collDetector.SleepTrigger();
+        m_collTarget.SleepTrigger();
+
+        m_isBhvRunning = false;
+
+        if (m_vfxProjHit != null)
+            m_vfxProjHit.StopVFX();
+        if (m_vfxProjPatch != null)
+            m_vfxProjPatch.StopVFX();
+        if (m_vfxProjBody != null)
+            m_vfxProjBody.StopVFX();
+    }
+
+    public void VirtualCreateBhv(Vector3 position, Quaternion rotation)
+    {
+        transform.position = position;
+        transform.rotation = rotation;
+        gameObject.SetActive(true);
+
+        m_isAlive = true;
+    }
+
+    public void VirtualDestroyBhv()
+    {
+        CancelInvoke();
+        if (m_isBhvRunning)
+            StopBhv();
+
+        m_isAlive = false;
+
+        transform.SetParent(m_projectileParent);
+        gameObject.SetActive(false);
+    }
+
+    public void Inhibit()
+    {
+        if (m_vfxProjInhibit != null)
+            m_vfxProjInhibit.PlayVFX();
+
+        StopBhv();
+        Invoke("VirtualDestroyBhv", 2f);
+    }
+    #endregion
+
+    #region IPowerInhibitable
+    public GameObject GetObjOwner()
+    {
+        return m_carOwner.gameObject;
+    }
+
+    GameObject IPowerInhibitable.gameObject { get { return gameObject; } }
+    #endregion
+}
