@@ -53,7 +53,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
     /// Buffer for the sphere overlap queries; the count they return can never exceed the buffer
     /// length.
     /// </summary>
-    private Collider[] m_carsDetected;
+    private Collider[] m_carsDetected = new Collider[10];
 	private float m_initDistance;
 	private float m_totalDistance;
 

@@ -133,7 +133,7 @@ public class CarPowerAIStatistical_ctrl : MonoBehaviour
 	/// <summary>
 	/// Buffer for OverlapSphereNonAlloc. Its length caps the count returned.
 	/// </summary>
-	private Collider[] m_carsDetected;
+	private Collider[] m_carsDetected = new Collider[10];
 	/// <summary>
 	/// One timer per power slot, indexed like m_powerLauncher.powers.
 	/// </summary>
