@@ -460,5 +460,142 @@ namespace Tests
             EngineHost.Wait(0.8f);
             Assert.True(center.color.a > farAlpha, "nearer shows stronger");
         }
+
+        /// <summary>
+        /// What the power launcher is to the energy pick-ups (IRechargeable), counting the energy.
+        /// </summary>
+        class EnergyTank : MonoBehaviour, IRechargeable
+        {
+            public float energy;
+            public MonoBehaviour monoBehaviour { get { return this; } }
+            public void AddEnergy(float amount) { energy += amount; }
+        }
+
+        [Fact]
+        public void EnergyPickUpGivesItsEnergyOnceToTheCarThatCrossesItThenComesBack()
+        {
+            Road();
+            Car car = BuildCar(1, 0f);
+            EnergyTank tank = car.go.AddComponent<EnergyTank>();
+            GameObject pickUp = new GameObject("Energy");
+            pickUp.SetActive(false);
+            pickUp.transform.position = new Vector3(LaneX(1), 1f, 30f);
+            BoxCollider box = pickUp.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2f, 2f, 1f);
+            ItemEnergy_ctrl item = pickUp.AddComponent<ItemEnergy_ctrl>();
+            SetField(item, "m_collider", (Collider)box);
+            SetField(item, "m_energyBonus", 2f);
+            SetField(item, "m_respawnDelay", 3f);
+            pickUp.SetActive(true);
+            EngineHost.Step(30);
+            Drive(car);
+
+            Assert.True(WaitFor(() => tank.energy > 0f, 6f) >= 0f);
+            Assert.Equal(2f, tank.energy);
+            Assert.False(box.enabled);
+            EngineHost.Wait(1f);
+            Assert.Equal(2f, tank.energy);
+            // Back after the respawn delay and the collider's 0.15 s.
+            EngineHost.Wait(2.5f);
+            Assert.True(box.enabled);
+        }
+
+        [Fact]
+        public void PowerButtonLaunchesItsPowerOnlyWhileAvailableAndShowsTheChargeMissing()
+        {
+            GameObject panelGo = new GameObject("PowersPanel");
+            GameObject buttonGo = new GameObject("PowerButton");
+            buttonGo.SetActive(false);
+            buttonGo.transform.SetParent(panelGo.transform, false);
+            Button button = buttonGo.AddComponent<Button>();
+            UIPowerButton_view view = buttonGo.AddComponent<UIPowerButton_view>();
+            Image fill = new GameObject("Fill").AddComponent<Image>();
+            Text uses = new GameObject("Uses").AddComponent<Text>();
+            SetField(view, "m_imgCooldownFill", fill);
+            SetField(view, "m_txtUses", uses);
+            buttonGo.SetActive(true);
+            UIPowersPanel_view panel = panelGo.AddComponent<UIPowersPanel_view>();
+            SetField(panel, "m_powerButtons", new[] { view });
+
+            List<int> launched = new List<int>();
+            panel.powerButtons[0].Init(2, null, null, Color.white, 3, UIPowerButton_view.PowerBtnState.Cooldown);
+            panel.powerButtons[0].onLaunchPower = launched.Add;
+            Assert.Equal("3", uses.text);
+
+            view.SetCooldown(1f, 4f);
+            Assert.Equal(0.75f, fill.fillAmount, 3);
+            button.onClick.Invoke();
+            Assert.Empty(launched);
+
+            view.ChangeBtnState(UIPowerButton_view.PowerBtnState.Available);
+            button.onClick.Invoke();
+            Assert.Equal(new[] { 2 }, launched);
+
+            view.ChangeBtnState(UIPowerButton_view.PowerBtnState.Locked);
+            button.onClick.Invoke();
+            Assert.Single(launched);
+
+            panel.HidePowerPanel();
+            Assert.False(panelGo.activeSelf);
+        }
+
+        [Fact]
+        public void TurboSpeedsTheCarUpForItsTime()
+        {
+            Road();
+            Car car = BuildCar(1, 0f);
+            EngineHost.Step(30);
+            Drive(car);
+            EngineHost.Wait(4f);
+            Assert.InRange(car.move.speedKmh, 45f, 63f);
+
+            PowerUtil.CreateCarEffect(true, EffectPrefab<PowerBhvCarEffectTurbo_ctrl>(), car.master, Stats(2f, 1f), null, null, null);
+            EngineHost.Wait(1.5f);
+            Assert.True(car.move.speedKmh > 80f, "speed " + car.move.speedKmh);
+
+            EngineHost.Wait(4f);
+            Assert.InRange(car.move.speedKmh, 45f, 63f);
+        }
+
+        [Fact]
+        public void SideSlipDriftsTheCarFromSideToSideForItsTime()
+        {
+            Road();
+            Car car = BuildCar(1, 0f);
+            EngineHost.Step(30);
+            Drive(car);
+            EngineHost.Wait(3f);
+
+            PowerUtil.CreateCarEffect(true, EffectPrefab<PowerBhvCarEffectSlip_ctrl>(), car.master, Stats(2f, 0f), null, null, null);
+            float drift = 0f;
+            WaitFor(() => { drift = Mathf.Max(drift, Mathf.Abs(car.move.driftAngleReal)); return false; }, 2f);
+            Assert.True(drift > 10f, "drift angle " + drift);
+
+            EngineHost.Wait(3f);
+            Assert.InRange(car.move.driftAngleReal, -2f, 2f);
+            Assert.InRange(car.go.transform.position.x, LaneX(1) - 0.5f, LaneX(1) + 0.5f);
+        }
+
+        [Fact]
+        public void KinematicSpeedCarriesTheCarAboveTheRoadAndPutsItBack()
+        {
+            Road();
+            Car car = BuildCar(1, 0f);
+            EngineHost.Step(30);
+            Drive(car);
+            EngineHost.Wait(2f);
+
+            PowerBhvCarEffect_ctrl effect = PowerUtil.CreateCarEffect(EffectPrefab<PowerBhvCarEffectKinematicSpeed_ctrl>(), car.master);
+            ((PowerBhvCarEffectKinematicSpeed_ctrl)effect).Init(car.go, Stats(2f, 2f), null, null, null, 4f, false, true);
+            effect.StartCarEffect();
+            EngineHost.Wait(1f);
+            Assert.True(car.underSpecialMove);
+            Assert.True(car.go.transform.position.y > 2f, "height " + car.go.transform.position.y);
+
+            EngineHost.Wait(2f);
+            Assert.False(car.underSpecialMove);
+            Assert.True(car.go.transform.position.y < 1.5f);
+        }
     }
 }
