@@ -91,11 +91,11 @@ public class LevelMasterRace_ctrl : LevelMaster_ctrl {
 
 	private IEnumerator WaitForInitialization()
 	{
-		// Polls once per frame until m_isAllInitialized becomes true; nothing in this class sets
-		// it, so the loop ends only if something else does.
+		// Polls once per frame until the race's parts (set in the scene or by a builder) are in place.
 		while (!m_isAllInitialized){
 			DDebug.Log("Waiting...");
 			yield return null;
+			m_isAllInitialized = raceStatus != null && triggerStart != null && triggerFinish != null && burnoutCtrl != null;
 		}
 		
 		// The global flags are set before Init and before the callbacks, so listeners already see
@@ -125,6 +125,7 @@ public class LevelMasterRace_ctrl : LevelMaster_ctrl {
         // The lambda is anonymous and cannot be removed, so calling Init twice registers the
         // burnout handler twice.
         burnoutCtrl.onFinishBurnout.AddListener((float burnoutResult) => { OnFinishBurnout(burnoutResult); });
+		Gameplay_events.onFinishPrologue += OnFinishPrologue;
 
 	}
 
@@ -170,6 +171,8 @@ public class LevelMasterRace_ctrl : LevelMaster_ctrl {
 					weHaveAWinner = true;
 					winnerRacer = _racer;
 				}
+				raceStatus.RegisterFinish(_racer.carPos);
+				if (Gameplay_events.onRacerCrossesFinishLine != null) Gameplay_events.onRacerCrossesFinishLine(_racer);
 
 
 			// Calls FLOW:
@@ -228,6 +231,7 @@ public class LevelMasterRace_ctrl : LevelMaster_ctrl {
 		if (onStartRace != null){
 			onStartRace();
 		}
+		if (Gameplay_events.onStartRace != null) Gameplay_events.onStartRace();
         hudCarInput.ShowUI();
 	}
 
@@ -284,17 +288,16 @@ public class LevelMasterRace_ctrl : LevelMaster_ctrl {
 		}
 
 		Gameplay_persist.lastRacersOrderAtEnd = new System.Collections.Generic.List<RSP.UserGameplayInfo_smodel>(0);
-		// Racer indices are 1-based; the null check reads index i, but the status that is used
-		// reads index i + 1.
+		// Racer indices are 1-based.
 		for(int i=1; i<=raceStatus.enrolledRacersCount; i++){
 			if(raceStatus.GetRacerStatus(i) == null) continue;
 
-			IPlayerStatus playerStatus = raceStatus.GetRacerStatus(i + 1).racerPositionOverPath.GetComponent<IPlayerStatus>();
+			IPlayerStatus playerStatus = raceStatus.GetRacerStatus(i).racerPositionOverPath.GetComponent<IPlayerStatus>();
 			if(playerStatus != null){
 				Gameplay_persist.lastRacersOrderAtEnd.Add(playerStatus.userGameInfo);
 			}
 			else{
-				DDebug.Log("LevelMaster: The racer " + raceStatus.GetRacerStatus(i + 1).racerTransform.name + " not have IPlayerStatus");
+				DDebug.Log("LevelMaster: The racer " + raceStatus.GetRacerStatus(i).racerTransform.name + " not have IPlayerStatus");
 			}
 		}
 	}

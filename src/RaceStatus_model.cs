@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The race's standings: the cars in the scene ordered by how far they are along the road, worked
-/// out each frame, with an event when the order changes. (Only the members that the car files
-/// call; the race flow adds the rest.)
+/// out each frame, with an event when the order changes. The racers that crossed the finish
+/// (RegisterFinish) keep the order in which they crossed, ahead of the rest.
 /// </summary>
 public class RaceStatus_model : MonoBehaviour
 {
@@ -16,6 +16,7 @@ public class RaceStatus_model : MonoBehaviour
     public Action onPositionsChange;
 
     private readonly List<PositionOverPath_model> m_order = new List<PositionOverPath_model>();
+    private readonly List<PositionOverPath_model> m_finished = new List<PositionOverPath_model>();
     #endregion
 
     #region Properties
@@ -23,6 +24,14 @@ public class RaceStatus_model : MonoBehaviour
     /// How many racers take part.
     /// </summary>
     public int enrolledRacersCount
+    {
+        get { return m_order.Count; }
+    }
+
+    /// <summary>
+    /// How many racers are in the standings.
+    /// </summary>
+    public int racersCount
     {
         get { return m_order.Count; }
     }
@@ -46,6 +55,30 @@ public class RaceStatus_model : MonoBehaviour
         return m_order.IndexOf(racerPos) + 1;
     }
 
+    /// <summary>
+    /// The status of the racer at a place in the race (1 for the leader); null past the last.
+    /// </summary>
+    public RacerStatus_smodel GetRacerStatus(int racePosition)
+    {
+        if (m_order.Count == 0)
+            UpdatePositions();
+        if (racePosition < 1 || racePosition > m_order.Count)
+            return null;
+        return new RacerStatus_smodel(m_order[racePosition - 1], racePosition);
+    }
+
+    /// <summary>
+    /// Records that the racer crossed the finish line: from now on its place is fixed by the order
+    /// of arrival. Returns its final place.
+    /// </summary>
+    public int RegisterFinish(PositionOverPath_model racerPos)
+    {
+        if (!m_finished.Contains(racerPos))
+            m_finished.Add(racerPos);
+        UpdatePositions();
+        return m_order.IndexOf(racerPos) + 1;
+    }
+
     private void UpdatePositions()
     {
         CarMaster3_ctrl[] cars = FindObjectsOfType<CarMaster3_ctrl>();
@@ -55,8 +88,14 @@ public class RaceStatus_model : MonoBehaviour
             if (cars[i].carPos != null)
                 order.Add(cars[i].carPos);
         }
-        // The farthest along the road leads.
-        order.Sort((a, b) => b.fromStartMeters.CompareTo(a.fromStartMeters));
+        // The racers that finished lead in their order of arrival; then the farthest along the road.
+        order.Sort((a, b) =>
+        {
+            int fa = m_finished.IndexOf(a), fb = m_finished.IndexOf(b);
+            if (fa >= 0 || fb >= 0)
+                return (fa < 0 ? int.MaxValue : fa).CompareTo(fb < 0 ? int.MaxValue : fb);
+            return b.fromStartMeters.CompareTo(a.fromStartMeters);
+        });
 
         bool changed = order.Count != m_order.Count;
         for (int i = 0; !changed && i < order.Count; i++)

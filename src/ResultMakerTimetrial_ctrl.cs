@@ -52,5 +52,11 @@ public class ResultMakerTimetrial_ctrl : ResultsMaker_ctrl {
 
 		private void SaveResult()
 		{
+			Gameplay_persist.lastRaceResult = new Api4.ChallengeRaceResult_smodel();
+			Gameplay_persist.lastRaceResult.isWinner = m_playerWins;
+			Gameplay_persist.lastRaceResult.position = raceStatus.GetPositionInTheRaceOf(levelMaster.player.carPos);
+			Gameplay_persist.lastRaceResult.trackRecord = playerChrono != null ? playerChrono.currentTime : 0f;
+			Gameplay_persist.lastRaceResult.collectedCoins = carCoinsBag != null ? carCoinsBag.itemsCount : 0;
+			if (onResultsSaved != null) onResultsSaved(true);
 		}
 }

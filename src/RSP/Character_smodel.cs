@@ -26,5 +26,10 @@ namespace RSP
         /// The character shown in the garage's selection.
         /// </summary>
         public GameObject selectablePrefab;
+
+        /// <summary>
+        /// The character's skin that the race builds on its car.
+        /// </summary>
+        public CarSkin_model gameplaySkinPrefab;
     }
 }

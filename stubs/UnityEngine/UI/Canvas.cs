@@ -5,7 +5,11 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
     [RequireComponent(typeof(RectTransform))]
-    public sealed class Canvas : Behaviour { }
+    public sealed class Canvas : Behaviour
+    {
+        /// <summary>The camera that a world-space canvas faces (kept, not used).</summary>
+        public Camera worldCamera { get; set; }
+    }
 }
 
 namespace UnityEngine.EventSystems
