@@ -1,0 +1,525 @@
+using System.Collections.Generic;
+using BWRoadPath3;
+using LorbeNix;
+using RSP;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The lane race through the game's classes: a track built from a straight road spline (start
+    /// line with its grid, finish line with its stop system), the player and three rivals spawned
+    /// by LevelBuilderLanes_ctrl from one car prefab, the HUD, the burnout, the race and its end.
+    /// </summary>
+    public class RaceTests : SessionTest
+    {
+        /// <summary>A power that does nothing: the race only carries it.</summary>
+        class TestPower : PowerMaster_ctrl
+        {
+            PowerSharedStats_smodel m_stats = new PowerSharedStats_smodel();
+            public override PowerUpTag powerupTag { get { return PowerUpTag.Turbo; } }
+            public override PowerUpType powerupType { get { return PowerUpType.Speedy; } }
+            public override PowerSharedStats_smodel powerStats { get { return m_stats; } set { m_stats = value; } }
+            public override bool isAlive { get { return false; } }
+            public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus) { }
+            public override void Launch() { }
+            public override void VirtualCreate(Vector3 position, Quaternion rotation) { }
+            public override void VirtualDestroy() { }
+        }
+
+        const float FinishZ = 150f;
+
+        class LaneRace
+        {
+            public LevelBuilderLanes_ctrl builder;
+            public LevelMasterLanes_ctrl master;
+            public RaceStatus_model status;
+            public RaceBurnout_ctrl burnout;
+            public UIHudMaster_ctrl hud;
+            public UIPowersPanel_view powersPanel;
+            public EventTrigger pedal;
+            public bool built;
+            public bool finished;
+        }
+
+        public new void Dispose()
+        {
+            Gameplay_events.ClearAllEvents();
+            Gameplay_events.onRacerCrossesFinishLine = null;
+            Gameplay_events.onRacerFinishStop = null;
+            LevelMaster_ctrl.onInitilizationDoneGlobal = null;
+            Gameplay_persist.currlevelMaster = null;
+            Gameplay_persist.currLevelHUD = null;
+            Gameplay_persist.isLevelLoadedAndReady = false;
+            Gameplay_persist.lastRaceResult = null;
+            Gameplay_persist.lastRacersOrderAtEnd = new List<UserGameplayInfo_smodel>(0);
+            Time.timeScale = 1f;
+            base.Dispose();
+        }
+
+        static float LaneX(int lane)
+        {
+            return -3f + 3f * lane;
+        }
+
+        static RoadPath_model Road(float length = 400f)
+        {
+            GameObject ground = new GameObject("Ground");
+            BoxCollider box = ground.AddComponent<BoxCollider>();
+            box.size = new Vector3(60f, 1f, length + 100f);
+            ground.transform.position = new Vector3(0f, -0.5f, length / 2f - 20f);
+
+            int n = 9;
+            DVirtualTransform[] nodes = new DVirtualTransform[n];
+            List<float> widths = new List<float>();
+            for (int i = 0; i < n; i++)
+            {
+                nodes[i] = new DVirtualTransform(new Vector3(0f, 0f, -20f + i * (length / (n - 1))), Quaternion.identity);
+                widths.Add(1f);
+            }
+            RoadPath_model road = new GameObject("Road").AddComponent<RoadPath_model>();
+            road.baseWidth = 9f;
+            SetField(road, "m_mainPath", new DSpline3D(nodes, 2f / 3f));
+            SetField(road, "m_widthScale", widths);
+            return road;
+        }
+
+        static T Child<T>(Transform parent, string name) where T : Component
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The functional car as the prefab has it, under an inactive holder (not in the race).
+        /// </summary>
+        static CarMaster3RacerLanes_ctrl CarPrefab(Transform holder)
+        {
+            GameObject car = new GameObject("FunctionalCar");
+            car.transform.SetParent(holder, false);
+            Rigidbody body = car.AddComponent<Rigidbody>();
+            body.mass = 1000f;
+            BoxCollider bodyBox = car.AddComponent<BoxCollider>();
+            bodyBox.center = new Vector3(0f, 0.9f, 0f);
+            bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
+            Transform com = new GameObject("CenterOfMass").transform;
+            com.SetParent(car.transform, false);
+            com.localPosition = new Vector3(0f, 0.3f, 0f);
+
+            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
+            for (int i = 0; i < 4; i++)
+            {
+                bool front = i < 2;
+                GameObject w = new GameObject("Wheel" + i);
+                w.transform.SetParent(car.transform, false);
+                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, front ? 1.2f : -1.2f);
+                WheelCollider wc = w.AddComponent<WheelCollider>();
+                wc.radius = 0.35f;
+                wc.suspensionDistance = 0.2f;
+                GameObject graphic = new GameObject("WheelGraphic" + i);
+                graphic.transform.SetParent(w.transform, false);
+                wheels[i] = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel
+                {
+                    m_wCollid = wc,
+                    m_graphicTransform = graphic.transform,
+                    m_isFront = front,
+                    m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
+                };
+            }
+            CarMoveCartoon8Follower_ctrl move = car.AddComponent<CarMoveCartoon8Follower_ctrl>();
+            move.centerOfMass = com;
+            SetField(move, "wheels", wheels);
+
+            PositionOverPath_model pos = car.AddComponent<PositionOverPath_model>();
+            CarMoveAssistLanes_ctrl assist = car.AddComponent<CarMoveAssistLanes_ctrl>();
+            SetField(assist, "m_carMoveCtrl", (CarMove3_ctrl)move);
+            SetField(assist, "m_posOverPath", pos);
+            CarDriverLanes_ctrl driver = car.AddComponent<CarDriverLanes_ctrl>();
+            SetField(driver, "m_moveAssist", assist);
+            CarSpecialMoveToon_ctrl special = car.AddComponent<CarSpecialMoveToon_ctrl>();
+            CarBuilderRacer carBuilder = car.AddComponent<CarBuilderRacer>();
+            ItemsBag_model bag = car.AddComponent<ItemsBag_model>();
+
+            CarMaster3RacerLanes_ctrl master = car.AddComponent<CarMaster3RacerLanes_ctrl>();
+            CarPowerLauncher_ctrl launcher = Child<CarPowerLauncher_ctrl>(car.transform, "Powers");
+            SetField(launcher, "m_carMaster", (CarMaster3_ctrl)master);
+            SetField(launcher, "m_poolParent", launcher.transform);
+            CarPowerAIBasic_ctrl ai = Child<CarPowerAIBasic_ctrl>(car.transform, "PowersAI");
+            CarPowerAIBasic_ctrl.PowersAIFeatures feature = new CarPowerAIBasic_ctrl.PowersAIFeatures();
+            SetField(feature, "m_powerUpType", PowerUpType.Speedy);
+            ai.powerFeatures = new[] { feature };
+            CarPowersDetector_ctrl detector = Child<CarPowersDetector_ctrl>(car.transform, "Detector");
+            SetField(detector, "m_parentUIDetector", detector.transform);
+
+            SetField(master, "m_posOverPath", pos);
+            SetField(master, "m_carMoveCtrl", (CarMove3_ctrl)move);
+            SetField(master, "m_carSpecialMoveCtrl", special);
+            SetField(master, "m_moveAssistCtrl", assist);
+            SetField(master, "m_driverCtrl", driver);
+            SetField(master, "m_carBuilder", carBuilder);
+            SetField(master, "m_powerLauncher", launcher);
+            SetField(master, "m_powerAICtrl", ai);
+            SetField(master, "m_coinsBag", bag);
+            return master;
+        }
+
+        static GameplayCategoriesDifficulty_scrObj CategorySetup()
+        {
+            PowerUpsAI_scrObj powersAI = ScriptableObject.CreateInstance<PowerUpsAI_scrObj>();
+            PowerUpsAI_scrObj.RivalSetup setup = new PowerUpsAI_scrObj.RivalSetup();
+            PowerUpsAI_scrObj.RivalSetup.PowersSetup powerSetup = new PowerUpsAI_scrObj.RivalSetup.PowersSetup();
+            powerSetup.powerUpType = PowerUpType.Speedy;
+            powerSetup.minRevPeriod = 5f;
+            powerSetup.maxRevPeriod = 8f;
+            setup.rivalSetup = new[] { powerSetup };
+            setup.positionVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+            setup.raceAmountVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+            setup.contextVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+            powersAI.rivalsPowerUpsSetup = new[] { setup };
+
+            GameplayCategoriesDifficulty_scrObj categories = ScriptableObject.CreateInstance<GameplayCategoriesDifficulty_scrObj>();
+            categories.opponentsRacerBehaviour = new List<RacerBehaviour_smodel> { new RacerBehaviour_smodel { powerIABehaviour = powersAI } };
+            categories.categoriesDifficulties = new List<CategoryDifficulty_smodel>();
+            for (int i = 0; i < 3; i++)
+            {
+                CategoryDifficulty_smodel category = new CategoryDifficulty_smodel();
+                category.oppsBehavDistribution.Add(new DifficultyGroup_smodel { oppBehaviourIx = 0, oppCount = 3 });
+                categories.categoriesDifficulties.Add(category);
+            }
+            return categories;
+        }
+
+        static HEPersistBuilder PersistBuilder()
+        {
+            HEPersistBuilder persist = new GameObject("HEPersist").AddComponent<HEPersistBuilder>();
+            SetField(persist, "m_writePersistBaseIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
+            SetField(persist, "m_writeOpponentsIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
+            HEPersistBuilder.PlayerSelection player = new HEPersistBuilder.PlayerSelection();
+            player.carSelected = (CharacterTag)2;
+            player.powerSelected = new[] { PowerUpTag.Turbo, PowerUpTag.Bubble, PowerUpTag.Shield, PowerUpTag.OilSplash };
+            SetField(persist, "playerSelection", player);
+            SetField(persist, "editorPlayersName", new List<string> { "Ana", "Bea", "Cai" });
+            HEPersistBuilder.PlayerSelection rival = new HEPersistBuilder.PlayerSelection();
+            rival.carSelected = (CharacterTag)3;
+            rival.powerSelected = new[] { PowerUpTag.Turbo };
+            SetField(persist, "opponentsSelection", new List<HEPersistBuilder.PlayerSelection> { rival, rival, rival });
+            return persist;
+        }
+
+        static UIHudMaster_ctrl Hud(Transform parent, LaneRace race)
+        {
+            UIHudMaster_ctrl hud = parent.gameObject.AddComponent<UIHudMaster_ctrl>();
+
+            UIForeground_view foreground = Child<UIForeground_view>(parent, "Foreground");
+            SetField(foreground, "m_imgForeground", foreground.gameObject.AddComponent<Image>());
+            SetField(foreground, "m_btnForeground", foreground.gameObject.AddComponent<Button>());
+
+            UIEnergyBar_view energy = Child<UIEnergyBar_view>(parent, "EnergyBar");
+            SetField(energy, "m_refBarRect", energy.gameObject.AddComponent<RectTransform>());
+
+            race.powersPanel = Child<UIPowersPanel_view>(parent, "PowersPanel");
+            GameObject panel = new GameObject("Panel");
+            panel.transform.SetParent(race.powersPanel.transform, false);
+            SetField(race.powersPanel, "m_panelView", panel);
+            race.powersPanel.powerButtons = new[] { Child<UIPowerButton_view>(panel.transform, "Btn0"), Child<UIPowerButton_view>(panel.transform, "Btn1") };
+
+            Child<UICoinsInGame_view>(parent, "Coins");
+            Child<UIStartCounter_view>(parent, "Counter");
+            Child<UIRacerPosition_view>(parent, "RacerPosition");
+
+            GameObject burnoutGo = new GameObject("Burnout");
+            burnoutGo.SetActive(false);
+            burnoutGo.transform.SetParent(parent, false);
+            UIBurnout_view burnout = burnoutGo.AddComponent<UIBurnout_view>();
+            race.pedal = Child<EventTrigger>(burnoutGo.transform, "Pedal");
+            SetField(burnout, "m_accelInput", race.pedal);
+            SetField(burnout, "m_pivot", Child<RectTransform>(burnoutGo.transform, "Pivot"));
+            SetField(burnout, "m_AccelPedal", race.pedal.transform);
+            burnoutGo.SetActive(true);
+            return hud;
+        }
+
+        /// <summary>
+        /// Puts the lane race's scene together as the track scene has it, and lets it build.
+        /// </summary>
+        LaneRace BuildLaneRace(bool jumpPrologue = true)
+        {
+            LaneRace race = new LaneRace();
+            RoadPath_model road = Road();
+
+            // Start line: trigger over the road, the grid of four slots behind it.
+            TrackObjLineStart_ctrl start = new GameObject("LineStart").AddComponent<TrackObjLineStart_ctrl>();
+            PositionOverPath_model startPos = Child<PositionOverPath_model>(start.transform, "StartTrigger");
+            startPos.transform.position = new Vector3(0f, 1f, 10f);
+            startPos.gameObject.AddComponent<TriggerRace_ctrl>();
+            BoxCollider startBox = startPos.gameObject.AddComponent<BoxCollider>();
+            startBox.isTrigger = true;
+            startBox.size = new Vector3(12f, 4f, 1f);
+            RaceStartingPositions_model grid = Child<RaceStartingPositions_model>(start.transform, "Grid");
+            Vector3[] slots = { new Vector3(LaneX(0), 0.6f, 0f), new Vector3(LaneX(1), 0.6f, 0f), new Vector3(LaneX(2), 0.6f, 0f), new Vector3(LaneX(1), 0.6f, -8f) };
+            for (int i = 0; i < slots.Length; i++)
+                Child<Transform>(grid.transform, "Slot" + i).position = slots[i];
+
+            // Finish line: trigger and stop system.
+            TrackObjLineFinish_ctrl finish = new GameObject("LineFinish").AddComponent<TrackObjLineFinish_ctrl>();
+            PositionOverPath_model finishPos = Child<PositionOverPath_model>(finish.transform, "FinishTrigger");
+            finishPos.transform.position = new Vector3(0f, 1f, FinishZ);
+            finishPos.gameObject.AddComponent<TriggerRace_ctrl>();
+            BoxCollider finishBox = finishPos.gameObject.AddComponent<BoxCollider>();
+            finishBox.isTrigger = true;
+            finishBox.size = new Vector3(12f, 4f, 1f);
+            Child<TriggerStopSystem_ctrl>(finish.transform, "StopSystem");
+
+            TrackMaster_ctrl track = new GameObject("Track").AddComponent<TrackMaster_ctrl>();
+
+            // Race controllers.
+            GameObject raceGo = new GameObject("Race");
+            race.status = raceGo.AddComponent<RaceStatus_model>();
+            race.burnout = raceGo.AddComponent<RaceBurnout_ctrl>();
+            CameraMaster_ctrl cameras = Child<CameraMaster_ctrl>(raceGo.transform, "Cameras");
+            Camera camera = Child<Camera>(cameras.transform, "MainCamera");
+            SetField(cameras, "m_mainCameraRace", camera);
+            SetField(cameras, "m_prologueDuration", 2f);
+            race.master = raceGo.AddComponent<LevelMasterLanes_ctrl>();
+            SetField(race.master, "m_raceStatus", race.status);
+            SetField(race.master, "m_raceBurnout", race.burnout);
+            SetField(race.master, "m_cameraMaster", cameras);
+            SetField(race.master, "m_jumpPrologue", jumpPrologue);
+            CarInputHuTap_ctrl input = Child<CarInputHuTap_ctrl>(raceGo.transform, "HumanInput");
+
+            GameObject hudGo = new GameObject("HUD");
+            race.hud = Hud(hudGo.transform, race);
+
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            CarMaster3RacerLanes_ctrl carPrefab = CarPrefab(prefabs.transform);
+            UIPowersDetector_view detectorPrefab = Child<UIPowersDetector_view>(prefabs.transform, "DetectorView");
+            GameObject powerPrefab = new GameObject("TestPower");
+            powerPrefab.transform.SetParent(prefabs.transform, false);
+            powerPrefab.AddComponent<TestPower>();
+
+            PowerupManager_scrObj powerups = ScriptableObject.CreateInstance<PowerupManager_scrObj>();
+            powerups.defaultPowerUp = new PowerUp_smodel { gameplayPrefab = powerPrefab };
+            powerups.powerups = new List<PowerUp_smodel>
+            {
+                new PowerUp_smodel { id = (int)PowerUpTag.Turbo, gameplayPrefab = powerPrefab },
+                new PowerUp_smodel { id = (int)PowerUpTag.Shield, gameplayPrefab = powerPrefab },
+            };
+            CharacterManager_scrObj characters = ScriptableObject.CreateInstance<CharacterManager_scrObj>();
+            characters.defaultCharacter = new Character_smodel();
+            characters.characters = new List<Character_smodel>();
+
+            race.builder = new GameObject("LevelBuilder").AddComponent<LevelBuilderLanes_ctrl>();
+            SetField(race.builder, "m_carGameStats", new CarGameStats_smodel { standardSpeedKmh = 54f, burnoutTurboSpeedKmh = 20f, burnoutEffectDuration = 2f, crashDownSpeedKmh = 10f, crashDownSpeedDuration = 1f });
+            SetField(race.builder, "m_levelMaster", race.master);
+            SetField(race.builder, "m_raceStatus", race.status);
+            SetField(race.builder, "m_raceBurnout", race.burnout);
+            SetField(race.builder, "m_inputHumanCtrl", (CarInputHu_ctrl)input);
+            SetField(race.builder, "m_cameraMaster", cameras);
+            SetField(race.builder, "m_mainCamera", camera);
+            SetField(race.builder, "m_roadPath", road);
+            SetField(race.builder, "m_trackMaster", track);
+            SetField(race.builder, "m_carsParent", new GameObject("Cars").transform);
+            SetField(race.builder, "m_characterManager", characters);
+            SetField(race.builder, "m_prefabFunctionalCar", (CarMaster3_ctrl)carPrefab);
+            SetField(race.builder, "m_rivalsCount", 3);
+            SetField(race.builder, "m_playerStartPos", 1);
+            SetField(race.builder, "m_powerupManager", powerups);
+            SetField(race.builder, "m_categorySetup", CategorySetup());
+            SetField(race.builder, "m_parentHUD", hudGo.transform);
+            SetField(race.builder, "m_hudMaster", race.hud);
+            SetField(race.builder, "m_prefabUIPowersDetector", detectorPrefab);
+            SetField(race.builder, "m_persistBuilder", PersistBuilder());
+
+            race.builder.onBuildComplete += () => race.built = true;
+            race.master.onFinishLevel += () => race.finished = true;
+            // The builder builds on its first frame.
+            EngineHost.Step(2);
+            return race;
+        }
+
+        static List<CarMaster3RacerLanes_ctrl> Cars()
+        {
+            return new List<CarMaster3RacerLanes_ctrl>(Object.FindObjectsOfType<CarMaster3RacerLanes_ctrl>());
+        }
+
+        static CarMaster3RacerLanes_ctrl Player()
+        {
+            return (CarMaster3RacerLanes_ctrl)GetField<CarMaster3_ctrl>(Object.FindObjectOfType<LevelBuilderLanes_ctrl>(), "m_carPlayer");
+        }
+
+        [Fact]
+        public void TheLaneRaceIsBuiltWithRacersOnTheGridPowersHudAndCameras()
+        {
+            LaneRace race = BuildLaneRace();
+
+            Assert.True(race.built);
+            Assert.True(race.builder.isBuildComplete);
+            Assert.Same(race.master, Gameplay_persist.currlevelMaster);
+            Assert.Same(race.hud, Gameplay_persist.currLevelHUD);
+            Assert.True(race.master.IsAllInitialized);
+
+            List<CarMaster3RacerLanes_ctrl> cars = Cars();
+            Assert.Equal(4, cars.Count);
+            CarMaster3RacerLanes_ctrl player = Player();
+            Assert.Equal("Racer1_Player", player.vehicleName);
+            // The player asked for slot 1; the rivals fill slots 0, 2 and 3.
+            Assert.InRange(player.transform.position.x, LaneX(1) - 0.3f, LaneX(1) + 0.3f);
+            Assert.InRange(player.transform.position.z, -0.5f, 0.5f);
+            HashSet<string> names = new HashSet<string>();
+            foreach (CarMaster3RacerLanes_ctrl car in cars)
+                names.Add(car.vehicleName);
+            Assert.Contains("Racer4_Rival", names);
+            Assert.Contains(cars, c => c.transform.position.z < -7f);
+
+            // Powers: the player's four powers sit in the launcher, the first two on the panel's buttons.
+            CarPowerLauncher_ctrl launcher = player.GetComponentInChildren<CarPowerLauncher_ctrl>();
+            Assert.Equal(4, launcher.powersCount);
+            Assert.Same(race.powersPanel.powerButtons[1], launcher.powers[1].uiButton);
+            // The panel stays hidden until driving starts; the race camera follows the player.
+            Assert.False(race.powersPanel.powerButtons[0].gameObject.activeInHierarchy);
+            Assert.Equal("Player", CurrSession_persist.userData.profile.userName);
+        }
+
+        /// <summary>
+        /// Starts the level (as the scene manager does), holds the burnout pedal into the good zone
+        /// and lets the race start.
+        /// </summary>
+        static void StartRace(LaneRace race)
+        {
+            race.master.StartLevel();
+            EngineHost.Wait(1.8f);
+            race.pedal.OnPointerDown(new PointerEventData(null));
+            EngineHost.Wait(1.4f);
+            race.pedal.OnPointerUp(new PointerEventData(null));
+        }
+
+        [Fact]
+        public void TheBurnoutCountsDownThenEveryCarDrivesAndThePowersPanelShows()
+        {
+            LaneRace race = BuildLaneRace();
+            bool raceStarted = false;
+            float burnout = -1f;
+            Gameplay_events.onStartRace += () => raceStarted = true;
+            race.burnout.onFinishBurnout.AddListener(v => burnout = v);
+
+            race.master.StartLevel();
+            EngineHost.Wait(1.8f);
+            race.pedal.OnPointerDown(new PointerEventData(null));
+            EngineHost.Wait(1f);
+            // Nothing moves during the countdown.
+            Assert.False(raceStarted);
+            foreach (CarMaster3RacerLanes_ctrl car in Cars())
+                Assert.True(car.transform.position.z < 1f, car.vehicleName + " at z " + car.transform.position.z);
+
+            EngineHost.Wait(0.4f);
+            race.pedal.OnPointerUp(new PointerEventData(null));
+            Assert.True(raceStarted);
+            // The pedal held the last 1.2 s of 1.5 s to full at GO: inside the good zone (0.7..0.9).
+            Assert.Equal(1f, burnout);
+            Assert.True(race.powersPanel.powerButtons[0].gameObject.activeInHierarchy);
+
+            EngineHost.Wait(4f);
+            foreach (CarMaster3RacerLanes_ctrl car in Cars())
+                Assert.True(car.carPos.fromStartMeters > 40f, car.vehicleName + " at " + car.carPos.fromStartMeters);
+        }
+
+        [Fact]
+        public void ThePrologueRunsBeforeTheBurnout()
+        {
+            LaneRace race = BuildLaneRace(jumpPrologue: false);
+            float prologue = 0f;
+            bool counting = false;
+            Gameplay_events.onStartPrologue += d => prologue = d;
+            Gameplay_events.onStartRaceCounter += () => counting = true;
+
+            race.master.StartLevel();
+            EngineHost.Wait(1f);
+            Assert.Equal(2f, prologue);
+            Assert.False(counting);
+            EngineHost.Wait(1.2f);
+            Assert.True(counting);
+        }
+
+        [Fact]
+        public void CrossingTheFinishStopsTheCarAndEndsTheRaceWithTheRacersOrder()
+        {
+            LaneRace race = BuildLaneRace();
+            List<CarMaster3_ctrl> crossed = new List<CarMaster3_ctrl>();
+            List<CarMaster3_ctrl> stopped = new List<CarMaster3_ctrl>();
+            bool? epilogue = null;
+            Gameplay_events.onRacerCrossesFinishLine += c => crossed.Add(c);
+            Gameplay_events.onRacerFinishStop += c => stopped.Add(c);
+            Gameplay_events.onStartEpilogue += w => epilogue = w;
+            bool summaryAsked = false;
+            race.master.onFinishLevel += () => summaryAsked = true;
+
+            StartRace(race);
+            CarMaster3RacerLanes_ctrl player = Player();
+            Assert.True(EngineHost.WaitUntil(() => crossed.Contains(player), 40f), "the player never crossed");
+
+            // The race's order: as many racers as cars, the player's place as it crossed.
+            List<UserGameplayInfo_smodel> order = Gameplay_persist.lastRacersOrderAtEnd;
+            Assert.Equal(4, order.Count);
+            int playerPlace = order.FindIndex(u => u == player.userGameInfo) + 1;
+            Assert.Equal(crossed.IndexOf(player) + 1, playerPlace);
+            Assert.Equal(playerPlace, player.userGameInfo.racePosition);
+            for (int i = 0; i < crossed.Count; i++)
+                Assert.Same(((CarMaster3RacerLanes_ctrl)crossed[i]).userGameInfo, order[i]);
+            Assert.Equal(playerPlace == 1, epilogue);
+            Assert.True(player.userGameInfo.timeOfRaceRecorded > 5f);
+
+            // The player's car brakes to a stop past the line, and then the summary is asked for.
+            Assert.True(EngineHost.WaitUntil(() => stopped.Contains(player), 10f), "the player never stopped");
+            CarMoveCartoon8Follower_ctrl move = player.GetComponent<CarMoveCartoon8Follower_ctrl>();
+            Assert.True(EngineHost.WaitUntil(() => move.speedKmh < 2f, 8f), "still at " + move.speedKmh + " km/h");
+            Assert.True(EngineHost.WaitUntil(() => summaryAsked, 5f));
+            Assert.True(race.finished);
+        }
+
+        [Fact]
+        public void PositionsChangeWhenACarPassesAnother()
+        {
+            LaneRace race = BuildLaneRace();
+            int changes = 0;
+            race.status.onPositionsChange += () => changes++;
+            StartRace(race);
+            CarMaster3RacerLanes_ctrl player = Player();
+            // The player got the burnout turbo and starts from the second row: it passes others.
+            int first = race.status.GetPositionInTheRaceOf(player.carPos);
+            changes = 0;
+            EngineHost.Wait(6f);
+            int later = race.status.GetPositionInTheRaceOf(player.carPos);
+            Assert.True(changes > 0);
+            Assert.NotEqual(first, later);
+            Assert.Equal(later, player.userGameInfo.racePosition);
+            Assert.Equal(later, race.hud.racerPosition.position);
+        }
+
+        [Fact]
+        public void PauseStopsTheClockAndResumesIt()
+        {
+            LaneRace race = BuildLaneRace();
+            bool? paused = null;
+            Gameplay_events.onPause += p => paused = p;
+            StartRace(race);
+            EngineHost.Wait(2f);
+            CarMaster3RacerLanes_ctrl player = Player();
+
+            race.master.PauseLevel(true);
+            float at = player.carPos.fromStartMeters;
+            EngineHost.Wait(2f);
+            Assert.True(race.master.IsPaused);
+            Assert.Equal(true, paused);
+            Assert.InRange(player.carPos.fromStartMeters, at - 0.1f, at + 0.1f);
+
+            race.master.PauseLevel(false);
+            EngineHost.Wait(2f);
+            Assert.True(player.carPos.fromStartMeters > at + 10f);
+        }
+    }
+}
