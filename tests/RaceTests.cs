@@ -521,5 +521,83 @@ namespace Tests
             EngineHost.Wait(2f);
             Assert.True(player.carPos.fromStartMeters > at + 10f);
         }
+        [Fact]
+        public void TheDuelRaceGivesItsResultByTimeAndTheRacersOrder()
+        {
+            RoadPath_model road = Road();
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            CarMaster3RacerLanes_ctrl prefab = CarPrefab(prefabs.transform);
+            GameObject cars = new GameObject("Cars");
+            CarGameStats_smodel stats = new CarGameStats_smodel { standardSpeedKmh = 54f };
+            CarMaster3RacerLanes_ctrl player = Object.Instantiate(prefab, new Vector3(LaneX(0), 0.6f, 0f), Quaternion.identity, cars.transform);
+            player.tag = "Player";
+            player.InitCar("Player", null, null, stats, null);
+            CarMaster3RacerLanes_ctrl rival = Object.Instantiate(prefab, new Vector3(LaneX(2), 0.6f, 0f), Quaternion.identity, cars.transform);
+            rival.InitCar("Rival", null, null, new CarGameStats_smodel { standardSpeedKmh = 40f }, null);
+
+            TriggerRace_ctrl start = Child<TriggerRace_ctrl>(null, "Start");
+            TriggerRace_ctrl finish = Child<TriggerRace_ctrl>(null, "Finish");
+            finish.transform.position = new Vector3(0f, 1f, 100f);
+            BoxCollider finishBox = finish.gameObject.AddComponent<BoxCollider>();
+            finishBox.isTrigger = true;
+            finishBox.size = new Vector3(12f, 4f, 1f);
+
+            GameObject raceGo = new GameObject("Race");
+            raceGo.SetActive(false);
+            RaceStatusDuel_model status = raceGo.AddComponent<RaceStatusDuel_model>();
+            LevelMasterRace_ctrl master = raceGo.AddComponent<LevelMasterRace_ctrl>();
+            ResultMakerTimetrial_ctrl results = raceGo.AddComponent<ResultMakerTimetrial_ctrl>();
+            Chronometer_ctrl chrono = raceGo.AddComponent<Chronometer_ctrl>();
+            SetField(chrono, "m_car", (CarMaster3_ctrl)player);
+            results.playerChrono = chrono;
+            results.levelMaster = master;
+            results.raceStatus = status;
+            results.carCoinsBag = player.GetComponent<ItemsBag_model>();
+            master.triggerStart = start;
+            master.triggerFinish = finish;
+            master.triggerStopSystem = Child<TriggerStopSystem_ctrl>(raceGo.transform, "StopSystem");
+            master.burnoutCtrl = raceGo.AddComponent<RaceBurnout_ctrl>();
+            master.hudCarInput = Child<UISteeringButtons_view>(raceGo.transform, "SteeringButtons");
+            master.musicGameplay = raceGo.AddComponent<AudioSource>();
+            master.cameraMaster = Child<CameraMaster_ctrl>(raceGo.transform, "Cameras");
+            master.player = player;
+            master.rivals = new CarMaster3_ctrl[] { rival };
+            master.finishAudioWin = new BWGameUtilities.Audio_smodel();
+            master.finishAudioLose = new BWGameUtilities.Audio_smodel();
+            SetField(master, "m_jumpPrologue", true);
+            GameObject hudGo = new GameObject("HUD");
+            UIHudMaster_ctrl hud = Hud(hudGo.transform, new LaneRace());
+            hud.InitHudMaster();
+            raceGo.SetActive(true);
+
+            bool initialized = false;
+            master.onInitilizationDone += () => initialized = true;
+            bool finished = false;
+            master.onFinishLevel += () => finished = true;
+            bool started = false;
+            Gameplay_events.onStartRace += () => started = true;
+
+            EngineHost.Step(3);
+            Assert.True(initialized);
+            master.StartLevel();
+            EngineHost.Wait(3.2f);
+            Assert.True(started);
+            Assert.True(chrono.isRunning);
+
+            player.StartDriveAction(0f);
+            rival.StartDriveAction(0f);
+            Assert.True(EngineHost.WaitUntil(() => finished, 30f), "the race never finished");
+
+            Assert.Same(player, master.winnerRacer);
+            Assert.True(Gameplay_persist.lastRaceResult.isWinner);
+            Assert.Equal(1, Gameplay_persist.lastRaceResult.position);
+            // The record is the player's time from the start to the line: 100 m at about 15 m/s.
+            Assert.InRange(Gameplay_persist.lastRaceResult.trackRecord, 5f, 9f);
+            Assert.Equal(chrono.currentTime, Gameplay_persist.lastRaceResult.trackRecord);
+            Assert.Equal(2, Gameplay_persist.lastRacersOrderAtEnd.Count);
+            Assert.Same(player.userGameInfo, Gameplay_persist.lastRacersOrderAtEnd[0]);
+            Assert.Same(rival.userGameInfo, Gameplay_persist.lastRacersOrderAtEnd[1]);
+        }
     }
 }
