@@ -35,6 +35,13 @@ namespace Player
 
         static Sprite Art() { return (Sprite)Activator.CreateInstance(typeof(Sprite), true); }
 
+        static GameObject ShowroomCar(int id)
+        {
+            GameObject car = SceneFill.NewPrefab("Showroom car " + id);
+            car.AddComponent<Animator>();
+            return car;
+        }
+
         static void Build(ScriptableObject asset)
         {
             if (asset is PowerupManager_scrObj powerups)
@@ -58,7 +65,7 @@ namespace Player
                     characters.characters.Add(new Character_smodel
                     {
                         id = id, characterTag = (CharacterTag)id, visibleName = "Racer " + id,
-                        face = Art(), iconMini = Art(), iconLarge = Art(),
+                        face = Art(), iconMini = Art(), iconLarge = Art(), selectablePrefab = ShowroomCar(id),
                     });
                 characters.defaultCharacter = characters.characters[0];
             }

@@ -24,14 +24,30 @@ namespace Player
 
         public static void Register(string serverUrl)
         {
+            // The home the sign-in leads to is the home UI scene's.
+            SceneFill.empty.UnionWith(new[] { "Login_Ctrl.home_Ctrl", "Login_Ctrl.tutorial_Ctrl", "Register_Ctrl.home_Ctrl" });
+            // The prefabs the scenes instantiate, by what their callers read on them.
+            SceneFill.prefabs["GarageHome_ctrl.cardCarPrefab"] = typeof(UICardFaceCar_view);
+            SceneFill.prefabs["GarageHome_ctrl.categoryInfoPrefab"] = typeof(UICategoryInfo_view);
+            SceneFill.prefabs["EnvelopesHome_ctrl.envelopUIPrefab"] = typeof(UIEnvelopes_view);
+            SceneFill.prefabs["UIPowerupsListSelect_view.cardPowerupPrefab"] = typeof(UICardPowerup_view);
+            SceneFill.prefabs["PowerUpHome_ctrl.cardPowerupPrefab"] = typeof(UICardPowerup_view);
+            SceneFill.prefabs["PowerUpHome_ctrl1.cardPowerupPrefab"] = typeof(UICardPowerup_view);
+            SceneFill.prefabs["UIGameplayMaster_ctrl.prefabSummary"] = typeof(SummaryRace_ctrl);
+            // The home's views as many as the scene holds: a card per power-up, the race envelope
+            // slots, the store's promotions, the equipped power-up slots.
+            SceneFill.counts["PowerUpHome_ctrl.powerupCardsUI"] = System.Enum.GetValues(typeof(RSP.PowerUpTag)).Length;
+            SceneFill.counts["EnvelopesHome_ctrl.m_envelopesUI"] = 4;
+            SceneFill.counts["StoreHome_ctrl.uiEnvelopeProms"] = 3;
+            SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotButtons"] = 4;
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
-            EngineHost.RegisterScene(UIHome, 1, () => SceneFill.Fill(new[] { BuildHome() }));
+            EngineHost.RegisterScene(UIHome, 1, () => SceneFill.Fill(BuildHome()));
         }
 
         #region LAUNCHER
         /// <summary>
-        /// What the game keeps across loads (API, scene manager, focus, alerts, billing, analytics,
-        /// audio) and the sign-in screens with the home they lead to.
+        /// What the game keeps across loads (API, scene manager, focus, alerts, analytics, audio)
+        /// and the sign-in screens.
         /// </summary>
         static void BuildLauncher(string serverUrl)
         {
@@ -51,7 +67,6 @@ namespace Player
             AppFocusManager focus = new GameObject("AppFocusManager").AddComponent<AppFocusManager>();
             focus.isActive = true;
             new GameObject("MessagesPopups").AddComponent<MessagesPopups_Ctrl>();
-            new GameObject("InApps").AddComponent<InApps_Manager>();
             new GameObject("InitLaunchPersist").AddComponent<InitLaunchPersist>();
             new GameObject("Analytics").AddComponent<AnalyticsManager>();
             new GameObject("Audio").AddComponent<AudioManager>();
@@ -76,9 +91,12 @@ namespace Player
             nameInput.onClickAccept.AddListener(register.StartPlayServices);
             register.inputFieldUI = nameInput;
 
-            GameObject home = BuildHome();
-            SceneFill.Fill(new[] { api, sceneManager.gameObject, focus.gameObject, login, messages, nameInput.gameObject, home,
-                                   GameObject.Find("MessagesPopups"), GameObject.Find("InApps"), GameObject.Find("Analytics"), GameObject.Find("Audio") });
+            SceneFill.Fill(new[] { api, sceneManager.gameObject, focus.gameObject, login, messages, nameInput.gameObject,
+                                   GameObject.Find("MessagesPopups"), GameObject.Find("Analytics"), GameObject.Find("Audio") });
+
+            InputField nameField = new GameObject("NameField", typeof(RectTransform)).AddComponent<InputField>();
+            nameField.transform.SetParent(nameInput.transform, false);
+            nameField.textComponent = Get<Text>(nameInput, "m_inputText");
 
             // The splash animation's closing event starts the sign-in.
             new GameObject("Splash").AddComponent<SceneAnimationEvent>().Wire(1f, loginCtrl.StartPlayServices);
@@ -86,11 +104,15 @@ namespace Player
         #endregion
 
         #region HOME
-        static GameObject BuildHome()
+        static GameObject[] BuildHome()
         {
             GameObject home = new GameObject("Home");
             home.AddComponent<Home_Ctrl>();
-            return home;
+            // The store popup, and the billing manager that looks it up with the store and home.
+            new GameObject("PopupStore", typeof(RectTransform)).AddComponent<UIPopupStore_view>().transform.SetParent(home.transform, false);
+            GameObject inApps = new GameObject("InApps");
+            inApps.AddComponent<InApps_Manager>();
+            return new[] { home, inApps };
         }
         #endregion
 
@@ -99,6 +121,12 @@ namespace Player
         {
             target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
                 | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic).GetValue(target);
         }
 
         static Button Button(GameObject parent, string name)

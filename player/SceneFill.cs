@@ -17,6 +17,16 @@ namespace Player
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+        /// <summary>How many entries the scene gives a list of views ("Type.field").</summary>
+        public static readonly Dictionary<string, int> counts = new Dictionary<string, int>();
+
+        /// <summary>What a prefab field's prefab carries ("Type.field"); prefabs are kept under an
+        /// inactive holder, out of play.</summary>
+        public static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type>();
+
+        /// <summary>References the scene leaves empty ("Type.field"): what lives in another scene.</summary>
+        public static readonly HashSet<string> empty = new HashSet<string>();
+
         public static void Fill(IEnumerable<GameObject> roots)
         {
             List<GameObject> all = roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).ToList();
@@ -24,26 +34,68 @@ namespace Player
             while (work.Count > 0)
             {
                 Component owner = work.Dequeue();
-                foreach (FieldInfo field in SerializedFields(owner.GetType()))
+                FillObject(owner, owner, all, work, 0);
+            }
+        }
+
+        /// <summary>The empty references of a component, or of a serializable value inside it
+        /// (its children are made under the component's object).</summary>
+        static void FillObject(Component owner, object target, List<GameObject> all, Queue<Component> work, int depth)
+        {
+            foreach (FieldInfo field in SerializedFields(target.GetType()))
+            {
+                object value = field.GetValue(target);
+                if (value == null || (value is UnityEngine.Object o && o == null))
                 {
-                    object value = field.GetValue(owner);
-                    if (value != null && !(value is UnityEngine.Object o && o == null)) continue;
-                    object filled = FillValue(owner, field, all, work);
-                    if (filled != null) field.SetValue(owner, filled);
+                    if (empty.Contains(target.GetType().Name + "." + field.Name)) continue;
+                    value = FillValue(owner, field, all, work);
+                    if (value != null) field.SetValue(target, value);
                 }
+                if (depth < 4 && value != null && !(value is UnityEngine.Object) && value.GetType().IsClass && !(value is string)
+                    && value.GetType().IsSerializable && !(value is System.Collections.IEnumerable) && !(value is UnityEventBase))
+                    FillObject(owner, value, all, work, depth + 1);
             }
         }
 
         static object FillValue(Component owner, FieldInfo field, List<GameObject> all, Queue<Component> work)
         {
             Type type = field.FieldType;
+            string key = field.DeclaringType.Name + "." + field.Name;
+            if (prefabs.ContainsKey(key))
+            {
+                GameObject prefab = Prefab(prefabs[key], field.Name, all, work);
+                return type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type);
+            }
+            if (IsList(type))
+            {
+                Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                int count;
+                if (counts.TryGetValue(key, out count))
+                    for (int i = 0; i < count; i++)
+                    {
+                        GameObject item = Child(owner, field).gameObject;
+                        item.name += i;
+                        all.Add(item);
+                        items.Add(item.AddComponent(element));
+                        foreach (MonoBehaviour mb in item.GetComponents<MonoBehaviour>()) work.Enqueue(mb);
+                    }
+                if (!type.IsArray) return items;
+                Array array = Array.CreateInstance(element, items.Count);
+                items.CopyTo(array, 0);
+                return array;
+            }
+            if (type == typeof(string)) return "";
             if (typeof(UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type);
             if (type == typeof(GameObject)) return Child(owner, field).gameObject;
             if (typeof(ScriptableObject).IsAssignableFrom(type)) return Assets.Get(type);
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && !type.IsAbstract && type.IsClass
+                && type.IsSerializable && !typeof(System.Collections.IDictionary).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                return Activator.CreateInstance(type, true);
             if (!typeof(Component).IsAssignableFrom(type))
             {
                 bool art = typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract;
-                return art ? Activator.CreateInstance(type, true) : null;
+                return art ? Placeholder(type) : null;
             }
             bool gameType = type.Assembly != typeof(GameObject).Assembly;
             if (gameType || type.IsAbstract || type.IsInterface)
@@ -63,6 +115,45 @@ namespace Player
             return added;
         }
 
+        static bool IsList(Type type)
+        {
+            return type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>));
+        }
+
+        static GameObject s_prefabHolder;
+
+        /// <summary>A blank prefab, out of play until instantiated.</summary>
+        public static GameObject NewPrefab(string name)
+        {
+            if (s_prefabHolder == null)
+            {
+                s_prefabHolder = new GameObject("[Prefabs]");
+                s_prefabHolder.SetActive(false);
+                GameObject.DontDestroyOnLoad(s_prefabHolder);
+            }
+            GameObject prefab = new GameObject(name, typeof(RectTransform));
+            prefab.transform.SetParent(s_prefabHolder.transform, false);
+            return prefab;
+        }
+
+        /// <summary>A prefab carrying that component, its own references filled too.</summary>
+        static GameObject Prefab(Type component, string name, List<GameObject> all, Queue<Component> work)
+        {
+            GameObject prefab = NewPrefab(name);
+            all.Add(prefab);
+            prefab.AddComponent(component);
+            foreach (MonoBehaviour mb in prefab.GetComponents<MonoBehaviour>()) work.Enqueue(mb);
+            return prefab;
+        }
+
+        /// <summary>A blank asset: made with its simplest constructor, empty arguments.</summary>
+        static object Placeholder(Type type)
+        {
+            ConstructorInfo ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .OrderBy(c => c.GetParameters().Length).First();
+            return ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
+        }
+
         /// <summary>A new child of the owner named after the field ("m_btnGo" gives "btnGo").</summary>
         static Transform Child(Component owner, FieldInfo field)
         {
@@ -74,7 +165,7 @@ namespace Player
 
         static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))
                     if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null))
                         yield return f;

@@ -149,8 +149,8 @@ public class Login_Ctrl : MonoBehaviour
             // DESIGN EVENT
             RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.PAGE_LOGIN);
 
-            home_Ctrl.GoToIdle();
-            // Connected: SceneManager_Ctrl loads the home UI scene and unloads the launcher.
+            // Connected: SceneManager_Ctrl loads the home UI scene, whose Home_Ctrl goes to idle,
+            // and unloads the launcher.
             UI_persist.SetCurrentScreen(RSP.ScreenName.Connect);
             UI_persist.onLoginComplete();
 

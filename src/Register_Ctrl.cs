@@ -113,7 +113,9 @@ public class Register_Ctrl : MonoBehaviour
             CurrSession_persist.UpdateSelectedPowerUps();
             GameAnalytics.NewDesignEvent(RSPGameAnalytics_EventNames.PAGE_REGISTER);
             inputFieldUI.HideLoading();
-            home_Ctrl.GoToIdle();
+            // Signed in: SceneManager_Ctrl loads the home UI scene, whose Home_Ctrl goes to idle.
+            UI_persist.SetCurrentScreen(RSP.ScreenName.Connect);
+            UI_persist.onLoginComplete();
         }
         else
         {
