@@ -18,6 +18,9 @@ namespace Player
 
         static readonly Dictionary<Type, ScriptableObject> s_assets = new Dictionary<Type, ScriptableObject>();
 
+        /// <summary>Made anew for each start of the game.</summary>
+        public static void Clear() { s_assets.Clear(); }
+
         public static T Get<T>() where T : ScriptableObject { return (T)Get(typeof(T)); }
 
         public static ScriptableObject Get(Type type)

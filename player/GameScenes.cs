@@ -24,6 +24,7 @@ namespace Player
 
         public static void Register(string serverUrl)
         {
+            Assets.Clear();
             // The home the sign-in leads to is the home UI scene's.
             SceneFill.empty.UnionWith(new[] { "Login_Ctrl.home_Ctrl", "Login_Ctrl.tutorial_Ctrl", "Register_Ctrl.home_Ctrl" });
             // The prefabs the scenes instantiate, by what their callers read on them.

@@ -15,10 +15,7 @@ namespace Player
     {
         public static int Main(string[] args)
         {
-            GameScenes.Register(Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8765/api/");
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            EngineHost.SetApplicationFocus(true);
+            Boot(Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8765/api/");
 
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
@@ -47,6 +44,15 @@ namespace Player
                 else EngineHost.Step();
             }
             return 0;
+        }
+
+        /// <summary>What Unity does at launch: scene 0 loaded, its first frame run, the app in focus.</summary>
+        public static void Boot(string serverUrl)
+        {
+            GameScenes.Register(serverUrl);
+            SceneManager.LoadScene(0);
+            EngineHost.Step();
+            EngineHost.SetApplicationFocus(true);
         }
     }
 }

@@ -42,14 +42,19 @@ namespace Tests
             int port = FreePort();
             Thread server = new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true };
             server.Start();
-            string url = "http://127.0.0.1:" + port + "/api/";
+            Wait(port);
+            return "http://127.0.0.1:" + port + "/api/";
+        }
+
+        static void Wait(int port)
+        {
             for (int i = 0; i < 100; i++)
             {
                 try
                 {
-                    using (TcpClient probe = new TcpClient("127.0.0.1", port))
+                    using (new TcpClient("127.0.0.1", port))
                     {
-                        return url;
+                        return;
                     }
                 }
                 catch (SocketException)
@@ -58,6 +63,14 @@ namespace Tests
                 }
             }
             throw new InvalidOperationException("The game server stand-in did not start.");
+        }
+
+        /// <summary>A second server on that port, sharing the first one's files.</summary>
+        public static void StartAnother(int port)
+        {
+            string started = url;
+            new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+            Wait(port);
         }
 
         public static int FreePort()
