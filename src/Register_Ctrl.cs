@@ -113,8 +113,8 @@ public class Register_Ctrl : MonoBehaviour
             CurrSession_persist.UpdateSelectedPowerUps();
             GameAnalytics.NewDesignEvent(RSPGameAnalytics_EventNames.PAGE_REGISTER);
             inputFieldUI.HideLoading();
-            // Signed in: SceneManager_Ctrl loads the home UI scene, whose Home_Ctrl goes to idle.
-            UI_persist.SetCurrentScreen(RSP.ScreenName.Connect);
+            // Registered: SceneManager_Ctrl goes through the loading scene to the tutorial race.
+            UI_persist.SetCurrentScreen(RSP.ScreenName.Register);
             UI_persist.onLoginComplete();
         }
         else

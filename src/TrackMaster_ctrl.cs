@@ -17,6 +17,8 @@ public class TrackMaster_ctrl : MonoBehaviour
 
     [SerializeField, ReadOnly] private bool m_isTrackInitialized;
     [SerializeField, ReadOnly] private bool m_areGraphicsLoaded;
+    [SerializeField, ReadOnly] private TrackDesignComplete_scrObj m_trackDesign;
+    [SerializeField, ReadOnly] private int m_trackPart;
 
     /// <summary>
     /// Raised once every graphics scene is loaded (at once when there are none).
@@ -35,6 +37,22 @@ public class TrackMaster_ctrl : MonoBehaviour
         if (m_lineFinish == null)
             m_lineFinish = FindObjectOfType<TrackObjLineFinish_ctrl>();
         m_isTrackInitialized = true;
+    }
+
+    /// <summary>
+    /// Reads the track's parts for one part of a track design (the tutorial's stage, from one):
+    /// the part's start and finish lines are those of the active part, found anew when reset.
+    /// </summary>
+    public void InitTrack(TrackDesignComplete_scrObj trackDesign, int trackPart, int variant, bool reset)
+    {
+        m_trackDesign = trackDesign;
+        m_trackPart = trackPart;
+        if (reset)
+        {
+            m_lineStart = null;
+            m_lineFinish = null;
+        }
+        InitTrack();
     }
 
     public void LoadGraphicsScenes()

@@ -120,7 +120,7 @@ public class register_Ctrlv3 : MonoBehaviour {
                 tokenSent = true;
                 // Subscribe before sending so a response that arrives immediately is not missed;
                 // the handler unsubscribes itself.
-                APIUser_Ctrl_v4.instance.onValidateUserData += GetUserInfoPosCreateResv3;
+                APIUser_Ctrl_v4.instance.onCreateUser += GetUserInfoPosCreateResv3;
 				APIUser_Ctrl_v4.instance.APIUserCtrlCreateUser_Req(userSend);
 			}
         }
@@ -129,7 +129,7 @@ public class register_Ctrlv3 : MonoBehaviour {
 
     public void GetUserInfoPosCreateResv3(APIErrorMessageModel resErr, APIModelUserData_Res res){
         // Unsubscribe first so a later request can never trigger this handler twice.
-        APIUser_Ctrl_v4.instance.onValidateUserData -= GetUserInfoPosCreateResv3;
+        APIUser_Ctrl_v4.instance.onCreateUser -= GetUserInfoPosCreateResv3;
 
         if (resErr == null) {
             Debug.Log("ME REGISTRÉ");
