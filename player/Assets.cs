@@ -45,6 +45,24 @@ namespace Player
             return car;
         }
 
+        /// <summary>A power's gameplay prefab: a shield on the car (every power alike).</summary>
+        static GameObject PowerPrefab()
+        {
+            GameObject effect = SceneFill.NewPrefab("ShieldEffect");
+            SphereCollider shieldCollider = effect.AddComponent<SphereCollider>();
+            shieldCollider.isTrigger = true;
+            shieldCollider.radius = 3f;
+            PowerBhvCarEffectShield_ctrl shieldEffect = effect.AddComponent<PowerBhvCarEffectShield_ctrl>();
+            typeof(PowerBhvCarEffectShield_ctrl).GetField("m_colliderShield", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(shieldEffect, shieldCollider);
+            GameObject power = SceneFill.NewPrefab("ShieldPower");
+            PowerMasterShield_ctrl shield = power.AddComponent<PowerMasterShield_ctrl>();
+            typeof(PowerMasterShield_ctrl).GetField("m_prefabBhvCarEffect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(shield, shieldEffect);
+            shield.powerStats = new PowerSharedStats_smodel { effectInCarDuration = 4f, effectIntensity = 1f, energyCost = 3f };
+            return power;
+        }
+
         static void Build(ScriptableObject asset)
         {
             if (asset is PowerupManager_scrObj powerups)
@@ -57,7 +75,7 @@ namespace Player
                     powerups.powerups.Add(new PowerUp_smodel
                     {
                         id = (int)tag, powerUpTag = tag, visibleName = tag.ToString(),
-                        iconMini = Art(), iconLarge = Art(), borderType = Art(),
+                        iconMini = Art(), iconLarge = Art(), borderType = Art(), gameplayPrefab = PowerPrefab(),
                     });
                 powerups.defaultPowerUp = powerups.powerups[0];
             }
@@ -84,6 +102,48 @@ namespace Player
                 for (int code = 1; code <= EnvelopeCount; code++)
                     envelopes.envelopes.Add(new Envelope_smodel { envelopeTag = (EnvelopeTag)code, imgEnvelope = Art() });
                 envelopes.defaultEnvelope = envelopes.envelopes[0];
+            }
+            else if (asset is GameplayCategoriesDifficulty_scrObj difficulty)
+            {
+                // One difficulty per category code (0..CategoryCount): every rival with the one behaviour.
+                difficulty.opponentsRacerBehaviour = new List<RacerBehaviour_smodel> { new RacerBehaviour_smodel { powerIABehaviour = Get<PowerUpsAI_scrObj>() } };
+                difficulty.categoriesDifficulties = new List<CategoryDifficulty_smodel>();
+                for (int i = 0; i <= CategoryCount; i++)
+                {
+                    CategoryDifficulty_smodel category = new CategoryDifficulty_smodel();
+                    category.oppsBehavDistribution.Add(new DifficultyGroup_smodel { oppBehaviourIx = 0, oppCount = 3 });
+                    difficulty.categoriesDifficulties.Add(category);
+                }
+            }
+            else if (asset is PowerUpsAI_scrObj powersAI)
+            {
+                // Rivals that rarely launch: a defensive power every 5..8 s when the curves allow.
+                powersAI.rivalsPowerUpsSetup = new PowerUpsAI_scrObj.RivalSetup[4];
+                for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
+                    powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
+                    {
+                        rivalSetup = new[] { new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = PowerUpType.Defensive, minRevPeriod = 5f, maxRevPeriod = 8f } },
+                        positionVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
+                        raceAmountVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
+                        contextVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
+                    };
+            }
+            else if (asset is TutorialStages_scrObj stages)
+            {
+                string[] names = { "Burnout", "Coins", "Ahead hits", "Blocks", "Area hits", "Top 3" };
+                stages.stageMessages = new List<TutorialStages_scrObj.SingleStage>();
+                foreach (string stage in names)
+                    stages.stageMessages.Add(new TutorialStages_scrObj.SingleStage
+                    {
+                        titleStartMessage = new[] { stage }, startMessage = new[] { stage + ": tap to start" },
+                        middleMessage = new[] { stage + ": go on" }, iconChallenge = new[] { Art() },
+                    });
+                stages.titleCongratsMessage = "Well done!";
+                stages.titleRetryMessage = "Try again";
+                stages.titleFinalMessage = "Ready to race!";
+                stages.endCongratsMessage = stages.endFinalMessage = "Tap to go on";
+                stages.endRetryMessage = "Tap to retry";
+                stages.charIdle = stages.charChallenging = stages.charWinner = stages.charLoser = Art();
             }
             else if (asset is LevelManager_scrObj levels)
             {

@@ -43,6 +43,7 @@ namespace Player
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotButtons"] = 4;
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
             EngineHost.RegisterScene(UIHome, 1, () => SceneFill.Fill(BuildHome()));
+            RaceScenes.Register();
         }
 
         #region LAUNCHER

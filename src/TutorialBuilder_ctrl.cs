@@ -149,7 +149,7 @@ public class TutorialBuilder_ctrl : LevelBuilder_ctrl
     WritePersistence();
 
     // init hud master
-    Gameplay_persist.currLevelHUD.InitHudMaster();
+    m_parentHUD.GetComponentInChildren<UIHudMaster_ctrl>().InitHudMaster();
 
     //instatiate all the rest
     BuildBurnout();

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Player;
+using RSP;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The race and the tutorial race from the game's start (the player's scenes) against the game
+    /// server stand-in: GO on the home screen to a track and back home, and a new player's
+    /// registration to the tutorial race and home.
+    /// </summary>
+    public class RaceFromStartTests : SessionTest
+    {
+        public RaceFromStartTests()
+        {
+            typeof(APIDataBase_Ctrl).GetField("m_userIsLogged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(APIDataBase_Ctrl).GetField("m_isBusy", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            UI_persist.onLoginComplete = null;
+            UI_persist.onAlertMessage = null;
+            UI_persist.SetCurrentScreen(ScreenName.Login);
+            UI_persist.rewardPending = false;
+            Gameplay_persist.onGoToHome = null;
+            Gameplay_persist.onGoToGameplay = null;
+            Gameplay_persist.isLevelLoadedAndReady = false;
+            Gameplay_persist.currlevelMaster = null;
+            Gameplay_persist.currLevelHUD = null;
+            Gameplay_persist.tutorialSkipped = false;
+        }
+
+        public new void Dispose()
+        {
+            Gameplay_events.ClearAllEvents();
+            Gameplay_events.onRacerCrossesFinishLine = null;
+            Gameplay_events.onRacerFinishStop = null;
+            LevelMaster_ctrl.onInitilizationDoneGlobal = null;
+            Gameplay_persist.currlevelMaster = null;
+            Gameplay_persist.currLevelHUD = null;
+            Gameplay_persist.isLevelLoadedAndReady = false;
+            Time.timeScale = 1f;
+            base.Dispose();
+        }
+
+        static void WaitFor(Func<bool> condition, float seconds = 20f, string what = "waited in vain")
+        {
+            Assert.True(EngineHost.WaitUntil(condition, seconds), what);
+        }
+
+        static bool AtHome()
+        {
+            return UI_persist.GetCurrentScreen() == ScreenName.Menus && SceneManager.GetSceneByName(GameScenes.UIHome).isLoaded;
+        }
+
+        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
+
+        /// <summary>A new device signs up, as the player types it.</summary>
+        static void Register(string name)
+        {
+            Environment.SetEnvironmentVariable("DEVICE_ID", GameServerFixture.NewDeviceId());
+            Program.Boot(GameServerFixture.url);
+            WaitFor(() => GameObject.Find("TermsAndConditions") != null);
+            Commands.Run("tap btnAcceptTerms");
+            Commands.Run("type RegisterName " + name);
+            Commands.Run("tap RegisterName/acceptBtn");
+        }
+
+        /// <summary>Holds the burnout pedal into the good zone as the counter runs.</summary>
+        static void HoldPedal()
+        {
+            EventTrigger pedal = Commands.Find("Burnout/Pedal").GetComponent<EventTrigger>();
+            EngineHost.Wait(1.8f);
+            pedal.OnPointerDown(new PointerEventData(null));
+            EngineHost.Wait(1.4f);
+            pedal.OnPointerUp(new PointerEventData(null));
+        }
+
+        static CarMaster3_ctrl PlayerCar()
+        {
+            return UnityEngine.Object.FindObjectsOfType<CarMaster3_ctrl>().First(c => c.CompareTag("Player"));
+        }
+
+        /// <summary>The tutorial's guide button, found by its path.</summary>
+        static void TapGuide(string button)
+        {
+            Commands.Run("tap TutorialStages/" + button);
+        }
+
+        [Fact]
+        public void GoFindsARivalRacesATrackShowsTheSummarySendsTheResultAndCollectsTheRewardsAtHome()
+        {
+            Register("Racer");
+            WaitFor(() => Loaded(GameScenes.Tutorial) && Gameplay_persist.isLevelLoadedAndReady, 20f, "no tutorial");
+            WaitFor(() => !Loaded(GameScenes.Loading));
+            TapGuide("btnSkip");
+            WaitFor(AtHome, 20f, "not home after the skip");
+            WaitFor(() => !Loaded(GameScenes.Loading));
+            int coins = CurrSession_persist.userData.status.totalCoins;
+            int races = CurrSession_persist.userData.status.categoryRaces;
+
+            Commands.Run("tap btnGo");
+            Assert.Equal(ScreenName.Vs, UI_persist.GetCurrentScreen());
+            WaitFor(() => UI_persist.GetCurrentScreen() == ScreenName.Gameplay, 20f, "no race");
+            Assert.NotNull(CurrSession_persist.opponents);
+            Assert.True(Loaded(GameScenes.TrackName(CurrSession_persist.currentLevel)));
+            Assert.False(Loaded(GameScenes.UIHome));
+            Assert.False(Loaded(GameScenes.Loading));
+            LevelBuilderLanes_ctrl builder = UnityEngine.Object.FindObjectOfType<LevelBuilderLanes_ctrl>();
+            CarMaster3_ctrl player = (CarMaster3_ctrl)builder.GetType().GetField("m_carPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder);
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CarMaster3RacerLanes_ctrl>().Length);
+
+            // The player steers by typed keys while the race runs; the rivals drive on their own.
+            HoldPedal();
+            Commands.Run("key RightArrow");
+            WaitFor(() => Gameplay_persist.lastRacersOrderAtEnd.Count == 4, 40f, "the player never finished");
+            Assert.Contains(player.GetComponent<IPlayerStatus>().userGameInfo, Gameplay_persist.lastRacersOrderAtEnd);
+
+            // The summary sends the result and shows the ranking, then the way home.
+            WaitFor(() => GameObject.Find("goHomeUI") != null, 20f, "no summary");
+            Assert.Equal(Gameplay_persist.lastRaceResult.position,
+                Gameplay_persist.lastRacersOrderAtEnd.IndexOf(player.GetComponent<IPlayerStatus>().userGameInfo) + 1);
+            Assert.Equal(races + 1, CurrSession_persist.userData.status.categoryRaces);
+            Commands.Run("tap goHomeUI");
+            WaitFor(AtHome, 20f, "not home after the race");
+            WaitFor(() => !Loaded(GameScenes.TrackName(CurrSession_persist.currentLevel)) && !Loaded(GameScenes.Loading));
+
+            // The rewards are collected on the home screen.
+            WaitFor(() => !UI_persist.rewardPending, 10f, "rewards never collected");
+            Assert.True(CurrSession_persist.userData.status.totalCoins >= coins);
+        }
+    }
+}
