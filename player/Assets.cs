@@ -117,12 +117,12 @@ namespace Player
             }
             else if (asset is PowerUpsAI_scrObj powersAI)
             {
-                // Rivals that rarely launch: a defensive power every 5..8 s when the curves allow.
+                // Rivals that rarely launch: a power of each kind every 5..8 s when the curves allow.
                 powersAI.rivalsPowerUpsSetup = new PowerUpsAI_scrObj.RivalSetup[4];
                 for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
                     powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
                     {
-                        rivalSetup = new[] { new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = PowerUpType.Defensive, minRevPeriod = 5f, maxRevPeriod = 8f } },
+                        rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 5f, maxRevPeriod = 8f }),
                         positionVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
                         raceAmountVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
                         contextVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),

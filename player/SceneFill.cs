@@ -97,7 +97,8 @@ namespace Player
                 bool art = typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract;
                 return art ? Placeholder(type) : null;
             }
-            bool gameType = type.Assembly != typeof(GameObject).Assembly;
+            // A game's button (UIButton_view is a Button) is an engine part: each field its own.
+            bool gameType = type.Assembly != typeof(GameObject).Assembly && !typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type);
             if (gameType || type.IsAbstract || type.IsInterface)
             {
                 Component existing = all.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
