@@ -103,7 +103,7 @@ namespace Tests
             int coins = CurrSession_persist.userData.status.totalCoins;
             int races = CurrSession_persist.userData.status.categoryRaces;
 
-            Commands.Run("tap btnGo");
+            Commands.Run("tap Home/btnGo");
             Assert.Equal(ScreenName.Vs, UI_persist.GetCurrentScreen());
             WaitFor(() => UI_persist.GetCurrentScreen() == ScreenName.Gameplay, 20f, "no race");
             Assert.NotNull(CurrSession_persist.opponents);
@@ -117,6 +117,8 @@ namespace Tests
             // The player steers by typed keys while the race runs; the rivals drive on their own.
             HoldPedal();
             Commands.Run("key RightArrow");
+            Commands.Run("wait 1");
+            Commands.Run("key LeftArrow");
             WaitFor(() => Gameplay_persist.lastRacersOrderAtEnd.Count == 4, 40f, "the player never finished");
             Assert.Contains(player.GetComponent<IPlayerStatus>().userGameInfo, Gameplay_persist.lastRacersOrderAtEnd);
 
@@ -132,6 +134,51 @@ namespace Tests
             // The rewards are collected on the home screen.
             WaitFor(() => !UI_persist.rewardPending, 10f, "rewards never collected");
             Assert.True(CurrSession_persist.userData.status.totalCoins >= coins);
+        }
+
+        static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        [Fact]
+        public void RegistrationLeadsToTheTutorialRaceWhoseStagesAdvanceAndWhoseSkippedResultLeadsHome()
+        {
+            Register("Learner");
+            WaitFor(() => Loaded(GameScenes.Tutorial) && !Loaded(GameScenes.Loading), 20f, "no tutorial");
+            Assert.False(Loaded(GameScenes.Launcher));
+            Assert.False(Loaded(GameScenes.UIHome));
+            Assert.Equal(ScreenName.Tutorial, UI_persist.GetCurrentScreen());
+            TutorialManager_ctrl manager = UnityEngine.Object.FindObjectOfType<TutorialManager_ctrl>();
+            UITutorialStages_view guide = UnityEngine.Object.FindObjectOfType<UITutorialStages_view>();
+            UnityEngine.UI.Text title = Field<UnityEngine.UI.Text>(guide, "m_txtTitle");
+            Assert.Equal("Burnout", title.text);
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CarMaster3RacerLanes_ctrl>().Length);
+
+            // Stage 0, the burnout: the guide's tap starts it, the pedal held into the good zone wins it.
+            float burnout = -1f;
+            UnityEngine.Object.FindObjectOfType<RaceBurnout_ctrl>().onFinishBurnout.AddListener(v => burnout = v);
+            TapGuide("btnMain");
+            HoldPedal();
+            WaitFor(() => Field<RSP.TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.End, 10f, "the burnout stage never ended");
+            Assert.Equal(1f, burnout);
+            Assert.Equal("Well done!", title.text);
+            TapGuide("btnMain");
+            Assert.Equal(1, Field<int>(manager, "m_tutorialStage"));
+            Assert.Equal("Coins", title.text);
+            Assert.Equal(TutorialPhase.Start, Field<RSP.TutorialPhase>(manager, "m_tutorialPhase"));
+            // The stage is rebuilt on its own part of the track.
+            EngineHost.Step(2);
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CarMaster3RacerLanes_ctrl>().Length);
+
+            // Skipped: the tutorial's result goes to the server and the player lands home.
+            TapGuide("btnSkip");
+            Assert.True(Gameplay_persist.tutorialSkipped);
+            WaitFor(AtHome, 20f, "not home after the tutorial");
+            WaitFor(() => !Loaded(GameScenes.Tutorial) && !Loaded(GameScenes.Loading));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal("Learner", CurrSession_persist.userData.profile.userName);
+            Assert.True(CurrSession_persist.userData.statistics.tutorialRealized);
         }
     }
 }
