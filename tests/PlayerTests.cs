@@ -45,6 +45,14 @@ namespace Tests
             return GetField<Text>(GameObject.FindObjectOfType<MessagesPopups_Ctrl>(), "txt_message").text;
         }
 
+        /// <summary>A new player's registration leads to the tutorial race: skipped, it leads home.</summary>
+        static void SkipTutorial()
+        {
+            WaitFor(() => SceneManager.GetSceneByName(GameScenes.Tutorial).isLoaded && !SceneManager.GetSceneByName(GameScenes.Loading).isLoaded);
+            Commands.Run("tap TutorialStages/btnSkip");
+            WaitFor(AtHome);
+        }
+
         static string Register(string device, string name)
         {
             Boot(GameServerFixture.url, device);
@@ -52,7 +60,7 @@ namespace Tests
             Commands.Run("tap btnAcceptTerms");
             Commands.Run("type RegisterName " + name);
             Commands.Run("tap RegisterName/acceptBtn");
-            WaitFor(AtHome);
+            SkipTutorial();
             return device;
         }
 
@@ -73,7 +81,7 @@ namespace Tests
 
             Commands.Run("type RegisterName Speedy");
             Commands.Run("tap RegisterName/acceptBtn");
-            WaitFor(AtHome);
+            SkipTutorial();
 
             Assert.Equal("Speedy", CurrSession_persist.userData.profile.userName);
             WaitFor(() => !SceneManager.GetSceneByName(GameScenes.Launcher).isLoaded);
