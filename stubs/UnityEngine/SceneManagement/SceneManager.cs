@@ -143,7 +143,8 @@ namespace UnityEngine.SceneManagement
 
         internal static void Register(string name, int buildIndex, Action build)
         {
-            s_registered.RemoveAll(e => e.name == name);
+            // A build holds one scene per name and one per build index.
+            s_registered.RemoveAll(e => e.name == name || (buildIndex >= 0 && e.buildIndex == buildIndex));
             s_registered.Add(new Entry { name = name, buildIndex = buildIndex, build = build });
         }
 
