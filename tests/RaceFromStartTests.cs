@@ -80,11 +80,6 @@ namespace Tests
             pedal.OnPointerUp(new PointerEventData(null));
         }
 
-        static CarMaster3_ctrl PlayerCar()
-        {
-            return UnityEngine.Object.FindObjectsOfType<CarMaster3_ctrl>().First(c => c.CompareTag("Player"));
-        }
-
         /// <summary>The tutorial's guide button, found by its path.</summary>
         static void TapGuide(string button)
         {
