@@ -41,8 +41,9 @@ namespace Player
             SceneFill.counts["EnvelopesHome_ctrl.m_envelopesUI"] = 4;
             SceneFill.counts["StoreHome_ctrl.uiEnvelopeProms"] = 3;
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotButtons"] = 4;
+            SceneFill.parts.Add(typeof(UITweenScale_view));
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
-            EngineHost.RegisterScene(UIHome, 1, () => SceneFill.Fill(BuildHome()));
+            EngineHost.RegisterScene(UIHome, 1, () => WireHome(BuildHome()));
         }
 
         #region LAUNCHER
@@ -113,7 +114,29 @@ namespace Player
             new GameObject("PopupStore", typeof(RectTransform)).AddComponent<UIPopupStore_view>().transform.SetParent(home.transform, false);
             GameObject inApps = new GameObject("InApps");
             inApps.AddComponent<InApps_Manager>();
+            // The envelope's flip card, and the menu icons whose badges tell of new items.
+            home.AddComponent<ShowFlipCardAnim_Ctrl>();
+            foreach (RSP.NotificationUI tag in System.Enum.GetValues(typeof(RSP.NotificationUI)))
+            {
+                Menu_Icon_Info icon = new GameObject("icon" + tag, typeof(RectTransform)).AddComponent<Menu_Icon_Info>();
+                Set(icon, "m_notificationTag", tag);
+                icon.transform.SetParent(home.transform, false);
+                new GameObject("btnIcon", typeof(RectTransform)).AddComponent<UIButton_view>().transform.SetParent(icon.transform, false);
+            }
             return new[] { home, inApps };
+        }
+
+        /// <summary>The home's buttons calling their views, as the scene's listeners do.</summary>
+        static void WireHome(GameObject[] roots)
+        {
+            SceneFill.Fill(roots);
+            UIFirstEnvelopeTutorial_view firstEnvelope = roots[0].GetComponentInChildren<UIFirstEnvelopeTutorial_view>(true);
+            On(Get<UIButton_view>(firstEnvelope, "m_btnOpenFirstEnvelope"), firstEnvelope.BtnInvokeOnOpenFirstEnvelope);
+            ShowFlipCardAnim_Ctrl flip = roots[0].GetComponent<ShowFlipCardAnim_Ctrl>();
+            Get<GameObject>(flip, "m_parentFlipCard").AddComponent<SceneAnimationEvent>().Wire(0.5f, flip.HideFlipCard, true);
+            UICategoryCardOpened_view categoryCard = roots[0].GetComponentInChildren<UICategoryCardOpened_view>(true);
+            Get<GameObject>(categoryCard, "m_parentCategory").AddComponent<RectTransform>().gameObject.AddComponent<UITweenScale_view>();
+            Get<UICategoryStatus_view>(categoryCard, "categoryUI").minimalPointsCategory.AddRange(new int[Assets.Get<CategoryManager_scrObj>().categories.Count]);
         }
         #endregion
 

@@ -24,6 +24,9 @@ namespace Player
         /// inactive holder, out of play.</summary>
         public static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type>();
 
+        /// <summary>The game's own parts (a tween, a counter) each field holds its own of, as a new child.</summary>
+        public static readonly HashSet<Type> parts = new HashSet<Type>();
+
         /// <summary>References the scene leaves empty ("Type.field"): what lives in another scene.</summary>
         public static readonly HashSet<string> empty = new HashSet<string>();
 
@@ -97,7 +100,9 @@ namespace Player
                 bool art = typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract;
                 return art ? Placeholder(type) : null;
             }
-            bool gameType = type.Assembly != typeof(GameObject).Assembly;
+            // A game type made on an engine part (a button) or named a part is the field's own child.
+            bool gameType = type.Assembly != typeof(GameObject).Assembly && !parts.Contains(type)
+                && (type.BaseType == typeof(MonoBehaviour) || type.BaseType.Assembly != typeof(GameObject).Assembly);
             if (gameType || type.IsAbstract || type.IsInterface)
             {
                 Component existing = all.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
