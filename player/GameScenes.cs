@@ -134,6 +134,14 @@ namespace Player
             On(Get<UIButton_view>(firstEnvelope, "m_btnOpenFirstEnvelope"), firstEnvelope.BtnInvokeOnOpenFirstEnvelope);
             ShowFlipCardAnim_Ctrl flip = roots[0].GetComponent<ShowFlipCardAnim_Ctrl>();
             Get<GameObject>(flip, "m_parentFlipCard").AddComponent<SceneAnimationEvent>().Wire(0.5f, flip.HideFlipCard, true);
+            // The popups start hidden; their buttons call them.
+            UIPopupUnlockEnvelope_view unlock = roots[0].GetComponentInChildren<UIPopupUnlockEnvelope_view>(true);
+            On(Get<UIButton_view>(unlock, "m_btnAccept"), unlock.BtnInvokeOnAcceptAccel);
+            On(Get<UIButton_view>(unlock, "m_btnReject"), unlock.BtnInvokeOnRejectAccel);
+            unlock.gameObject.SetActive(false);
+            roots[0].GetComponentInChildren<UIPopupNoEnoughtCoins_view>(true).gameObject.SetActive(false);
+            roots[0].GetComponentInChildren<EnvelopContent_ctrl>(true).gameObject.SetActive(false);
+            roots[0].GetComponentInChildren<UIEnvelopOpened_view>(true).gameObject.SetActive(false);
             UICategoryCardOpened_view categoryCard = roots[0].GetComponentInChildren<UICategoryCardOpened_view>(true);
             Get<GameObject>(categoryCard, "m_parentCategory").AddComponent<RectTransform>().gameObject.AddComponent<UITweenScale_view>();
             Get<UICategoryStatus_view>(categoryCard, "categoryUI").minimalPointsCategory.AddRange(new int[Assets.Get<CategoryManager_scrObj>().categories.Count]);

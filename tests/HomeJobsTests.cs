@@ -110,6 +110,108 @@ namespace Tests
             Assert.True(CurrSession_persist.userData.userCharacters.Count > 1);
         }
 
+        bool? m_status;
+
+        /// <summary>A request through the game's API, its answer waited for.</summary>
+        bool Call(Action<APIDataBase_Ctrl.OnApiResponse> request)
+        {
+            m_status = null;
+            request((status, message) => m_status = status);
+            WaitFor(() => m_status.HasValue);
+            return m_status.Value;
+        }
+
+        /// <summary>A player registered through the API, who then races (a race envelope each) and
+        /// upgrades power-ups as asked; then the game starts and signs that player in to home.</summary>
+        string PlayerAfterRaces(int races, int collectedCoins, int upgrades)
+        {
+            string device = GameServerFixture.NewDeviceId();
+            GameServerFixture.CreateApi(GameServerFixture.url);
+            EngineHost.Step();
+            Assert.True(Call(r => APIDataBase_Ctrl.CreateUser_Req("Racer", "token", device, r)));
+            for (int i = 0; i < races; i++)
+            {
+                Api4.ChallengeRaceResult_smodel result = new Api4.ChallengeRaceResult_smodel { position = 1, isWinner = true, collectedCoins = collectedCoins };
+                Assert.True(Call(r => APIDataBase_Ctrl.AfterRace_Req(result, new Api4.DrivePerformance_smodel(),
+                    CurrSession_persist.userData.userPowerUps, CurrSession_persist.userData.userCharacters[0], r)));
+            }
+            for (int i = 0; i < upgrades; i++)
+            {
+                int code = CurrSession_persist.userData.userPowerUps[i].code;
+                Assert.True(Call(r => APIDataBase_Ctrl.UpgradePowerUp_Req(code, r)));
+            }
+            EngineHost.Reset();
+            typeof(APIDataBase_Ctrl).GetField("m_userIsLogged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            CurrSession_persist.userData = null;
+            UI_persist.SetCurrentScreen(ScreenName.Login);
+            Environment.SetEnvironmentVariable("DEVICE_ID", device);
+            Program.Boot(GameServerFixture.url);
+            WaitFor(AtHome);
+            Commands.Run("wait 1");
+            return device;
+        }
+
+        static int Coins() { return CurrSession_persist.userData.status.totalCoins; }
+
+        static string Text(string name) { return Find(name).GetComponent<Text>().text; }
+
+        [Fact]
+        public void ARaceEnvelopeStartsUnlockingThenItsWaitIsSkippedForCoins()
+        {
+            PlayerAfterRaces(1, 0, 0);
+            Assert.True(Shown("envelopesUI0/parentTotalCount"));
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Assert.True(Shown("envelopCtrl/unlockEnvelope"));
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            Assert.False(Shown("envelopCtrl/unlockEnvelope"));
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.startTime > 0);
+            Commands.Run("wait 2");
+            Assert.Matches("^(5[0-9]|60)s$", Text("envelopesUI0/txtCurrState"));
+            Assert.Equal(500, Coins());
+
+            Commands.Run("tap envelopesUI0/btnAccelTime");
+            Assert.True(Shown("envelopCtrl/unlockEnvelope"));
+            int cost = int.Parse(Text("unlockEnvelope/txtCost"));
+            Assert.InRange(cost, 90, 100);
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            Assert.True(Shown("openEnvelopCtrl"));
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.code == 0);
+            Commands.Run("wait 1");
+            // The skip's price paid, a wood envelope's 20 to 60 coins won.
+            Assert.InRange(Coins(), 500 - cost + 15, 500 - cost + 60);
+            Assert.Equal(Coins(), GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
+            Assert.Equal("Wood", Text("envelopOpenUI/txtEnvelopeName"));
+            Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+        }
+
+        [Fact]
+        public void WithTooFewCoinsToSkipTheWaitTheNoCoinsPopupShowsAndNothingIsSent()
+        {
+            // Two upgrades (300 each) spend the 500 coins and one race's 100.
+            PlayerAfterRaces(2, 50, 2);
+            Assert.Equal(0, Coins());
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.startTime > 0);
+            Commands.Run("wait 1");
+
+            Commands.Run("tap envelopesUI0/btnAccelTime");
+            Assert.True(Shown("noCoinsUI"));
+            Assert.False(Shown("envelopCtrl/unlockEnvelope"));
+            Commands.Run("tap noCoinsUI/btnRejectBuyCoins");
+            Assert.False(Shown("noCoinsUI"));
+
+            // The second envelope, while the first unlocks, is offered for coins: too few again.
+            Commands.Run("tap envelopesUI1/btnOpen");
+            Assert.Equal("100", Text("unlockEnvelope/txtCost"));
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            Assert.True(Shown("noCoinsUI"));
+            Assert.False(Shown("openEnvelopCtrl"));
+            Commands.Run("wait 1");
+            Assert.Equal(0, Coins());
+            Assert.NotEqual(0, CurrSession_persist.userData.userEnvelopes.raceEnvelopes[1].envelope.code);
+        }
+
         [Fact]
         public void DumpHome()
         {
