@@ -141,6 +141,7 @@ namespace Player
             unlock.gameObject.SetActive(false);
             roots[0].GetComponentInChildren<UIPopupNoEnoughtCoins_view>(true).gameObject.SetActive(false);
             roots[0].GetComponentInChildren<EnvelopContent_ctrl>(true).gameObject.SetActive(false);
+            roots[0].GetComponentInChildren<UIPopupStore_view>(true).transform.GetChild(0).gameObject.SetActive(false);
             roots[0].GetComponentInChildren<UIEnvelopOpened_view>(true).gameObject.SetActive(false);
             UICategoryCardOpened_view categoryCard = roots[0].GetComponentInChildren<UICategoryCardOpened_view>(true);
             Get<GameObject>(categoryCard, "m_parentCategory").AddComponent<RectTransform>().gameObject.AddComponent<UITweenScale_view>();

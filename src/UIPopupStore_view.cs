@@ -213,6 +213,7 @@ public class UIPopupStore_view : MonoBehaviour
 		if (status) 
 		{
 			// Base de datos actualizada el inapp 
+			CurrSession_persist.userData.status = CurrSession_persist.newUserStatus;
 			home_ctrl.UpdateAllViews ();
 			DDebug.Log ("base de datos actualizada exitosamente, voy a consumir POP UP");
 			inAppsManager.Consume (currentInAppId);

@@ -25,6 +25,10 @@ namespace Tests
             UI_persist.SetCurrentScreen(ScreenName.Login);
             UI_persist.onNotificationNewItem = null;
             UI_events.ClearAllEvents();
+            // The billing manager of an earlier game is gone: its singleton and its billing listeners.
+            typeof(InApps_Manager).GetField("instance").SetValue(null, null);
+            foreach (FieldInfo e in typeof(Prime31.GoogleIABManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                if (typeof(Delegate).IsAssignableFrom(e.FieldType)) e.SetValue(null, null);
         }
 
         static void WaitFor(Func<bool> condition)
@@ -210,6 +214,70 @@ namespace Tests
             Commands.Run("wait 1");
             Assert.Equal(0, Coins());
             Assert.NotEqual(0, CurrSession_persist.userData.userEnvelopes.raceEnvelopes[1].envelope.code);
+        }
+
+        const string SmallPack = "com.welratra.readysetparty.coins.0";
+
+        static string Alert()
+        {
+            return GetField<Text>(GameObject.FindObjectOfType<MessagesPopups_Ctrl>(), "txt_message").text;
+        }
+
+        [Fact]
+        public void BuyingCoinsUnpaidShowsTheFailureAlertAndAddsNothing()
+        {
+            Prime31.GoogleIAB.testReset();
+            Register("Buyer");
+            Commands.Run("tap coinsUI/btnMoreCoins");
+            Assert.True(Shown("PopupStore/background"));
+            Commands.Run("tap PopupStore/btn_pack_small");
+            Commands.Run("wait 1");
+            Assert.Equal("Failed to connect to server. Verify your connection.", Alert());
+            GetField<Text>(GameObject.FindObjectOfType<MessagesPopups_Ctrl>(), "txt_message").text = "";
+            Commands.Run("tap storeCtrl/btn_pack_large");
+            Commands.Run("wait 1");
+            Assert.Equal("Failed to connect to server. Verify your connection.", Alert());
+            Assert.Equal(500, Coins());
+            Assert.Equal(500, GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
+        }
+
+        [Fact]
+        public void APaidPackBoughtInTheStoreIsClaimedAndTheNewBalanceShows()
+        {
+            Prime31.GoogleIAB.testReset();
+            Register("Rich");
+            Prime31.GoogleIAB.testAddProduct(SmallPack, "$0.99", "USD", false);
+            try
+            {
+                Commands.Run("tap storeCtrl/btn_pack_small");
+                Commands.Run("wait 3");
+                Assert.Equal(12500, Coins());
+                Assert.Equal(12500, GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
+            }
+            finally
+            {
+                Prime31.GoogleIAB.testReset();
+            }
+        }
+
+        [Fact]
+        public void APackPaidButUnclaimedIsClaimedFromThePopupStoreAndTheNewBalanceShows()
+        {
+            Prime31.GoogleIAB.testReset();
+            Prime31.GoogleIAB.testAddProduct(SmallPack, "$0.99", "USD", true);
+            try
+            {
+                Register("Claimer");
+                Assert.Equal("RECLAMAR", Text("PopupStore/txt_state_small"));
+                Commands.Run("tap PopupStore/btn_pack_small");
+                Commands.Run("wait 1");
+                Assert.Equal(12500, Coins());
+                Assert.Equal(12500, GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
+            }
+            finally
+            {
+                Prime31.GoogleIAB.testReset();
+            }
         }
 
         [Fact]

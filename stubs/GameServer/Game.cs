@@ -132,10 +132,15 @@ namespace GameServer
 
         #region store and coins
 
-        /// <summary>No purchase is verified here (the billing stand-in never reports one), so no
-        /// coins are granted: the answer carries the player's status as it is.</summary>
+        /// <summary>A claimed pack (the client claims it once billing reports it paid; nothing is
+        /// verified here) grants its coins; an unknown product number grants none.</summary>
         public StatusRes BuyInApp(UserData player, InAppReq req)
         {
+            if (req.inAppAcquired >= 1 && req.inAppAcquired <= m_params.inAppCoins.Count)
+            {
+                player.status.totalCoins += m_params.inAppCoins[req.inAppAcquired - 1];
+                Save();
+            }
             return new StatusRes { userStatus = player.status };
         }
 

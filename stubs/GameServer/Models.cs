@@ -18,6 +18,8 @@ namespace GameServer
         public int maxCoinsPerRace = 1000;
         public int maxCoinsPerAd = 1000;
         public int coinsPerVideo = 200;
+        /// <summary>The coins of the store's packs, by product number 1 to 4 (the store's own amounts).</summary>
+        public List<int> inAppCoins = new List<int> { 2000, 12000, 30000, 70000 };
         public int opponentsCount = 5;
         public int rankingListSize = 50;
         public int rankingPeriod = 604800;
