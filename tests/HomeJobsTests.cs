@@ -281,6 +281,43 @@ namespace Tests
         }
 
         [Fact]
+        public void APromoEnvelopeIsBoughtInTheStoreOnceTheCoinsSuffice()
+        {
+            Prime31.GoogleIAB.testReset();
+            Register("Shopper");
+            Assert.Equal("Silver", Text("uiEnvelopeProms0/txtName"));
+            Assert.Equal("1500", Text("uiEnvelopeProms0/txtPrice"));
+            Commands.Run("tap uiEnvelopeProms0/btnBuy");
+            Assert.True(Shown("noCoinsUI"));
+            Assert.False(Shown("openEnvelopCtrl"));
+            Commands.Run("wait 1");
+            Assert.Equal(500, Coins());
+            Commands.Run("tap noCoinsUI/btnRejectBuyCoins");
+
+            Prime31.GoogleIAB.testAddProduct(SmallPack, "$0.99", "USD", false);
+            try
+            {
+                Commands.Run("tap storeCtrl/btn_pack_small");
+                Commands.Run("wait 3");
+                Assert.Equal(12500, Coins());
+            }
+            finally
+            {
+                Prime31.GoogleIAB.testReset();
+            }
+            int openId = CurrSession_persist.userData.userStore.promotionEnvelopes[0].envelope.openId;
+            Commands.Run("tap uiEnvelopeProms0/btnBuy");
+            Assert.False(Shown("noCoinsUI"));
+            Assert.True(Shown("openEnvelopCtrl"));
+            WaitFor(() => Coins() < 12500);
+            Commands.Run("wait 1");
+            Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+            Assert.Equal("Silver", Text("envelopOpenUI/txtEnvelopeName"));
+            Assert.InRange(Coins(), 12500 - 1500, 12500);
+            Assert.Equal(Coins(), GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
+        }
+
+        [Fact]
         public void DumpHome()
         {
             Register("Dumper");
