@@ -114,8 +114,10 @@ namespace Player
             new GameObject("PopupStore", typeof(RectTransform)).AddComponent<UIPopupStore_view>().transform.SetParent(home.transform, false);
             GameObject inApps = new GameObject("InApps");
             inApps.AddComponent<InApps_Manager>();
-            // The envelope's flip card, and the menu icons whose badges tell of new items.
+            // The envelope's flip card, the top menu's free envelope, and the menu icons whose
+            // badges tell of new items.
             home.AddComponent<ShowFlipCardAnim_Ctrl>();
+            new GameObject("TopMenu", typeof(RectTransform)).AddComponent<TopMenu_Ctrl>().transform.SetParent(home.transform, false);
             foreach (RSP.NotificationUI tag in System.Enum.GetValues(typeof(RSP.NotificationUI)))
             {
                 Menu_Icon_Info icon = new GameObject("icon" + tag, typeof(RectTransform)).AddComponent<Menu_Icon_Info>();
@@ -134,6 +136,8 @@ namespace Player
             On(Get<UIButton_view>(firstEnvelope, "m_btnOpenFirstEnvelope"), firstEnvelope.BtnInvokeOnOpenFirstEnvelope);
             ShowFlipCardAnim_Ctrl flip = roots[0].GetComponent<ShowFlipCardAnim_Ctrl>();
             Get<GameObject>(flip, "m_parentFlipCard").AddComponent<SceneAnimationEvent>().Wire(0.5f, flip.HideFlipCard, true);
+            UIFreeEnvelope_view freeEnvelope = roots[0].GetComponentInChildren<UIFreeEnvelope_view>(true);
+            On(Get<UIButton_view>(freeEnvelope, "m_btnFreeEnvlope"), freeEnvelope.BtnInvokeOnOpenFreeEnvelope);
             // The popups start hidden; their buttons call them.
             UIPopupUnlockEnvelope_view unlock = roots[0].GetComponentInChildren<UIPopupUnlockEnvelope_view>(true);
             On(Get<UIButton_view>(unlock, "m_btnAccept"), unlock.BtnInvokeOnAcceptAccel);

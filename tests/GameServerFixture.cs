@@ -12,7 +12,7 @@ namespace Tests
     /// <summary>
     /// The game server stand-in, started once on a free loopback port with its own players file
     /// and game parameters fit for tests (race envelopes always dropped, a cheap wood envelope, a
-    /// cheap first upgrade); and the launcher's API objects pointing at it.
+    /// cheap first upgrade, a free envelope ready 2 s after the last); and the launcher's API objects pointing at it.
     /// </summary>
     public static class GameServerFixture
     {
@@ -32,6 +32,7 @@ namespace Tests
             gameParams["raceEnvelopeDrops"] = JsonNode.Parse("[{\"code\": 1, \"weight\": 100}]");
             gameParams["generalParameters"]["gameEnvelopes"][0]["timeUnlock"] = 60;
             gameParams["generalParameters"]["gameEnvelopes"][0]["costUnlock"] = 100;
+            gameParams["generalParameters"]["gameEnvelopes"][3]["timeUnlockFree"] = 2;
             gameParams["generalParameters"]["gamePowerUpRarities"][0]["levels"][1]["xpNeeded"] = 0;
             gameParams["generalParameters"]["gamePowerUpRarities"][0]["levels"][1]["coinsNeeded"] = 300;
             string paramsPath = Path.Combine(folder, "gameparams.json");

@@ -318,6 +318,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFreeEnvelopeOpensAfterItsTimerAndARewardedAd()
+        {
+            Register("Freebie");
+            // The free envelope comes 2 s after registration (the test server's parameters).
+            UIButton_view open = Find("TopMenu/UIFreeEnvelope/btnFreeEnvlope").GetComponent<UIButton_view>();
+            int coins = Coins();
+            System.Threading.Thread.Sleep(2500);
+            Commands.Run("wait 2");
+            Assert.True(open.interactable);
+            Assert.Equal("OPEN NOW", Text("UIFreeEnvelope/txtTimeLeft"));
+            int openId = CurrSession_persist.userData.userEnvelopes.freeEnvelope.openId;
+
+            Commands.Run("tap TopMenu/UIFreeEnvelope/btnFreeEnvlope");
+            Assert.Equal(openId, CurrSession_persist.userData.userEnvelopes.freeEnvelope.openId);
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.freeEnvelope.openId != openId);
+            Commands.Run("wait 1");
+            Assert.True(Shown("openEnvelopCtrl"));
+            Assert.Equal("Free", Text("envelopOpenUI/txtEnvelopeName"));
+            Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+            Assert.True(Coins() > coins);
+            Assert.False(open.interactable);
+        }
+
+        [Fact]
         public void DumpHome()
         {
             Register("Dumper");
