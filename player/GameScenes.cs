@@ -138,6 +138,11 @@ namespace Player
             Get<GameObject>(flip, "m_parentFlipCard").AddComponent<SceneAnimationEvent>().Wire(0.5f, flip.HideFlipCard, true);
             UIFreeEnvelope_view freeEnvelope = roots[0].GetComponentInChildren<UIFreeEnvelope_view>(true);
             On(Get<UIButton_view>(freeEnvelope, "m_btnFreeEnvlope"), freeEnvelope.BtnInvokeOnOpenFreeEnvelope);
+            UIOpenEnvelopeFullSlots_view fullSlots = roots[0].GetComponentInChildren<UIOpenEnvelopeFullSlots_view>(true);
+            On(Button(Get<UITweenScale_view>(fullSlots, "m_parentOpenEnvelopeVideo").gameObject, "btnVideo"), fullSlots.BtnInvokeOnShowVideoFullSlots);
+            On(Button(Get<UITweenScale_view>(fullSlots, "m_parentBuyCoins").gameObject, "btnBuyCoins"), fullSlots.BtnInvokeOnBuyEnvelopeCoins);
+            On(Button(fullSlots.gameObject, "btnClose"), fullSlots.BtnInvokeOnClosePopup);
+            fullSlots.gameObject.SetActive(false);
             // The popups start hidden; their buttons call them.
             UIPopupUnlockEnvelope_view unlock = roots[0].GetComponentInChildren<UIPopupUnlockEnvelope_view>(true);
             On(Get<UIButton_view>(unlock, "m_btnAccept"), unlock.BtnInvokeOnAcceptAccel);

@@ -141,6 +141,7 @@ public class UICategoryBarStatus_view : MonoBehaviour
     /// </summary>
     public void InitGameplay()
     {
+        oldInfoCategory = UI_persist.oldInfoCategory;
         if (oldInfoCategory.userCategory == 1)
         {
             m_indicatorDecline.gameObject.SetActive(false);

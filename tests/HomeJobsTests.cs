@@ -25,6 +25,9 @@ namespace Tests
             UI_persist.SetCurrentScreen(ScreenName.Login);
             UI_persist.onNotificationNewItem = null;
             UI_events.ClearAllEvents();
+            UI_persist.rewardPending = false;
+            UI_persist.rewardsEndRace = new EndRace_smodel();
+            UI_persist.oldInfoCategory = new CategoryInfoBar_smodel();
             // The billing manager of an earlier game is gone: its singleton and its billing listeners.
             typeof(InApps_Manager).GetField("instance").SetValue(null, null);
             foreach (FieldInfo e in typeof(Prime31.GoogleIABManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
@@ -53,13 +56,6 @@ namespace Tests
             WaitFor(AtHome);
             Commands.Run("wait 1");
             return device;
-        }
-
-        static string Dump(Transform t, string indent)
-        {
-            string s = indent + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)) + "]\n";
-            for (int i = 0; i < t.childCount; i++) s += Dump(t.GetChild(i), indent + "  ");
-            return s;
         }
 
         static GameObject Find(string name) { return GameObject.Find(name) ?? Commands.Find(name); }
@@ -341,13 +337,42 @@ namespace Tests
             Assert.False(open.interactable);
         }
 
-        [Fact]
-        public void DumpHome()
+        /// <summary>Home after a race won with every slot full: four races fill the slots, the
+        /// fifth's envelope waits aside; the race's summary leaves its rewards pending and hands
+        /// back to home.</summary>
+        void HomeAfterARaceWithFullSlots()
         {
-            Register("Dumper");
-            string s = "";
-            foreach (GameObject g in SceneManager.GetSceneByName(GameScenes.UIHome).GetRootGameObjects()) s += Dump(g.transform, "");
-            System.IO.File.WriteAllText("/tmp/homedump.txt", s);
+            PlayerAfterRaces(4, 0, 0);
+            Api4.ChallengeRaceResult_smodel result = new Api4.ChallengeRaceResult_smodel { position = 1, isWinner = true };
+            Assert.True(Call(r => APIDataBase_Ctrl.AfterRace_Req(result, new Api4.DrivePerformance_smodel(),
+                CurrSession_persist.userData.userPowerUps, CurrSession_persist.userData.userCharacters[0], r)));
+            Assert.NotEqual(0, CurrSession_persist.userData.userEnvelopes.auxRaceEnvelope.code);
+            UI_persist.rewardPending = true;
+            UI_persist.rewardsEndRace = new EndRace_smodel { isEnvelopeWon = true, envelopeIndex = 1, envelopSlotFull = true };
+            // The loading scene (not built here yet) brings the home scene back.
+            Home_Ctrl before = GameObject.FindObjectOfType<Home_Ctrl>();
+            SceneManager.LoadScene(GameScenes.UIHome);
+            WaitFor(() => GameObject.FindObjectOfType<Home_Ctrl>() != before && AtHome());
+            Commands.Run("wait 1");
+            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("wait 3");
+            // The rewards' animation ends showing the envelope.
+            Commands.Run("call rewardUI UIPackRewards_view.ShowEnvelopeRewards");
+            Assert.True(Shown("rewardUI/envelopeFullSlots"));
+        }
+
+        [Fact]
+        public void AWonEnvelopeWithAllSlotsFullOpensForAWatchedAd()
+        {
+            HomeAfterARaceWithFullSlots();
+            Assert.True(Shown("envelopeFullSlots/parentOpenEnvelopeVideo"));
+            Commands.Run("tap parentOpenEnvelopeVideo/btnVideo");
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.auxRaceEnvelope.code == 0);
+            Commands.Run("wait 1");
+            Assert.False(Shown("rewardUI/envelopeFullSlots"));
+            Assert.True(Shown("openEnvelopCtrl"));
+            Assert.Equal("Wood", Text("envelopOpenUI/txtEnvelopeName"));
+            Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
         }
     }
 }
