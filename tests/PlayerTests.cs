@@ -46,7 +46,7 @@ namespace Tests
         }
 
         /// <summary>A new player's registration leads to the tutorial race: skipped, it leads home.</summary>
-        static void SkipTutorial()
+        internal static void SkipTutorial()
         {
             WaitFor(() => SceneManager.GetSceneByName(GameScenes.Tutorial).isLoaded && !SceneManager.GetSceneByName(GameScenes.Loading).isLoaded);
             Commands.Run("tap TutorialStages/btnSkip");
