@@ -45,6 +45,9 @@ namespace Player
             return car;
         }
 
+        /// <summary>Each power-up's rarity by tag, as the game's parameters give them.</summary>
+        static readonly int[] PowerUpRarities = { 1, 1, 1, 1, 2, 2, 2, 2, 3, 2, 3, 2, 3, 3, 4, 4, 3, 4, 4 };
+
         static void Build(ScriptableObject asset)
         {
             if (asset is PowerupManager_scrObj powerups)
@@ -56,7 +59,7 @@ namespace Player
                 foreach (PowerUpTag tag in Enum.GetValues(typeof(PowerUpTag)))
                     powerups.powerups.Add(new PowerUp_smodel
                     {
-                        id = (int)tag, powerUpTag = tag, visibleName = tag.ToString(),
+                        id = (int)tag, powerUpTag = tag, visibleName = tag.ToString(), powerupRarity = (PowerUpRarity)PowerUpRarities[(int)tag - 1],
                         iconMini = Art(), iconLarge = Art(), borderType = Art(),
                     });
                 powerups.defaultPowerUp = powerups.powerups[0];

@@ -42,7 +42,8 @@ namespace Player
             SceneFill.counts["StoreHome_ctrl.uiEnvelopeProms"] = 3;
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotButtons"] = 4;
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
-            EngineHost.RegisterScene(UIHome, 1, () => SceneFill.Fill(BuildHome()));
+            HomeJobs2Fill();
+            EngineHost.RegisterScene(UIHome, 1, () => { GameObject[] home = BuildHome(); SceneFill.Fill(home); HomeJobs2Wire(); });
         }
 
         #region LAUNCHER
@@ -114,6 +115,33 @@ namespace Player
             GameObject inApps = new GameObject("InApps");
             inApps.AddComponent<InApps_Manager>();
             return new[] { home, inApps };
+        }
+        #endregion
+
+        #region HOME JOBS II
+        /// <summary>What the home's jobs II read from the scene before the fill: prefabs and view counts.</summary>
+        static void HomeJobs2Fill()
+        {
+            SceneFill.parts.Add(typeof(UITweenScale_view));
+        }
+
+        /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of
+        /// its buttons, and the popups and panels it holds hidden until opened.</summary>
+        static void HomeJobs2Wire()
+        {
+            // Power-up upgrade: the details' upgrade and close buttons, the upgrade view's close.
+            PowerUpHome_ctrl powerups = Object.FindObjectOfType<PowerUpHome_ctrl>();
+            UIPowerupCardDetails_view details = powerups.powerupDetailsUI;
+            Get<UIButton_view>(details, "m_btnUpgrade").gameObject.AddComponent<Image>();
+            On(Get<UIButton_view>(details, "m_btnUpgrade"), details.BtnInvokeOnUpgradePowerup);
+            On(Button(details.gameObject, "btnClose"), details.BtnInvokeOnClosePowerupDetails);
+            On(Button(powerups.upgradePowerupUI.gameObject, "btnClose"), powerups.upgradePowerupUI.BtnInvokeOnCloseUpgradePowerups);
+            Hide(details, powerups.upgradePowerupUI, powerups.noCoinsUI);
+        }
+
+        static void Hide(params Component[] views)
+        {
+            foreach (Component view in views) view.gameObject.SetActive(false);
         }
         #endregion
 

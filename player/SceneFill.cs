@@ -97,7 +97,7 @@ namespace Player
                 bool art = typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract;
                 return art ? Placeholder(type) : null;
             }
-            bool gameType = type.Assembly != typeof(GameObject).Assembly;
+            bool gameType = type.Assembly != typeof(GameObject).Assembly && !IsPart(type);
             if (gameType || type.IsAbstract || type.IsInterface)
             {
                 Component existing = all.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -113,6 +113,17 @@ namespace Player
             Component added = child.AddComponent(type);
             foreach (MonoBehaviour mb in child.GetComponents<MonoBehaviour>()) work.Enqueue(mb);
             return added;
+        }
+
+        /// <summary>Game types made new for each field like engine parts: the engine's UI parts
+        /// extended by the game (a UIButton_view is a Button), and the listed ones.</summary>
+        public static readonly HashSet<Type> parts = new HashSet<Type>();
+
+        static bool IsPart(Type type)
+        {
+            Type engine = type;
+            while (engine.Assembly != typeof(GameObject).Assembly) engine = engine.BaseType;
+            return parts.Contains(type) || engine != typeof(MonoBehaviour);
         }
 
         static bool IsList(Type type)

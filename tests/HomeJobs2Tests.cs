@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Player;
+using RSP;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class HomeJobs2Tests : SessionTest
+    {
+        public HomeJobs2Tests()
+        {
+            typeof(APIDataBase_Ctrl).GetField("m_userIsLogged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(APIDataBase_Ctrl).GetField("m_isBusy", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            UI_persist.onLoginComplete = null;
+            UI_persist.onAlertMessage = null;
+            UI_persist.SetCurrentScreen(ScreenName.Login);
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            Assert.True(EngineHost.WaitUntil(condition, 20f), "waited in vain");
+        }
+
+        static void Register(string name)
+        {
+            Environment.SetEnvironmentVariable("DEVICE_ID", GameServerFixture.NewDeviceId());
+            Program.Boot(GameServerFixture.url);
+            WaitFor(() => GameObject.Find("TermsAndConditions") != null);
+            Commands.Run("tap btnAcceptTerms");
+            Commands.Run("type RegisterName " + name);
+            Commands.Run("tap RegisterName/acceptBtn");
+            WaitFor(() => UI_persist.GetCurrentScreen() == ScreenName.Menus && SceneManager.GetSceneByName(GameScenes.UIHome).isLoaded);
+        }
+
+        static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
+        static T Find<T>() where T : UnityEngine.Object { return GameObject.FindObjectOfType<T>(); }
+
+        static Api4.UserPowerUps_smodel PowerUp(int code) { return CurrSession_persist.userData.userPowerUps.Find(p => p.code == code); }
+
+        [Fact]
+        public void UpgradingAPowerUpPaysTheCoinsRaisesItsLevelAndShowsTheUpgrade()
+        {
+            Register("Upgrader");
+            PowerUpHome_ctrl powerups = Find<PowerUpHome_ctrl>();
+            Assert.False(powerups.powerupDetailsUI.gameObject.activeSelf);
+            Assert.False(powerups.upgradePowerupUI.gameObject.activeSelf);
+
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Assert.True(powerups.powerupDetailsUI.gameObject.activeSelf);
+            Assert.True(GetField<UIButton_view>(powerups.powerupDetailsUI, "m_btnUpgrade").interactable);
+            Assert.Equal("300", GetField<Text>(powerups.powerupDetailsUI, "m_textCostUpgrade").text);
+            Commands.Run("tap powerupDetailsUI/btnUpgrade");
+            WaitFor(() => powerups.upgradePowerupUI.gameObject.activeSelf);
+
+            Assert.Equal(2, PowerUp(1).levelId);
+            Assert.Equal(200, CurrSession_persist.userData.status.totalCoins);
+            Assert.Equal(200, Find<GarageHome_ctrl>().coinsUI.coins);
+            Assert.False(powerups.noCoinsUI.gameObject.activeSelf);
+            Commands.Run("tap upgradePowerupUI/btnClose");
+            Assert.False(powerups.upgradePowerupUI.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AnUpgradeShortOfCoinsOpensTheNoCoinsPopupAndOneShortOfXpCannotStart()
+        {
+            Register("Shorty");
+            PowerUpHome_ctrl powerups = Find<PowerUpHome_ctrl>();
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Commands.Run("tap powerupDetailsUI/btnUpgrade");
+            WaitFor(() => powerups.upgradePowerupUI.gameObject.activeSelf);
+            Commands.Run("tap upgradePowerupUI/btnClose");
+
+            // 200 coins left, the next power-up's first upgrade costs 300.
+            Commands.Run("tap myPowerUp_2/btnCardPU");
+            Commands.Run("tap powerupDetailsUI/btnUpgrade");
+            Assert.True(powerups.noCoinsUI.gameObject.activeSelf);
+            Commands.Run("wait 1");
+            Assert.Equal(1, PowerUp(2).levelId);
+            Assert.Equal(200, CurrSession_persist.userData.status.totalCoins);
+            Assert.False(powerups.upgradePowerupUI.gameObject.activeSelf);
+
+            // Level 3 needs 25 xp: the upgrade stays locked.
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Assert.False(GetField<UIButton_view>(powerups.powerupDetailsUI, "m_btnUpgrade").interactable);
+            Commands.Run("tap powerupDetailsUI/btnUpgrade");
+            Commands.Run("wait 1");
+            Assert.Equal(2, PowerUp(1).levelId);
+        }
+    }
+}
