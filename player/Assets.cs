@@ -42,6 +42,7 @@ namespace Player
         {
             GameObject car = SceneFill.NewPrefab("Showroom car " + id);
             car.AddComponent<Animator>();
+            car.AddComponent<ShowroomCarAnimation>();
             return car;
         }
 

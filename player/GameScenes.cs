@@ -123,6 +123,7 @@ namespace Player
         static void HomeJobs2Fill()
         {
             SceneFill.parts.Add(typeof(UITweenScale_view));
+            SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotIcons"] = 4;
         }
 
         /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of
@@ -137,6 +138,8 @@ namespace Player
             On(Button(details.gameObject, "btnClose"), details.BtnInvokeOnClosePowerupDetails);
             On(Button(powerups.upgradePowerupUI.gameObject, "btnClose"), powerups.upgradePowerupUI.BtnInvokeOnCloseUpgradePowerups);
             Hide(details, powerups.upgradePowerupUI, powerups.noCoinsUI);
+            // The race's power-ups: the list of the others opens from a slot.
+            Hide(Get<UITweenScale_view>(Object.FindObjectOfType<UIPowerupsListSelect_view>(), "m_parentPUList"));
         }
 
         static void Hide(params Component[] views)

@@ -45,7 +45,8 @@ namespace Player
             foreach (FieldInfo field in SerializedFields(target.GetType()))
             {
                 object value = field.GetValue(target);
-                if (value == null || (value is UnityEngine.Object o && o == null))
+                bool emptyCounted = value is System.Collections.ICollection c && c.Count == 0 && counts.ContainsKey(target.GetType().Name + "." + field.Name);
+                if (value == null || (value is UnityEngine.Object o && o == null) || emptyCounted)
                 {
                     if (empty.Contains(target.GetType().Name + "." + field.Name)) continue;
                     value = FillValue(owner, field, all, work);

@@ -92,5 +92,66 @@ namespace Tests
             Commands.Run("wait 1");
             Assert.Equal(2, PowerUp(1).levelId);
         }
+
+        [Fact]
+        public void TappingAnUnlockedCarCardSelectsItChangesItsLabelAndSwapsTheShowroomCar()
+        {
+            Register("Chooser");
+            GarageHome_ctrl garage = Find<GarageHome_ctrl>();
+            // The tutorial envelope brings a second car.
+            Commands.Run("call firstEnvelopeUI UIFirstEnvelopeTutorial_view.BtnInvokeOnOpenFirstEnvelope");
+            WaitFor(() => CurrSession_persist.userData.userCharacters.Count == 2);
+            int code = CurrSession_persist.userData.userCharacters[1].code;
+            Commands.Run("wait 2");
+            Assert.Equal(1, (int)CurrSession_persist.currentCharSelected);
+
+            // A locked card does nothing.
+            int locked = Enumerable.Range(2, 15).First(c => c != code);
+            Commands.Run("tap " + GarageCard(locked) + "/btnCardCar");
+            Assert.Equal(1, (int)CurrSession_persist.currentCharSelected);
+
+            Commands.Run("tap " + GarageCard(code) + "/btnCardCar");
+            Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
+            Assert.Equal("Racer " + code, GetField<Text>(garage.selectedCarUI, "m_txtName").text);
+            Transform showroom = GetField<GameObject>(garage.carAnim_ctrl, "m_parentContentCar").transform;
+            WaitFor(() => showroom.childCount == 1 && showroom.GetChild(0).name.StartsWith("Showroom car " + code));
+        }
+
+[Fact]
+        public void ASlotOpensTheListOfTheOtherPowerUpsAndTheOneTappedTakesTheSlot()
+        {
+            Register("Picker");
+            UIPowerupsListSelect_view list = Find<UIPowerupsListSelect_view>();
+            GameObject panel = GetField<UITweenScale_view>(list, "m_parentPUList").gameObject;
+            Assert.False(panel.activeSelf);
+            // Four power-ups: the list has nothing else to offer.
+            Commands.Run("tap slotButtons1");
+            Assert.True(panel.activeSelf);
+            Assert.True(GetField<Text>(list, "m_textNoPowerups").gameObject.activeSelf);
+            Commands.Run("tap powerupList/closeList");
+            Assert.False(panel.activeSelf);
+
+            // The tutorial envelope brings a fifth.
+            Commands.Run("call firstEnvelopeUI UIFirstEnvelopeTutorial_view.BtnInvokeOnOpenFirstEnvelope");
+            WaitFor(() => CurrSession_persist.userData.userPowerUps.Count == 5);
+            int fifth = CurrSession_persist.userData.userPowerUps[4].code;
+            Commands.Run("wait 1");
+            Commands.Run("tap slotButtons1");
+            Assert.Equal(1, list.parentCards.childCount);
+            Commands.Run("tap PowerUp__" + fifth + "/btnCardPU");
+
+            Assert.Equal((PowerUpTag)fifth, CurrSession_persist.currPowerupsSelected[1]);
+            Assert.DoesNotContain(PowerUpTag.Shield, CurrSession_persist.currPowerupsSelected);
+            Assert.False(panel.activeSelf);
+            Image icon = GetField<System.Collections.Generic.List<Image>>(Find<PowerupGarageSelecteds_ctrl>(), "m_slotIcons")[1];
+            PowerUp_smodel shown;
+            Assert.True(Assets.Get<PowerupManager_scrObj>().GetPowerUp(fifth, out shown));
+            Assert.Same(shown.iconMini, icon.sprite);
+        }
+
+                static string GarageCard(int code)
+        {
+            return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
+        }
     }
 }
