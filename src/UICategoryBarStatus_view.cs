@@ -75,6 +75,8 @@ public class UICategoryBarStatus_view : MonoBehaviour
         // instance.
         UI_events.onHomeFromGameplay -= UpdateCurrentRacer;
         UI_events.onHomeFromGameplay += UpdateCurrentRacer;
+        // Read here, not in Start: the garage's Init (a Start) can call InitGameplay first.
+        oldInfoCategory = UI_persist.oldInfoCategory;
     }
 
     private void Start()
@@ -85,8 +87,6 @@ public class UICategoryBarStatus_view : MonoBehaviour
 
         m_particleCategoryAscend.Stop();
         m_shineCategory.gameObject.SetActive(false);
-
-        oldInfoCategory = UI_persist.oldInfoCategory;
     }
 
     public void InitHome()

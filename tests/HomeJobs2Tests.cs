@@ -149,6 +149,55 @@ namespace Tests
             Assert.Same(shown.iconMini, icon.sprite);
         }
 
+        [Fact]
+        public void BackFromARaceTheCoinsAreClaimedThePointsFillTheBarAndTheWonEnvelopeShows()
+        {
+            Register("Winner");
+            RaceWonAndBackHome(40);
+
+            GarageHome_ctrl garage = Find<GarageHome_ctrl>();
+            Assert.False(UI_persist.rewardPending);
+            Assert.Equal(540, CurrSession_persist.userData.status.totalCoins);
+            Assert.Equal(500, garage.coinsUI.coins);
+            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("wait 1");
+            Assert.Equal(540, garage.coinsUI.coins);
+            Commands.Run("wait 5");
+            Assert.Equal(25, garage.categoryBarUI.pointsLastRace);
+            Assert.Equal(1, GetField<Animator>(garage.rewardUI, "m_animRewards").GetInteger("state"));
+        }
+
+        /// <summary>A race won with those coins, as the race and its summary leave the session, and
+        /// the home loaded again.</summary>
+        static void RaceWonAndBackHome(int coins)
+        {
+            CategoryInfoBar_smodel before = new CategoryInfoBar_smodel();
+            Api4.GameCategory_smodel category = CurrSession_persist.gameData.gameCategories[CurrSession_persist.userData.status.categoryCode - 1];
+            before.points = CurrSession_persist.userData.status.categoryScore;
+            before.CurrRace = CurrSession_persist.userData.status.categoryRaces;
+            before.userCategory = CurrSession_persist.userData.status.categoryCode;
+            before.maximumRaces = category.races;
+            before.pointsForAscent = category.pointsCategoryWon;
+            before.pointsForDecline = category.pointsCategoryMaintain;
+            before.pointsPerPosition.AddRange(new[] { category.points.pos1, category.points.pos2, category.points.pos3, category.points.pos4, category.points.pos5, category.points.pos6 });
+            UI_persist.oldInfoCategory = before;
+
+            bool done = false;
+            APIDataBase_Ctrl.AfterRace_Req(new Api4.ChallengeRaceResult_smodel { collectedCoins = coins, trackId = 1, isWinner = true, position = 1 },
+                CurrSession_persist.userData.drivePerformance, CurrSession_persist.userData.userPowerUps, CurrSession_persist.userData.userCharacters[0], (ok, message) => done = ok);
+            WaitFor(() => done);
+            UI_persist.lastPointsWon = before.pointsPerPosition[0];
+            UI_persist.rewardsEndRace.coinsCollected = coins;
+            UI_persist.rewardsEndRace.pointsEarned = before.pointsPerPosition[0];
+            UI_persist.rewardsEndRace.envelopeIndex = CurrSession_persist.userEnvelopeWon.code;
+            UI_persist.rewardsEndRace.isEnvelopeWon = CurrSession_persist.userEnvelopeWon.code != 0;
+            UI_persist.rewardsEndRace.envelopSlotFull = false;
+            UI_persist.coinsUpdated = false;
+            UI_persist.rewardPending = true;
+            SceneManager.LoadScene(GameScenes.UIHome);
+            WaitFor(() => Find<GarageHome_ctrl>() != null && !UI_persist.rewardPending);
+        }
+
                 static string GarageCard(int code)
         {
             return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
