@@ -43,7 +43,7 @@ namespace Player
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotButtons"] = 4;
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
             HomeJobs2Fill();
-            EngineHost.RegisterScene(UIHome, 1, () => { GameObject[] home = BuildHome(); SceneFill.Fill(home); HomeJobs2Wire(); });
+            EngineHost.RegisterScene(UIHome, 1, () => { GameObject[] home = BuildHome(); HomeJobs2Build(home[0]); SceneFill.Fill(home); HomeJobs2Wire(); });
         }
 
         #region LAUNCHER
@@ -124,6 +124,13 @@ namespace Player
         {
             SceneFill.parts.Add(typeof(UITweenScale_view));
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotIcons"] = 4;
+            SceneFill.prefabs["RankingHome_ctrl.m_playerRankPrefab"] = typeof(UIPlayerRank_view);
+        }
+
+        /// <summary>The home's objects that no field of the home leads to: the ranking.</summary>
+        static void HomeJobs2Build(GameObject home)
+        {
+            new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
         }
 
         /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of
@@ -140,6 +147,12 @@ namespace Player
             Hide(details, powerups.upgradePowerupUI, powerups.noCoinsUI);
             // The race's power-ups: the list of the others opens from a slot.
             Hide(Get<UITweenScale_view>(Object.FindObjectOfType<UIPowerupsListSelect_view>(), "m_parentPUList"));
+            // The ranking popup's boards are the lists its controller fills.
+            RankingHome_ctrl ranking = Object.FindObjectOfType<RankingHome_ctrl>();
+            UIPopupRanking_view rankingUI = Get<UIPopupRanking_view>(ranking, "m_rankingUI");
+            Set(ranking, "m_parentListRankingCoins", Get<Transform>(rankingUI, "m_parentListRankingCoins"));
+            Set(ranking, "m_parentListRankingWons", Get<Transform>(rankingUI, "m_parentListRankingWons"));
+            Hide(rankingUI);
         }
 
         static void Hide(params Component[] views)

@@ -198,6 +198,31 @@ namespace Tests
             WaitFor(() => Find<GarageHome_ctrl>() != null && !UI_persist.rewardPending);
         }
 
+        [Fact]
+        public void TheRankingButtonOpensThePopupFilledFromTheServersRanking()
+        {
+            Register("Ranked");
+            UIPopupRanking_view popup = GetField<UIPopupRanking_view>(Find<RankingHome_ctrl>(), "m_rankingUI");
+            Assert.False(popup.gameObject.activeSelf);
+
+            Commands.Run("tap Ranking/btnRanking");
+            Assert.True(popup.gameObject.activeSelf);
+            Transform coins = GetField<Transform>(popup, "m_parentListRankingCoins");
+            WaitFor(() => coins.childCount > 0);
+            Assert.False(GetField<GameObject>(popup, "m_parentLoading").activeSelf);
+            Assert.Equal(Math.Min(20, CurrSession_persist.rankingInfo.userWealthRanking.Count), coins.childCount);
+            UIPlayerRank_view mine = coins.GetChild(CurrSession_persist.rankingInfo.wealthPositionUser - 1).GetComponent<UIPlayerRank_view>();
+            Assert.Equal("Ranked", mine.playerName);
+            Assert.Equal(500, mine.playerCoins);
+
+            Commands.Run("tap rankingUI/btnRankWons");
+            Transform wins = GetField<Transform>(popup, "m_parentListRankingWons");
+            Assert.True(wins.gameObject.activeInHierarchy);
+            Assert.Equal(Math.Min(20, CurrSession_persist.rankingInfo.rankingChallengesWon.Count), wins.childCount);
+            Commands.Run("tap rankingUI/btnClose");
+            Assert.False(popup.gameObject.activeSelf);
+        }
+
                 static string GarageCard(int code)
         {
             return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
