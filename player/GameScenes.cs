@@ -153,6 +153,13 @@ namespace Player
             Set(ranking, "m_parentListRankingCoins", Get<Transform>(rankingUI, "m_parentListRankingCoins"));
             Set(ranking, "m_parentListRankingWons", Get<Transform>(rankingUI, "m_parentListRankingWons"));
             Hide(rankingUI);
+            // Settings (sliders to the mixer, credits), the profile card, the categories list, the store popup.
+            GarageHome_ctrl garage = Object.FindObjectOfType<GarageHome_ctrl>();
+            Get<Slider>(garage.configUI, "m_musicSlide").onValueChanged.AddListener(garage.configUI.SetMusicLevel);
+            Get<Slider>(garage.configUI, "m_sfxSlide").onValueChanged.AddListener(garage.configUI.SetSFXLevel);
+            garage.parentCategoriesList = Get<RectTransform>(garage.categoriesInfoListUI, "m_parentCategories");
+            Hide(Get<UICredits_view>(garage.configUI, "m_creditsUI"), garage.configUI, garage.categoriesInfoListUI,
+                 Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
         }
 
         static void Hide(params Component[] views)

@@ -538,7 +538,7 @@ public class GarageHome_ctrl : MonoBehaviour
     private void OnShowCategoriesInfoList()
     {
         //Create infocategory
-        for (int i = 0; i < 9; i++)
+        for (int i = 0; i < CurrSession_persist.gameData.gameCategories.Count; i++)
         {
             GameObject l_categoryInfoGO = Instantiate(categoryInfoPrefab);
             l_categoryInfoGO.transform.SetParent(parentCategoriesList, false);
@@ -564,7 +564,8 @@ public class GarageHome_ctrl : MonoBehaviour
         userUI.userName = CurrSession_persist.userData.profile.userName;
         userUI.userCoins = CurrSession_persist.userData.status.totalCoins;
         userUI.userWins = CurrSession_persist.userData.statistics.arrives.pos1;
-        userUI.userLoses = CurrSession_persist.userData.statistics.loseStreak;
+        Api4.UserArrives_smodel l_arrives = CurrSession_persist.userData.statistics.arrives;
+        userUI.userLoses = l_arrives.pos2 + l_arrives.pos3 + l_arrives.pos4 + l_arrives.pos5 + l_arrives.pos6;
 
         //mandar los datos drive performance
         userUI.userEfficiency = CurrSession_persist.userData.drivePerformance.efficiency;

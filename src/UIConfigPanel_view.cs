@@ -54,6 +54,8 @@ public class UIConfigPanel_view : MonoBehaviour {
 
         m_tyc.onClick.RemoveListener(ShowTermAndConditionsOnWeb);
         m_tyc.onClick.AddListener(ShowTermAndConditionsOnWeb);
+        m_credits.onClick.RemoveListener(ShowCreditsPanel);
+        m_credits.onClick.AddListener(ShowCreditsPanel);
     }
 
     public void Init()

@@ -153,7 +153,7 @@ namespace Tests
         public void BackFromARaceTheCoinsAreClaimedThePointsFillTheBarAndTheWonEnvelopeShows()
         {
             Register("Winner");
-            RaceWonAndBackHome(40);
+            RaceAndBackHome(40);
 
             GarageHome_ctrl garage = Find<GarageHome_ctrl>();
             Assert.False(UI_persist.rewardPending);
@@ -167,9 +167,9 @@ namespace Tests
             Assert.Equal(1, GetField<Animator>(garage.rewardUI, "m_animRewards").GetInteger("state"));
         }
 
-        /// <summary>A race won with those coins, as the race and its summary leave the session, and
+        /// <summary>A race ended in that place with those coins, as the race and its summary leave the session, and
         /// the home loaded again.</summary>
-        static void RaceWonAndBackHome(int coins)
+        static void RaceAndBackHome(int coins, int position = 1)
         {
             CategoryInfoBar_smodel before = new CategoryInfoBar_smodel();
             Api4.GameCategory_smodel category = CurrSession_persist.gameData.gameCategories[CurrSession_persist.userData.status.categoryCode - 1];
@@ -183,12 +183,12 @@ namespace Tests
             UI_persist.oldInfoCategory = before;
 
             bool done = false;
-            APIDataBase_Ctrl.AfterRace_Req(new Api4.ChallengeRaceResult_smodel { collectedCoins = coins, trackId = 1, isWinner = true, position = 1 },
+            APIDataBase_Ctrl.AfterRace_Req(new Api4.ChallengeRaceResult_smodel { collectedCoins = coins, trackId = 1, isWinner = position == 1, position = position },
                 CurrSession_persist.userData.drivePerformance, CurrSession_persist.userData.userPowerUps, CurrSession_persist.userData.userCharacters[0], (ok, message) => done = ok);
             WaitFor(() => done);
-            UI_persist.lastPointsWon = before.pointsPerPosition[0];
+            UI_persist.lastPointsWon = before.pointsPerPosition[position - 1];
             UI_persist.rewardsEndRace.coinsCollected = coins;
-            UI_persist.rewardsEndRace.pointsEarned = before.pointsPerPosition[0];
+            UI_persist.rewardsEndRace.pointsEarned = before.pointsPerPosition[position - 1];
             UI_persist.rewardsEndRace.envelopeIndex = CurrSession_persist.userEnvelopeWon.code;
             UI_persist.rewardsEndRace.isEnvelopeWon = CurrSession_persist.userEnvelopeWon.code != 0;
             UI_persist.rewardsEndRace.envelopSlotFull = false;
@@ -221,6 +221,58 @@ namespace Tests
             Assert.Equal(Math.Min(20, CurrSession_persist.rankingInfo.rankingChallengesWon.Count), wins.childCount);
             Commands.Run("tap rankingUI/btnClose");
             Assert.False(popup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SettingsSetTheMixerOpenTheLinksAndShowTheCredits()
+        {
+            Register("Tuner");
+            UIConfigPanel_view config = Find<GarageHome_ctrl>().configUI;
+            UICredits_view credits = GetField<UICredits_view>(config, "m_creditsUI");
+            Assert.False(config.gameObject.activeSelf);
+            Assert.False(credits.gameObject.activeInHierarchy);
+
+            Commands.Run("tap garageCtrl/btnConfig");
+            Assert.True(config.gameObject.activeSelf);
+            GetField<Slider>(config, "m_musicSlide").value = 0.25f;
+            GetField<Slider>(config, "m_sfxSlide").value = 0.75f;
+            float music, sfx;
+            Assert.True(GetField<UnityEngine.Audio.AudioMixer>(config, "m_masterMixer").GetFloat("musicVol", out music));
+            Assert.True(GetField<UnityEngine.Audio.AudioMixer>(config, "m_masterMixer").GetFloat("sfxVol", out sfx));
+            Assert.Equal(0.25f, music);
+            Assert.Equal(0.75f, sfx);
+            Commands.Run("tap configUI/help");
+            Commands.Run("tap configUI/credits");
+            Assert.True(credits.gameObject.activeInHierarchy);
+            Commands.Run("wait 8");
+            Assert.False(credits.gameObject.activeSelf);
+            Commands.Run("tap configUI/btnClose");
+            Assert.False(config.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheProfileCardCountsWinsAndLossesTheCategoriesListOpensAndTheCoinBagOpensTheStore()
+        {
+            Register("Profiled");
+            RaceAndBackHome(10, 3);
+            RaceAndBackHome(10);
+            GarageHome_ctrl garage = Find<GarageHome_ctrl>();
+            Commands.Run("tap garageCtrl/btnProfile");
+            Assert.True(GetField<GameObject>(garage.userUI, "m_parentCard").activeSelf);
+            Assert.Equal(1, garage.userUI.userWins);
+            Assert.Equal(1, garage.userUI.userLoses);
+            Commands.Run("tap userUI/btnClose");
+            Assert.False(GetField<GameObject>(garage.userUI, "m_parentCard").activeSelf);
+
+            Commands.Run("tap garageCtrl/btnCategoriesInfo");
+            Assert.True(garage.categoriesInfoListUI.gameObject.activeSelf);
+            Assert.Equal(CurrSession_persist.gameData.gameCategories.Count, garage.parentCategoriesList.childCount);
+            Commands.Run("tap categoriesInfoListUI/btnClose");
+            Assert.False(garage.categoriesInfoListUI.gameObject.activeSelf);
+
+            Assert.False(garage.popStoreUI.transform.GetChild(0).gameObject.activeSelf);
+            Commands.Run("tap coinsUI/btnMoreCoins");
+            Assert.True(garage.popStoreUI.transform.GetChild(0).gameObject.activeSelf);
         }
 
                 static string GarageCard(int code)
