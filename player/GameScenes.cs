@@ -125,12 +125,14 @@ namespace Player
             SceneFill.parts.Add(typeof(UITweenScale_view));
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotIcons"] = 4;
             SceneFill.prefabs["RankingHome_ctrl.m_playerRankPrefab"] = typeof(UIPlayerRank_view);
+            SceneFill.counts["UITutorialPart_view.m_stepPanels"] = 3;
         }
 
         /// <summary>The home's objects that no field of the home leads to: the ranking.</summary>
         static void HomeJobs2Build(GameObject home)
         {
             new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
+            new GameObject("Tutorial").AddComponent<Tutorial_Ctrl>().transform.SetParent(home.transform, false);
         }
 
         /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of
@@ -160,6 +162,8 @@ namespace Player
             garage.parentCategoriesList = Get<RectTransform>(garage.categoriesInfoListUI, "m_parentCategories");
             Hide(Get<UICredits_view>(garage.configUI, "m_creditsUI"), garage.configUI, garage.categoriesInfoListUI,
                  Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
+            // The in-menu tutorial hints, each shown when its event comes.
+            Hide(Object.FindObjectOfType<Tutorial_Ctrl>().GetComponentsInChildren<UITutorialPart_view>());
         }
 
         static void Hide(params Component[] views)

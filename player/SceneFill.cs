@@ -45,7 +45,7 @@ namespace Player
             foreach (FieldInfo field in SerializedFields(target.GetType()))
             {
                 object value = field.GetValue(target);
-                bool emptyCounted = value is System.Collections.ICollection c && c.Count == 0 && counts.ContainsKey(target.GetType().Name + "." + field.Name);
+                bool emptyCounted = value is System.Collections.ICollection c && c.Count == 0 && counts.ContainsKey(field.DeclaringType.Name + "." + field.Name);
                 if (value == null || (value is UnityEngine.Object o && o == null) || emptyCounted)
                 {
                     if (empty.Contains(target.GetType().Name + "." + field.Name)) continue;
@@ -78,7 +78,7 @@ namespace Player
                         GameObject item = Child(owner, field).gameObject;
                         item.name += i;
                         all.Add(item);
-                        items.Add(item.AddComponent(element));
+                        items.Add(element == typeof(GameObject) ? (object)item : item.AddComponent(element));
                         foreach (MonoBehaviour mb in item.GetComponents<MonoBehaviour>()) work.Enqueue(mb);
                     }
                 if (!type.IsArray) return items;

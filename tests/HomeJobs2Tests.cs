@@ -19,6 +19,10 @@ namespace Tests
             UI_persist.onLoginComplete = null;
             UI_persist.onAlertMessage = null;
             UI_persist.SetCurrentScreen(ScreenName.Login);
+            UI_events.ClearAllEvents();
+            UI_persist.rewardPending = false;
+            UI_persist.oldInfoCategory = null;
+            CurrSession_persist.isRankingUpdate = false;
         }
 
         static void WaitFor(Func<bool> condition)
@@ -273,6 +277,41 @@ namespace Tests
             Assert.False(garage.popStoreUI.transform.GetChild(0).gameObject.activeSelf);
             Commands.Run("tap coinsUI/btnMoreCoins");
             Assert.True(garage.popStoreUI.transform.GetChild(0).gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ATutorialHintShowsOnceOnItsEventAndIsRememberedAsDone()
+        {
+            Register("Learner");
+            UITutorialPart2_view hint = Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart2_view>(true);
+            Assert.False(hint.gameObject.activeSelf);
+
+            // Tutorial 2's second part: the first power-up details.
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Assert.True(hint.gameObject.activeSelf);
+            Commands.Run("tap tutorial_2_UI/btnClose");
+            Assert.False(hint.gameObject.activeSelf);
+            Assert.True(CurrSession_persist.appData.isShowPowerupCard);
+            Commands.Run("tap powerupDetailsUI/btnClose");
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Assert.False(hint.gameObject.activeSelf);
+
+            // Tutorial 1: the slot's list, then the change accepted.
+            UITutorialPart1_view first = Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart1_view>(true);
+            Commands.Run("tap powerupDetailsUI/btnClose");
+            Commands.Run("tap slotButtons0");
+            Assert.True(first.gameObject.activeSelf);
+            Commands.Run("tap tutorial_1_UI/btnClose");
+            Commands.Run("tap powerupList/closeList");
+
+            // Remembered in the saved app data: the home again shows it no more.
+            RSP.AppData_smodel saved = JsonUtility.FromJson<RSP.AppData_smodel>(System.IO.File.ReadAllText(AppDataFile));
+            Assert.True(saved.isShowPowerupCard);
+            SceneManager.LoadScene(GameScenes.UIHome);
+            WaitFor(() => Find<Tutorial_Ctrl>() != null && Find<PowerUpHome_ctrl>() != null);
+            Commands.Run("wait 1");
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Assert.False(Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart2_view>(true).gameObject.activeSelf);
         }
 
                 static string GarageCard(int code)
