@@ -55,7 +55,7 @@ public static class RSPGameAnalytics_EventNames
     {
         int cut = eventName.IndexOf('_');
         string category = cut > 0 ? eventName.Substring(0, cut) : eventName;
-        Debug.Log("GameAnalytics design event: " + category + ":" + eventName);
+        GameAnalyticsSDK.GameAnalytics.NewDesignEvent(category + ":" + eventName);
     }
 
     /// <summary>

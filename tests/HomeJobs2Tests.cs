@@ -314,6 +314,31 @@ namespace Tests
             Assert.False(Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart2_view>(true).gameObject.activeSelf);
         }
 
+        [Fact]
+        public void TheHomeJobsDesignEventsReachTheAnalytics()
+        {
+            Register("Counted");
+            System.IO.TextWriter console = Console.Out;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                Commands.Run("tap garageCtrl/btnConfig");
+                Commands.Run("tap configUI/privacity");
+                Commands.Run("tap coinsUI/btnMoreCoins");
+                Commands.Run("tap Ranking/btnRanking");
+                WaitFor(() => log.ToString().Contains("PAGE_RANKING_FORTUNE"));
+                Commands.Run("tap rankingUI/btnRankWons");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            foreach (string name in new[] { RSPGameAnalytics_EventNames.PAGE_CONFIGURATION, RSPGameAnalytics_EventNames.PAGE_CONFIGURATION_PRIVACY_POLICIES,
+                                            RSPGameAnalytics_EventNames.PAGE_STORE_POPUP, RSPGameAnalytics_EventNames.PAGE_RANKING_FORTUNE, RSPGameAnalytics_EventNames.PAGE_RANKING_CHALLENGES })
+                Assert.Contains("GameAnalytics design event: PAGE:" + name + "\n", log.ToString().Replace("\r", ""));
+        }
+
                 static string GarageCard(int code)
         {
             return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
