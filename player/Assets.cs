@@ -12,7 +12,7 @@ namespace Player
     /// </summary>
     public static class Assets
     {
-        const int CharacterCount = 16;
+        public const int CharacterCount = 16;
         const int CategoryCount = 8;
         const int EnvelopeCount = 6;
 

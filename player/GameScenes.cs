@@ -133,6 +133,14 @@ namespace Player
         {
             new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
             new GameObject("Tutorial").AddComponent<Tutorial_Ctrl>().transform.SetParent(home.transform, false);
+            SelectionManager swipes = new GameObject("CarsSelection").AddComponent<SelectionManager>();
+            swipes.transform.SetParent(home.transform, false);
+            swipes.checkSwipes = true;
+            swipes.currentPos = 0;
+            swipes.speed = 4000f;
+            swipes.arrayLength = Assets.CharacterCount;
+            swipes.menusParent = new GameObject("CarsRow", typeof(RectTransform));
+            swipes.menusParent.transform.SetParent(swipes.transform, false);
         }
 
         /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of

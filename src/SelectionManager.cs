@@ -19,6 +19,7 @@ public class SelectionManager : MonoBehaviour
 	private const string RIGHT = "r";
 
 	public AudioManager audioManager;
+	public GarageHome_ctrl garageCtrl;
 
 	public float minimumDistanceX = 0.1f;
 	public float maximDistanceY = 0.2f;
@@ -136,6 +137,9 @@ public class SelectionManager : MonoBehaviour
 				audioManager.playSlideSfx();
 			}
 		}
+		// The car slid to is the one raced with (a car not owned keeps the selection).
+		CurrSession_persist.SelectCar((int)GetSelectedCharName());
+		garageCtrl.UpdateSelectedCar();
 	}
 
 	public void OnSoloDrag(Vector2 pixels)

@@ -339,6 +339,26 @@ namespace Tests
                 Assert.Contains("GameAnalytics design event: PAGE:" + name + "\n", log.ToString().Replace("\r", ""));
         }
 
+        [Fact]
+        public void SwipingTheCarsRowSelectsTheOwnedCarSwipedTo()
+        {
+            Register("Swiper");
+            Commands.Run("call firstEnvelopeUI UIFirstEnvelopeTutorial_view.BtnInvokeOnOpenFirstEnvelope");
+            WaitFor(() => CurrSession_persist.userData.userCharacters.Count == 2);
+            int code = CurrSession_persist.userData.userCharacters[1].code;
+            Commands.Run("wait 2");
+            SelectionManager swipes = Find<SelectionManager>();
+            for (int i = 1; i < code; i++)
+            {
+                swipes.OnFingerSwipe(new Lean.LeanFinger { SwipeDelta = new Vector2(300f, 0f) });
+                Assert.Equal(i + 1 == code ? code : 1, (int)CurrSession_persist.currentCharSelected);
+                WaitFor(() => swipes.GetComponentInChildren<RectTransform>().anchoredPosition.x == 1000f * i);
+            }
+            Assert.Equal("Racer " + code, GetField<Text>(Find<GarageHome_ctrl>().selectedCarUI, "m_txtName").text);
+            swipes.OnFingerSwipe(new Lean.LeanFinger { SwipeDelta = new Vector2(0f, 300f) });
+            Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
+        }
+
                 static string GarageCard(int code)
         {
             return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
