@@ -359,6 +359,29 @@ namespace Tests
             Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
         }
 
+        [Fact]
+        public void AFailedUpgradeAlertsThroughTheMessagesPopupAndItsButtonRetries()
+        {
+            Register("Offline");
+            Api4.APIConnector_v4 api = Find<Api4.APIConnector_v4>();
+            string url = api.serverUrl;
+            api.serverUrl = "http://127.0.0.1:" + GameServerFixture.FreePort() + "/api/";
+            PowerUpHome_ctrl powerups = Find<PowerUpHome_ctrl>();
+            Commands.Run("tap myPowerUp_1/btnCardPU");
+            Commands.Run("tap powerupDetailsUI/btnUpgrade");
+            MessagesPopups_Ctrl alerts = Find<MessagesPopups_Ctrl>();
+            GameObject popup = GetField<GameObject>(alerts, "m_parentPopupMessage");
+            WaitFor(() => popup.activeSelf);
+            Assert.Equal("Failed to connect to server. Verify your connection.", GetField<Text>(alerts, "txt_message").text);
+            Assert.Equal(1, PowerUp(1).levelId);
+
+            api.serverUrl = url;
+            Commands.Run("tap MessagesPopups/btnMessage");
+            Assert.False(popup.activeSelf);
+            WaitFor(() => powerups.upgradePowerupUI.gameObject.activeSelf);
+            Assert.Equal(2, PowerUp(1).levelId);
+        }
+
                 static string GarageCard(int code)
         {
             return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
