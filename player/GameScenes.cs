@@ -141,6 +141,21 @@ namespace Player
             swipes.arrayLength = Assets.CharacterCount;
             swipes.menusParent = new GameObject("CarsRow", typeof(RectTransform));
             swipes.menusParent.transform.SetParent(swipes.transform, false);
+            // The menu's icons (envelopes, garage, power-ups), each with its new-item badge; a tap selects it.
+            Menu_Icons_Ctrl menu = new GameObject("MenuIcons").AddComponent<Menu_Icons_Ctrl>();
+            menu.transform.SetParent(home.transform, false);
+            menu.icons = new System.Collections.Generic.List<GameObject>();
+            foreach (RSP.NotificationUI tag in new[] { RSP.NotificationUI.Envelope, RSP.NotificationUI.Garage, RSP.NotificationUI.Powerups })
+            {
+                GameObject icon = new GameObject("icon" + tag, typeof(RectTransform));
+                icon.transform.SetParent(menu.transform, false);
+                Set(icon.AddComponent<Menu_Icon_Info>(), "m_notificationTag", tag);
+                int index = menu.icons.Count;
+                menu.icons.Add(icon);
+                GameObject button = new GameObject("btnIcon", typeof(RectTransform));
+                button.transform.SetParent(icon.transform, false);
+                button.AddComponent<UIButton_view>().onClick.AddListener(() => menu.SetSelectedIcon(index));
+            }
         }
 
         /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of

@@ -382,6 +382,27 @@ namespace Tests
             Assert.Equal(2, PowerUp(1).levelId);
         }
 
+        [Fact]
+        public void NewItemsBadgeTheirMenuIconsUntilTheIconIsTapped()
+        {
+            Register("Badged");
+            Func<string, GameObject> badge = tag => GetField<Image>(Commands.Find("MenuIcons/icon" + tag).GetComponent<Menu_Icon_Info>(), "m_imgNewItem").gameObject;
+            Assert.False(badge("Envelope").activeSelf);
+
+            // The envelope won in a race, at the end of its reward animation.
+            RaceAndBackHome(10);
+            Commands.Run("tap claimCoins/btnClaim");
+            WaitFor(() => GetField<Animator>(Find<GarageHome_ctrl>().rewardUI, "m_animRewards").GetInteger("state") == 1);
+            Commands.Run("call rewardUI UIPackRewards_view.EndEnvelopeReward");
+            Assert.True(badge("Envelope").activeSelf);
+            Assert.False(badge("Garage").activeSelf);
+
+            Commands.Run("tap iconGarage/btnIcon");
+            Assert.True(badge("Envelope").activeSelf);
+            Commands.Run("tap iconEnvelope/btnIcon");
+            Assert.False(badge("Envelope").activeSelf);
+        }
+
                 static string GarageCard(int code)
         {
             return "cardCarPrefab_" + CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName + code;
