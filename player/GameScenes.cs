@@ -128,7 +128,8 @@ namespace Player
             SceneFill.counts["UITutorialPart_view.m_stepPanels"] = 3;
         }
 
-        /// <summary>The home's objects that no field of the home leads to: the ranking.</summary>
+        /// <summary>The home's objects that no field of the home leads to: the ranking, the tutorial hints,
+        /// the cars' swipe row, the menu icons.</summary>
         static void HomeJobs2Build(GameObject home)
         {
             new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
