@@ -171,7 +171,24 @@ namespace Tests
             Assert.Equal(1, GetField<Animator>(garage.rewardUI, "m_animRewards").GetInteger("state"));
         }
 
-        /// <summary>A race ended in that place with those coins, as the race and its summary leave the session, and
+[Fact]
+        public void TheFourthWinFillsTheBarToTheAscentAndTheBarPlaysIt()
+        {
+            Register("Climber");
+            for (int i = 0; i < 4; i++) RaceAndBackHome(10);
+            Assert.Equal(2, CurrSession_persist.userData.status.categoryCode);
+
+            UICategoryBarStatus_view bar = Find<GarageHome_ctrl>().categoryBarUI;
+            Commands.Run("tap claimCoins/btnClaim");
+            WaitFor(() => bar.isAscent);
+            Assert.True(GetField<Animator>(bar, "m_animCategoryBar").GetBool("isAscent"));
+            Assert.False(bar.isDecline);
+            // The ascent animation's end shows the envelope won.
+            Commands.Run("call categoryBarUI UICategoryBarStatus_view.UpdateInfoCategoryBar");
+            Assert.Equal(1, GetField<Animator>(Find<GarageHome_ctrl>().rewardUI, "m_animRewards").GetInteger("state"));
+        }
+
+                /// <summary>A race ended in that place with those coins, as the race and its summary leave the session, and
         /// the home loaded again.</summary>
         static void RaceAndBackHome(int coins, int position = 1)
         {
