@@ -184,6 +184,7 @@ namespace Player
             Get<Slider>(garage.configUI, "m_musicSlide").onValueChanged.AddListener(garage.configUI.SetMusicLevel);
             Get<Slider>(garage.configUI, "m_sfxSlide").onValueChanged.AddListener(garage.configUI.SetSFXLevel);
             garage.parentCategoriesList = Get<RectTransform>(garage.categoriesInfoListUI, "m_parentCategories");
+            powerups.noCoinsUI.onAcceptBuyCoins.AddListener(garage.popStoreUI.Init);
             Hide(Get<UICredits_view>(garage.configUI, "m_creditsUI"), garage.configUI, garage.categoriesInfoListUI,
                  Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
             // The in-menu tutorial hints, each shown when its event comes.

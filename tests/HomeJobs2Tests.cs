@@ -88,6 +88,10 @@ namespace Tests
             Assert.Equal(1, PowerUp(2).levelId);
             Assert.Equal(200, CurrSession_persist.userData.status.totalCoins);
             Assert.False(powerups.upgradePowerupUI.gameObject.activeSelf);
+            // Buying coins opens the store popup.
+            Commands.Run("tap noCoinsUI/btnAcceptBuyCoins");
+            Assert.False(powerups.noCoinsUI.gameObject.activeSelf);
+            Assert.True(Find<GarageHome_ctrl>().popStoreUI.transform.GetChild(0).gameObject.activeSelf);
 
             // Level 3 needs 25 xp: the upgrade stays locked.
             Commands.Run("tap myPowerUp_1/btnCardPU");
