@@ -12,7 +12,7 @@ namespace Player
     /// </summary>
     public static class Assets
     {
-        const int CharacterCount = 16;
+        public const int CharacterCount = 16;
         const int CategoryCount = 8;
         const int EnvelopeCount = 6;
 
@@ -42,6 +42,7 @@ namespace Player
         {
             GameObject car = SceneFill.NewPrefab("Showroom car " + id);
             car.AddComponent<Animator>();
+            car.AddComponent<ShowroomCarAnimation>();
             return car;
         }
 
@@ -63,6 +64,9 @@ namespace Player
             return power;
         }
 
+        /// <summary>Each power-up's rarity by tag, as the game's parameters give them.</summary>
+        static readonly int[] PowerUpRarities = { 1, 1, 1, 1, 2, 2, 2, 2, 3, 2, 3, 2, 3, 3, 4, 4, 3, 4, 4 };
+
         static void Build(ScriptableObject asset)
         {
             if (asset is PowerupManager_scrObj powerups)
@@ -74,7 +78,7 @@ namespace Player
                 foreach (PowerUpTag tag in Enum.GetValues(typeof(PowerUpTag)))
                     powerups.powerups.Add(new PowerUp_smodel
                     {
-                        id = (int)tag, powerUpTag = tag, visibleName = tag.ToString(),
+                        id = (int)tag, powerUpTag = tag, visibleName = tag.ToString(), powerupRarity = (PowerUpRarity)PowerUpRarities[(int)tag - 1],
                         iconMini = Art(), iconLarge = Art(), borderType = Art(), gameplayPrefab = PowerPrefab(),
                     });
                 powerups.defaultPowerUp = powerups.powerups[0];

@@ -43,7 +43,8 @@ namespace Player
             SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotButtons"] = 4;
             SceneFill.parts.Add(typeof(UITweenScale_view));
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
-            EngineHost.RegisterScene(UIHome, 1, () => WireHome(BuildHome()));
+            HomeJobs2Fill();
+            EngineHost.RegisterScene(UIHome, 1, () => { GameObject[] home = BuildHome(); HomeJobs2Build(home[0]); WireHome(home); HomeJobs2Wire(); });
             RaceScenes.Register();
         }
 
@@ -115,17 +116,9 @@ namespace Player
             new GameObject("PopupStore", typeof(RectTransform)).AddComponent<UIPopupStore_view>().transform.SetParent(home.transform, false);
             GameObject inApps = new GameObject("InApps");
             inApps.AddComponent<InApps_Manager>();
-            // The envelope's flip card, the top menu's free envelope, and the menu icons whose
-            // badges tell of new items.
+            // The envelope's flip card and the top menu's free envelope.
             home.AddComponent<ShowFlipCardAnim_Ctrl>();
             new GameObject("TopMenu", typeof(RectTransform)).AddComponent<TopMenu_Ctrl>().transform.SetParent(home.transform, false);
-            foreach (RSP.NotificationUI tag in System.Enum.GetValues(typeof(RSP.NotificationUI)))
-            {
-                Menu_Icon_Info icon = new GameObject("icon" + tag, typeof(RectTransform)).AddComponent<Menu_Icon_Info>();
-                Set(icon, "m_notificationTag", tag);
-                icon.transform.SetParent(home.transform, false);
-                new GameObject("btnIcon", typeof(RectTransform)).AddComponent<UIButton_view>().transform.SetParent(icon.transform, false);
-            }
             return new[] { home, inApps };
         }
 
@@ -156,6 +149,84 @@ namespace Player
             UICategoryCardOpened_view categoryCard = roots[0].GetComponentInChildren<UICategoryCardOpened_view>(true);
             Get<GameObject>(categoryCard, "m_parentCategory").AddComponent<RectTransform>().gameObject.AddComponent<UITweenScale_view>();
             Get<UICategoryStatus_view>(categoryCard, "categoryUI").minimalPointsCategory.AddRange(new int[Assets.Get<CategoryManager_scrObj>().categories.Count]);
+        }
+        #endregion
+
+        #region HOME JOBS II
+        /// <summary>What the home's jobs II read from the scene before the fill: prefabs and view counts.</summary>
+        static void HomeJobs2Fill()
+        {
+            SceneFill.counts["PowerupGarageSelecteds_ctrl.m_slotIcons"] = 4;
+            SceneFill.prefabs["RankingHome_ctrl.m_playerRankPrefab"] = typeof(UIPlayerRank_view);
+            SceneFill.counts["UITutorialPart_view.m_stepPanels"] = 3;
+        }
+
+        /// <summary>The home's objects that no field of the home leads to: the ranking, the tutorial hints,
+        /// the cars' swipe row, the menu icons.</summary>
+        static void HomeJobs2Build(GameObject home)
+        {
+            new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
+            new GameObject("Tutorial").AddComponent<Tutorial_Ctrl>().transform.SetParent(home.transform, false);
+            SelectionManager swipes = new GameObject("CarsSelection").AddComponent<SelectionManager>();
+            swipes.transform.SetParent(home.transform, false);
+            swipes.checkSwipes = true;
+            swipes.currentPos = 0;
+            swipes.speed = 4000f;
+            swipes.arrayLength = Assets.CharacterCount;
+            swipes.menusParent = new GameObject("CarsRow", typeof(RectTransform));
+            swipes.menusParent.transform.SetParent(swipes.transform, false);
+            // The menu's icons (envelopes, garage, power-ups), each with its new-item badge; a tap selects it.
+            Menu_Icons_Ctrl menu = new GameObject("MenuIcons").AddComponent<Menu_Icons_Ctrl>();
+            menu.transform.SetParent(home.transform, false);
+            menu.icons = new System.Collections.Generic.List<GameObject>();
+            foreach (RSP.NotificationUI tag in new[] { RSP.NotificationUI.Envelope, RSP.NotificationUI.Garage, RSP.NotificationUI.Powerups })
+            {
+                GameObject icon = new GameObject("icon" + tag, typeof(RectTransform));
+                icon.transform.SetParent(menu.transform, false);
+                Set(icon.AddComponent<Menu_Icon_Info>(), "m_notificationTag", tag);
+                int index = menu.icons.Count;
+                menu.icons.Add(icon);
+                GameObject button = new GameObject("btnIcon", typeof(RectTransform));
+                button.transform.SetParent(icon.transform, false);
+                button.AddComponent<UIButton_view>().onClick.AddListener(() => menu.SetSelectedIcon(index));
+            }
+        }
+
+        /// <summary>The home's jobs II as the scene file wires them after the fill: the listeners of
+        /// its buttons, and the popups and panels it holds hidden until opened.</summary>
+        static void HomeJobs2Wire()
+        {
+            // Power-up upgrade: the details' upgrade and close buttons, the upgrade view's close.
+            PowerUpHome_ctrl powerups = Object.FindObjectOfType<PowerUpHome_ctrl>();
+            UIPowerupCardDetails_view details = powerups.powerupDetailsUI;
+            Get<UIButton_view>(details, "m_btnUpgrade").gameObject.AddComponent<Image>();
+            On(Get<UIButton_view>(details, "m_btnUpgrade"), details.BtnInvokeOnUpgradePowerup);
+            On(Button(details.gameObject, "btnClose"), details.BtnInvokeOnClosePowerupDetails);
+            On(Button(powerups.upgradePowerupUI.gameObject, "btnClose"), powerups.upgradePowerupUI.BtnInvokeOnCloseUpgradePowerups);
+            Hide(details, powerups.upgradePowerupUI, powerups.noCoinsUI);
+            // The race's power-ups: the list of the others opens from a slot.
+            Hide(Get<UITweenScale_view>(Object.FindObjectOfType<UIPowerupsListSelect_view>(), "m_parentPUList"));
+            // The ranking popup's boards are the lists its controller fills.
+            RankingHome_ctrl ranking = Object.FindObjectOfType<RankingHome_ctrl>();
+            UIPopupRanking_view rankingUI = Get<UIPopupRanking_view>(ranking, "m_rankingUI");
+            Set(ranking, "m_parentListRankingCoins", Get<Transform>(rankingUI, "m_parentListRankingCoins"));
+            Set(ranking, "m_parentListRankingWons", Get<Transform>(rankingUI, "m_parentListRankingWons"));
+            Hide(rankingUI);
+            // Settings (sliders to the mixer, credits), the profile card, the categories list, the store popup.
+            GarageHome_ctrl garage = Object.FindObjectOfType<GarageHome_ctrl>();
+            Get<Slider>(garage.configUI, "m_musicSlide").onValueChanged.AddListener(garage.configUI.SetMusicLevel);
+            Get<Slider>(garage.configUI, "m_sfxSlide").onValueChanged.AddListener(garage.configUI.SetSFXLevel);
+            garage.parentCategoriesList = Get<RectTransform>(garage.categoriesInfoListUI, "m_parentCategories");
+            powerups.noCoinsUI.onAcceptBuyCoins.AddListener(garage.popStoreUI.Init);
+            Hide(Get<UICredits_view>(garage.configUI, "m_creditsUI"), garage.configUI, garage.categoriesInfoListUI,
+                 Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
+            // The in-menu tutorial hints, each shown when its event comes.
+            Hide(Object.FindObjectOfType<Tutorial_Ctrl>().GetComponentsInChildren<UITutorialPart_view>());
+        }
+
+        static void Hide(params Component[] views)
+        {
+            foreach (Component view in views) view.gameObject.SetActive(false);
         }
         #endregion
 

@@ -24,8 +24,6 @@ namespace Player
         /// inactive holder, out of play.</summary>
         public static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type>();
 
-        /// <summary>The game's own parts (a tween, a counter) each field holds its own of, as a new child.</summary>
-        public static readonly HashSet<Type> parts = new HashSet<Type>();
 
         /// <summary>References the scene leaves empty ("Type.field"): what lives in another scene.</summary>
         public static readonly HashSet<string> empty = new HashSet<string>();
@@ -48,7 +46,8 @@ namespace Player
             foreach (FieldInfo field in SerializedFields(target.GetType()))
             {
                 object value = field.GetValue(target);
-                if (value == null || (value is UnityEngine.Object o && o == null))
+                bool emptyCounted = value is System.Collections.ICollection c && c.Count == 0 && counts.ContainsKey(field.DeclaringType.Name + "." + field.Name);
+                if (value == null || (value is UnityEngine.Object o && o == null) || emptyCounted)
                 {
                     if (empty.Contains(target.GetType().Name + "." + field.Name)) continue;
                     value = FillValue(owner, field, all, work);
@@ -80,7 +79,7 @@ namespace Player
                         GameObject item = Child(owner, field).gameObject;
                         item.name += i;
                         all.Add(item);
-                        items.Add(item.AddComponent(element));
+                        items.Add(element == typeof(GameObject) ? (object)item : item.AddComponent(element));
                         foreach (MonoBehaviour mb in item.GetComponents<MonoBehaviour>()) work.Enqueue(mb);
                     }
                 if (!type.IsArray) return items;
@@ -100,9 +99,7 @@ namespace Player
                 bool art = typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract;
                 return art ? Placeholder(type) : null;
             }
-            // A game type made on an engine part (a button) or named a part is the field's own child.
-            bool gameType = type.Assembly != typeof(GameObject).Assembly && !parts.Contains(type)
-                && (type.BaseType == typeof(MonoBehaviour) || type.BaseType.Assembly != typeof(GameObject).Assembly);
+            bool gameType = type.Assembly != typeof(GameObject).Assembly && !IsPart(type);
             if (gameType || type.IsAbstract || type.IsInterface)
             {
                 Component existing = all.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -118,6 +115,17 @@ namespace Player
             Component added = child.AddComponent(type);
             foreach (MonoBehaviour mb in child.GetComponents<MonoBehaviour>()) work.Enqueue(mb);
             return added;
+        }
+
+        /// <summary>Game types made new for each field like engine parts: the engine's UI parts
+        /// extended by the game (a UIButton_view is a Button), and the listed ones.</summary>
+        public static readonly HashSet<Type> parts = new HashSet<Type>();
+
+        static bool IsPart(Type type)
+        {
+            Type engine = type;
+            while (engine.Assembly != typeof(GameObject).Assembly) engine = engine.BaseType;
+            return parts.Contains(type) || engine != typeof(MonoBehaviour);
         }
 
         static bool IsList(Type type)

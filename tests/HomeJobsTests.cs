@@ -99,7 +99,7 @@ namespace Tests
                 Assert.True(Shown("openEnvelopCtrl/" + card), card);
             }
             Assert.Equal(won.newCharacters[0].code, Find("openEnvelopCtrl/newCharacterOpenedUI").GetComponent<UICharacterCardOpened_view>().characterId);
-            Assert.True(Shown("Home/iconPowerups/imgNewItem") && Shown("Home/iconGarage/imgNewItem"));
+            Assert.True(Shown("MenuIcons/iconPowerups/imgNewItem") && Shown("MenuIcons/iconGarage/imgNewItem"));
             Assert.Equal(0, ends);
 
             Commands.Run("tap envelopOpenUI/btnNextCard");
