@@ -66,8 +66,8 @@ public class Home_Ctrl : MonoBehaviour
         m_btnGo.onClick.AddListener(GoToVs);
 
         // The listeners must be set before GoToIdle, which can show the first envelope the player
-        // then taps. Before sign-in (the launcher's home) the session is empty: login calls it.
-        if (CurrSession_persist.userData != null) GoToIdle();
+        // then taps.
+        GoToIdle();
         
     }
 

@@ -141,8 +141,6 @@ public class UICategoryBarStatus_view : MonoBehaviour
     /// </summary>
     public void InitGameplay()
     {
-        // Read here too: the home's Start can call this before this view's own Start has run.
-        oldInfoCategory = UI_persist.oldInfoCategory;
         if (oldInfoCategory.userCategory == 1)
         {
             m_indicatorDecline.gameObject.SetActive(false);
