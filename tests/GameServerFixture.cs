@@ -28,6 +28,10 @@ namespace Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "gameserver-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            };
             JsonNode gameParams = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gameparams.json")));
             gameParams["raceEnvelopeDrops"] = JsonNode.Parse("[{\"code\": 1, \"weight\": 100}]");
             gameParams["generalParameters"]["gameEnvelopes"][0]["timeUnlock"] = 60;
