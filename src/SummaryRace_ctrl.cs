@@ -57,6 +57,7 @@ public class SummaryRace_ctrl : MonoBehaviour
 		// Remove before add keeps a single ExitOnSummary handler on the button.
 		goHomeUI.onClick.RemoveListener(ExitOnSummary);
 		goHomeUI.onClick.AddListener(ExitOnSummary);
+		endTutorialUI.onFinishTutorial = ExitOnSummary;
 		goHomeUI.gameObject.SetActive(false);
 		
 		m_parentSummary.gameObject.SetActive(false);

@@ -175,5 +175,98 @@ namespace Tests
             Assert.Equal("Learner", CurrSession_persist.userData.profile.userName);
             Assert.True(CurrSession_persist.userData.statistics.tutorialRealized);
         }
+
+        /// <summary>Taps the guide's main button through the phase's messages until the guide hides.</summary>
+        static void TapGuideThrough(UITutorialStages_view guide)
+        {
+            GameObject panel = Field<GameObject>(guide, "m_parentView");
+            for (int i = 0; i < 10 && panel.activeInHierarchy; i++)
+                TapGuide("btnMain");
+            Assert.False(panel.activeInHierarchy, "the guide stayed up");
+        }
+
+        /// <summary>A stage ends in success: its End guide shows, and its taps lead to the next stage.</summary>
+        static void FinishStage(TutorialManager_ctrl manager, UITutorialStages_view guide, int stage)
+        {
+            WaitFor(() => Field<TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.End, 40f, "stage " + stage + " never ended");
+            Assert.True(Field<bool>(manager, "m_succeeded"), "stage " + stage + " failed");
+            TapGuideThrough(guide);
+        }
+
+        /// <summary>A power of that kind hitting the target, as the power's own hit raises it.</summary>
+        static void Stun(CarMaster3_ctrl launcher, CarMaster3_ctrl target, PowerUpType type)
+        {
+            GameObject holder = new GameObject("TestPower");
+            holder.SetActive(false);
+            PowerMasterBlankBullet_ctrl power = holder.AddComponent<PowerMasterBlankBullet_ctrl>();
+            power.GetType().GetField("m_powerupType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(power, type);
+            Gameplay_events.onStunRacer(launcher, target, power);
+        }
+
+        [Fact]
+        public void TheTutorialPlayedToItsEndShowsItsSummaryWhoseExitSendsTheResultAndLeadsHome()
+        {
+            Register("Finisher");
+            WaitFor(() => Loaded(GameScenes.Tutorial) && !Loaded(GameScenes.Loading), 20f, "no tutorial");
+            TutorialManager_ctrl manager = UnityEngine.Object.FindObjectOfType<TutorialManager_ctrl>();
+            UITutorialStages_view guide = UnityEngine.Object.FindObjectOfType<UITutorialStages_view>();
+            Func<int> stage = () => Field<int>(manager, "m_tutorialStage");
+
+            // Stage 0, the burnout, played.
+            TapGuideThrough(guide);
+            HoldPedal();
+            FinishStage(manager, guide, 0);
+            Assert.Equal(1, stage());
+
+            // Stage 1, the coins: the track's coins are not built, so 30 are laid where the player's car is.
+            EngineHost.Step(2);
+            TapGuideThrough(guide);
+            CarMaster3_ctrl player = Field<CarMaster3_ctrl>(manager, "m_player");
+            ItemsBag_model bag = player.GetComponentInChildren<ItemsBag_model>();
+            bag.GetType().GetField("m_itemLayers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bag, (LayerMask)(1 << 9));
+            for (int i = 0; i < 30; i++)
+            {
+                GameObject coin = new GameObject("Coin" + i);
+                coin.layer = 9;
+                coin.transform.position = player.transform.position + new Vector3(0f, 0.9f, 0f);
+                SphereCollider collider = coin.AddComponent<SphereCollider>();
+                collider.isTrigger = true;
+                collider.radius = 1f;
+            }
+            FinishStage(manager, guide, 1);
+            Assert.Equal(2, stage());
+
+            // Stages 2 to 4, the powers: their prefabs are not built, so each hit is raised as the power's hit raises it.
+            PowerUpType[] powers = { PowerUpType.Ahead, PowerUpType.Defensive, PowerUpType.Area };
+            for (int s = 2; s <= 4; s++)
+            {
+                EngineHost.Step(2);
+                TapGuideThrough(guide);
+                player = Field<CarMaster3_ctrl>(manager, "m_player");
+                CarMaster3_ctrl rival = Field<List<CarMaster3_ctrl>>(manager, "m_rivals")[0];
+                for (int hit = 0; hit < 5; hit++)
+                    if (s == 3) Stun(rival, player, powers[s - 2]);
+                    else Stun(player, rival, powers[s - 2]);
+                FinishStage(manager, guide, s);
+                Assert.Equal(s + 1, stage());
+            }
+
+            // Stage 5, the final race, played: burnout, then the race to the finish among the first three.
+            EngineHost.Step(2);
+            TapGuideThrough(guide);
+            HoldPedal();
+            WaitFor(() => Field<TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.End, 60f, "the final race never ended");
+            Assert.True(Field<bool>(manager, "m_succeeded"), "the final race was lost");
+            TapGuideThrough(guide);
+
+            // The summary sends the tutorial's result; its exit leads home.
+            Assert.False(Gameplay_persist.tutorialSkipped);
+            WaitFor(() => GameObject.Find("btnExitTutorial") != null && GameObject.Find("parentEndTutorial") != null, 20f, "no end of tutorial summary");
+            Commands.Run("tap btnExitTutorial");
+            WaitFor(AtHome, 20f, "not home after the tutorial");
+            WaitFor(() => !Loaded(GameScenes.Tutorial) && !Loaded(GameScenes.Loading));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(CurrSession_persist.userData.statistics.tutorialRealized, "the tutorial's result was never sent");
+        }
     }
 }
