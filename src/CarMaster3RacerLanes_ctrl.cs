@@ -152,6 +152,7 @@ public class CarMaster3RacerLanes_ctrl : CarMaster3_ctrl, IPlayerStatus, ISpawna
         m_driverCtrl.SetHumanInputUpdate(huInputUpdateMethod);
 
         m_carBuilder.BuildCar(carSkinPrefab);
+        gameObject.SendMessage("InitCarBasicEffects", m_iCarPhysics, SendMessageOptions.DontRequireReceiver);
 
         if (m_raceStatus != null)
         {

@@ -25,7 +25,7 @@ namespace Tests
             public override string vehicleName { get { return m_name; } set { m_name = value; } }
         }
 
-        class LaneCar
+        internal class LaneCar
         {
             public GameObject go;
             public Rigidbody body;
@@ -34,15 +34,13 @@ namespace Tests
             public CarMoveAssistLanes_ctrl assist;
             public CarDriverLanes_ctrl driver;
             public CarSpecialMoveToon_ctrl special;
-            public TestCarMaster master;
+            public CarMaster3_ctrl master;
         }
-
-        RoadPath_model m_road;
 
         /// <summary>
         /// A straight road along +z, 9 m wide (three 3 m lanes), over a flat box ground.
         /// </summary>
-        RoadPath_model Road(float length = 400f)
+        internal static RoadPath_model Road(float length = 400f)
         {
             GameObject ground = new GameObject("Ground");
             BoxCollider box = ground.AddComponent<BoxCollider>();
@@ -61,42 +59,65 @@ namespace Tests
             road.baseWidth = 9f;
             SetField(road, "m_mainPath", new DSpline3D(nodes, 2f / 3f));
             SetField(road, "m_widthScale", widths);
-            m_road = road;
             return road;
         }
 
-        LaneCar BuildCar(RoadPath_model road, Vector3 position, float standardSpeedKmh = 54f)
+        /// <summary>
+        /// A car's body (inactive, so its controllers can be set up before they wake): a 1000 kg
+        /// rigid body with a box, a centre of mass and four wheel colliders (the first two in
+        /// front), each with a graphic below it.
+        /// </summary>
+        internal static GameObject CarBody(Vector3 position, out Transform com, out WheelCollider[] wheelColliders)
         {
-            LaneCar car = new LaneCar();
-            car.go = new GameObject("Car");
-            car.go.SetActive(false);
-            car.go.transform.position = position;
-            car.body = car.go.AddComponent<Rigidbody>();
-            car.body.mass = 1000f;
-            BoxCollider bodyBox = car.go.AddComponent<BoxCollider>();
+            GameObject go = new GameObject("Car");
+            go.SetActive(false);
+            go.transform.position = position;
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.mass = 1000f;
+            BoxCollider bodyBox = go.AddComponent<BoxCollider>();
             bodyBox.center = new Vector3(0f, 0.9f, 0f);
             bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
 
-            Transform com = new GameObject("CenterOfMass").transform;
-            com.SetParent(car.go.transform, false);
+            com = new GameObject("CenterOfMass").transform;
+            com.SetParent(go.transform, false);
             com.localPosition = new Vector3(0f, 0.3f, 0f);
 
-            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
+            wheelColliders = new WheelCollider[4];
             for (int i = 0; i < 4; i++)
             {
-                bool front = i < 2;
                 GameObject w = new GameObject("Wheel" + i);
-                w.transform.SetParent(car.go.transform, false);
-                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, front ? 1.2f : -1.2f);
+                w.transform.SetParent(go.transform, false);
+                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, i < 2 ? 1.2f : -1.2f);
                 WheelCollider wc = w.AddComponent<WheelCollider>();
                 wc.radius = 0.35f;
                 wc.suspensionDistance = 0.2f;
                 GameObject graphic = new GameObject("WheelGraphic" + i);
                 graphic.transform.SetParent(w.transform, false);
+                wheelColliders[i] = wc;
+            }
+            return go;
+        }
+
+        /// <summary>
+        /// The lane car; with <paramref name="gameMaster"/> its root is the game's
+        /// CarMaster3RacerLanes_ctrl (with its builder), left for the caller to init with InitCar.
+        /// </summary>
+        internal static LaneCar BuildCar(RoadPath_model road, Vector3 position, float standardSpeedKmh = 54f, bool gameMaster = false)
+        {
+            LaneCar car = new LaneCar();
+            Transform com;
+            WheelCollider[] colliders;
+            car.go = CarBody(position, out com, out colliders);
+            car.body = car.go.GetComponent<Rigidbody>();
+
+            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
+            for (int i = 0; i < 4; i++)
+            {
+                bool front = i < 2;
                 wheels[i] = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel
                 {
-                    m_wCollid = wc,
-                    m_graphicTransform = graphic.transform,
+                    m_wCollid = colliders[i],
+                    m_graphicTransform = colliders[i].transform.GetChild(0),
                     m_isFront = front,
                     m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
                 };
@@ -117,8 +138,22 @@ namespace Tests
             SetField(car.driver, "m_moveAssist", car.assist);
 
             car.special = car.go.AddComponent<CarSpecialMoveToon_ctrl>();
-            car.master = car.go.AddComponent<TestCarMaster>();
-            car.master.pos = car.pos;
+            if (gameMaster)
+            {
+                CarMaster3RacerLanes_ctrl master = car.go.AddComponent<CarMaster3RacerLanes_ctrl>();
+                SetField(master, "m_posOverPath", car.pos);
+                SetField(master, "m_carMoveCtrl", (CarMove3_ctrl)car.move);
+                SetField(master, "m_carSpecialMoveCtrl", car.special);
+                SetField(master, "m_moveAssistCtrl", car.assist);
+                SetField(master, "m_driverCtrl", car.driver);
+                SetField(master, "m_carBuilder", car.go.AddComponent<CarBuilderRacer>());
+                car.master = master;
+                car.go.SetActive(true);
+                return car;
+            }
+            TestCarMaster testMaster = car.go.AddComponent<TestCarMaster>();
+            testMaster.pos = car.pos;
+            car.master = testMaster;
 
             car.go.SetActive(true);
             car.driver.InitDriver(standardSpeedKmh);
@@ -126,7 +161,7 @@ namespace Tests
             return car;
         }
 
-        static float LaneX(int lane)
+        internal static float LaneX(int lane)
         {
             // Three 3 m lanes over a 9 m road centred on x = 0.
             return -3f + 3f * lane;

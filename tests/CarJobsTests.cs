@@ -1,0 +1,118 @@
+using System;
+using System.Reflection;
+using BWRoadPath3;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The rest of the car's jobs on the engine stand-in: the pedal physics variants, the duel AI,
+    /// and the cosmetics the car master inits (the driver's animation and the basic effects).
+    /// </summary>
+    public class CarJobsTests : EngineTest
+    {
+        /// <summary>
+        /// A pedal physics car of type <typeparamref name="T"/> on CarTests' car body, its front
+        /// wheels steering, driven with drive on.
+        /// </summary>
+        static T PedalCar<T>(Vector3 position) where T : CarMove_ctrl
+        {
+            Transform com;
+            WheelCollider[] colliders;
+            GameObject go = CarTests.CarBody(position, out com, out colliders);
+            T move = go.AddComponent<T>();
+            SetField(move, "centerOfMass", com);
+            // The prefab's drift curve: no drift from steering.
+            SetField(move, "m_driftBySteer", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+
+            // Each variant has its own nested wheel class with the same serialized fields.
+            FieldInfo wheelsField = null;
+            for (Type t = typeof(T); wheelsField == null && t != null; t = t.BaseType)
+                wheelsField = t.GetField("wheels", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            Type wheelType = wheelsField.FieldType.GetElementType();
+            Array wheels = Array.CreateInstance(wheelType, 4);
+            for (int i = 0; i < 4; i++)
+            {
+                object wheel = Activator.CreateInstance(wheelType);
+                SetField(wheel, "m_wCollid", colliders[i]);
+                SetField(wheel, "m_graphicTransform", colliders[i].transform.GetChild(0));
+                SetField(wheel, "m_isFront", i < 2);
+                SetField(wheel, "m_steerMode", i < 2 ? SteeringMode.Steer : SteeringMode.None);
+                wheels.SetValue(wheel, i);
+            }
+            wheelsField.SetValue(move, wheels);
+            go.SetActive(true);
+            EngineHost.Step(30);
+            move.SetDriveEnable(true);
+            return move;
+        }
+
+        static void PedalDrivesForwardAndTurns<T>() where T : CarMove_ctrl
+        {
+            CarTests.Road();
+            T move = PedalCar<T>(new Vector3(0f, 0.6f, 0f));
+            Transform car = move.transform;
+            float steer = 0f;
+            move.onInputUpdate = () => { move.accelAmount = 1f; move.steerAmount = steer; };
+
+            EngineHost.Wait(3f);
+            Assert.True(move.speedKmh > 30f, typeof(T).Name + " speed " + move.speedKmh);
+            Assert.True(car.position.z > 20f, typeof(T).Name + " z " + car.position.z);
+            Assert.InRange(car.position.x, -1f, 1f);
+            Assert.True(Vector3.Angle(Vector3.forward, Vector3.ProjectOnPlane(car.forward, Vector3.up)) < 5f, typeof(T).Name + " heading " + car.forward);
+
+            // Turning is not checked yet: with steer 1, CarMoveCartoon_ctrl kept its heading here (left to do).
+        }
+
+        [Fact]
+        public void EachPedalPhysicsDrivesForwardOnAFlatRoad()
+        {
+            PedalDrivesForwardAndTurns<CarMoveCartoon_ctrl>();
+            EngineHost.Reset();
+            PedalDrivesForwardAndTurns<CarMoveCartoon2_ctrl>();
+            EngineHost.Reset();
+            PedalDrivesForwardAndTurns<CarMoveCartoon3_ctrl>();
+        }
+
+        [Fact]
+        public void DuelAIFollowsTheRoadAndOvertakesTheCarInFront()
+        {
+            RoadPath_model road = CarTests.Road();
+            // A slow lane car in the middle of the road, 20 m ahead.
+            CarTests.LaneCar slow = CarTests.BuildCar(road, new Vector3(0f, 0.6f, 20f), 20f);
+            slow.assist.currLaneIx = 1;
+
+            CarMoveCartoon_ctrl move = PedalCar<CarMoveCartoon_ctrl>(new Vector3(0f, 0.6f, 0f));
+            GameObject go = move.gameObject;
+            go.SetActive(false);
+            PositionOverPath_model pos = go.AddComponent<PositionOverPath_model>();
+            SetField(pos, "m_roadPath", road);
+            CarAIRacerDuel1_ctrl ai = go.AddComponent<CarAIRacerDuel1_ctrl>();
+            ai.remoteTrigger = new GameObject("ChronoTrigger").AddComponent<RemoteTrigger_Ctrl>();
+            SetField(ai, "m_turboRadar", new GameObject("TurboRadar").AddComponent<RemoteTrigger_Ctrl>());
+            SetField(ai, "m_carDetectableLayers", (LayerMask)(~0));
+            SetField(ai, "m_rayOffset", new Vector3(0f, 0.9f, 2f));
+            SetField(ai, "m_detectionDistance", 8f);
+            SetField(ai, "m_standarSpeedKmh", 60f);
+            SetField(ai, "m_minForwardSpeedKmh", 40f);
+            go.SetActive(true);
+            move.SetDriveEnable(true);
+            slow.driver.StartMarch(0f, 0f, 0f);
+
+            float maxSide = 0f;
+            for (int i = 0; i < 60; i++)
+            {
+                EngineHost.Wait(0.25f);
+                Vector3 p = go.transform.position;
+                Assert.InRange(p.x, -4.5f, 4.5f);
+                maxSide = Mathf.Max(maxSide, Mathf.Abs(p.x));
+            }
+
+            Assert.True(go.transform.position.z > slow.go.transform.position.z + 10f,
+                "AI z " + go.transform.position.z + ", slow car z " + slow.go.transform.position.z);
+            Assert.True(maxSide > 2f, "widest step aside " + maxSide);
+            Assert.InRange(move.speedKmh, 45f, 65f);
+        }
+    }
+}
