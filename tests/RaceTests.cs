@@ -14,25 +14,26 @@ namespace Tests
     /// line with its grid, finish line with its stop system), the player and three rivals spawned
     /// by LevelBuilderLanes_ctrl from one car prefab, the HUD, the burnout, the race and its end.
     /// </summary>
-    public class RaceTests : SessionTest
+    public class RaceTests : SessionTest, System.IDisposable
     {
-        /// <summary>A power that does nothing: the race only carries it.</summary>
-        class TestPower : PowerMaster_ctrl
+        /// <summary>A power that only counts its launches (it costs 3 energy): the race carries it.</summary>
+        internal class TestPower : PowerMaster_ctrl
         {
-            PowerSharedStats_smodel m_stats = new PowerSharedStats_smodel();
+            PowerSharedStats_smodel m_stats = new PowerSharedStats_smodel { energyCost = 3f };
+            public int launches;
             public override PowerUpTag powerupTag { get { return PowerUpTag.Turbo; } }
             public override PowerUpType powerupType { get { return PowerUpType.Speedy; } }
             public override PowerSharedStats_smodel powerStats { get { return m_stats; } set { m_stats = value; } }
             public override bool isAlive { get { return false; } }
             public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus) { }
-            public override void Launch() { }
+            public override void Launch() { launches++; }
             public override void VirtualCreate(Vector3 position, Quaternion rotation) { }
             public override void VirtualDestroy() { }
         }
 
-        const float FinishZ = 150f;
+        internal const float FinishZ = 150f;
 
-        class LaneRace
+        internal class LaneRace
         {
             public LevelBuilderLanes_ctrl builder;
             public LevelMasterLanes_ctrl master;
@@ -47,6 +48,13 @@ namespace Tests
 
         public new void Dispose()
         {
+            ClearRace();
+            base.Dispose();
+        }
+
+        /// <summary>Empties what a lane race leaves in the static game state.</summary>
+        internal static void ClearRace()
+        {
             Gameplay_events.ClearAllEvents();
             Gameplay_events.onRacerCrossesFinishLine = null;
             Gameplay_events.onRacerFinishStop = null;
@@ -57,15 +65,14 @@ namespace Tests
             Gameplay_persist.lastRaceResult = null;
             Gameplay_persist.lastRacersOrderAtEnd = new List<UserGameplayInfo_smodel>(0);
             Time.timeScale = 1f;
-            base.Dispose();
         }
 
-        static float LaneX(int lane)
+        internal static float LaneX(int lane)
         {
             return -3f + 3f * lane;
         }
 
-        static RoadPath_model Road(float length = 400f)
+        internal static RoadPath_model Road(float length = 400f)
         {
             GameObject ground = new GameObject("Ground");
             BoxCollider box = ground.AddComponent<BoxCollider>();
@@ -87,7 +94,7 @@ namespace Tests
             return road;
         }
 
-        static T Child<T>(Transform parent, string name) where T : Component
+        internal static T Child<T>(Transform parent, string name) where T : Component
         {
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent, false);
@@ -97,7 +104,7 @@ namespace Tests
         /// <summary>
         /// The functional car as the prefab has it, under an inactive holder (not in the race).
         /// </summary>
-        static CarMaster3RacerLanes_ctrl CarPrefab(Transform holder)
+        internal static CarMaster3RacerLanes_ctrl CarPrefab(Transform holder)
         {
             GameObject car = new GameObject("FunctionalCar");
             car.transform.SetParent(holder, false);
@@ -106,6 +113,8 @@ namespace Tests
             BoxCollider bodyBox = car.AddComponent<BoxCollider>();
             bodyBox.center = new Vector3(0f, 0.9f, 0f);
             bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
+            // Leads powers and pick-ups from the car's colliders to the car.
+            car.AddComponent<MainObjectsAccess>();
             Transform com = new GameObject("CenterOfMass").transform;
             com.SetParent(car.transform, false);
             com.localPosition = new Vector3(0f, 0.3f, 0f);
@@ -145,13 +154,29 @@ namespace Tests
             ItemsBag_model bag = car.AddComponent<ItemsBag_model>();
 
             CarMaster3RacerLanes_ctrl master = car.AddComponent<CarMaster3RacerLanes_ctrl>();
-            CarPowerLauncher_ctrl launcher = Child<CarPowerLauncher_ctrl>(car.transform, "Powers");
+            // The launcher sits on the car (the energy pick-ups find it from the car's collider);
+            // its powers are pooled in a child and launched from a pivot ahead of the car.
+            CarPowerLauncher_ctrl launcher = car.AddComponent<CarPowerLauncher_ctrl>();
             SetField(launcher, "m_carMaster", (CarMaster3_ctrl)master);
-            SetField(launcher, "m_poolParent", launcher.transform);
+            Transform pool = new GameObject("Powers").transform;
+            pool.SetParent(car.transform, false);
+            SetField(launcher, "m_poolParent", pool);
+            Transform pivot = new GameObject("LaunchPivot").transform;
+            pivot.SetParent(car.transform, false);
+            pivot.localPosition = new Vector3(0f, 0.8f, 2.5f);
+            SetField(launcher, "m_launchPivot", pivot);
+            // The game data's powers cost 30 energy: a bar of 100 that gains 10 a second.
+            SetField(launcher, "m_maxEnergy", 100);
+            SetField(launcher, "m_rechargePeriod", 0.1f);
             CarPowerAIBasic_ctrl ai = Child<CarPowerAIBasic_ctrl>(car.transform, "PowersAI");
-            CarPowerAIBasic_ctrl.PowersAIFeatures feature = new CarPowerAIBasic_ctrl.PowersAIFeatures();
-            SetField(feature, "m_powerUpType", PowerUpType.Speedy);
-            ai.powerFeatures = new[] { feature };
+            // One feature per power type, in the order the AI reads them.
+            PowerUpType[] types = { PowerUpType.Ahead, PowerUpType.Area, PowerUpType.Fixed, PowerUpType.Speedy, PowerUpType.Defensive };
+            ai.powerFeatures = new CarPowerAIBasic_ctrl.PowersAIFeatures[types.Length];
+            for (int i = 0; i < types.Length; i++)
+            {
+                ai.powerFeatures[i] = new CarPowerAIBasic_ctrl.PowersAIFeatures();
+                SetField(ai.powerFeatures[i], "m_powerUpType", types[i]);
+            }
             CarPowersDetector_ctrl detector = Child<CarPowersDetector_ctrl>(car.transform, "Detector");
             SetField(detector, "m_parentUIDetector", detector.transform);
 
@@ -167,18 +192,28 @@ namespace Tests
             return master;
         }
 
-        static GameplayCategoriesDifficulty_scrObj CategorySetup()
+        /// <summary>
+        /// The rivals' power AI: every curve flat at the probability given, the smartness and the
+        /// revision periods (min..max seconds) the same for each power type.
+        /// </summary>
+        internal static GameplayCategoriesDifficulty_scrObj CategorySetup(float probability = 0f, float smartness = 0f, float minRevPeriod = 5f, float maxRevPeriod = 8f)
         {
             PowerUpsAI_scrObj powersAI = ScriptableObject.CreateInstance<PowerUpsAI_scrObj>();
             PowerUpsAI_scrObj.RivalSetup setup = new PowerUpsAI_scrObj.RivalSetup();
-            PowerUpsAI_scrObj.RivalSetup.PowersSetup powerSetup = new PowerUpsAI_scrObj.RivalSetup.PowersSetup();
-            powerSetup.powerUpType = PowerUpType.Speedy;
-            powerSetup.minRevPeriod = 5f;
-            powerSetup.maxRevPeriod = 8f;
-            setup.rivalSetup = new[] { powerSetup };
-            setup.positionVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f);
-            setup.raceAmountVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f);
-            setup.contextVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+            PowerUpType[] types = { PowerUpType.Ahead, PowerUpType.Area, PowerUpType.Fixed, PowerUpType.Speedy, PowerUpType.Defensive };
+            setup.rivalSetup = new PowerUpsAI_scrObj.RivalSetup.PowersSetup[types.Length];
+            for (int i = 0; i < types.Length; i++)
+            {
+                PowerUpsAI_scrObj.RivalSetup.PowersSetup powerSetup = new PowerUpsAI_scrObj.RivalSetup.PowersSetup();
+                powerSetup.powerUpType = types[i];
+                powerSetup.minRevPeriod = minRevPeriod;
+                powerSetup.maxRevPeriod = maxRevPeriod;
+                powerSetup.smartness = smartness;
+                setup.rivalSetup[i] = powerSetup;
+            }
+            setup.positionVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability);
+            setup.raceAmountVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability);
+            setup.contextVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability);
             powersAI.rivalsPowerUpsSetup = new[] { setup };
 
             GameplayCategoriesDifficulty_scrObj categories = ScriptableObject.CreateInstance<GameplayCategoriesDifficulty_scrObj>();
@@ -193,7 +228,7 @@ namespace Tests
             return categories;
         }
 
-        static HEPersistBuilder PersistBuilder()
+        internal static HEPersistBuilder PersistBuilder()
         {
             HEPersistBuilder persist = new GameObject("HEPersist").AddComponent<HEPersistBuilder>();
             SetField(persist, "m_writePersistBaseIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
@@ -210,7 +245,7 @@ namespace Tests
             return persist;
         }
 
-        static UIHudMaster_ctrl Hud(Transform parent, LaneRace race)
+        internal static UIHudMaster_ctrl Hud(Transform parent, LaneRace race)
         {
             UIHudMaster_ctrl hud = parent.gameObject.AddComponent<UIHudMaster_ctrl>();
 
@@ -222,7 +257,10 @@ namespace Tests
             SetField(energy, "m_refBarRect", energy.gameObject.AddComponent<RectTransform>());
 
             race.powersPanel = Child<UIPowersPanel_view>(parent, "PowersPanel");
-            SetField(race.powersPanel, "m_powerButtons", new[] { Child<UIPowerButton_view>(race.powersPanel.transform, "Btn0"), Child<UIPowerButton_view>(race.powersPanel.transform, "Btn1") });
+            UIPowerButton_view[] buttons = new UIPowerButton_view[2];
+            for (int i = 0; i < buttons.Length; i++)
+                buttons[i] = Child<Button>(race.powersPanel.transform, "Btn" + i).gameObject.AddComponent<UIPowerButton_view>();
+            SetField(race.powersPanel, "m_powerButtons", buttons);
 
             Child<UICoinsInGame_view>(parent, "Coins");
             Child<UIStartCounter_view>(parent, "Counter");
@@ -243,7 +281,7 @@ namespace Tests
         /// <summary>
         /// Puts the lane race's scene together as the track scene has it, and lets it build.
         /// </summary>
-        LaneRace BuildLaneRace(bool jumpPrologue = true)
+        internal static LaneRace BuildLaneRace(bool jumpPrologue = true, GameplayCategoriesDifficulty_scrObj categorySetup = null)
         {
             LaneRace race = new LaneRace();
             RoadPath_model road = Road();
@@ -326,7 +364,7 @@ namespace Tests
             SetField(race.builder, "m_rivalsCount", 3);
             SetField(race.builder, "m_playerStartPos", 1);
             SetField(race.builder, "m_powerupManager", powerups);
-            SetField(race.builder, "m_categorySetup", CategorySetup());
+            SetField(race.builder, "m_categorySetup", categorySetup ?? CategorySetup());
             SetField(race.builder, "m_parentHUD", hudGo.transform);
             SetField(race.builder, "m_hudMaster", race.hud);
             SetField(race.builder, "m_prefabUIPowersDetector", detectorPrefab);
@@ -339,12 +377,12 @@ namespace Tests
             return race;
         }
 
-        static List<CarMaster3RacerLanes_ctrl> Cars()
+        internal static List<CarMaster3RacerLanes_ctrl> Cars()
         {
             return new List<CarMaster3RacerLanes_ctrl>(Object.FindObjectsOfType<CarMaster3RacerLanes_ctrl>());
         }
 
-        static CarMaster3RacerLanes_ctrl Player()
+        internal static CarMaster3RacerLanes_ctrl Player()
         {
             return (CarMaster3RacerLanes_ctrl)GetField<CarMaster3_ctrl>(Object.FindObjectOfType<LevelBuilderLanes_ctrl>(), "m_carPlayer");
         }
@@ -386,7 +424,7 @@ namespace Tests
         /// Starts the level (as the scene manager does), holds the burnout pedal into the good zone
         /// and lets the race start.
         /// </summary>
-        static void StartRace(LaneRace race)
+        internal static void StartRace(LaneRace race)
         {
             race.master.StartLevel();
             EngineHost.Wait(1.8f);
