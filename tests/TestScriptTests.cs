@@ -31,24 +31,7 @@ namespace Tests
         /// </summary>
         RoadPath_model Road(float length = 400f)
         {
-            GameObject ground = new GameObject("Ground");
-            BoxCollider box = ground.AddComponent<BoxCollider>();
-            box.size = new Vector3(60f, 1f, length + 100f);
-            ground.transform.position = new Vector3(0f, -0.5f, length / 2f - 20f);
-
-            int n = 9;
-            DVirtualTransform[] nodes = new DVirtualTransform[n];
-            List<float> widths = new List<float>();
-            for (int i = 0; i < n; i++)
-            {
-                nodes[i] = new DVirtualTransform(new Vector3(0f, 0f, -20f + i * (length / (n - 1))), Quaternion.identity);
-                widths.Add(1f);
-            }
-            RoadPath_model road = new GameObject("Road").AddComponent<RoadPath_model>();
-            road.baseWidth = 9f;
-            SetField(road, "m_mainPath", new DSpline3D(nodes, 2f / 3f));
-            SetField(road, "m_widthScale", widths);
-            return road;
+            return CarTests.Road(length);
         }
 
         /// <summary>
