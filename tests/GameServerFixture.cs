@@ -12,20 +12,35 @@ namespace Tests
     /// <summary>
     /// The game server stand-in, started once on a free loopback port with its own players file
     /// and game parameters fit for tests (race envelopes always dropped, a cheap wood envelope, a
-    /// cheap first upgrade, a free envelope ready 2 s after the last); and the launcher's API objects pointing at it.
+    /// cheap first upgrade, a free envelope ready 2 s after the last); a second one like it but for a quick wood
+    /// envelope without video; and the launcher's API objects pointing at them.
     /// </summary>
     public static class GameServerFixture
     {
-        static readonly Lazy<string> s_url = new Lazy<string>(Start);
+        static readonly Lazy<string> s_url = new Lazy<string>(() => Start(null));
+        static readonly Lazy<string> s_quickWoodUrl = new Lazy<string>(() => Start(QuickWood));
         static int s_device;
 
         public static string url { get { return s_url.Value; } }
 
+        /// <summary>A second server, with its own players, whose wood envelope unlocks in 8 s (above
+        /// the server's 5 s clock grace) and cannot be opened by a video.</summary>
+        public static string quickWoodUrl { get { return s_quickWoodUrl.Value; } }
+
+        static void QuickWood(JsonNode gameParams)
+        {
+            JsonNode wood = gameParams["generalParameters"]["gameEnvelopes"][0];
+            wood["timeUnlock"] = 8;
+            wood["canPurchaseWithVideoGameplay"] = false;
+        }
+
         /// <summary>A device id the server has never seen.</summary>
         public static string NewDeviceId() { return "test-device-" + Interlocked.Increment(ref s_device) + "-" + Guid.NewGuid().ToString("N"); }
 
-        static string Start()
+        static string Start(Action<JsonNode> edit)
         {
+            // The first server's settings, kept for StartAnother, are set before this one's.
+            if (edit != null) { string first = url; }
             string folder = Path.Combine(Path.GetTempPath(), "gameserver-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
@@ -39,8 +54,10 @@ namespace Tests
             gameParams["generalParameters"]["gameEnvelopes"][3]["timeUnlockFree"] = 2;
             gameParams["generalParameters"]["gamePowerUpRarities"][0]["levels"][1]["xpNeeded"] = 0;
             gameParams["generalParameters"]["gamePowerUpRarities"][0]["levels"][1]["coinsNeeded"] = 300;
+            if (edit != null) edit(gameParams);
             string paramsPath = Path.Combine(folder, "gameparams.json");
             File.WriteAllText(paramsPath, gameParams.ToJsonString());
+            string data = Environment.GetEnvironmentVariable("GAME_SERVER_DATA"), oldParams = Environment.GetEnvironmentVariable("GAME_SERVER_PARAMS");
             Environment.SetEnvironmentVariable("GAME_SERVER_DATA", Path.Combine(folder, "players.json"));
             Environment.SetEnvironmentVariable("GAME_SERVER_PARAMS", paramsPath);
 
@@ -48,6 +65,12 @@ namespace Tests
             Thread server = new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true };
             server.Start();
             Wait(port);
+            if (edit != null)
+            {
+                // Read at the server's start; StartAnother shares the first server's files.
+                Environment.SetEnvironmentVariable("GAME_SERVER_DATA", data);
+                Environment.SetEnvironmentVariable("GAME_SERVER_PARAMS", oldParams);
+            }
             return "http://127.0.0.1:" + port + "/api/";
         }
 

@@ -123,10 +123,11 @@ namespace Tests
 
         /// <summary>A player registered through the API, who then races (a race envelope each) and
         /// upgrades power-ups as asked; then the game starts and signs that player in to home.</summary>
-        string PlayerAfterRaces(int races, int collectedCoins, int upgrades)
+        string PlayerAfterRaces(int races, int collectedCoins, int upgrades, string serverUrl = null)
         {
+            serverUrl = serverUrl ?? GameServerFixture.url;
             string device = GameServerFixture.NewDeviceId();
-            GameServerFixture.CreateApi(GameServerFixture.url);
+            GameServerFixture.CreateApi(serverUrl);
             EngineHost.Step();
             Assert.True(Call(r => APIDataBase_Ctrl.CreateUser_Req("Racer", "token", device, r)));
             for (int i = 0; i < races; i++)
@@ -145,7 +146,7 @@ namespace Tests
             CurrSession_persist.userData = null;
             UI_persist.SetCurrentScreen(ScreenName.Login);
             Environment.SetEnvironmentVariable("DEVICE_ID", device);
-            Program.Boot(GameServerFixture.url);
+            Program.Boot(serverUrl);
             WaitFor(AtHome);
             Commands.Run("wait 1");
             return device;
@@ -182,6 +183,35 @@ namespace Tests
             Assert.Equal(Coins(), GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
             Assert.Equal("Wood", Text("envelopOpenUI/txtEnvelopeName"));
             Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+        }
+
+        [Fact]
+        public void AStartedRaceEnvelopeOpensForNothingOnceItsTimerIsDone()
+        {
+            // The second server's wood envelope unlocks in 8 s.
+            PlayerAfterRaces(1, 0, 0, GameServerFixture.quickWoodUrl);
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.startTime > 0);
+            Commands.Run("wait 1");
+            Assert.Matches("^[0-8]s$", Text("envelopesUI0/txtCurrState"));
+            int coins = Coins();
+
+            // The timer's 8 s pass for the server (real time) and for the client (its clock runs
+            // on the simulated time).
+            System.Threading.Thread.Sleep(8000);
+            EngineHost.Wait(8f);
+            Assert.Equal(Find("envelopesUI0").GetComponent<UIEnvelopes_view>().textOpen, Text("envelopesUI0/txtCurrState"));
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Assert.False(Shown("envelopCtrl/unlockEnvelope"));
+            Assert.True(Shown("openEnvelopCtrl"));
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.code == 0);
+            Commands.Run("wait 1");
+            Assert.Equal("Wood", Text("envelopOpenUI/txtEnvelopeName"));
+            Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+            // Nothing paid: a wood envelope's 20 to 60 coins won.
+            Assert.InRange(Coins(), coins + 15, coins + 60);
+            Assert.Equal(Coins(), GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
         }
 
         [Fact]
@@ -340,9 +370,9 @@ namespace Tests
         /// <summary>Home after a race won with every slot full: four races fill the slots, the
         /// fifth's envelope waits aside; the race's summary leaves its rewards pending and hands
         /// back to home.</summary>
-        void HomeAfterARaceWithFullSlots()
+        void HomeAfterARaceWithFullSlots(string serverUrl = null)
         {
-            PlayerAfterRaces(4, 0, 0);
+            PlayerAfterRaces(4, 0, 0, serverUrl);
             Api4.ChallengeRaceResult_smodel result = new Api4.ChallengeRaceResult_smodel { position = 1, isWinner = true };
             Assert.True(Call(r => APIDataBase_Ctrl.AfterRace_Req(result, new Api4.DrivePerformance_smodel(),
                 CurrSession_persist.userData.userPowerUps, CurrSession_persist.userData.userCharacters[0], r)));
@@ -373,6 +403,30 @@ namespace Tests
             Assert.True(Shown("openEnvelopCtrl"));
             Assert.Equal("Wood", Text("envelopOpenUI/txtEnvelopeName"));
             Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+        }
+
+        [Fact]
+        public void AWonEnvelopeWithAllSlotsFullThatNoVideoOpensIsPaidWithCoins()
+        {
+            // The second server's wood envelope cannot be opened by a video, so its coin price shows.
+            HomeAfterARaceWithFullSlots(GameServerFixture.quickWoodUrl);
+            // The home's popup (a loaded track's race summary holds one too).
+            Assert.False(Shown("rewardUI/envelopeFullSlots/parentOpenEnvelopeVideo"));
+            Assert.True(Shown("rewardUI/envelopeFullSlots/parentBuyCoins"));
+            int price = CurrSession_persist.gameData.gameEnvelopes.Find(e => e.code == 1).purchaseCostGameplay;
+            Assert.Equal(price.ToString(), GetField<Text>(Find("rewardUI/envelopeFullSlots").GetComponent<UIOpenEnvelopeFullSlots_view>(), "m_costCoins").text);
+            int coins = Coins();
+
+            Commands.Run("tap rewardUI/envelopeFullSlots/parentBuyCoins/btnBuyCoins");
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.auxRaceEnvelope.code == 0);
+            Commands.Run("wait 1");
+            Assert.False(Shown("rewardUI/envelopeFullSlots"));
+            Assert.True(Shown("openEnvelopCtrl"));
+            Assert.Equal("Wood", Text("envelopOpenUI/txtEnvelopeName"));
+            Assert.True(CurrSession_persist.lastEnvelopContentWon.GetContentCount() > 0);
+            // The price paid, a wood envelope's 20 to 60 coins won.
+            Assert.InRange(Coins(), coins - price + 15, coins - price + 60);
+            Assert.Equal(Coins(), GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
         }
     }
 }
