@@ -52,8 +52,6 @@ namespace UnityEngine
         /// <summary>What GetAxis and GetButton read for that name until set again.</summary>
         public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
 
-        public static void MoveMouse(Vector2 position) { Input.mousePosition = position; }
-
         /// <summary>The touches of the next frame; in later frames they stand still, ended ones gone.</summary>
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
         #endregion

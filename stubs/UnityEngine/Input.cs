@@ -26,7 +26,7 @@ namespace UnityEngine
         static Touch[] s_touches = new Touch[0];
         static Touch[] s_nextTouches;
 
-        public static Vector3 mousePosition { get; internal set; }
+        public static Vector3 mousePosition { get; private set; }
 
         public static bool multiTouchEnabled { get; set; } = true;
 
