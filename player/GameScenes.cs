@@ -34,6 +34,7 @@ namespace Player
             SceneFill.prefabs["UIPowerupsListSelect_view.cardPowerupPrefab"] = typeof(UICardPowerup_view);
             SceneFill.prefabs["PowerUpHome_ctrl.cardPowerupPrefab"] = typeof(UICardPowerup_view);
             SceneFill.prefabs["PowerUpHome_ctrl1.cardPowerupPrefab"] = typeof(UICardPowerup_view);
+            SceneFill.prefabs["PowerUpHome_ctrl1.cardSlotSelectable"] = typeof(SelectableSlot_ctrl);
             SceneFill.prefabs["UIGameplayMaster_ctrl.prefabSummary"] = typeof(SummaryRace_ctrl);
             // The home's views as many as the scene holds: a card per power-up, the race envelope
             // slots, the store's promotions, the equipped power-up slots.
@@ -44,7 +45,7 @@ namespace Player
             SceneFill.parts.Add(typeof(UITweenScale_view));
             EngineHost.RegisterScene(Launcher, 0, () => BuildLauncher(serverUrl));
             HomeJobs2Fill();
-            EngineHost.RegisterScene(UIHome, 1, () => { GameObject[] home = BuildHome(); HomeJobs2Build(home[0]); WireHome(home); HomeJobs2Wire(); });
+            EngineHost.RegisterScene(UIHome, 1, () => { GameObject[] home = BuildHome(); HomeJobs2Build(home[0]); WireHome(home); HomeJobs2Wire(); PowerUps1(home[0]); });
             RaceScenes.Register();
         }
 
@@ -227,6 +228,35 @@ namespace Player
         static void Hide(params Component[] views)
         {
             foreach (Component view in views) view.gameObject.SetActive(false);
+        }
+        #endregion
+
+        #region HOME POWER-UPS I
+        /// <summary>The older drag-and-swap power-up menu: a panel of the home holding its controller, with
+        /// the home's coins bag, store popup and background catchers, and a button calling its Init then
+        /// its UpdateViews. Its card prefab has the details and select sub-buttons (their scale tweens).</summary>
+        static void PowerUps1(GameObject home)
+        {
+            GameObject panel = new GameObject("PowerUps1", typeof(RectTransform));
+            panel.transform.SetParent(home.transform, false);
+            PowerUpHome_ctrl1 menu = panel.AddComponent<PowerUpHome_ctrl1>();
+            GarageHome_ctrl garage = Object.FindObjectOfType<GarageHome_ctrl>();
+            menu.coinsUI = garage.coinsUI;
+            menu.popStoreUI = garage.popStoreUI;
+            menu.btnBgPrimary = garage.btnBgPrimary;
+            menu.btnBgSecundary = garage.btnBgSecundary;
+            Set(menu, "durationMove", 0.3f);
+            Set(menu, "offsetPos", 500f);
+            Set(menu, "offsetScale", 1.5f);
+            SceneFill.Fill(new[] { panel });
+            UICardPowerup_view card = menu.cardPowerupPrefab.GetComponent<UICardPowerup_view>();
+            card.enableSubBtn = true;
+            Get<UIButton_view>(card, "m_btnDetailsPU").gameObject.AddComponent<UITweenScale_view>();
+            Get<UIButton_view>(card, "m_btnSelectPU").gameObject.AddComponent<UITweenScale_view>();
+            Hide(menu.cardDetailsUI, Get<Text>(menu, "m_textPowerupCurrSelected"));
+            Button open = Button(panel, "btnOpen");
+            On(open, menu.Init);
+            On(open, menu.UpdateViews);
         }
         #endregion
 

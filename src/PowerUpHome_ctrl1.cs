@@ -412,6 +412,7 @@ public class PowerUpHome_ctrl1 : MonoBehaviour
 
     private void UpdateSelectedPowerUp()
     {
+        GetInfoMyPowerups();
     }
 
     private void OnSelectCardPU(int selectedPowerupID)
@@ -424,6 +425,7 @@ public class PowerUpHome_ctrl1 : MonoBehaviour
 
         if (parentSlotSelectable.childCount == 0)
         {
+            CreateDestroyChildSlotSelectable();
         }
 
         //Clonar el Obj Powerup Seleccionado

@@ -210,6 +210,8 @@ public class UICardPowerup_view : MonoBehaviour
             // not two.
             m_btnCardPU.onClick.RemoveListener(OnShowDetailsCardCar);
             m_btnCardPU.onClick.AddListener(OnShowDetailsCardCar);
+            m_btnCardPU.onClick.AddListener(OnSelectThisCard);
+            m_btnSelectPU.onClick.AddListener(OnSelectCar);
         }
         else
         {

@@ -158,6 +158,33 @@ namespace Tests
         }
 
         [Fact]
+        public void TheOlderPowerUpMenuSwapsASlotsPowerUpOntoTheSlotTargetTapped()
+        {
+            Register("Swapper");
+            PowerUpHome_ctrl1 menu = Find<PowerUpHome_ctrl1>();
+            Commands.Run("tap PowerUps1/btnOpen");
+            Assert.Equal(4, menu.parentmyCardsPU.childCount);
+            PowerUpTag[] before = CurrSession_persist.currPowerupsSelected.ToArray();
+            Assert.Equal("myPowerUp_" + (int)before[0], menu.parentmyCardsPU.GetChild(0).name);
+
+            // The first slot's card: the slot cards shake, its select raises the clone over the slot targets.
+            Commands.Run("tap parentmyCardsPU/myPowerUp_" + (int)before[0] + "/btnCardPU");
+            Assert.All(menu.parentmyCardsPU.GetComponentsInChildren<UICardPowerup_view>(), c => Assert.True(c.isSelect));
+            Commands.Run("tap parentmyCardsPU/myPowerUp_" + (int)before[0] + "/btnSelectPU");
+            Assert.Equal("PowerUpSelected__" + (int)before[0], menu.parentPUSelected.GetChild(0).name);
+            Assert.Equal(4, menu.parentSlotSelectable.childCount);
+
+            // The third slot's target takes it: the two swap, the slot cards are rebuilt in the new order.
+            Commands.Tap(menu.parentSlotSelectable.GetChild(2).GetComponentInChildren<UIButton_view>().gameObject);
+            Assert.Equal(new[] { before[2], before[1], before[0], before[3] }, CurrSession_persist.currPowerupsSelected);
+            Commands.Run("wait 1");
+            Assert.Equal(0, menu.parentSlotSelectable.childCount);
+            Assert.Equal(0, menu.parentPUSelected.childCount);
+            Assert.Equal(CurrSession_persist.currPowerupsSelected.Select(t => "myPowerUp_" + (int)t),
+                         menu.parentmyCardsPU.Cast<Transform>().Select(c => c.name));
+        }
+
+        [Fact]
         public void BackFromARaceTheCoinsAreClaimedThePointsFillTheBarAndTheWonEnvelopeShows()
         {
             Register("Winner");
