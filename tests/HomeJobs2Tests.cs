@@ -362,6 +362,60 @@ namespace Tests
             Assert.False(Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart2_view>(true).gameObject.activeSelf);
         }
 
+        static UITutorialPart_view Hint<T>() where T : UITutorialPart_view { return Find<Tutorial_Ctrl>().GetComponentInChildren<T>(true); }
+
+        static bool ShowsStep(UITutorialPart_view hint, int step)
+        {
+            return hint.gameObject.activeSelf && GetField<System.Collections.Generic.List<GameObject>>(hint, "m_stepPanels")[step].activeSelf;
+        }
+
+        [Fact]
+        public void BackHomeTheNoUsesHintWantsAPowerUpSpentAndTheEnvelopeHintsWaitForTheFirstHint()
+        {
+            Register("Spender");
+            // Back from a race won: the first hint opens; no power-up is spent, the first hint is not done.
+            RaceAndBackHome(10);
+            Commands.Run("call rewardUI UIPackRewards_view.HidePackRewards");
+            Assert.True(ShowsStep(Hint<UITutorialPart1_view>(), 0));
+            Assert.False(Hint<UITutorialPart3_view>().gameObject.activeSelf);
+            Assert.False(Hint<UITutorialPart5_view>().gameObject.activeSelf);
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Assert.False(Hint<UITutorialPart5_view>().gameObject.activeSelf);
+
+            // The first hint done, and a race that spends all of a power-up's uses.
+            CurrSession_persist.appData.isTutorial1Complete = true;
+            PowerUp(1).availableUses = 0;
+            RaceAndBackHome(10);
+            Commands.Run("call rewardUI UIPackRewards_view.HidePackRewards");
+            Assert.True(Hint<UITutorialPart3_view>().gameObject.activeSelf);
+            Commands.Run("tap tutorial_3_UI/btnClose");
+            Assert.True(CurrSession_persist.appData.isTutorial3Complete);
+            Assert.True(ShowsStep(Hint<UITutorialPart5_view>(), 0));
+            Commands.Run("tap tutorial_5_UI/btnClose");
+            Assert.True(CurrSession_persist.appData.isEnvelopeAvalaible);
+            Assert.False(CurrSession_persist.appData.isTutorial5Complete);
+            // The envelope's slot tapped: its next step.
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Assert.True(ShowsStep(Hint<UITutorialPart5_view>(), 1));
+            Commands.Run("tap tutorial_5_UI/btnClose");
+            Assert.True(CurrSession_persist.appData.isTutorial5Complete);
+        }
+
+        [Fact]
+        public void TheNoEnvelopesHintWaitsForTheSecondVisitOfTheHome()
+        {
+            Register("Returning");
+            Assert.Equal(1, CurrSession_persist.appData.isCurrentSessions);
+            Assert.False(Hint<UITutorialPart4_view>().gameObject.activeSelf);
+
+            SceneManager.LoadScene(GameScenes.UIHome);
+            WaitFor(() => Find<Tutorial_Ctrl>() != null && Find<EnvelopesHome_ctrl>() != null);
+            Commands.Run("wait 1");
+            Assert.True(Hint<UITutorialPart4_view>().gameObject.activeSelf);
+            Commands.Run("tap tutorial_4_UI/btnClose");
+            Assert.True(CurrSession_persist.appData.isTutorial4Complete);
+        }
+
         [Fact]
         public void TheHomeJobsDesignEventsReachTheAnalytics()
         {
