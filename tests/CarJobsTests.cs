@@ -42,7 +42,13 @@ namespace Tests
                 wheels.SetValue(wheel, i);
             }
             wheelsField.SetValue(move, wheels);
+            // Springs that carry the car under the controller's 1.5 g (the stand-in's defaults
+            // bottom out at 14 kN over four wheels), and no drive while it settles: with drive on
+            // and no speed asked, the controller turns the car in place a degree a step.
+            foreach (WheelCollider wc in colliders)
+                wc.suspensionSpring = new JointSpring { spring = 70000f, damper = 4500f, targetPosition = 0.5f };
             go.SetActive(true);
+            move.SetDriveEnable(false);
             EngineHost.Step(30);
             move.SetDriveEnable(true);
             return move;
@@ -62,7 +68,21 @@ namespace Tests
             Assert.InRange(car.position.x, -1f, 1f);
             Assert.True(Vector3.Angle(Vector3.forward, Vector3.ProjectOnPlane(car.forward, Vector3.up)) < 5f, typeof(T).Name + " heading " + car.forward);
 
-            // Turning is not checked yet: with steer 1, CarMoveCartoon_ctrl kept its heading here (left to do).
+            // Full steer right for 0.25 s turns the heading right (yaw up); straight again, full left
+            // turns it left.
+            float yaw0 = car.eulerAngles.y;
+            steer = 1f;
+            EngineHost.Wait(0.25f);
+            float right = Mathf.DeltaAngle(yaw0, car.eulerAngles.y);
+            Assert.True(right > 5f, typeof(T).Name + " yaw after steering right " + right);
+            steer = 0f;
+            EngineHost.Wait(0.5f);
+            yaw0 = car.eulerAngles.y;
+            steer = -1f;
+            EngineHost.Wait(0.25f);
+            float left = Mathf.DeltaAngle(yaw0, car.eulerAngles.y);
+            Assert.True(left < -5f, typeof(T).Name + " yaw after steering left " + left);
+            Assert.True(Vector3.Angle(Vector3.up, car.up) < 10f, typeof(T).Name + " tilt " + Vector3.Angle(Vector3.up, car.up));
         }
 
         [Fact]
@@ -96,6 +116,9 @@ namespace Tests
             SetField(ai, "m_detectionDistance", 8f);
             SetField(ai, "m_standarSpeedKmh", 60f);
             SetField(ai, "m_minForwardSpeedKmh", 40f);
+            // A guide point 10 m ahead: the 3 m default steers a car that turns at full steer
+            // 250 degrees a second into a slalom.
+            SetField(ai, "m_guidePointDistance", 10f);
             go.SetActive(true);
             move.SetDriveEnable(true);
             slow.driver.StartMarch(0f, 0f, 0f);

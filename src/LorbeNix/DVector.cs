@@ -31,7 +31,7 @@ namespace LorbeNix
         /// <summary>
         /// The point moved along the normal onto the plane through planePoint.
         /// </summary>
-        public static Vector3 ProjectPointOverPlane(Vector3 planePoint, Vector3 point, Vector3 planeNormal)
+        public static Vector3 ProjectPointOverPlane(Vector3 point, Vector3 planePoint, Vector3 planeNormal)
         {
             return planePoint + Vector3.ProjectOnPlane(point - planePoint, planeNormal);
         }
