@@ -46,6 +46,20 @@ namespace Player
             return car;
         }
 
+        /// <summary>A racer's look in the race: a blank body and the driver, with one pose of each kind.</summary>
+        static CarSkin_model GameplaySkin(int id)
+        {
+            GameObject skin = SceneFill.NewPrefab("Racer skin " + id);
+            GameObject driver = new GameObject("Driver");
+            driver.transform.SetParent(skin.transform, false);
+            CharacterAnimation_ctrl poses = driver.AddComponent<CharacterAnimation_ctrl>();
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            typeof(CharacterAnimation_ctrl).GetField("m_animator", flags).SetValue(poses, driver.AddComponent<Animator>());
+            foreach (string count in new[] { "m_introAnims", "m_winAnims", "m_loseAnims", "m_jumpAnims", "m_stunAnims", "m_gladAnims", "m_letDownAnims" })
+                typeof(CharacterAnimation_ctrl).GetField(count, flags).SetValue(poses, 2);
+            return skin.AddComponent<CarSkin_model>();
+        }
+
         /// <summary>A power's gameplay prefab: a shield on the car (every power alike).</summary>
         static GameObject PowerPrefab()
         {
@@ -90,7 +104,7 @@ namespace Player
                     characters.characters.Add(new Character_smodel
                     {
                         id = id, characterTag = (CharacterTag)id, visibleName = "Racer " + id,
-                        face = Art(), iconMini = Art(), iconLarge = Art(), selectablePrefab = ShowroomCar(id),
+                        face = Art(), iconMini = Art(), iconLarge = Art(), selectablePrefab = ShowroomCar(id), gameplaySkinPrefab = GameplaySkin(id),
                     });
                 characters.defaultCharacter = characters.characters[0];
             }

@@ -42,11 +42,8 @@ namespace Tests
                 wheels.SetValue(wheel, i);
             }
             wheelsField.SetValue(move, wheels);
-            // Springs that carry the car under the controller's 1.5 g (the stand-in's defaults
-            // bottom out at 14 kN over four wheels), and no drive while it settles: with drive on
-            // and no speed asked, the controller turns the car in place a degree a step.
-            foreach (WheelCollider wc in colliders)
-                wc.suspensionSpring = new JointSpring { spring = 70000f, damper = 4500f, targetPosition = 0.5f };
+            // No drive while it settles: with drive on and no speed asked, the controller turns
+            // the car in place a degree a step.
             go.SetActive(true);
             move.SetDriveEnable(false);
             EngineHost.Step(30);

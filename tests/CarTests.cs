@@ -91,6 +91,8 @@ namespace Tests
                 WheelCollider wc = w.AddComponent<WheelCollider>();
                 wc.radius = 0.35f;
                 wc.suspensionDistance = 0.2f;
+                // Springs that carry the car under the controllers' 1.5 g (no hard stop below).
+                wc.suspensionSpring = new JointSpring { spring = 70000f, damper = 4500f, targetPosition = 0.5f };
                 GameObject graphic = new GameObject("WheelGraphic" + i);
                 graphic.transform.SetParent(w.transform, false);
                 wheelColliders[i] = wc;

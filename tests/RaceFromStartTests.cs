@@ -112,7 +112,14 @@ namespace Tests
             // The player steers by typed keys while the race runs; the rivals drive on their own.
             HoldPedal();
             Commands.Run("key RightArrow");
-            Commands.Run("wait 1");
+            // The driver (the racer's skin) leans as the car steers into the lane; the car's
+            // effects, which the master inits, made a trail and smoke per wheel and run the engine sound.
+            EngineHost.Wait(0.2f);
+            Animator driver = player.GetComponentInChildren<CharacterAnimation_ctrl>().GetComponent<Animator>();
+            Assert.True(Mathf.Abs(driver.GetFloat("IdleX_blend")) > 0.05f, "driver lean " + driver.GetFloat("IdleX_blend"));
+            Assert.Equal(8, player.transform.Find("Effects").childCount);
+            Assert.True(player.GetComponent<AudioSource>().isPlaying);
+            Commands.Run("wait 0.8");
             Commands.Run("key LeftArrow");
             WaitFor(() => Gameplay_persist.lastRacersOrderAtEnd.Count == 4, 40f, "the player never finished");
             Assert.Contains(player.GetComponent<IPlayerStatus>().userGameInfo, Gameplay_persist.lastRacersOrderAtEnd);
