@@ -221,6 +221,8 @@ namespace Player
             powerups.noCoinsUI.onAcceptBuyCoins.AddListener(garage.popStoreUI.Init);
             Hide(Get<UICredits_view>(garage.configUI, "m_creditsUI"), garage.configUI, garage.categoriesInfoListUI,
                  Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
+            // The race rewards shown at home close on their continue button.
+            On(Button(Get<GameObject>(garage.rewardUI, "m_parentPackRewards"), "btnContinue"), garage.HideRewardsFromGarage);
             // The in-menu tutorial hints, each shown when its event comes.
             Hide(Object.FindObjectOfType<Tutorial_Ctrl>().GetComponentsInChildren<UITutorialPart_view>());
         }

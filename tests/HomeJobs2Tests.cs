@@ -375,7 +375,7 @@ namespace Tests
             Register("Spender");
             // Back from a race won: the first hint opens; no power-up is spent, the first hint is not done.
             RaceAndBackHome(10);
-            Commands.Run("call rewardUI UIPackRewards_view.HidePackRewards");
+            Commands.Run("tap rewardUI/parentPackRewards/btnContinue");
             Assert.True(ShowsStep(Hint<UITutorialPart1_view>(), 0));
             Assert.False(Hint<UITutorialPart3_view>().gameObject.activeSelf);
             Assert.False(Hint<UITutorialPart5_view>().gameObject.activeSelf);
@@ -386,7 +386,7 @@ namespace Tests
             CurrSession_persist.appData.isTutorial1Complete = true;
             PowerUp(1).availableUses = 0;
             RaceAndBackHome(10);
-            Commands.Run("call rewardUI UIPackRewards_view.HidePackRewards");
+            Commands.Run("tap rewardUI/parentPackRewards/btnContinue");
             Assert.True(Hint<UITutorialPart3_view>().gameObject.activeSelf);
             Commands.Run("tap tutorial_3_UI/btnClose");
             Assert.True(CurrSession_persist.appData.isTutorial3Complete);
