@@ -7,8 +7,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rest of the car's jobs on the engine stand-in: the pedal physics variants, the duel AI,
-    /// and the cosmetics the car master inits (the driver's animation and the basic effects).
+    /// The rest of the car's jobs on the engine stand-in: the pedal, lane and follower physics
+    /// variants, and the duel AI.
     /// </summary>
     public class CarJobsTests : EngineTest
     {
@@ -18,17 +18,31 @@ namespace Tests
         /// </summary>
         static T PedalCar<T>(Vector3 position) where T : CarMove_ctrl
         {
+            T move = (T)WheeledCar(typeof(T), position);
+            // The prefab's drift curve: no drift from steering.
+            SetField(move, "m_driftBySteer", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            GameObject go = move.gameObject;
+            // No drive while it settles: with drive on and no speed asked, the controller turns
+            // the car in place a degree a step.
+            go.SetActive(true);
+            move.SetDriveEnable(false);
+            EngineHost.Step(30);
+            move.SetDriveEnable(true);
+            return move;
+        }
+
+        /// <summary>A physics car of that type on CarTests' car body (inactive), its front wheels steering.</summary>
+        static Component WheeledCar(Type type, Vector3 position)
+        {
             Transform com;
             WheelCollider[] colliders;
             GameObject go = CarTests.CarBody(position, out com, out colliders);
-            T move = go.AddComponent<T>();
+            Component move = go.AddComponent(type);
             SetField(move, "centerOfMass", com);
-            // The prefab's drift curve: no drift from steering.
-            SetField(move, "m_driftBySteer", AnimationCurve.Linear(0f, 0f, 1f, 0f));
 
             // Each variant has its own nested wheel class with the same serialized fields.
             FieldInfo wheelsField = null;
-            for (Type t = typeof(T); wheelsField == null && t != null; t = t.BaseType)
+            for (Type t = type; wheelsField == null && t != null; t = t.BaseType)
                 wheelsField = t.GetField("wheels", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
             Type wheelType = wheelsField.FieldType.GetElementType();
             Array wheels = Array.CreateInstance(wheelType, 4);
@@ -42,12 +56,6 @@ namespace Tests
                 wheels.SetValue(wheel, i);
             }
             wheelsField.SetValue(move, wheels);
-            // No drive while it settles: with drive on and no speed asked, the controller turns
-            // the car in place a degree a step.
-            go.SetActive(true);
-            move.SetDriveEnable(false);
-            EngineHost.Step(30);
-            move.SetDriveEnable(true);
             return move;
         }
 
@@ -90,6 +98,40 @@ namespace Tests
             PedalDrivesForwardAndTurns<CarMoveCartoon2_ctrl>();
             EngineHost.Reset();
             PedalDrivesForwardAndTurns<CarMoveCartoon3_ctrl>();
+        }
+
+        /// <summary>
+        /// The lane and follower physics, driven by the game's lane tester: full speed along the
+        /// middle lane, one lane right on the right arrow.
+        /// </summary>
+        [Fact]
+        public void EachLaneAndFollowerPhysicsDrivesItsLaneAndChangesLaneOnTheTestersKey()
+        {
+            foreach (Type type in new[] { typeof(CarMoveCartoon4Lanes_ctrl), typeof(CarMoveCartoon5Lanes_ctrl), typeof(CarMoveCartoon6Follower_ctrl) })
+            {
+                RoadPath_model road = CarTests.Road();
+                Component move = WheeledCar(type, new Vector3(0f, 0.6f, 0f));
+                PositionOverPath_model pos = move.gameObject.AddComponent<PositionOverPath_model>();
+                SetField(pos, "m_roadPath", road);
+                TestCarAIRacerLanes_ctrl tester = move.gameObject.AddComponent<TestCarAIRacerLanes_ctrl>();
+                SetField(tester, "m_carMoveCtrl", (MonoBehaviour)move);
+                SetField(tester, "m_posOverPath", pos);
+                SetField(tester, "m_currLaneIx", 1);
+                move.gameObject.SetActive(true);
+                Transform car = move.transform;
+
+                EngineHost.Wait(3f);
+                Assert.True(((ICarPhysics)move).speedKmh > 80f, type.Name + " speed " + ((ICarPhysics)move).speedKmh);
+                Assert.InRange(car.position.x, -0.2f, 0.2f);
+
+                EngineHost.PressKey(KeyCode.RightArrow);
+                EngineHost.Step();
+                EngineHost.ReleaseKey(KeyCode.RightArrow);
+                EngineHost.Wait(2f);
+                Assert.InRange(car.position.x, CarTests.LaneX(2) - 0.3f, CarTests.LaneX(2) + 0.3f);
+                Assert.True(Vector3.Angle(Vector3.forward, car.forward) < 5f, type.Name + " heading " + car.forward);
+                EngineHost.Reset();
+            }
         }
 
         [Fact]
