@@ -16,7 +16,7 @@ namespace Tests
         /// A pedal physics car of type <typeparamref name="T"/> on CarTests' car body, its front
         /// wheels steering, driven with drive on.
         /// </summary>
-        static T PedalCar<T>(Vector3 position) where T : CarMove_ctrl
+        internal static T PedalCar<T>(Vector3 position) where T : CarMove_ctrl
         {
             T move = (T)WheeledCar(typeof(T), position);
             // The prefab's drift curve: no drift from steering.

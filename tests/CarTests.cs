@@ -213,6 +213,25 @@ namespace Tests
         }
 
         [Fact]
+        public void SlideToTheRightMovesTheCarOneLaneRight()
+        {
+            LaneCar car = MarchingCar(1);
+            CarInputHuSlide_ctrl slide = new GameObject("Input").AddComponent<CarInputHuSlide_ctrl>();
+            car.driver.SetHumanInputUpdate(slide.HuInputUpdate);
+
+            // A finger slid a tenth of the screen's width to the right (a slide counts past 5%).
+            EngineHost.SetTouches(new Touch { position = new Vector2(0.5f * Screen.width, 100f), phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { position = new Vector2(0.6f * Screen.width, 100f), phase = TouchPhase.Moved });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { position = new Vector2(0.6f * Screen.width, 100f), phase = TouchPhase.Ended });
+            EngineHost.Wait(3f);
+
+            Assert.Equal(2, car.assist.currLaneIx);
+            Assert.InRange(car.go.transform.position.x, LaneX(2) - 0.5f, LaneX(2) + 0.5f);
+        }
+
+        [Fact]
         public void AutopilotChangesLanesAndStaysOnTheRoad()
         {
             LaneCar car = MarchingCar(1);

@@ -25,6 +25,7 @@ namespace UnityEngine
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static Touch[] s_touches = new Touch[0];
         static Touch[] s_nextTouches;
+        static bool s_touchMouse;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -98,6 +99,13 @@ namespace UnityEngine
             else s_touches = s_touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
                 .Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; return t; }).ToArray();
             s_nextTouches = null;
+
+            // As Unity's simulateMouseWithTouches: the first touch moves the mouse and holds its left button.
+            bool touching = s_touches.Length > 0 && s_touches[0].phase != TouchPhase.Ended && s_touches[0].phase != TouchPhase.Canceled;
+            if (s_touches.Length > 0) mousePosition = s_touches[0].position;
+            if (touching && !s_touchMouse && s_held.Add(KeyCode.Mouse0)) s_down.Add(KeyCode.Mouse0);
+            else if (!touching && s_touchMouse && s_held.Remove(KeyCode.Mouse0)) s_up.Add(KeyCode.Mouse0);
+            s_touchMouse = touching;
         }
 
         internal static void Clear()
@@ -109,6 +117,7 @@ namespace UnityEngine
             s_axes.Clear();
             s_touches = new Touch[0];
             s_nextTouches = null;
+            s_touchMouse = false;
             mousePosition = Vector3.zero;
             multiTouchEnabled = true;
         }
