@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Pooled projectile that runs along the road after the cars ahead; the first rival it reaches gets
-/// the car effect and the hit effect, then it goes back to the pool (fireball, gum).
+/// the car effect and the hit effect, then it goes back to the pool (fireball, gum, freeze).
 /// </summary>
 public abstract class PowerMainBhvRoadProjectile_ctrl : MonoBehaviour, IPowerInhibitable
 {
