@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using BWRoadPath3;
 using UnityEngine;
 using Xunit;
@@ -18,7 +17,7 @@ namespace Tests
         /// </summary>
         internal static T PedalCar<T>(Vector3 position) where T : CarMove_ctrl
         {
-            T move = (T)WheeledCar(typeof(T), position);
+            T move = (T)CarTests.WheeledCar(typeof(T), position);
             // The prefab's drift curve: no drift from steering.
             SetField(move, "m_driftBySteer", AnimationCurve.Linear(0f, 0f, 1f, 0f));
             GameObject go = move.gameObject;
@@ -28,34 +27,6 @@ namespace Tests
             move.SetDriveEnable(false);
             EngineHost.Step(30);
             move.SetDriveEnable(true);
-            return move;
-        }
-
-        /// <summary>A physics car of that type on CarTests' car body (inactive), its front wheels steering.</summary>
-        static Component WheeledCar(Type type, Vector3 position)
-        {
-            Transform com;
-            WheelCollider[] colliders;
-            GameObject go = CarTests.CarBody(position, out com, out colliders);
-            Component move = go.AddComponent(type);
-            SetField(move, "centerOfMass", com);
-
-            // Each variant has its own nested wheel class with the same serialized fields.
-            FieldInfo wheelsField = null;
-            for (Type t = type; wheelsField == null && t != null; t = t.BaseType)
-                wheelsField = t.GetField("wheels", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            Type wheelType = wheelsField.FieldType.GetElementType();
-            Array wheels = Array.CreateInstance(wheelType, 4);
-            for (int i = 0; i < 4; i++)
-            {
-                object wheel = Activator.CreateInstance(wheelType);
-                SetField(wheel, "m_wCollid", colliders[i]);
-                SetField(wheel, "m_graphicTransform", colliders[i].transform.GetChild(0));
-                SetField(wheel, "m_isFront", i < 2);
-                SetField(wheel, "m_steerMode", i < 2 ? SteeringMode.Steer : SteeringMode.None);
-                wheels.SetValue(wheel, i);
-            }
-            wheelsField.SetValue(move, wheels);
             return move;
         }
 
@@ -110,7 +81,7 @@ namespace Tests
             foreach (Type type in new[] { typeof(CarMoveCartoon4Lanes_ctrl), typeof(CarMoveCartoon5Lanes_ctrl), typeof(CarMoveCartoon6Follower_ctrl) })
             {
                 RoadPath_model road = CarTests.Road();
-                Component move = WheeledCar(type, new Vector3(0f, 0.6f, 0f));
+                Component move = CarTests.WheeledCar(type, new Vector3(0f, 0.6f, 0f));
                 PositionOverPath_model pos = move.gameObject.AddComponent<PositionOverPath_model>();
                 SetField(pos, "m_roadPath", road);
                 TestCarAIRacerLanes_ctrl tester = move.gameObject.AddComponent<TestCarAIRacerLanes_ctrl>();

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BWRoadPath3;
 using LorbeNix;
 using UnityEngine;
@@ -100,6 +102,34 @@ namespace Tests
             return go;
         }
 
+        /// <summary>A physics car of that type on the car body (inactive), its front wheels steering.</summary>
+        internal static Component WheeledCar(Type type, Vector3 position)
+        {
+            Transform com;
+            WheelCollider[] colliders;
+            GameObject go = CarBody(position, out com, out colliders);
+            Component move = go.AddComponent(type);
+            SetField(move, "centerOfMass", com);
+
+            // Each variant has its own nested wheel class with the same serialized fields.
+            FieldInfo wheelsField = null;
+            for (Type t = type; wheelsField == null && t != null; t = t.BaseType)
+                wheelsField = t.GetField("wheels", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            Type wheelType = wheelsField.FieldType.GetElementType();
+            Array wheels = Array.CreateInstance(wheelType, 4);
+            for (int i = 0; i < 4; i++)
+            {
+                object wheel = Activator.CreateInstance(wheelType);
+                SetField(wheel, "m_wCollid", colliders[i]);
+                SetField(wheel, "m_graphicTransform", colliders[i].transform.GetChild(0));
+                SetField(wheel, "m_isFront", i < 2);
+                SetField(wheel, "m_steerMode", i < 2 ? SteeringMode.Steer : SteeringMode.None);
+                wheels.SetValue(wheel, i);
+            }
+            wheelsField.SetValue(move, wheels);
+            return move;
+        }
+
         /// <summary>
         /// The lane car; with <paramref name="gameMaster"/> its root is the game's
         /// CarMaster3RacerLanes_ctrl (with its builder), left for the caller to init with InitCar.
@@ -107,27 +137,9 @@ namespace Tests
         internal static LaneCar BuildCar(RoadPath_model road, Vector3 position, float standardSpeedKmh = 54f, bool gameMaster = false)
         {
             LaneCar car = new LaneCar();
-            Transform com;
-            WheelCollider[] colliders;
-            car.go = CarBody(position, out com, out colliders);
+            car.move = (CarMoveCartoon8Follower_ctrl)WheeledCar(typeof(CarMoveCartoon8Follower_ctrl), position);
+            car.go = car.move.gameObject;
             car.body = car.go.GetComponent<Rigidbody>();
-
-            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
-            for (int i = 0; i < 4; i++)
-            {
-                bool front = i < 2;
-                wheels[i] = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel
-                {
-                    m_wCollid = colliders[i],
-                    m_graphicTransform = colliders[i].transform.GetChild(0),
-                    m_isFront = front,
-                    m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
-                };
-            }
-
-            car.move = car.go.AddComponent<CarMoveCartoon8Follower_ctrl>();
-            car.move.centerOfMass = com;
-            SetField(car.move, "wheels", wheels);
 
             car.pos = car.go.AddComponent<PositionOverPath_model>();
             SetField(car.pos, "m_roadPath", road);

@@ -86,53 +86,14 @@ namespace Tests
             m_raceStatus = new GameObject("RaceStatus").AddComponent<RaceStatus_model>();
         }
 
-        static float LaneX(int lane)
-        {
-            return -3f + 3f * lane;
-        }
-
         Car BuildCar(int lane, float z, float standardSpeedKmh = 54f)
         {
             RoadPath_model road = Object.FindObjectOfType<RoadPath_model>();
             Car car = new Car();
-            car.go = new GameObject("Car");
-            car.go.SetActive(false);
-            car.go.transform.position = new Vector3(LaneX(lane), 0.6f, z);
-            car.body = car.go.AddComponent<Rigidbody>();
-            car.body.mass = 1000f;
-            BoxCollider bodyBox = car.go.AddComponent<BoxCollider>();
-            bodyBox.center = new Vector3(0f, 0.9f, 0f);
-            bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
+            car.move = (CarMoveCartoon8Follower_ctrl)CarTests.WheeledCar(typeof(CarMoveCartoon8Follower_ctrl), new Vector3(CarTests.LaneX(lane), 0.6f, z));
+            car.go = car.move.gameObject;
+            car.body = car.go.GetComponent<Rigidbody>();
             car.go.AddComponent<MainObjectsAccess>();
-
-            Transform com = new GameObject("CenterOfMass").transform;
-            com.SetParent(car.go.transform, false);
-            com.localPosition = new Vector3(0f, 0.3f, 0f);
-
-            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
-            for (int i = 0; i < 4; i++)
-            {
-                bool front = i < 2;
-                GameObject w = new GameObject("Wheel" + i);
-                w.transform.SetParent(car.go.transform, false);
-                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, front ? 1.2f : -1.2f);
-                WheelCollider wc = w.AddComponent<WheelCollider>();
-                wc.radius = 0.35f;
-                wc.suspensionDistance = 0.2f;
-                GameObject graphic = new GameObject("WheelGraphic" + i);
-                graphic.transform.SetParent(w.transform, false);
-                wheels[i] = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel
-                {
-                    m_wCollid = wc,
-                    m_graphicTransform = graphic.transform,
-                    m_isFront = front,
-                    m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
-                };
-            }
-
-            car.move = car.go.AddComponent<CarMoveCartoon8Follower_ctrl>();
-            car.move.centerOfMass = com;
-            SetField(car.move, "wheels", wheels);
 
             PositionOverPath_model pos = car.go.AddComponent<PositionOverPath_model>();
             SetField(pos, "m_roadPath", road);
@@ -462,7 +423,7 @@ namespace Tests
             EnergyTank tank = car.go.AddComponent<EnergyTank>();
             GameObject pickUp = new GameObject("Energy");
             pickUp.SetActive(false);
-            pickUp.transform.position = new Vector3(LaneX(1), 1f, 30f);
+            pickUp.transform.position = new Vector3(CarTests.LaneX(1), 1f, 30f);
             BoxCollider box = pickUp.AddComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = new Vector3(2f, 2f, 1f);
@@ -557,7 +518,7 @@ namespace Tests
 
             EngineHost.Wait(3f);
             Assert.InRange(car.move.driftAngleReal, -2f, 2f);
-            Assert.InRange(car.go.transform.position.x, LaneX(1) - 0.5f, LaneX(1) + 0.5f);
+            Assert.InRange(car.go.transform.position.x, CarTests.LaneX(1) - 0.5f, CarTests.LaneX(1) + 0.5f);
         }
 
         [Fact]

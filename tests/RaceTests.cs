@@ -67,11 +67,6 @@ namespace Tests
             Time.timeScale = 1f;
         }
 
-        internal static float LaneX(int lane)
-        {
-            return -3f + 3f * lane;
-        }
-
         internal static RoadPath_model Road(float length = 400f)
         {
             return CarTests.Road(length);
@@ -89,42 +84,13 @@ namespace Tests
         /// </summary>
         internal static CarMaster3RacerLanes_ctrl CarPrefab(Transform holder)
         {
-            GameObject car = new GameObject("FunctionalCar");
+            CarMoveCartoon8Follower_ctrl move = (CarMoveCartoon8Follower_ctrl)CarTests.WheeledCar(typeof(CarMoveCartoon8Follower_ctrl), Vector3.zero);
+            GameObject car = move.gameObject;
+            car.name = "FunctionalCar";
             car.transform.SetParent(holder, false);
-            Rigidbody body = car.AddComponent<Rigidbody>();
-            body.mass = 1000f;
-            BoxCollider bodyBox = car.AddComponent<BoxCollider>();
-            bodyBox.center = new Vector3(0f, 0.9f, 0f);
-            bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
+            car.SetActive(true);
             // Leads powers and pick-ups from the car's colliders to the car.
             car.AddComponent<MainObjectsAccess>();
-            Transform com = new GameObject("CenterOfMass").transform;
-            com.SetParent(car.transform, false);
-            com.localPosition = new Vector3(0f, 0.3f, 0f);
-
-            CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[] wheels = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel[4];
-            for (int i = 0; i < 4; i++)
-            {
-                bool front = i < 2;
-                GameObject w = new GameObject("Wheel" + i);
-                w.transform.SetParent(car.transform, false);
-                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, front ? 1.2f : -1.2f);
-                WheelCollider wc = w.AddComponent<WheelCollider>();
-                wc.radius = 0.35f;
-                wc.suspensionDistance = 0.2f;
-                GameObject graphic = new GameObject("WheelGraphic" + i);
-                graphic.transform.SetParent(w.transform, false);
-                wheels[i] = new CarMoveCartoon8Follower_ctrl.WheelCartoon4_smodel
-                {
-                    m_wCollid = wc,
-                    m_graphicTransform = graphic.transform,
-                    m_isFront = front,
-                    m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
-                };
-            }
-            CarMoveCartoon8Follower_ctrl move = car.AddComponent<CarMoveCartoon8Follower_ctrl>();
-            move.centerOfMass = com;
-            SetField(move, "wheels", wheels);
 
             PositionOverPath_model pos = car.AddComponent<PositionOverPath_model>();
             CarMoveAssistLanes_ctrl assist = car.AddComponent<CarMoveAssistLanes_ctrl>();
@@ -278,7 +244,7 @@ namespace Tests
             startBox.isTrigger = true;
             startBox.size = new Vector3(12f, 4f, 1f);
             RaceStartingPositions_model grid = Child<RaceStartingPositions_model>(start.transform, "Grid");
-            Vector3[] slots = { new Vector3(LaneX(0), 0.6f, 0f), new Vector3(LaneX(1), 0.6f, 0f), new Vector3(LaneX(2), 0.6f, 0f), new Vector3(LaneX(1), 0.6f, -8f) };
+            Vector3[] slots = { new Vector3(CarTests.LaneX(0), 0.6f, 0f), new Vector3(CarTests.LaneX(1), 0.6f, 0f), new Vector3(CarTests.LaneX(2), 0.6f, 0f), new Vector3(CarTests.LaneX(1), 0.6f, -8f) };
             for (int i = 0; i < slots.Length; i++)
                 Child<Transform>(grid.transform, "Slot" + i).position = slots[i];
 
@@ -386,7 +352,7 @@ namespace Tests
             CarMaster3RacerLanes_ctrl player = Player();
             Assert.Equal("Racer1_Player", player.vehicleName);
             // The player asked for slot 1; the rivals fill slots 0, 2 and 3.
-            Assert.InRange(player.transform.position.x, LaneX(1) - 0.3f, LaneX(1) + 0.3f);
+            Assert.InRange(player.transform.position.x, CarTests.LaneX(1) - 0.3f, CarTests.LaneX(1) + 0.3f);
             Assert.InRange(player.transform.position.z, -0.5f, 0.5f);
             HashSet<string> names = new HashSet<string>();
             foreach (CarMaster3RacerLanes_ctrl car in cars)
@@ -548,10 +514,10 @@ namespace Tests
             CarMaster3RacerLanes_ctrl prefab = CarPrefab(prefabs.transform);
             GameObject cars = new GameObject("Cars");
             CarGameStats_smodel stats = new CarGameStats_smodel { standardSpeedKmh = 54f };
-            CarMaster3RacerLanes_ctrl player = Object.Instantiate(prefab, new Vector3(LaneX(0), 0.6f, 0f), Quaternion.identity, cars.transform);
+            CarMaster3RacerLanes_ctrl player = Object.Instantiate(prefab, new Vector3(CarTests.LaneX(0), 0.6f, 0f), Quaternion.identity, cars.transform);
             player.tag = "Player";
             player.InitCar("Player", null, null, stats, null);
-            CarMaster3RacerLanes_ctrl rival = Object.Instantiate(prefab, new Vector3(LaneX(2), 0.6f, 0f), Quaternion.identity, cars.transform);
+            CarMaster3RacerLanes_ctrl rival = Object.Instantiate(prefab, new Vector3(CarTests.LaneX(2), 0.6f, 0f), Quaternion.identity, cars.transform);
             rival.InitCar("Rival", null, null, new CarGameStats_smodel { standardSpeedKmh = 40f }, null);
 
             TriggerRace_ctrl start = Child<TriggerRace_ctrl>(null, "Start");

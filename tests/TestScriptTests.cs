@@ -39,42 +39,8 @@ namespace Tests
         /// </summary>
         CarMoveCartoon_ctrl Car(Vector3 position)
         {
-            GameObject go = new GameObject("Car");
-            go.SetActive(false);
-            go.transform.position = position;
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.mass = 1000f;
-            BoxCollider bodyBox = go.AddComponent<BoxCollider>();
-            bodyBox.center = new Vector3(0f, 0.9f, 0f);
-            bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
-            Transform com = new GameObject("CenterOfMass").transform;
-            com.SetParent(go.transform, false);
-            com.localPosition = new Vector3(0f, 0.3f, 0f);
-
-            CarMoveCartoon_ctrl.WheelCartoon_smodel[] wheels = new CarMoveCartoon_ctrl.WheelCartoon_smodel[4];
-            for (int i = 0; i < 4; i++)
-            {
-                bool front = i < 2;
-                GameObject w = new GameObject("Wheel" + i);
-                w.transform.SetParent(go.transform, false);
-                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, front ? 1.2f : -1.2f);
-                WheelCollider wc = w.AddComponent<WheelCollider>();
-                wc.radius = 0.35f;
-                wc.suspensionDistance = 0.2f;
-                GameObject graphic = new GameObject("WheelGraphic" + i);
-                graphic.transform.SetParent(w.transform, false);
-                wheels[i] = new CarMoveCartoon_ctrl.WheelCartoon_smodel
-                {
-                    m_wCollid = wc,
-                    m_graphicTransform = graphic.transform,
-                    m_isFront = front,
-                    m_steerMode = front ? SteeringMode.Steer : SteeringMode.None,
-                };
-            }
-            CarMoveCartoon_ctrl move = go.AddComponent<CarMoveCartoon_ctrl>();
-            move.centerOfMass = com;
-            SetField(move, "wheels", wheels);
-            go.SetActive(true);
+            CarMoveCartoon_ctrl move = (CarMoveCartoon_ctrl)CarTests.WheeledCar(typeof(CarMoveCartoon_ctrl), position);
+            move.gameObject.SetActive(true);
             return move;
         }
 
