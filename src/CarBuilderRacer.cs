@@ -14,13 +14,6 @@ public class CarBuilderRacer : MonoBehaviour
     private CarSkin_model m_currSkin;
     #endregion
 
-    #region Properties
-    public CarSkin_model currSkin
-    {
-        get { return m_currSkin; }
-    }
-    #endregion
-
     /// <summary>
     /// Builds the skin from its prefab; without a prefab the car keeps its skin.
     /// </summary>

@@ -79,11 +79,6 @@ public class CarDriverLanes_ctrl : MonoBehaviour
     {
         get { return m_isAutoPilot; }
     }
-
-    public bool isMarching
-    {
-        get { return m_isMarching; }
-    }
     #endregion
 
     #region Init

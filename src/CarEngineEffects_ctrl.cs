@@ -26,13 +26,6 @@ public class CarEngineEffects_ctrl : MonoBehaviour
     private bool m_isEngineOn;
     #endregion
 
-    #region Properties
-    public bool isEngineOn
-    {
-        get { return m_isEngineOn; }
-    }
-    #endregion
-
     #region Unity API
     private void Awake()
     {

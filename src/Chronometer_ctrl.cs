@@ -30,11 +30,6 @@ public class Chronometer_ctrl : MonoBehaviour
     {
         get { return m_currentTime; }
     }
-
-    public RaceRecord_smodel raceRecord
-    {
-        get { return m_raceRecord; }
-    }
     #endregion
 
     #region Unity API

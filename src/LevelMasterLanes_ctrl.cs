@@ -48,11 +48,6 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
     {
         get { return m_isPaused; }
     }
-
-    public bool isRacing
-    {
-        get { return m_isRacing; }
-    }
     #endregion
 
     #region Unity API

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Drives a particle effect from a value of the car (the wheel's slip for the tyre smoke): the
-/// emission rate and the size of new particles follow their modulers (0 none, 1 full).
+/// emission rate follows its moduler (0 none, 1 full); the size moduler is kept for the look.
 /// </summary>
 public class ParticleDynamics_ctrl : MonoBehaviour
 {
@@ -11,8 +11,6 @@ public class ParticleDynamics_ctrl : MonoBehaviour
     private ParticleSystem m_particles;
     [SerializeField]
     private float m_maxEmissionRate = 30f;
-    [SerializeField]
-    private float m_maxStartSize = 1f;
 
     private float m_toEmit;
     #endregion
@@ -20,7 +18,6 @@ public class ParticleDynamics_ctrl : MonoBehaviour
     #region Properties
     public float emissionRateModuler { get; set; }
     public float startSizeModuler { get; set; }
-    public float currentStartSize { get { return m_maxStartSize * Mathf.Clamp01(startSizeModuler); } }
     #endregion
 
     #region Implementation

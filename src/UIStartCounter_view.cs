@@ -13,16 +13,6 @@ public class UIStartCounter_view : MonoBehaviour
     [SerializeField, ReadOnly] private int m_currCount;
     #endregion
 
-    #region Properties
-    /// <summary>
-    /// The number shown; 0 once GO is shown.
-    /// </summary>
-    public int currCount
-    {
-        get { return m_currCount; }
-    }
-    #endregion
-
     #region Methods
     public void ShowCount(int count)
     {
