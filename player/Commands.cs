@@ -11,6 +11,8 @@ namespace Player
     /// <summary>
     /// What a player can do, one typed line each:
     ///   tap NAME                  a tap on the named active object (its pointer handlers: a button's onClick)
+    ///   press NAME                a finger put down on the named object and held there (its pointer down)
+    ///   release NAME              the finger lifted from it (its pointer up and click)
     ///   type NAME TEXT            text into the named object's input field
     ///   call NAME COMPONENT.METHOD [ARG]  a component's public method, as a button or an animation event in the scene calls it
     ///   key KEYCODE               a key pressed for one frame
@@ -30,6 +32,8 @@ namespace Player
             switch (parts[0])
             {
                 case "tap": Tap(Find(arg)); break;
+                case "press": Press(Find(arg)); break;
+                case "release": Release(Find(arg)); break;
                 case "type": Find(arg).GetComponentInChildren<InputField>(true).text = rest; break;
                 case "call": Call(Find(arg), rest); break;
                 case "key":
@@ -64,10 +68,21 @@ namespace Player
 
         public static void Tap(GameObject target)
         {
-            PointerEventData tap = new PointerEventData(EventSystem.current);
-            foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(tap);
-            foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(tap);
-            foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(tap);
+            Press(target);
+            Release(target);
+        }
+
+        public static void Press(GameObject target)
+        {
+            PointerEventData down = new PointerEventData(EventSystem.current);
+            foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(down);
+        }
+
+        public static void Release(GameObject target)
+        {
+            PointerEventData up = new PointerEventData(EventSystem.current);
+            foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(up);
+            foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(up);
         }
 
         static void Call(GameObject target, string what)

@@ -5,7 +5,6 @@ using System.Reflection;
 using Player;
 using RSP;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -73,11 +72,10 @@ namespace Tests
         /// <summary>Holds the burnout pedal into the good zone as the counter runs.</summary>
         static void HoldPedal()
         {
-            EventTrigger pedal = Commands.Find("Burnout/Pedal").GetComponent<EventTrigger>();
             EngineHost.Wait(1.8f);
-            pedal.OnPointerDown(new PointerEventData(null));
+            Commands.Run("press Burnout/Pedal");
             EngineHost.Wait(1.4f);
-            pedal.OnPointerUp(new PointerEventData(null));
+            Commands.Run("release Burnout/Pedal");
         }
 
         /// <summary>The tutorial's guide button, found by its path.</summary>
