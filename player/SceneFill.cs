@@ -100,9 +100,9 @@ namespace Player
                 return art ? Placeholder(type) : null;
             }
             bool gameType = type.Assembly != typeof(GameObject).Assembly && !IsPart(type);
-            if (gameType || type.IsAbstract || type.IsInterface)
+            if (gameType || parts.Contains(type) || type.IsAbstract || type.IsInterface)
             {
-                Component existing = all.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
+                Component existing = Existing(owner, type, all);
                 if (existing != null || type.IsAbstract || type.IsInterface) return existing;
             }
             if (typeof(Transform).IsAssignableFrom(type))
@@ -117,9 +117,23 @@ namespace Player
             return added;
         }
 
-        /// <summary>Game types made new for each field like engine parts: the engine's UI parts
-        /// extended by the game (a UIButton_view is a Button), and the listed ones.</summary>
-        public static readonly HashSet<Type> parts = new HashSet<Type>();
+        /// <summary>A part is the owner's own: on its object or a direct child, and held by none of its
+        /// other fields. Only what is not a part is shared: the scene's one component of that type.</summary>
+        static Component Existing(Component owner, Type type, List<GameObject> all)
+        {
+            List<object> held = SerializedFields(owner.GetType()).Select(f => f.GetValue(owner)).ToList();
+            Component own = owner.transform.Cast<Transform>().Prepend(owner.transform).SelectMany(t => t.GetComponents<Component>())
+                .FirstOrDefault(c => type.IsInstanceOfType(c) && !held.Contains(c));
+            if (own != null || parts.Contains(type)) return own;
+            List<Component> scene = all.SelectMany(g => g.GetComponents<Component>()).Where(c => type.IsInstanceOfType(c)).Take(2).ToList();
+            return scene.Count == 1 && !held.Contains(scene[0]) ? scene[0] : null;
+        }
+
+        /// <summary>Game types made new for each field like engine parts, unless the owner holds one:
+        /// the engine's UI parts extended by the game (a UIButton_view is a Button), and the listed ones
+        /// (a position, a trigger, a stop system, a grid, a number view).</summary>
+        public static readonly HashSet<Type> parts = new HashSet<Type> { typeof(PositionOverPath_model), typeof(TriggerRace_ctrl),
+            typeof(TriggerStopSystem_ctrl), typeof(RaceStartingPositions_model), typeof(UIBouncingNumber_view) };
 
         static bool IsPart(Type type)
         {

@@ -119,13 +119,20 @@ namespace Tests
             Assert.True(player.GetComponent<AudioSource>().isPlaying);
             Commands.Run("wait 0.8");
             Commands.Run("key LeftArrow");
-            WaitFor(() => Gameplay_persist.lastRacersOrderAtEnd.Count == 4, 40f, "the player never finished");
-            Assert.Contains(player.GetComponent<IPlayerStatus>().userGameInfo, Gameplay_persist.lastRacersOrderAtEnd);
+            // The race runs until the cars cross the finish line; the place is the order they crossed it in.
+            List<CarMaster3_ctrl> finished = new List<CarMaster3_ctrl>();
+            float playerFinishZ = 0f;
+            Gameplay_events.onRacerCrossesFinishLine += car =>
+            {
+                finished.Add(car);
+                if (car == player) playerFinishZ = car.transform.position.z;
+            };
+            WaitFor(() => finished.Contains(player), 40f, "the player never finished");
+            Assert.InRange(playerFinishZ, RaceScenes.FinishZ - 3f, RaceScenes.FinishZ + 1f);
 
             // The summary sends the result and shows the ranking, then the way home.
             WaitFor(() => GameObject.Find("goHomeUI") != null, 20f, "no summary");
-            Assert.Equal(Gameplay_persist.lastRaceResult.position,
-                Gameplay_persist.lastRacersOrderAtEnd.IndexOf(player.GetComponent<IPlayerStatus>().userGameInfo) + 1);
+            Assert.Equal(finished.IndexOf(player) + 1, Gameplay_persist.lastRaceResult.position);
             Assert.Equal(races + 1, CurrSession_persist.userData.status.categoryRaces);
             Commands.Run("tap goHomeUI");
             WaitFor(AtHome, 20f, "not home after the race");
