@@ -60,24 +60,6 @@ namespace Player
             return skin.AddComponent<CarSkin_model>();
         }
 
-        /// <summary>A power's gameplay prefab: a shield on the car (every power alike).</summary>
-        static GameObject PowerPrefab()
-        {
-            GameObject effect = SceneFill.NewPrefab("ShieldEffect");
-            SphereCollider shieldCollider = effect.AddComponent<SphereCollider>();
-            shieldCollider.isTrigger = true;
-            shieldCollider.radius = 3f;
-            PowerBhvCarEffectShield_ctrl shieldEffect = effect.AddComponent<PowerBhvCarEffectShield_ctrl>();
-            typeof(PowerBhvCarEffectShield_ctrl).GetField("m_colliderShield", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(shieldEffect, shieldCollider);
-            GameObject power = SceneFill.NewPrefab("ShieldPower");
-            PowerMasterShield_ctrl shield = power.AddComponent<PowerMasterShield_ctrl>();
-            typeof(PowerMasterShield_ctrl).GetField("m_prefabBhvCarEffect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(shield, shieldEffect);
-            shield.powerStats = new PowerSharedStats_smodel { effectInCarDuration = 4f, effectIntensity = 1f, energyCost = 3f };
-            return power;
-        }
-
         /// <summary>Each power-up's rarity by tag, as the game's parameters give them.</summary>
         static readonly int[] PowerUpRarities = { 1, 1, 1, 1, 2, 2, 2, 2, 3, 2, 3, 2, 3, 3, 4, 4, 3, 4, 4 };
 
@@ -93,7 +75,7 @@ namespace Player
                     powerups.powerups.Add(new PowerUp_smodel
                     {
                         id = (int)tag, powerUpTag = tag, visibleName = tag.ToString(), powerupRarity = (PowerUpRarity)PowerUpRarities[(int)tag - 1],
-                        iconMini = Art(), iconLarge = Art(), borderType = Art(), gameplayPrefab = PowerPrefab(),
+                        iconMini = Art(), iconLarge = Art(), borderType = Art(), gameplayPrefab = PowerPrefabs.Build(tag),
                     });
                 powerups.defaultPowerUp = powerups.powerups[0];
             }
@@ -135,15 +117,16 @@ namespace Player
             }
             else if (asset is PowerUpsAI_scrObj powersAI)
             {
-                // Rivals that rarely launch: a power of each kind every 5..8 s when the curves allow.
+                // Rivals that launch a power of each kind they carry as soon as its energy allows,
+                // then wait 5 s for the next (the curves flat at 1, full smartness).
                 powersAI.rivalsPowerUpsSetup = new PowerUpsAI_scrObj.RivalSetup[4];
                 for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
                     powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
                     {
-                        rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 5f, maxRevPeriod = 8f }),
-                        positionVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
-                        raceAmountVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
-                        contextVsProbability = AnimationCurve.Linear(0f, 0f, 1f, 0f),
+                        rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 5f, maxRevPeriod = 8f, smartness = 1f }),
+                        positionVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
+                        raceAmountVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
+                        contextVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
                     };
             }
             else if (asset is TutorialStages_scrObj stages)
