@@ -16,6 +16,7 @@ namespace Player
     ///   key KEYCODE               a key pressed for one frame
     ///   wait SECONDS              the game runs on for that long
     ///   background SECONDS        the app goes to the background for that long, then comes back
+    ///   show NAME                 what the named object shows: its active parts' texts and images, its racers' places and states
     ///   quit
     /// NAME may be a path's tail ("Popup/btnClose").
     /// </summary>
@@ -44,6 +45,7 @@ namespace Player
                     System.Threading.Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg, CultureInfo.InvariantCulture)));
                     EngineHost.SetApplicationFocus(true);
                     break;
+                case "show": Show(Find(arg)); break;
                 case "quit": Application.Quit(); break;
                 default: throw new ArgumentException("unknown command '" + parts[0] + "'");
             }
@@ -58,6 +60,23 @@ namespace Player
                 .FirstOrDefault(g => g.activeInHierarchy && ("/" + PathOf(g.transform)).EndsWith("/" + name));
             if (found == null) throw new ArgumentException("no active object '" + name + "'");
             return found;
+        }
+
+        static void Show(GameObject target)
+        {
+            foreach (Transform t in target.GetComponentsInChildren<Transform>())
+            {
+                string what = "";
+                Text text = t.GetComponent<Text>();
+                if (text != null) what += " \"" + text.text + "\"";
+                Image image = t.GetComponent<Image>();
+                if (image != null) what += " alpha " + image.color.a.ToString("0.00", CultureInfo.InvariantCulture);
+                IPlayerStatus racer = t.GetComponent<IPlayerStatus>();
+                if (racer != null)
+                    what += " at " + t.position + (racer.isUnderSpecialMove ? " hit" : "") + (racer.isInvulnerable ? " shielded" : "")
+                        + string.Concat(t.GetComponentsInChildren<PowerBhvCarEffect_ctrl>().Select(e => " " + e.GetType().Name));
+                if (what != "") Console.WriteLine("  " + PathOf(t) + what);
+            }
         }
 
         static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }

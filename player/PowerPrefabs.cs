@@ -113,7 +113,7 @@ namespace Player
             if (areaField != null)
             {
                 PowerBhvAreaSphereDetect_ctrl area = RaceScenes.Child<PowerBhvAreaSphereDetect_ctrl>(go.transform, "Area");
-                Set(area, "m_affectableLayer", (LayerMask)(-1));
+                Set(area, "m_affectableLayer", (LayerMask)(1 << RaceScenes.CarLayer));
                 Set(body, areaField, area);
             }
             return body;
@@ -136,7 +136,10 @@ namespace Player
             sphere.isTrigger = true;
             sphere.radius = 1.5f;
             if (access)
+            {
+                sphere.gameObject.layer = RaceScenes.PowerLayer;
                 sphere.gameObject.AddComponent<MainObjectsAccess>();
+            }
             return sphere.gameObject.AddComponent<RemoteTrigger_Ctrl>();
         }
 
@@ -144,7 +147,7 @@ namespace Player
         static PowerBhvAreaSphereDetect_ctrl Area()
         {
             PowerBhvAreaSphereDetect_ctrl area = SceneFill.NewPrefab("AreaDetector").AddComponent<PowerBhvAreaSphereDetect_ctrl>();
-            Set(area, "m_affectableLayer", (LayerMask)(-1));
+            Set(area, "m_affectableLayer", (LayerMask)(1 << RaceScenes.CarLayer));
             return area;
         }
         #endregion
