@@ -39,29 +39,10 @@ namespace Tests
             public CarMaster3_ctrl master;
         }
 
-        /// <summary>
-        /// A straight road along +z, 9 m wide (three 3 m lanes), over a flat box ground.
-        /// </summary>
+        /// <summary>The race's road (9 m wide: three 3 m lanes) over its box ground.</summary>
         internal static RoadPath_model Road(float length = 400f)
         {
-            GameObject ground = new GameObject("Ground");
-            BoxCollider box = ground.AddComponent<BoxCollider>();
-            box.size = new Vector3(60f, 1f, length + 100f);
-            ground.transform.position = new Vector3(0f, -0.5f, length / 2f - 20f);
-
-            int n = 9;
-            DVirtualTransform[] nodes = new DVirtualTransform[n];
-            List<float> widths = new List<float>();
-            for (int i = 0; i < n; i++)
-            {
-                nodes[i] = new DVirtualTransform(new Vector3(0f, 0f, -20f + i * (length / (n - 1))), Quaternion.identity);
-                widths.Add(1f);
-            }
-            RoadPath_model road = new GameObject("Road").AddComponent<RoadPath_model>();
-            road.baseWidth = 9f;
-            SetField(road, "m_mainPath", new DSpline3D(nodes, 2f / 3f));
-            SetField(road, "m_widthScale", widths);
-            return road;
+            return Player.RaceScenes.Road(length, new List<GameObject>());
         }
 
         /// <summary>
@@ -177,8 +158,7 @@ namespace Tests
 
         internal static float LaneX(int lane)
         {
-            // Three 3 m lanes over a 9 m road centred on x = 0.
-            return -3f + 3f * lane;
+            return Player.RaceScenes.LaneX(lane);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BWRoadPath3;
 using LorbeNix;
+using Player;
 using RSP;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -30,8 +31,6 @@ namespace Tests
             public override void VirtualCreate(Vector3 position, Quaternion rotation) { }
             public override void VirtualDestroy() { }
         }
-
-        internal const float FinishZ = 150f;
 
         internal class LaneRace
         {
@@ -77,68 +76,6 @@ namespace Tests
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent, false);
             return go.AddComponent<T>();
-        }
-
-        /// <summary>
-        /// The functional car as the prefab has it, under an inactive holder (not in the race).
-        /// </summary>
-        internal static CarMaster3RacerLanes_ctrl CarPrefab(Transform holder)
-        {
-            CarMoveCartoon8Follower_ctrl move = (CarMoveCartoon8Follower_ctrl)CarTests.WheeledCar(typeof(CarMoveCartoon8Follower_ctrl), Vector3.zero);
-            GameObject car = move.gameObject;
-            car.name = "FunctionalCar";
-            car.transform.SetParent(holder, false);
-            car.SetActive(true);
-            // Leads powers and pick-ups from the car's colliders to the car.
-            car.AddComponent<MainObjectsAccess>();
-
-            PositionOverPath_model pos = car.AddComponent<PositionOverPath_model>();
-            CarMoveAssistLanes_ctrl assist = car.AddComponent<CarMoveAssistLanes_ctrl>();
-            SetField(assist, "m_carMoveCtrl", (CarMove3_ctrl)move);
-            SetField(assist, "m_posOverPath", pos);
-            CarDriverLanes_ctrl driver = car.AddComponent<CarDriverLanes_ctrl>();
-            SetField(driver, "m_moveAssist", assist);
-            CarSpecialMoveToon_ctrl special = car.AddComponent<CarSpecialMoveToon_ctrl>();
-            CarBuilderRacer carBuilder = car.AddComponent<CarBuilderRacer>();
-            ItemsBag_model bag = car.AddComponent<ItemsBag_model>();
-
-            CarMaster3RacerLanes_ctrl master = car.AddComponent<CarMaster3RacerLanes_ctrl>();
-            // The launcher sits on the car (the energy pick-ups find it from the car's collider);
-            // its powers are pooled in a child and launched from a pivot ahead of the car.
-            CarPowerLauncher_ctrl launcher = car.AddComponent<CarPowerLauncher_ctrl>();
-            SetField(launcher, "m_carMaster", (CarMaster3_ctrl)master);
-            Transform pool = new GameObject("Powers").transform;
-            pool.SetParent(car.transform, false);
-            SetField(launcher, "m_poolParent", pool);
-            Transform pivot = new GameObject("LaunchPivot").transform;
-            pivot.SetParent(car.transform, false);
-            pivot.localPosition = new Vector3(0f, 0.8f, 2.5f);
-            SetField(launcher, "m_launchPivot", pivot);
-            // The game data's powers cost 30 energy: a bar of 100 that gains 10 a second.
-            SetField(launcher, "m_maxEnergy", 100);
-            SetField(launcher, "m_rechargePeriod", 0.1f);
-            CarPowerAIBasic_ctrl ai = Child<CarPowerAIBasic_ctrl>(car.transform, "PowersAI");
-            // One feature per power type, in the order the AI reads them.
-            PowerUpType[] types = { PowerUpType.Ahead, PowerUpType.Area, PowerUpType.Fixed, PowerUpType.Speedy, PowerUpType.Defensive };
-            ai.powerFeatures = new CarPowerAIBasic_ctrl.PowersAIFeatures[types.Length];
-            for (int i = 0; i < types.Length; i++)
-            {
-                ai.powerFeatures[i] = new CarPowerAIBasic_ctrl.PowersAIFeatures();
-                SetField(ai.powerFeatures[i], "m_powerUpType", types[i]);
-            }
-            CarPowersDetector_ctrl detector = Child<CarPowersDetector_ctrl>(car.transform, "Detector");
-            SetField(detector, "m_parentUIDetector", detector.transform);
-
-            SetField(master, "m_posOverPath", pos);
-            SetField(master, "m_carMoveCtrl", (CarMove3_ctrl)move);
-            SetField(master, "m_carSpecialMoveCtrl", special);
-            SetField(master, "m_moveAssistCtrl", assist);
-            SetField(master, "m_driverCtrl", driver);
-            SetField(master, "m_carBuilder", carBuilder);
-            SetField(master, "m_powerLauncher", launcher);
-            SetField(master, "m_powerAICtrl", ai);
-            SetField(master, "m_coinsBag", bag);
-            return master;
         }
 
         /// <summary>
@@ -235,28 +172,12 @@ namespace Tests
             LaneRace race = new LaneRace();
             RoadPath_model road = Road();
 
-            // Start line: trigger over the road, the grid of four slots behind it.
-            TrackObjLineStart_ctrl start = new GameObject("LineStart").AddComponent<TrackObjLineStart_ctrl>();
-            PositionOverPath_model startPos = Child<PositionOverPath_model>(start.transform, "StartTrigger");
-            startPos.transform.position = new Vector3(0f, 1f, 10f);
-            startPos.gameObject.AddComponent<TriggerRace_ctrl>();
-            BoxCollider startBox = startPos.gameObject.AddComponent<BoxCollider>();
-            startBox.isTrigger = true;
-            startBox.size = new Vector3(12f, 4f, 1f);
-            RaceStartingPositions_model grid = Child<RaceStartingPositions_model>(start.transform, "Grid");
-            Vector3[] slots = { new Vector3(CarTests.LaneX(0), 0.6f, 0f), new Vector3(CarTests.LaneX(1), 0.6f, 0f), new Vector3(CarTests.LaneX(2), 0.6f, 0f), new Vector3(CarTests.LaneX(1), 0.6f, -8f) };
-            for (int i = 0; i < slots.Length; i++)
-                Child<Transform>(grid.transform, "Slot" + i).position = slots[i];
-
-            // Finish line: trigger and stop system.
-            TrackObjLineFinish_ctrl finish = new GameObject("LineFinish").AddComponent<TrackObjLineFinish_ctrl>();
-            PositionOverPath_model finishPos = Child<PositionOverPath_model>(finish.transform, "FinishTrigger");
-            finishPos.transform.position = new Vector3(0f, 1f, FinishZ);
-            finishPos.gameObject.AddComponent<TriggerRace_ctrl>();
-            BoxCollider finishBox = finishPos.gameObject.AddComponent<BoxCollider>();
-            finishBox.isTrigger = true;
-            finishBox.size = new Vector3(12f, 4f, 1f);
-            Child<TriggerStopSystem_ctrl>(finish.transform, "StopSystem");
+            // The track's start and finish lines, as the player's track has them.
+            PositionOverPath_model trigger;
+            RaceStartingPositions_model grid;
+            TriggerStopSystem_ctrl stop;
+            RaceScenes.StartLine(0f, out trigger, out grid).transform.parent.gameObject.AddComponent<TrackObjLineStart_ctrl>();
+            RaceScenes.FinishLine(RaceScenes.FinishZ, out trigger, out stop).transform.parent.gameObject.AddComponent<TrackObjLineFinish_ctrl>();
 
             TrackMaster_ctrl track = new GameObject("Track").AddComponent<TrackMaster_ctrl>();
 
@@ -280,7 +201,7 @@ namespace Tests
 
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            CarMaster3RacerLanes_ctrl carPrefab = CarPrefab(prefabs.transform);
+            CarMaster3RacerLanes_ctrl carPrefab = RaceScenes.CarPrefab(prefabs.transform);
             UIPowersDetector_view detectorPrefab = Child<UIPowersDetector_view>(prefabs.transform, "DetectorView");
             GameObject powerPrefab = new GameObject("TestPower");
             powerPrefab.transform.SetParent(prefabs.transform, false);
@@ -511,7 +432,7 @@ namespace Tests
             RoadPath_model road = Road();
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            CarMaster3RacerLanes_ctrl prefab = CarPrefab(prefabs.transform);
+            CarMaster3RacerLanes_ctrl prefab = RaceScenes.CarPrefab(prefabs.transform);
             GameObject cars = new GameObject("Cars");
             CarGameStats_smodel stats = new CarGameStats_smodel { standardSpeedKmh = 54f };
             CarMaster3RacerLanes_ctrl player = Object.Instantiate(prefab, new Vector3(CarTests.LaneX(0), 0.6f, 0f), Quaternion.identity, cars.transform);
