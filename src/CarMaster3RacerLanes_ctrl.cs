@@ -147,6 +147,7 @@ public class CarMaster3RacerLanes_ctrl : CarMaster3_ctrl, IPlayerStatus, ISpawna
         // runs if that search found no path.
         if(m_posOverPath.roadPath == null)
             m_posOverPath.SearchPath();
+        m_moveAssistCtrl.SetLaneAsClosets();
 
         m_driverCtrl.InitDriver(m_carStats.standardSpeedKmh);
         m_driverCtrl.SetHumanInputUpdate(huInputUpdateMethod);

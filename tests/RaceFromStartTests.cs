@@ -110,14 +110,15 @@ namespace Tests
             // The player steers by typed keys while the race runs; the rivals drive on their own.
             HoldPedal();
             Commands.Run("key RightArrow");
-            // The driver (the racer's skin) leans as the car steers into the lane; the car's
+            // The car steers from its grid slot's lane (the middle) into the right lane, its driver
+            // (the racer's skin) leaning; the car's
             // effects, which the master inits, made a trail and smoke per wheel and run the engine sound.
-            EngineHost.Wait(0.2f);
+            EngineHost.Wait(0.9f);
             Animator driver = player.GetComponentInChildren<CharacterAnimation_ctrl>().GetComponent<Animator>();
             Assert.True(Mathf.Abs(driver.GetFloat("IdleX_blend")) > 0.05f, "driver lean " + driver.GetFloat("IdleX_blend"));
             Assert.Equal(8, player.transform.Find("Effects").childCount);
             Assert.True(player.GetComponent<AudioSource>().isPlaying);
-            Commands.Run("wait 0.8");
+            Assert.InRange(player.transform.position.x, RaceScenes.LaneX(2) - 0.5f, RaceScenes.LaneX(2) + 0.5f);
             Commands.Run("key LeftArrow");
             // The race runs until the cars cross the finish line; the place is the order they crossed it in.
             List<CarMaster3_ctrl> finished = new List<CarMaster3_ctrl>();

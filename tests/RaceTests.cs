@@ -392,12 +392,11 @@ namespace Tests
             LaneRace race = BuildLaneRace();
             int changes = 0;
             race.status.onPositionsChange += () => changes++;
-            StartRace(race);
             CarMaster3RacerLanes_ctrl player = Player();
-            // The player got the burnout turbo and starts from the second row: it passes others.
             int first = race.status.GetPositionInTheRaceOf(player.carPos);
-            changes = 0;
-            EngineHost.Wait(6f);
+            // The pedal not held: the rivals' burnout turbo takes them past the player.
+            race.master.StartLevel();
+            EngineHost.Wait(9f);
             int later = race.status.GetPositionInTheRaceOf(player.carPos);
             Assert.True(changes > 0);
             Assert.NotEqual(first, later);
