@@ -36,6 +36,23 @@ namespace Player
             return asset;
         }
 
+        /// <summary>Rivals that launch a power of each kind they carry as soon as its energy allows
+        /// (the curves flat at the probability, full smartness), looking again every 2 to 4 s; at 0
+        /// they never launch. A setup per rival of the largest grid (the tutorial's five).</summary>
+        public static PowerUpsAI_scrObj RivalsAI(PowerUpsAI_scrObj powersAI, float probability)
+        {
+            powersAI.rivalsPowerUpsSetup = new PowerUpsAI_scrObj.RivalSetup[5];
+            for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
+                powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
+                {
+                    rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 2f, maxRevPeriod = 4f, smartness = 1f }),
+                    positionVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability),
+                    raceAmountVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability),
+                    contextVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability),
+                };
+            return powersAI;
+        }
+
         static Sprite Art() { return (Sprite)Activator.CreateInstance(typeof(Sprite), true); }
 
         static GameObject ShowroomCar(int id)
@@ -116,19 +133,7 @@ namespace Player
                 }
             }
             else if (asset is PowerUpsAI_scrObj powersAI)
-            {
-                // Rivals that launch a power of each kind they carry as soon as its energy allows
-                // (the curves flat at 1, full smartness), looking again every 2 to 4 s.
-                powersAI.rivalsPowerUpsSetup = new PowerUpsAI_scrObj.RivalSetup[4];
-                for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
-                    powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
-                    {
-                        rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 2f, maxRevPeriod = 4f, smartness = 1f }),
-                        positionVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
-                        raceAmountVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
-                        contextVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
-                    };
-            }
+                RivalsAI(powersAI, 1f);
             else if (asset is TutorialStages_scrObj stages)
             {
                 string[] names = { "Burnout", "Coins", "Ahead hits", "Blocks", "Area hits", "Top 3" };

@@ -59,8 +59,15 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     #endregion
 
     #region Unity API
+    /// <summary>While the tutorial is loaded, its races are the tutorial's: the powers' uses are its own.</summary>
+    private void Awake()
+    {
+        Gameplay_persist.isTutorial = true;
+    }
+
     private void OnDestroy()
     {
+        Gameplay_persist.isTutorial = false;
         if (m_raceBurnout != null)
             m_raceBurnout.onFinishBurnout.RemoveListener(OnFinishBurnout);
         if (Gameplay_persist.currlevelMaster == this)

@@ -2,11 +2,14 @@ using UnityEngine;
 
 /// <summary>
 /// The HUD panel of the player's power buttons, one button per power carried in the race; a car
-/// passes it on to its power launcher, which sets the buttons up.
+/// passes it on to its power launcher, which sets the buttons up. Hidden, only its panel goes: the
+/// builders find the view on the HUD between stages.
 /// </summary>
 public class UIPowersPanel_view : MonoBehaviour
 {
     #region Members
+    [SerializeField]
+    private GameObject m_panelView;
     [SerializeField]
     private UIPowerButton_view[] m_powerButtons = new UIPowerButton_view[0];
     #endregion
@@ -18,12 +21,12 @@ public class UIPowersPanel_view : MonoBehaviour
     #region Show / hide
     public void ShowPowerPanel()
     {
-        gameObject.SetActive(true);
+        m_panelView.SetActive(true);
     }
 
     public void HidePowerPanel()
     {
-        gameObject.SetActive(false);
+        m_panelView.SetActive(false);
     }
     #endregion
 }

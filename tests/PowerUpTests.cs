@@ -449,9 +449,11 @@ namespace Tests
         public void PowerButtonLaunchesItsPowerOnlyWhileAvailableAndShowsTheChargeMissing()
         {
             GameObject panelGo = new GameObject("PowersPanel");
+            GameObject panelView = new GameObject("Panel");
+            panelView.transform.SetParent(panelGo.transform, false);
             GameObject buttonGo = new GameObject("PowerButton");
             buttonGo.SetActive(false);
-            buttonGo.transform.SetParent(panelGo.transform, false);
+            buttonGo.transform.SetParent(panelView.transform, false);
             Button button = buttonGo.AddComponent<Button>();
             UIPowerButton_view view = buttonGo.AddComponent<UIPowerButton_view>();
             Image fill = new GameObject("Fill").AddComponent<Image>();
@@ -460,6 +462,7 @@ namespace Tests
             SetField(view, "m_txtUses", uses);
             buttonGo.SetActive(true);
             UIPowersPanel_view panel = panelGo.AddComponent<UIPowersPanel_view>();
+            SetField(panel, "m_panelView", panelView);
             SetField(panel, "m_powerButtons", new[] { view });
 
             List<int> launched = new List<int>();
@@ -481,7 +484,8 @@ namespace Tests
             Assert.Single(launched);
 
             panel.HidePowerPanel();
-            Assert.False(panelGo.activeSelf);
+            Assert.False(buttonGo.activeInHierarchy);
+            Assert.True(panelGo.activeSelf);
         }
 
         [Fact]

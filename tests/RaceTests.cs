@@ -143,9 +143,11 @@ namespace Tests
             SetField(energy, "m_refBarRect", energy.gameObject.AddComponent<RectTransform>());
 
             race.powersPanel = Child<UIPowersPanel_view>(parent, "PowersPanel");
+            Transform panelView = Child<Transform>(race.powersPanel.transform, "Panel");
+            SetField(race.powersPanel, "m_panelView", panelView.gameObject);
             UIPowerButton_view[] buttons = new UIPowerButton_view[2];
             for (int i = 0; i < buttons.Length; i++)
-                buttons[i] = Child<Button>(race.powersPanel.transform, "Btn" + i).gameObject.AddComponent<UIPowerButton_view>();
+                buttons[i] = Child<Button>(panelView, "Btn" + i).gameObject.AddComponent<UIPowerButton_view>();
             SetField(race.powersPanel, "m_powerButtons", buttons);
 
             Child<UICoinsInGame_view>(parent, "Coins");
