@@ -223,6 +223,10 @@ namespace Player
                  Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
             // The race rewards shown at home close on their continue button.
             On(Button(Get<GameObject>(garage.rewardUI, "m_parentPackRewards"), "btnContinue"), garage.HideRewardsFromGarage);
+            // The coins claim's buttons are in its panel, which it hides once claimed.
+            UIClaimRewardCoins_view claim = Get<UIClaimRewardCoins_view>(garage.rewardUI, "m_claimCoins");
+            foreach (string button in new[] { "m_btnClaim", "m_btnDoubleByVideo" })
+                Get<UIButton_view>(claim, button).transform.SetParent(Get<GameObject>(claim, "m_parentClaim").transform, false);
             // The in-menu tutorial hints, each shown when its event comes.
             Hide(Object.FindObjectOfType<Tutorial_Ctrl>().GetComponentsInChildren<UITutorialPart_view>());
         }

@@ -194,9 +194,11 @@ namespace Tests
             Assert.False(UI_persist.rewardPending);
             Assert.Equal(540, CurrSession_persist.userData.status.totalCoins);
             Assert.Equal(500, garage.coinsUI.coins);
-            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("tap parentClaim/btnClaim");
             Commands.Run("wait 1");
             Assert.Equal(540, garage.coinsUI.coins);
+            // Claimed once: the button is gone with its panel.
+            Assert.Throws<ArgumentException>(() => Commands.Run("tap parentClaim/btnClaim"));
             Commands.Run("wait 5");
             Assert.Equal(25, garage.categoryBarUI.pointsLastRace);
             Assert.Equal(1, GetField<Animator>(garage.rewardUI, "m_animRewards").GetInteger("state"));
@@ -210,7 +212,7 @@ namespace Tests
             Assert.Equal(2, CurrSession_persist.userData.status.categoryCode);
 
             UICategoryBarStatus_view bar = Find<GarageHome_ctrl>().categoryBarUI;
-            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("tap parentClaim/btnClaim");
             WaitFor(() => bar.isAscent);
             Assert.True(GetField<Animator>(bar, "m_animCategoryBar").GetBool("isAscent"));
             Assert.False(bar.isDecline);
@@ -493,7 +495,7 @@ namespace Tests
 
             // The envelope won in a race, at the end of its reward animation.
             RaceAndBackHome(10);
-            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("tap parentClaim/btnClaim");
             WaitFor(() => GetField<Animator>(Find<GarageHome_ctrl>().rewardUI, "m_animRewards").GetInteger("state") == 1);
             Commands.Run("call rewardUI UIPackRewards_view.EndEnvelopeReward");
             Assert.True(badge("Envelope").activeSelf);
