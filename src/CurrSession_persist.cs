@@ -321,14 +321,14 @@ public static class CurrSession_persist
 
     #region Envelopes
     /// <summary>
-    /// A race envelope (garage slot) by its open id.
+    /// A race envelope by its open id: in a garage slot, or won while every slot was full.
     /// </summary>
     public static bool GetEnvelopInfo(int openId, out EnvelopInfo_smodel envelopInfo)
     {
         UserEnvelop_smodel found = null;
         if (userData != null && userData.userEnvelopes != null)
         {
-            found = FindInSlots(userData.userEnvelopes.raceEnvelopes, openId);
+            found = FindInSlots(userData.userEnvelopes.raceEnvelopes, openId) ?? MatchOpenId(userData.userEnvelopes.auxRaceEnvelope, openId);
         }
         return BuildEnvelopInfo(found, out envelopInfo);
     }

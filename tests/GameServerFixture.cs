@@ -11,7 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// The game server stand-in, started once on a free loopback port with its own players file
-    /// and game parameters fit for tests (race envelopes always dropped, a cheap wood envelope, a
+    /// and game parameters fit for tests (race envelopes always dropped, in any place, a cheap wood envelope, a
     /// cheap first upgrade, a free envelope ready 2 s after the last); a second one like it but for a quick wood
     /// envelope without video; and the launcher's API objects pointing at them.
     /// </summary>
@@ -49,6 +49,7 @@ namespace Tests
             };
             JsonNode gameParams = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gameparams.json")));
             gameParams["raceEnvelopeDrops"] = JsonNode.Parse("[{\"code\": 1, \"weight\": 100}]");
+            gameParams["raceEnvelopeMaxPosition"] = 6;
             gameParams["generalParameters"]["gameEnvelopes"][0]["timeUnlock"] = 60;
             gameParams["generalParameters"]["gameEnvelopes"][0]["costUnlock"] = 100;
             gameParams["generalParameters"]["gameEnvelopes"][3]["timeUnlockFree"] = 2;

@@ -367,28 +367,21 @@ namespace Tests
             Assert.False(open.interactable);
         }
 
-        /// <summary>Home after a race won with every slot full: four races fill the slots, the
-        /// fifth's envelope waits aside; the race's summary leaves its rewards pending and hands
-        /// back to home.</summary>
+        /// <summary>Home after a race with every slot full: four races fill the slots, the race
+        /// from GO (any place earns an envelope on the test servers) puts its envelope aside; its
+        /// summary leads home, where the coins are claimed and the rewards end showing the envelope.</summary>
         void HomeAfterARaceWithFullSlots(string serverUrl = null)
         {
             PlayerAfterRaces(4, 0, 0, serverUrl);
-            Api4.ChallengeRaceResult_smodel result = new Api4.ChallengeRaceResult_smodel { position = 1, isWinner = true };
-            Assert.True(Call(r => APIDataBase_Ctrl.AfterRace_Req(result, new Api4.DrivePerformance_smodel(),
-                CurrSession_persist.userData.userPowerUps, CurrSession_persist.userData.userCharacters[0], r)));
+            Commands.Run("tap Home/btnGo");
+            WaitFor(() => UI_persist.GetCurrentScreen() == ScreenName.Gameplay);
+            Assert.True(EngineHost.WaitUntil(() => GameObject.Find("goHomeUI") != null, 90f), "no way home from the summary");
             Assert.NotEqual(0, CurrSession_persist.userData.userEnvelopes.auxRaceEnvelope.code);
-            UI_persist.rewardPending = true;
-            UI_persist.rewardsEndRace = new EndRace_smodel { isEnvelopeWon = true, envelopeIndex = 1, envelopSlotFull = true };
-            // The loading scene (not built here yet) brings the home scene back.
-            Home_Ctrl before = GameObject.FindObjectOfType<Home_Ctrl>();
-            SceneManager.LoadScene(GameScenes.UIHome);
-            WaitFor(() => GameObject.FindObjectOfType<Home_Ctrl>() != before && AtHome());
-            Commands.Run("wait 1");
-            Commands.Run("tap claimCoins/btnClaim");
-            Commands.Run("wait 3");
-            // The rewards' animation ends showing the envelope.
-            Commands.Run("call rewardUI UIPackRewards_view.ShowEnvelopeRewards");
-            Assert.True(Shown("rewardUI/envelopeFullSlots"));
+            Commands.Run("tap goHomeUI");
+            WaitFor(() => AtHome() && !UI_persist.rewardPending);
+            Commands.Run("tap parentClaim/btnClaim");
+            // The coins, then the points fill the category bar, then the envelope shows.
+            WaitFor(() => Shown("rewardUI/envelopeFullSlots"));
         }
 
         [Fact]
