@@ -331,7 +331,6 @@ namespace Tests
             {
                 Prime31.GoogleIAB.testReset();
             }
-            int openId = CurrSession_persist.userData.userStore.promotionEnvelopes[0].envelope.openId;
             Commands.Run("tap uiEnvelopeProms0/btnBuy");
             Assert.False(Shown("noCoinsUI"));
             Assert.True(Shown("openEnvelopCtrl"));
@@ -341,6 +340,11 @@ namespace Tests
             Assert.Equal("Silver", Text("envelopOpenUI/txtEnvelopeName"));
             Assert.InRange(Coins(), 12500 - 1500, 12500);
             Assert.Equal(Coins(), GameObject.FindObjectOfType<GarageHome_ctrl>().coinsUI.coins);
+
+            // The store's promo, bought again.
+            int coins = Coins();
+            Commands.Run("tap uiEnvelopeProms0/btnBuy");
+            WaitFor(() => Coins() < coins);
         }
 
         [Fact]

@@ -553,7 +553,8 @@ namespace GameServer
                     player.statistics.tutorialEnvelopeOpened = true;
                     break;
                 case Place.Aux: ue.auxRaceEnvelope = new UserEnvelope(); break;
-                default: slot.envelope = NewEnvelope(ge.code, 0); break;
+                // a promo is renewed under its openId: the client reads the store once, at its start
+                default: slot.envelope = new UserEnvelope { code = ge.code, openId = openId }; break;
             }
             RefreshDerived(player);
             Save();
