@@ -149,8 +149,6 @@ public class Login_Ctrl : MonoBehaviour
             // DESIGN EVENT
             RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.PAGE_LOGIN);
 
-            // Connected: SceneManager_Ctrl loads the home UI scene, whose Home_Ctrl goes to idle,
-            // and unloads the launcher.
             UI_persist.SetCurrentScreen(RSP.ScreenName.Connect);
             UI_persist.onLoginComplete();
 
@@ -171,9 +169,9 @@ public class Login_Ctrl : MonoBehaviour
                 {
                     if (!CurrSession_persist.isRunningOnEditor)
                     {
-                        // On a device the retry reads the id again from Play Games instead of
-                        // using the hardware id sent from StartPlayServices.
-                        AuthenticationSuccess(string.Empty);
+                        // On a device the retry sends again the hardware id sent from
+                        // StartPlayServices.
+                        StartPlayServices();
                     }
                     else
                     {

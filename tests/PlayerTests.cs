@@ -110,7 +110,6 @@ namespace Tests
             string device = Register(GameServerFixture.NewDeviceId(), "Patient");
             EngineHost.Reset();
             int port = GameServerFixture.FreePort();
-            Environment.SetEnvironmentVariable("GPG_PLAYER_ID", device);
 
             Boot("http://127.0.0.1:" + port + "/api/", device);
             WaitFor(() => GameObject.FindObjectOfType<Messages_Ctrl>().txt_message.text == "Verifica tu conexión a Internet e intenta de nuevo");
