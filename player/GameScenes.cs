@@ -205,6 +205,8 @@ namespace Player
             On(Button(details.gameObject, "btnClose"), details.BtnInvokeOnClosePowerupDetails);
             On(Button(powerups.upgradePowerupUI.gameObject, "btnClose"), powerups.upgradePowerupUI.BtnInvokeOnCloseUpgradePowerups);
             Hide(details, powerups.upgradePowerupUI, powerups.noCoinsUI);
+            // A not-owned power-up's card shows the locked info the prefab holds: level 1.
+            Get<UserPowerUps_smodel>(powerups, "m_userPowerupInfoLocked").levelId = 1;
             // The race's power-ups: the list of the others opens from a slot.
             Hide(Get<UITweenScale_view>(Object.FindObjectOfType<UIPowerupsListSelect_view>(), "m_parentPUList"));
             // The ranking popup's boards are the lists its controller fills.

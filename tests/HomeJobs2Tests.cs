@@ -68,6 +68,12 @@ namespace Tests
             Assert.False(powerups.noCoinsUI.gameObject.activeSelf);
             Commands.Run("tap upgradePowerupUI/btnClose");
             Assert.False(powerups.upgradePowerupUI.gameObject.activeSelf);
+
+            // A power-up not owned shows its details, with no upgrade.
+            Commands.Run("tap powerupDetailsUI/btnClose");
+            Commands.Run("tap PowerUp__9/btnCardPU");
+            Assert.True(powerups.powerupDetailsUI.gameObject.activeSelf);
+            Assert.Equal("MegaRocket", GetField<Text>(powerups.powerupDetailsUI, "m_textNamePowerup").text);
         }
 
         [Fact]
