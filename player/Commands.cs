@@ -14,6 +14,7 @@ namespace Player
     ///   type NAME TEXT            text into the named object's input field
     ///   call NAME COMPONENT.METHOD [ARG]  a component's public method, as a button or an animation event in the scene calls it
     ///   key KEYCODE               a key pressed for one frame
+    ///   drag X1 Y1 X2 Y2          a finger put down at (X1, Y1) on the screen, moved to (X2, Y2) and lifted
     ///   wait SECONDS              the game runs on for that long
     ///   background SECONDS        the app goes to the background for that long, then comes back
     ///   quit
@@ -38,6 +39,7 @@ namespace Player
                     EngineHost.Step();
                     EngineHost.ReleaseKey(key);
                     break;
+                case "drag": Drag((arg + " " + rest).Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray()); break;
                 case "wait": EngineHost.Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "background":
                     EngineHost.SetApplicationFocus(false);
@@ -68,6 +70,20 @@ namespace Player
             foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(tap);
             foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(tap);
             foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(tap);
+        }
+
+        /// <summary>One finger's touch, moved in a straight line over a fifth of a second.</summary>
+        static void Drag(float[] p)
+        {
+            Vector2 from = new Vector2(p[0], p[1]), to = new Vector2(p[2], p[3]);
+            const int frames = 12;
+            for (int i = 0; i <= frames; i++)
+            {
+                TouchPhase phase = i == 0 ? TouchPhase.Began : i == frames ? TouchPhase.Ended : TouchPhase.Moved;
+                EngineHost.SetTouches(new Touch { position = Vector2.Lerp(from, to, i / (float)frames), phase = phase,
+                                                  deltaPosition = i == 0 ? Vector2.zero : (to - from) / frames, deltaTime = Time.deltaTime });
+                if (i < frames) EngineHost.Step();
+            }
         }
 
         static void Call(GameObject target, string what)

@@ -163,7 +163,7 @@ namespace Player
         }
 
         /// <summary>The home's objects that no field of the home leads to: the ranking, the tutorial hints,
-        /// the cars' swipe row, the menu icons.</summary>
+        /// the cars' swipe row and LeanTouch, the menu icons.</summary>
         static void HomeJobs2Build(GameObject home)
         {
             new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
@@ -176,6 +176,10 @@ namespace Player
             swipes.arrayLength = Assets.CharacterCount;
             swipes.menusParent = new GameObject("CarsRow", typeof(RectTransform));
             swipes.menusParent.transform.SetParent(swipes.transform, false);
+            // LeanTouch hands a finger's swipe to the row.
+            Lean.LeanTouch touch = new GameObject("LeanTouch").AddComponent<Lean.LeanTouch>();
+            touch.transform.SetParent(home.transform, false);
+            touch.OnFingerSwipe.AddListener(swipes.OnFingerSwipe);
             // The menu's icons (envelopes, garage, power-ups), each with its new-item badge; a tap selects it.
             Menu_Icons_Ctrl menu = new GameObject("MenuIcons").AddComponent<Menu_Icons_Ctrl>();
             menu.transform.SetParent(home.transform, false);

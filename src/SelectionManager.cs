@@ -19,7 +19,6 @@ public class SelectionManager : MonoBehaviour
 	private const string RIGHT = "r";
 
 	public AudioManager audioManager;
-	public GarageHome_ctrl garageCtrl;
 
 	public float minimumDistanceX = 0.1f;
 	public float maximDistanceY = 0.2f;
@@ -137,9 +136,6 @@ public class SelectionManager : MonoBehaviour
 				audioManager.playSlideSfx();
 			}
 		}
-		// The car slid to is the one raced with (a car not owned keeps the selection).
-		CurrSession_persist.SelectCar((int)GetSelectedCharName());
-		garageCtrl.UpdateSelectedCar();
 	}
 
 	public void OnSoloDrag(Vector2 pixels)

@@ -450,23 +450,19 @@ namespace Tests
         }
 
         [Fact]
-        public void SwipingTheCarsRowSelectsTheOwnedCarSwipedTo()
+        public void AFingerSwipedAcrossTheScreenMovesTheCarsRowAndLeavesTheSelectedCar()
         {
             Register("Swiper");
-            Commands.Run("call firstEnvelopeUI UIFirstEnvelopeTutorial_view.BtnInvokeOnOpenFirstEnvelope");
-            WaitFor(() => CurrSession_persist.userData.userCharacters.Count == 2);
-            int code = CurrSession_persist.userData.userCharacters[1].code;
-            Commands.Run("wait 2");
             SelectionManager swipes = Find<SelectionManager>();
-            for (int i = 1; i < code; i++)
-            {
-                swipes.OnFingerSwipe(new Lean.LeanFinger { SwipeDelta = new Vector2(300f, 0f) });
-                Assert.Equal(i + 1 == code ? code : 1, (int)CurrSession_persist.currentCharSelected);
-                WaitFor(() => swipes.GetComponentInChildren<RectTransform>().anchoredPosition.x == 1000f * i);
-            }
-            Assert.Equal("Racer " + code, GetField<Text>(Find<GarageHome_ctrl>().selectedCarUI, "m_txtName").text);
-            swipes.OnFingerSwipe(new Lean.LeanFinger { SwipeDelta = new Vector2(0f, 300f) });
-            Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
+            RectTransform row = swipes.menusParent.GetComponent<RectTransform>();
+            Commands.Run("drag 600 500 1300 520");
+            WaitFor(() => row.anchoredPosition.x == 1000f);
+            Assert.Equal(1, swipes.currentPos);
+            // A swipe up the screen does not move the row.
+            Commands.Run("drag 900 300 900 900");
+            Commands.Run("wait 1");
+            Assert.Equal(1000f, row.anchoredPosition.x);
+            Assert.Equal(1, (int)CurrSession_persist.currentCharSelected);
         }
 
         [Fact]
