@@ -81,6 +81,9 @@ namespace Player
         /// <summary>Each power-up's rarity by tag, as the game's parameters give them.</summary>
         static readonly int[] PowerUpRarities = { 1, 1, 1, 1, 2, 2, 2, 2, 3, 2, 3, 2, 3, 3, 4, 4, 3, 4, 4 };
 
+        /// <summary>Each character's tag by code, as the game's parameters name them.</summary>
+        static readonly string[] CharacterTags = { "Punk", "Partyman", "Clay", "Turista", "Niche", "Tito", "Pro", "Luchador", "Conejo", "Mexicano", "Momia", "Gamer", "Loco", "Malito", "Rayo", "Nube" };
+
         static void Build(ScriptableObject asset)
         {
             if (asset is PowerupManager_scrObj powerups)
@@ -103,7 +106,7 @@ namespace Player
                 for (int id = 1; id <= CharacterCount; id++)
                     characters.characters.Add(new Character_smodel
                     {
-                        id = id, characterTag = (CharacterTag)id, visibleName = "Racer " + id,
+                        id = id, characterTag = (CharacterTag)id, visibleName = CharacterTags[id - 1],
                         face = Art(), iconMini = Art(), iconLarge = Art(), selectablePrefab = ShowroomCar(id), gameplaySkinPrefab = GameplaySkin(id),
                     });
                 characters.defaultCharacter = characters.characters[0];

@@ -126,7 +126,7 @@ namespace Tests
 
             Commands.Run("tap " + GarageCard(code) + "/btnCardCar");
             Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
-            Assert.Equal("Racer " + code, GetField<Text>(garage.selectedCarUI, "m_txtName").text);
+            Assert.Equal(CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName, GetField<Text>(garage.selectedCarUI, "m_txtName").text);
             Transform showroom = GetField<GameObject>(garage.carAnim_ctrl, "m_parentContentCar").transform;
             WaitFor(() => showroom.childCount == 1 && showroom.GetChild(0).name.StartsWith("Showroom car " + code));
         }
