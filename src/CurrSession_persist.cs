@@ -70,11 +70,11 @@ public static class CurrSession_persist
     public static AppData_smodel appData = new AppData_smodel();
 
     /// <summary>
-    /// The app data file, in the working folder.
+    /// The app data file, in the app's folder on the device.
     /// </summary>
     private static string appDataPath
     {
-        get { return Path.Combine(Directory.GetCurrentDirectory(), AppDataFileName); }
+        get { return Path.Combine(Application.persistentDataPath, AppDataFileName); }
     }
 
     public static void SaveAppData()

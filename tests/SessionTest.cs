@@ -6,14 +6,14 @@ namespace Tests
 {
     /// <summary>
     /// Tests of the static session: it starts empty (or from the game's built-in login) and is
-    /// emptied again afterwards, with the app data file removed.
+    /// emptied again afterwards, with the devices' app data removed.
     /// </summary>
     public abstract class SessionTest : EngineTest, System.IDisposable
     {
         /// <summary>The server time written in HE_BurnedDataBaseJson.</summary>
         protected const int LoginTime = 1700000000;
 
-        protected static readonly string AppDataFile = Path.Combine(Directory.GetCurrentDirectory(), "AppData.json");
+        protected static string AppDataFile { get { return Path.Combine(Application.persistentDataPath, "AppData.json"); } }
 
         protected SessionTest()
         {
@@ -53,10 +53,8 @@ namespace Tests
             CurrSession_persist.gameplayMode = default(RSP.GameplayMode);
             CurrSession_persist.deviceId = null;
             CurrSession_persist.deviceToken = null;
-            if (File.Exists(AppDataFile))
-            {
-                File.Delete(AppDataFile);
-            }
+            // Every device's app data goes.
+            Directory.Delete(Path.GetDirectoryName(Application.persistentDataPath), true);
         }
     }
 }

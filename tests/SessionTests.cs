@@ -162,6 +162,12 @@ namespace Tests
             Assert.True(File.Exists(AppDataFile));
             Assert.True(CurrSession_persist.appData.isTutorial1Complete);
             Assert.Equal(3, CurrSession_persist.appData.isCurrentSessions);
+
+            // Another device has its own.
+            System.Environment.SetEnvironmentVariable("DEVICE_ID", GameServerFixture.NewDeviceId());
+            CurrSession_persist.appData = new AppData_smodel();
+            CurrSession_persist.LoadSavedAppData();
+            Assert.False(CurrSession_persist.appData.isTutorial1Complete);
         }
 
         [Fact]

@@ -15,6 +15,12 @@ namespace UnityEngine
 
         public static bool runInBackground { get; set; }
 
+        /// <summary>The app's own folder on the device: one per device id, under the working folder.</summary>
+        public static string persistentDataPath
+        {
+            get { return System.IO.Directory.CreateDirectory(System.IO.Path.Combine("devices", SystemInfo.deviceUniqueIdentifier)).FullName; }
+        }
+
         /// <summary>From the setting LANG (es... is Spanish), else English.</summary>
         public static SystemLanguage systemLanguage
         {
