@@ -150,6 +150,31 @@ namespace Player
             UICategoryCardOpened_view categoryCard = roots[0].GetComponentInChildren<UICategoryCardOpened_view>(true);
             Get<GameObject>(categoryCard, "m_parentCategory").AddComponent<RectTransform>().gameObject.AddComponent<UITweenScale_view>();
             Get<UICategoryStatus_view>(categoryCard, "categoryUI").minimalPointsCategory.AddRange(new int[Assets.Get<CategoryManager_scrObj>().categories.Count]);
+            UIPopupNoEnoughtCoins_view noCoins = roots[0].GetComponentInChildren<UIPopupNoEnoughtCoins_view>(true);
+            UIPopupRanking_view ranking = roots[0].GetComponentInChildren<UIPopupRanking_view>(true);
+            Localise(roots[0], "BTN_PLAY", Get<UIButton_view>(roots[0].GetComponent<Home_Ctrl>(), "m_btnGo"),
+                     "BTN_OPEN", Get<UIButton_view>(firstEnvelope, "m_btnOpenFirstEnvelope"),
+                     "BTN_UNLOCK", Get<UIButton_view>(unlock, "m_btnAccept"), "BTN_CANCEL", Get<UIButton_view>(unlock, "m_btnReject"),
+                     "BTN_ACCEPT", Get<UIButton_view>(noCoins, "m_btnAcceptBuyCoins"), "BTN_CANCEL", Get<UIButton_view>(noCoins, "m_btnRejectBuyCoins"),
+                     "TXT_RANKING_COINS", Get<UIButton_view>(ranking, "m_btnRankCoins"), "TXT_RANKING_WINS", Get<UIButton_view>(ranking, "m_btnRankWons"));
+        }
+
+        /// <summary>The scene's texts written in code (LocalizationText's keys), each a button's label,
+        /// which the scene's BWLocalizationByCode sets at its start.</summary>
+        static void Localise(GameObject holder, params object[] keysAndButtons)
+        {
+            System.Type entryType = typeof(BWLocalizationByCode).GetNestedType("LocalizationText_smodel", System.Reflection.BindingFlags.NonPublic);
+            System.Collections.IList entries = (System.Collections.IList)System.Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(entryType));
+            for (int i = 0; i < keysAndButtons.Length; i += 2)
+            {
+                Text label = new GameObject("txtLabel", typeof(RectTransform)).AddComponent<Text>();
+                label.transform.SetParent(((Component)keysAndButtons[i + 1]).transform, false);
+                object entry = System.Activator.CreateInstance(entryType, true);
+                Set(entry, "text", label);
+                Set(entry, "key", keysAndButtons[i]);
+                entries.Add(entry);
+            }
+            Set(holder.AddComponent<BWLocalizationByCode>(), "m_textLocalization", entries);
         }
         #endregion
 

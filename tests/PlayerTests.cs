@@ -90,6 +90,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHomeTextsAreInTheDevicesLanguage()
+        {
+            string lang = Environment.GetEnvironmentVariable("LANG");
+            Environment.SetEnvironmentVariable("LANG", "es_ES.UTF-8");
+            try
+            {
+                Register(GameServerFixture.NewDeviceId(), "Lola");
+                Assert.Equal("JUGAR", Commands.Find("Home/btnGo/txtLabel").GetComponent<Text>().text);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LANG", lang);
+            }
+        }
+
+        [Fact]
         public void ReturningPlayerSignsInStraightToHome()
         {
             string device = Register(GameServerFixture.NewDeviceId(), "Comeback");
