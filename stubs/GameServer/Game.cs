@@ -542,7 +542,8 @@ namespace GameServer
             if (player.status.totalCoins < cost) throw new GameError("Not enough coins");
             player.status.totalCoins -= cost;
 
-            GrantRewards(player, ge.code, new Random(unchecked(player.user.playerId * 15485863 + openId)), res);
+            // the draw follows the player's coins too: a promo bought again keeps its openId
+            GrantRewards(player, ge.code, new Random(unchecked(player.user.playerId * 15485863 + openId * 7919 + player.status.totalCoins)), res);
 
             switch (place)
             {
