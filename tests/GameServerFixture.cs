@@ -11,8 +11,8 @@ namespace Tests
 {
     /// <summary>
     /// The game server stand-in, started once on a free loopback port with its own players file
-    /// and game parameters fit for tests (race envelopes always dropped, in any place, a cheap wood envelope, a
-    /// cheap first upgrade, a free envelope ready 2 s after the last); a second one like it but for a quick wood
+    /// and game parameters fit for tests (race envelopes always dropped, in any place, a cheap wood
+    /// envelope, a cheap first upgrade, a free envelope ready 2 s after the last); a second one like it but for a quick wood
     /// envelope without video; and the launcher's API objects pointing at them.
     /// </summary>
     public static class GameServerFixture
