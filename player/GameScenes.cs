@@ -150,6 +150,31 @@ namespace Player
             UICategoryCardOpened_view categoryCard = roots[0].GetComponentInChildren<UICategoryCardOpened_view>(true);
             Get<GameObject>(categoryCard, "m_parentCategory").AddComponent<RectTransform>().gameObject.AddComponent<UITweenScale_view>();
             Get<UICategoryStatus_view>(categoryCard, "categoryUI").minimalPointsCategory.AddRange(new int[Assets.Get<CategoryManager_scrObj>().categories.Count]);
+            UIPopupNoEnoughtCoins_view noCoins = roots[0].GetComponentInChildren<UIPopupNoEnoughtCoins_view>(true);
+            UIPopupRanking_view ranking = roots[0].GetComponentInChildren<UIPopupRanking_view>(true);
+            Localise(roots[0], "BTN_PLAY", Get<UIButton_view>(roots[0].GetComponent<Home_Ctrl>(), "m_btnGo"),
+                     "BTN_OPEN", Get<UIButton_view>(firstEnvelope, "m_btnOpenFirstEnvelope"),
+                     "BTN_UNLOCK", Get<UIButton_view>(unlock, "m_btnAccept"), "BTN_CANCEL", Get<UIButton_view>(unlock, "m_btnReject"),
+                     "BTN_ACCEPT", Get<UIButton_view>(noCoins, "m_btnAcceptBuyCoins"), "BTN_CANCEL", Get<UIButton_view>(noCoins, "m_btnRejectBuyCoins"),
+                     "TXT_RANKING_COINS", Get<UIButton_view>(ranking, "m_btnRankCoins"), "TXT_RANKING_WINS", Get<UIButton_view>(ranking, "m_btnRankWons"));
+        }
+
+        /// <summary>The scene's texts written in code (LocalizationText's keys), each a button's label,
+        /// which the scene's BWLocalizationByCode sets at its start.</summary>
+        static void Localise(GameObject holder, params object[] keysAndButtons)
+        {
+            System.Type entryType = typeof(BWLocalizationByCode).GetNestedType("LocalizationText_smodel", System.Reflection.BindingFlags.NonPublic);
+            System.Collections.IList entries = (System.Collections.IList)System.Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(entryType));
+            for (int i = 0; i < keysAndButtons.Length; i += 2)
+            {
+                Text label = new GameObject("txtLabel", typeof(RectTransform)).AddComponent<Text>();
+                label.transform.SetParent(((Component)keysAndButtons[i + 1]).transform, false);
+                object entry = System.Activator.CreateInstance(entryType, true);
+                Set(entry, "text", label);
+                Set(entry, "key", keysAndButtons[i]);
+                entries.Add(entry);
+            }
+            Set(holder.AddComponent<BWLocalizationByCode>(), "m_textLocalization", entries);
         }
         #endregion
 
@@ -163,7 +188,7 @@ namespace Player
         }
 
         /// <summary>The home's objects that no field of the home leads to: the ranking, the tutorial hints,
-        /// the cars' swipe row, the menu icons.</summary>
+        /// the cars' swipe row and LeanTouch, the menu icons.</summary>
         static void HomeJobs2Build(GameObject home)
         {
             new GameObject("Ranking").AddComponent<RankingHome_ctrl>().transform.SetParent(home.transform, false);
@@ -176,6 +201,10 @@ namespace Player
             swipes.arrayLength = Assets.CharacterCount;
             swipes.menusParent = new GameObject("CarsRow", typeof(RectTransform));
             swipes.menusParent.transform.SetParent(swipes.transform, false);
+            // LeanTouch hands a finger's swipe to the row.
+            Lean.LeanTouch touch = new GameObject("LeanTouch").AddComponent<Lean.LeanTouch>();
+            touch.transform.SetParent(home.transform, false);
+            touch.OnFingerSwipe.AddListener(swipes.OnFingerSwipe);
             // The menu's icons (envelopes, garage, power-ups), each with its new-item badge; a tap selects it.
             Menu_Icons_Ctrl menu = new GameObject("MenuIcons").AddComponent<Menu_Icons_Ctrl>();
             menu.transform.SetParent(home.transform, false);
@@ -205,6 +234,8 @@ namespace Player
             On(Button(details.gameObject, "btnClose"), details.BtnInvokeOnClosePowerupDetails);
             On(Button(powerups.upgradePowerupUI.gameObject, "btnClose"), powerups.upgradePowerupUI.BtnInvokeOnCloseUpgradePowerups);
             Hide(details, powerups.upgradePowerupUI, powerups.noCoinsUI);
+            // A not-owned power-up's card shows the locked info the prefab holds: level 1.
+            Get<UserPowerUps_smodel>(powerups, "m_userPowerupInfoLocked").levelId = 1;
             // The race's power-ups: the list of the others opens from a slot.
             Hide(Get<UITweenScale_view>(Object.FindObjectOfType<UIPowerupsListSelect_view>(), "m_parentPUList"));
             // The ranking popup's boards are the lists its controller fills.
@@ -223,6 +254,10 @@ namespace Player
                  Get<GameObject>(garage.userUI, "m_parentCard").transform, garage.popStoreUI.transform.GetChild(0));
             // The race rewards shown at home close on their continue button.
             On(Button(Get<GameObject>(garage.rewardUI, "m_parentPackRewards"), "btnContinue"), garage.HideRewardsFromGarage);
+            // The coins claim's buttons are in its panel, which it hides once claimed.
+            UIClaimRewardCoins_view claim = Get<UIClaimRewardCoins_view>(garage.rewardUI, "m_claimCoins");
+            foreach (string button in new[] { "m_btnClaim", "m_btnDoubleByVideo" })
+                Get<UIButton_view>(claim, button).transform.SetParent(Get<GameObject>(claim, "m_parentClaim").transform, false);
             // The in-menu tutorial hints, each shown when its event comes.
             Hide(Object.FindObjectOfType<Tutorial_Ctrl>().GetComponentsInChildren<UITutorialPart_view>());
         }

@@ -90,6 +90,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHomeTextsAreInTheDevicesLanguage()
+        {
+            string lang = Environment.GetEnvironmentVariable("LANG");
+            Environment.SetEnvironmentVariable("LANG", "es_ES.UTF-8");
+            try
+            {
+                Register(GameServerFixture.NewDeviceId(), "Lola");
+                Assert.Equal("JUGAR", Commands.Find("Home/btnGo/txtLabel").GetComponent<Text>().text);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LANG", lang);
+            }
+        }
+
+        [Fact]
         public void ReturningPlayerSignsInStraightToHome()
         {
             string device = Register(GameServerFixture.NewDeviceId(), "Comeback");
@@ -110,7 +126,6 @@ namespace Tests
             string device = Register(GameServerFixture.NewDeviceId(), "Patient");
             EngineHost.Reset();
             int port = GameServerFixture.FreePort();
-            Environment.SetEnvironmentVariable("GPG_PLAYER_ID", device);
 
             Boot("http://127.0.0.1:" + port + "/api/", device);
             WaitFor(() => GameObject.FindObjectOfType<Messages_Ctrl>().txt_message.text == "Verifica tu conexión a Internet e intenta de nuevo");
