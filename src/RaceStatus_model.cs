@@ -17,6 +17,7 @@ public class RaceStatus_model : MonoBehaviour
 
     private readonly List<PositionOverPath_model> m_order = new List<PositionOverPath_model>();
     private readonly List<PositionOverPath_model> m_finished = new List<PositionOverPath_model>();
+    private readonly Dictionary<PositionOverPath_model, RacerStatus_smodel> m_statuses = new Dictionary<PositionOverPath_model, RacerStatus_smodel>();
     #endregion
 
     #region Properties
@@ -56,7 +57,8 @@ public class RaceStatus_model : MonoBehaviour
     }
 
     /// <summary>
-    /// The status of the racer at a place in the race (1 for the leader); null past the last.
+    /// The status of the racer at a place in the race (1 for the leader); null past the last. A
+    /// racer keeps one status, so callers tell racers apart by it (the tutorial finds the player's).
     /// </summary>
     public RacerStatus_smodel GetRacerStatus(int racePosition)
     {
@@ -64,7 +66,11 @@ public class RaceStatus_model : MonoBehaviour
             UpdatePositions();
         if (racePosition < 1 || racePosition > m_order.Count)
             return null;
-        return new RacerStatus_smodel(m_order[racePosition - 1], racePosition);
+        RacerStatus_smodel status;
+        if (!m_statuses.TryGetValue(m_order[racePosition - 1], out status))
+            m_statuses[m_order[racePosition - 1]] = status = new RacerStatus_smodel(m_order[racePosition - 1], racePosition);
+        status.racePosition = racePosition;
+        return status;
     }
 
     /// <summary>

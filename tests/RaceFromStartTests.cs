@@ -198,22 +198,42 @@ namespace Tests
             Assert.False(panel.activeInHierarchy, "the guide stayed up");
         }
 
-        /// <summary>A stage ends in success: its End guide shows, and its taps lead to the next stage.</summary>
-        static void FinishStage(TutorialManager_ctrl manager, UITutorialStages_view guide, int stage)
+        /// <summary>A power button tapped when it is lit (its energy there and uses left).</summary>
+        static void Launch(int button)
         {
-            WaitFor(() => Field<TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.End, 40f, "stage " + stage + " never ended");
-            Assert.True(Field<bool>(manager, "m_succeeded"), "stage " + stage + " failed");
-            TapGuideThrough(guide);
+            string name = "PowersPanel/Panel/Btn" + button;
+            if (Commands.Find(name).GetComponent<UIPowerButton_view>().state == UIPowerButton_view.PowerBtnState.Available)
+                Commands.Run("tap " + name);
         }
 
-        /// <summary>A power of that kind hitting the target, as the power's own hit raises it.</summary>
-        static void Stun(CarMaster3_ctrl launcher, CarMaster3_ctrl target, PowerUpType type)
+        /// <summary>A stage played as a player would until it ends: the pedal held at a burnout, a
+        /// slide to the right lane once the middle lane's row of coins is taken, the rocket when a
+        /// racer drives ahead, the shield when the detector shows a power coming, the wave in the pack.</summary>
+        static void PlayStage(TutorialManager_ctrl manager, int stage)
         {
-            GameObject holder = new GameObject("TestPower");
-            holder.SetActive(false);
-            PowerMasterBlankBullet_ctrl power = holder.AddComponent<PowerMasterBlankBullet_ctrl>();
-            power.GetType().GetField("m_powerupType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(power, type);
-            Gameplay_events.onStunRacer(launcher, target, power);
+            if (stage == 0 || stage == 5)
+                HoldPedal();
+            UIPowersPanel_view powers = UnityEngine.Object.FindObjectOfType<UIPowersPanel_view>();
+            UIPowersDetector_view detector = Field<UIPowersDetector_view>(manager, "m_powersDetectorView");
+            CarMaster3_ctrl player = Field<CarMaster3_ctrl>(manager, "m_player");
+            bool slid = false;
+            for (float t = 0f; t < 60f && Field<TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.Middle; t += 0.1f)
+            {
+                EngineHost.Wait(0.1f);
+                if (stage == 1 && !slid && player.GetComponentInChildren<ItemsBag_model>().itemsCount == 15)
+                {
+                    Commands.Run("drag 960 300 1160 300");
+                    slid = true;
+                }
+                if (stage < 2 || !powers.powerButtons[0].gameObject.activeInHierarchy)
+                    continue;
+                bool ahead = Field<List<CarMaster3_ctrl>>(manager, "m_rivals").Any(r => r.transform.position.z > player.transform.position.z + 3f
+                    && !r.GetComponent<IPlayerStatus>().isUnderSpecialMove);
+                bool coming = detector.GetComponentsInChildren<UnityEngine.UI.Image>().Length > 0 && !player.GetComponent<IPlayerStatus>().isInvulnerable;
+                if ((stage == 2 || stage == 5) && ahead) Launch(0);
+                if ((stage == 3 || stage == 5) && coming) Launch(1);
+                if (stage == 4) Launch(3);
+            }
         }
 
         [Fact]
@@ -223,54 +243,23 @@ namespace Tests
             WaitFor(() => Loaded(GameScenes.Tutorial) && !Loaded(GameScenes.Loading), 20f, "no tutorial");
             TutorialManager_ctrl manager = UnityEngine.Object.FindObjectOfType<TutorialManager_ctrl>();
             UITutorialStages_view guide = UnityEngine.Object.FindObjectOfType<UITutorialStages_view>();
-            Func<int> stage = () => Field<int>(manager, "m_tutorialStage");
+            List<string> hits = new List<string>();
+            Gameplay_events.onStunRacer += (launcher, target, power) => hits.Add(Field<int>(manager, "m_tutorialStage") + " " + power.powerupType);
 
-            // Stage 0, the burnout, played.
-            TapGuideThrough(guide);
-            HoldPedal();
-            FinishStage(manager, guide, 0);
-            Assert.Equal(1, stage());
-
-            // Stage 1, the coins: the track's coins are not built, so 30 are laid where the player's car is.
-            EngineHost.Step(2);
-            TapGuideThrough(guide);
-            CarMaster3_ctrl player = Field<CarMaster3_ctrl>(manager, "m_player");
-            ItemsBag_model bag = player.GetComponentInChildren<ItemsBag_model>();
-            bag.GetType().GetField("m_itemLayers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bag, (LayerMask)(1 << 9));
-            for (int i = 0; i < 30; i++)
-            {
-                GameObject coin = new GameObject("Coin" + i);
-                coin.layer = 9;
-                coin.transform.position = player.transform.position + new Vector3(0f, 0.9f, 0f);
-                SphereCollider collider = coin.AddComponent<SphereCollider>();
-                collider.isTrigger = true;
-                collider.radius = 1f;
-            }
-            FinishStage(manager, guide, 1);
-            Assert.Equal(2, stage());
-
-            // Stages 2 to 4, the powers: their prefabs are not built, so each hit is raised as the power's hit raises it.
-            PowerUpType[] powers = { PowerUpType.Ahead, PowerUpType.Defensive, PowerUpType.Area };
-            for (int s = 2; s <= 4; s++)
-            {
-                EngineHost.Step(2);
-                TapGuideThrough(guide);
-                player = Field<CarMaster3_ctrl>(manager, "m_player");
-                CarMaster3_ctrl rival = Field<List<CarMaster3_ctrl>>(manager, "m_rivals")[0];
-                for (int hit = 0; hit < 5; hit++)
-                    if (s == 3) Stun(rival, player, powers[s - 2]);
-                    else Stun(player, rival, powers[s - 2]);
-                FinishStage(manager, guide, s);
-                Assert.Equal(s + 1, stage());
-            }
-
-            // Stage 5, the final race, played: burnout, then the race to the finish among the first three.
-            EngineHost.Step(2);
-            TapGuideThrough(guide);
-            HoldPedal();
-            WaitFor(() => Field<TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.End, 60f, "the final race never ended");
-            Assert.True(Field<bool>(manager, "m_succeeded"), "the final race was lost");
-            TapGuideThrough(guide);
+            // Each stage played until the manager counts its objective reached; a stage lost is played
+            // again, as its guide asks.
+            for (int stage = 0; stage < 6; stage++)
+                for (int attempt = 0; Field<int>(manager, "m_tutorialStage") == stage; attempt++)
+                {
+                    Assert.True(attempt < 5, "stage " + stage + " never won");
+                    EngineHost.Step(2);
+                    TapGuideThrough(guide);
+                    PlayStage(manager, stage);
+                    WaitFor(() => Field<TutorialPhase>(manager, "m_tutorialPhase") == TutorialPhase.End, 10f, "stage " + stage + " never ended");
+                    TapGuideThrough(guide);
+                }
+            // The powers' own hits: the rockets at the racers ahead, the rivals' rockets on the shield, the wave.
+            Assert.True(hits.Count(h => h == "2 Ahead") >= 3 && hits.Count(h => h == "3 Defensive") >= 3 && hits.Count(h => h == "4 Area") >= 5, string.Join(", ", hits));
 
             // The summary sends the tutorial's result; its exit leads home.
             Assert.False(Gameplay_persist.tutorialSkipped);
