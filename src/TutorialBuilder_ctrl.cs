@@ -149,7 +149,7 @@ public class TutorialBuilder_ctrl : LevelBuilder_ctrl
     WritePersistence();
 
     // init hud master
-    m_parentHUD.GetComponentInChildren<UIHudMaster_ctrl>().InitHudMaster();
+    Gameplay_persist.currLevelHUD.InitHudMaster();
 
     //instatiate all the rest
     BuildBurnout();

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The race's HUD: the energy bar, the power buttons panel, the coins, the player's place and the
 /// foreground (fades, tap to skip the prologue). Its views are found among its children when not
-/// set.
+/// set. It is the level's HUD (Gameplay_persist.currLevelHUD) from its Awake.
 /// </summary>
 public class UIHudMaster_ctrl : MonoBehaviour
 {
@@ -21,9 +21,16 @@ public class UIHudMaster_ctrl : MonoBehaviour
     }
     #endregion
 
+    #region Unity API
+    private void Awake()
+    {
+        Gameplay_persist.currLevelHUD = this;
+    }
+    #endregion
+
     #region Methods
     /// <summary>
-    /// Makes this the level's HUD; the powers panel stays hidden until driving starts.
+    /// Finds the views not set; the powers panel stays hidden until driving starts.
     /// </summary>
     public void InitHudMaster()
     {
@@ -36,7 +43,6 @@ public class UIHudMaster_ctrl : MonoBehaviour
         if (m_racerPosition == null)
             m_racerPosition = GetComponentInChildren<UIRacerPosition_view>();
 
-        Gameplay_persist.currLevelHUD = this;
         if (m_powersPanel != null)
             m_powersPanel.HidePowerPanel();
     }
