@@ -13,7 +13,7 @@ namespace Player
     public static class Assets
     {
         public const int CharacterCount = 16;
-        const int CategoryCount = 8;
+        const int CategoryCount = 9;
         const int EnvelopeCount = 6;
 
         static readonly Dictionary<Type, ScriptableObject> s_assets = new Dictionary<Type, ScriptableObject>();

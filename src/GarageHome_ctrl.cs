@@ -538,7 +538,7 @@ public class GarageHome_ctrl : MonoBehaviour
     private void OnShowCategoriesInfoList()
     {
         //Create infocategory
-        for (int i = 0; i < CurrSession_persist.gameData.gameCategories.Count; i++)
+        for (int i = 0; i < 9; i++)
         {
             GameObject l_categoryInfoGO = Instantiate(categoryInfoPrefab);
             l_categoryInfoGO.transform.SetParent(parentCategoriesList, false);
