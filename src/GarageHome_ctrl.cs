@@ -564,8 +564,7 @@ public class GarageHome_ctrl : MonoBehaviour
         userUI.userName = CurrSession_persist.userData.profile.userName;
         userUI.userCoins = CurrSession_persist.userData.status.totalCoins;
         userUI.userWins = CurrSession_persist.userData.statistics.arrives.pos1;
-        Api4.UserArrives_smodel l_arrives = CurrSession_persist.userData.statistics.arrives;
-        userUI.userLoses = l_arrives.pos2 + l_arrives.pos3 + l_arrives.pos4 + l_arrives.pos5 + l_arrives.pos6;
+        userUI.userLoses = CurrSession_persist.userData.statistics.loseStreak;
 
         //mandar los datos drive performance
         userUI.userEfficiency = CurrSession_persist.userData.drivePerformance.efficiency;

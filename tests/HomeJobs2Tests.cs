@@ -306,8 +306,8 @@ namespace Tests
         public void TheProfileCardCountsWinsAndLossesTheCategoriesListOpensAndTheCoinBagOpensTheStore()
         {
             Register("Profiled");
-            RaceAndBackHome(10, 3);
             RaceAndBackHome(10);
+            RaceAndBackHome(10, 3);
             GarageHome_ctrl garage = Find<GarageHome_ctrl>();
             Commands.Run("tap garageCtrl/btnProfile");
             Assert.True(GetField<GameObject>(garage.userUI, "m_parentCard").activeSelf);
