@@ -161,14 +161,12 @@ public class Tutorial_Ctrl : MonoBehaviour
 
     void ShowTutorial_1_Part2()
     {
-        if (CurrSession_persist.appData.isAcceptChangePowerup) return;
         DDebug.Log("TutorialCtrl 1: Part 2", Color.cyan);
         tutorial_1_UI.Init(1);
     }
 
     void ShowTutorial_1_Part3()
     {
-        if (CurrSession_persist.appData.isAcceptChangePowerup) return;
         DDebug.Log("TutorialCtrl 1: Part 3", Color.cyan);
         tutorial_1_UI.Init(2);
     }
@@ -195,7 +193,6 @@ public class Tutorial_Ctrl : MonoBehaviour
 
     void ShowTutorial_2_Part2()
     {
-        if (CurrSession_persist.appData.isShowPowerupCard) return;
         DDebug.Log("TutorialCtrl 2: Part 2", Color.cyan);
 
         tutorial_2_UI.Init(1);
@@ -203,7 +200,6 @@ public class Tutorial_Ctrl : MonoBehaviour
 
     void ShowTutorial_2_Part3()
     {
-        if (CurrSession_persist.appData.isUpgradingPowerup) return;
         DDebug.Log("TutorialCtrl 2: Part 3", Color.cyan);
 
         tutorial_2_UI.Init(2);

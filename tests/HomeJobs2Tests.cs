@@ -328,7 +328,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ATutorialHintShowsOnceOnItsEventAndIsRememberedAsDone()
+        public void ATutorialHintShowsOnItsEventAndIsRememberedAsDone()
         {
             Register("Learner");
             UITutorialPart2_view hint = Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart2_view>(true);
@@ -340,9 +340,6 @@ namespace Tests
             Commands.Run("tap tutorial_2_UI/btnClose");
             Assert.False(hint.gameObject.activeSelf);
             Assert.True(CurrSession_persist.appData.isShowPowerupCard);
-            Commands.Run("tap powerupDetailsUI/btnClose");
-            Commands.Run("tap myPowerUp_1/btnCardPU");
-            Assert.False(hint.gameObject.activeSelf);
 
             // Tutorial 1: the slot's list, then the change accepted.
             UITutorialPart1_view first = Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart1_view>(true);
