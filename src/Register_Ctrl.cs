@@ -113,7 +113,6 @@ public class Register_Ctrl : MonoBehaviour
             CurrSession_persist.UpdateSelectedPowerUps();
             GameAnalytics.NewDesignEvent(RSPGameAnalytics_EventNames.PAGE_REGISTER);
             inputFieldUI.HideLoading();
-            // Registered: SceneManager_Ctrl goes through the loading scene to the tutorial race.
             UI_persist.SetCurrentScreen(RSP.ScreenName.Register);
             UI_persist.onLoginComplete();
         }

@@ -547,8 +547,8 @@ public class UICardPowerup_view : MonoBehaviour
     }    
 
     /// <summary>
-    /// These removals cover listeners Awake never adds. Listeners owned by the buttons die with
-    /// them anyway.
+    /// Awake adds OnSelectThisCard and OnShowDetailsCardCar, not SelectCar. Listeners owned by the
+    /// buttons die with them anyway.
     /// </summary>
     private void OnDestroy() 
     {

@@ -75,7 +75,6 @@ public class UICategoryBarStatus_view : MonoBehaviour
         // instance.
         UI_events.onHomeFromGameplay -= UpdateCurrentRacer;
         UI_events.onHomeFromGameplay += UpdateCurrentRacer;
-        // Read here, not in Start: the garage's Init (a Start) can call InitGameplay first.
         oldInfoCategory = UI_persist.oldInfoCategory;
     }
 
@@ -87,6 +86,7 @@ public class UICategoryBarStatus_view : MonoBehaviour
 
         m_particleCategoryAscend.Stop();
         m_shineCategory.gameObject.SetActive(false);
+
     }
 
     public void InitHome()
