@@ -70,11 +70,6 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
     {
         get { return m_currMove != SpecialMove.None; }
     }
-
-    public bool isShieldOn
-    {
-        get { return m_isShieldOn; }
-    }
     #endregion
 
     #region Init

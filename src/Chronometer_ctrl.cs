@@ -18,11 +18,6 @@ public class Chronometer_ctrl : MonoBehaviour
     #endregion
 
     #region Properties
-    public bool isRunning
-    {
-        get { return m_isRunning; }
-    }
-
     /// <summary>
     /// Seconds since the start; the finish time once the car has crossed the line.
     /// </summary>

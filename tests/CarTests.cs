@@ -326,11 +326,13 @@ namespace Tests
         public void ShieldLastsItsTime()
         {
             LaneCar car = MarchingCar(1);
+            GameObject shield = new GameObject("Shield");
+            SetField(car.special, "m_shieldObj", shield);
             car.special.StartShield(1f);
             EngineHost.Wait(0.9f);
-            Assert.True(car.special.isShieldOn);
+            Assert.True(shield.activeSelf);
             EngineHost.Wait(0.2f);
-            Assert.False(car.special.isShieldOn);
+            Assert.False(shield.activeSelf);
         }
 
         [Fact]

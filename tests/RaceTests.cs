@@ -567,7 +567,7 @@ namespace Tests
             master.StartLevel();
             EngineHost.Wait(3.2f);
             Assert.True(started);
-            Assert.True(chrono.isRunning);
+            Assert.True(chrono.currentTime > 0f);
 
             player.StartDriveAction(0f);
             rival.StartDriveAction(0f);

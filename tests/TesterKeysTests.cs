@@ -209,10 +209,8 @@ namespace Tests
             // Shield: on for its 10 s with its idle, then off with the destroy.
             shield.onClick.Invoke();
             EngineHost.Step();
-            Assert.True(car.special.isShieldOn);
             Assert.True(Shown(idleShield));
             EngineHost.Wait(10.1f);
-            Assert.False(car.special.isShieldOn);
             Assert.False(Shown(idleShield));
             Assert.True(Shown(destroyShield));
         }
