@@ -1,11 +1,12 @@
-// Plugin stand-in helper (not a plugin maker's code): the plugins answer their callers in a later
-// frame, as the real ones answer from the device; this runs those answers.
+// Engine stand-in (not Unity's code): the stand-ins of the ads service and of the plugins (which
+// see it as a friend assembly) answer their callers in a later frame, as the real ones answer from
+// the device; this runs those answers.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
-namespace PluginStandIns
+namespace UnityEngine
 {
+    /// <summary>Runs actions in a later frame, from a behaviour on an object that survives scene loads.</summary>
     internal sealed class NextFrame : MonoBehaviour
     {
         static NextFrame s_runner;
@@ -15,7 +16,7 @@ namespace PluginStandIns
         {
             if (s_runner == null)
             {
-                GameObject go = new GameObject("Plugins (stand-in)");
+                GameObject go = new GameObject("Stand-ins (next frame)");
                 DontDestroyOnLoad(go);
                 s_runner = go.AddComponent<NextFrame>();
             }
