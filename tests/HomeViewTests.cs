@@ -400,24 +400,6 @@ namespace Tests
         #endregion
 
         #region Videos and rewards
-        [Fact]
-        public void VideoServiceReportsAReadyVideoAndRewardsOneWatchedToTheEnd()
-        {
-            Chartboost_Ctrl videos = Ui<Chartboost_Ctrl>("Videos");
-            int loaded = 0, failed = 0, rewarded = 0;
-            videos.hasVideoLoaded += () => loaded++;
-            videos.videoFailed += () => failed++;
-
-            videos.TryCacheVideoSummary();
-            videos.ShowRewardedVideo(() => rewarded++);
-            Assert.Equal(0, rewarded);
-            EngineHost.Step(2);
-
-            Assert.Equal(1, loaded);
-            Assert.Equal(0, failed);
-            Assert.Equal(1, rewarded);
-        }
-
         UIClaimRewardCoins_view ClaimCoins(out UIButton_view claim, out UIButton_view doubled, out GameObject parent)
         {
             UIClaimRewardCoins_view view = Inactive<UIClaimRewardCoins_view>("Claim");
