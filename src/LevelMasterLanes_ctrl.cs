@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RSP;
 using UnityEngine;
 
 /// <summary>
@@ -32,22 +31,8 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
     [SerializeField, ReadOnly] private List<CarMaster3_ctrl> m_rivals = new List<CarMaster3_ctrl>();
 
     [Header("Control flow (ReadOnly)")]
-    [SerializeField, ReadOnly] private bool m_isAllInitialized;
-    [SerializeField, ReadOnly] private bool m_isPaused;
     [SerializeField, ReadOnly] private bool m_isRacing;
     [SerializeField, ReadOnly] private bool m_isRaceFinished;
-    #endregion
-
-    #region Properties
-    public override bool IsAllInitialized
-    {
-        get { return m_isAllInitialized; }
-    }
-
-    public override bool IsPaused
-    {
-        get { return m_isPaused; }
-    }
     #endregion
 
     #region Unity API
@@ -56,11 +41,7 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
         if (m_raceStatus != null)
             m_raceStatus.onPositionsChange -= OnPositionsChange;
         Gameplay_events.onFinishPrologue -= OnFinishPrologue;
-        if (Gameplay_persist.currlevelMaster == this)
-        {
-            Gameplay_persist.isLevelLoadedAndReady = false;
-            Gameplay_persist.currlevelMaster = null;
-        }
+        ForgetLevel();
     }
     #endregion
 
@@ -91,15 +72,7 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
         if (m_hudMaster != null && m_hudMaster.foregroundPanel != null)
             m_hudMaster.foregroundPanel.onTapForeground = m_cameraMaster.JumpPrologue;
 
-        m_isAllInitialized = true;
-        Gameplay_persist.currlevelMaster = this;
-        Gameplay_persist.currLevelHUD = m_hudMaster;
-        Gameplay_persist.isLevelLoadedAndReady = true;
-
-        if (onInitilizationDone != null)
-            onInitilizationDone();
-        if (onInitilizationDoneGlobal != null)
-            onInitilizationDoneGlobal();
+        SetLevelReady();
     }
     #endregion
 
@@ -129,12 +102,7 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
         if (m_hudMaster != null && m_hudMaster.foregroundPanel != null)
             m_hudMaster.foregroundPanel.EnableTap(false);
         m_cameraMaster.EnableRaceCamera(true);
-        ForEachRacer(car =>
-        {
-            CarMaster3RacerLanes_ctrl laneCar = car as CarMaster3RacerLanes_ctrl;
-            if (laneCar != null)
-                laneCar.StartBurnoutAction();
-        });
+        StartBurnoutActions(m_player, m_rivals);
         m_raceBurnout.StartBurnout();
         if (onStartLevel != null)
             onStartLevel();
@@ -143,15 +111,11 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
     private void OnFinishBurnout(float burnoutResult)
     {
         m_isRacing = true;
-        Orders(m_player).StartDriveAction(burnoutResult);
-        for (int i = 0; i < m_rivals.Count; i++)
-            Orders(m_rivals[i]).StartDriveAction(m_rivalsBurnoutValue);
         if (m_hudMaster != null)
             m_hudMaster.ShowPowersPanel();
         if (m_powersDetectorView != null)
             m_powersDetectorView.EnableView(true);
-        if (Gameplay_events.onStartRace != null)
-            Gameplay_events.onStartRace();
+        StartDriveActions(m_player, m_rivals, burnoutResult, m_rivalsBurnoutValue);
     }
 
     private void OnRacerCrossesFinishLine(PositionOverPath_model racerPos)
@@ -159,11 +123,7 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
         CarMaster3_ctrl racer = racerPos.GetComponent<CarMaster3_ctrl>();
         if (racer == null)
             return;
-        int position = m_raceStatus.RegisterFinish(racerPos);
-        if (Gameplay_events.onRacerCrossesFinishLine != null)
-            Gameplay_events.onRacerCrossesFinishLine(racer);
-        m_triggerStopSystem.EnableSingleStopTrigger(true, racer, position);
-
+        int position = RegisterFinish(m_raceStatus, m_triggerStopSystem, racerPos, racer);
         if (racer == m_player)
             RaceFinish(position);
     }
@@ -175,21 +135,7 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
         m_isRaceFinished = true;
         m_isRacing = false;
 
-        List<CarMaster3_ctrl> order = new List<CarMaster3_ctrl>();
-        Gameplay_persist.lastRacersOrderAtEnd = new List<UserGameplayInfo_smodel>();
-        for (int i = 1; i <= m_raceStatus.racersCount; i++)
-        {
-            RacerStatus_smodel status = m_raceStatus.GetRacerStatus(i);
-            CarMaster3_ctrl car = status.racerPositionOverPath.GetComponent<CarMaster3_ctrl>();
-            order.Add(car);
-            IPlayerStatus playerStatus = status.racerPositionOverPath.GetComponent<IPlayerStatus>();
-            if (playerStatus != null)
-            {
-                playerStatus.userGameInfo.racePosition = i;
-                Gameplay_persist.lastRacersOrderAtEnd.Add(playerStatus.userGameInfo);
-            }
-        }
-
+        List<CarMaster3_ctrl> order = RecordRacersOrder(m_raceStatus);
         if (m_hudMaster != null)
             m_hudMaster.HidePowersPanel();
         if (m_powersDetectorView != null)
@@ -203,25 +149,7 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
 
     public override void FinishLevel()
     {
-        if (m_musicGameplay != null && m_musicGameplay.isPlaying)
-            m_musicGameplay.Stop();
-        if (onFinishLevel != null)
-            onFinishLevel();
-        if (Gameplay_events.onFinishEpilogue != null)
-            Gameplay_events.onFinishEpilogue();
-    }
-
-    /// <summary>
-    /// Pauses or resumes the game's clock.
-    /// </summary>
-    public override void PauseLevel(bool pauseState)
-    {
-        m_isPaused = pauseState;
-        Time.timeScale = pauseState ? 0f : 1f;
-        if (onPauseLevel != null)
-            onPauseLevel(pauseState);
-        if (Gameplay_events.onPause != null)
-            Gameplay_events.onPause(pauseState);
+        EndLevel(m_musicGameplay);
     }
     #endregion
 
@@ -231,18 +159,6 @@ public class LevelMasterLanes_ctrl : LevelMaster_ctrl
         if (m_hudMaster == null || m_hudMaster.racerPosition == null || m_player == null)
             return;
         m_hudMaster.racerPosition.SetPosition(m_raceStatus.GetPositionInTheRaceOf(m_player.carPos), m_raceStatus.racersCount);
-    }
-
-    private void ForEachRacer(System.Action<CarMaster3_ctrl> action)
-    {
-        action(m_player);
-        for (int i = 0; i < m_rivals.Count; i++)
-            action(m_rivals[i]);
-    }
-
-    private static ICarGameOrders Orders(CarMaster3_ctrl car)
-    {
-        return car.GetComponent<ICarGameOrders>();
     }
     #endregion
 }

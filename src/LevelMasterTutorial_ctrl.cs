@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RSP;
 using UnityEngine;
 
 /// <summary>
@@ -32,8 +31,6 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     [SerializeField, ReadOnly] private List<CarMaster3_ctrl> m_rivals = new List<CarMaster3_ctrl>();
 
     [Header("Control flow (ReadOnly)")]
-    [SerializeField, ReadOnly] private bool m_isAllInitialized;
-    [SerializeField, ReadOnly] private bool m_isPaused;
     [SerializeField, ReadOnly] private bool m_isLevelFinished;
 
     /// <summary>Set by the builder: rebuilds the level for a stage.</summary>
@@ -41,16 +38,6 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     #endregion
 
     #region Properties
-    public override bool IsAllInitialized
-    {
-        get { return m_isAllInitialized; }
-    }
-
-    public override bool IsPaused
-    {
-        get { return m_isPaused; }
-    }
-
     /// <summary>Seconds from a stage's end to its end message.</summary>
     public float finishDelay
     {
@@ -63,11 +50,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     {
         if (m_raceBurnout != null)
             m_raceBurnout.onFinishBurnout.RemoveListener(OnFinishBurnout);
-        if (Gameplay_persist.currlevelMaster == this)
-        {
-            Gameplay_persist.isLevelLoadedAndReady = false;
-            Gameplay_persist.currlevelMaster = null;
-        }
+        ForgetLevel();
     }
     #endregion
 
@@ -94,17 +77,10 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
 
         m_tutorialManager.InitTutorialManager(this, hudTutorial, powersDetectorView, player, m_rivals, totalStages, triggerStart, triggerFinish);
 
-        if (m_isAllInitialized)
+        if (IsAllInitialized)
             return;
-        m_isAllInitialized = true;
-        Gameplay_persist.currlevelMaster = this;
         Gameplay_persist.tutorialSkipped = false;
-        Gameplay_persist.isLevelLoadedAndReady = true;
-
-        if (onInitilizationDone != null)
-            onInitilizationDone();
-        if (onInitilizationDoneGlobal != null)
-            onInitilizationDoneGlobal();
+        SetLevelReady();
     }
     #endregion
 
@@ -129,12 +105,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     /// <summary>The cars wait on the grid with their engines running.</summary>
     public void StartEngines()
     {
-        ForEachRacer(car =>
-        {
-            CarMaster3RacerLanes_ctrl laneCar = car as CarMaster3RacerLanes_ctrl;
-            if (laneCar != null)
-                laneCar.StartBurnoutAction();
-        });
+        StartBurnoutActions(m_player, m_rivals);
     }
 
     public void StartBurnout()
@@ -150,11 +121,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
 
     public void StartDriving(float burnoutValue)
     {
-        Orders(m_player).StartDriveAction(burnoutValue);
-        for (int i = 0; i < m_rivals.Count; i++)
-            Orders(m_rivals[i]).StartDriveAction(m_rivalsBurnoutValue);
-        if (Gameplay_events.onStartRace != null)
-            Gameplay_events.onStartRace();
+        StartDriveActions(m_player, m_rivals, burnoutValue, m_rivalsBurnoutValue);
     }
 
     private void OnFinishBurnout(float burnoutResult)
@@ -168,11 +135,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
         CarMaster3_ctrl racer = racerPos.GetComponent<CarMaster3_ctrl>();
         if (racer == null)
             return;
-        int position = m_raceStatus.RegisterFinish(racerPos);
-        if (Gameplay_events.onRacerCrossesFinishLine != null)
-            Gameplay_events.onRacerCrossesFinishLine(racer);
-        m_triggerStopSystem.EnableSingleStopTrigger(true, racer, position);
-
+        int position = RegisterFinish(m_raceStatus, m_triggerStopSystem, racerPos, racer);
         if (racer == m_player)
             m_tutorialManager.PlayerCrossedFinishLine(m_raceStatus.GetRacerStatus(position));
     }
@@ -180,7 +143,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     /// <summary>A stage's race is over: the racers' order is kept for the summary.</summary>
     public void FinishRace(bool succeeded)
     {
-        RecordRacersOrder();
+        RecordRacersOrder(m_raceStatus);
         if (Gameplay_events.onStartEpilogue != null)
             Gameplay_events.onStartEpilogue(succeeded);
     }
@@ -188,7 +151,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
     /// <summary>The player leaves the tutorial: the racers' order as it stands.</summary>
     public void SkipTutorial()
     {
-        RecordRacersOrder();
+        RecordRacersOrder(m_raceStatus);
     }
 
     /// <summary>Ends the level once: the clock runs again and the summary is asked for.</summary>
@@ -199,51 +162,7 @@ public class LevelMasterTutorial_ctrl : LevelMaster_ctrl
         m_isLevelFinished = true;
         m_tutorialManager.EndTutorialManager();
         PauseLevel(false);
-        if (m_musicGameplay != null && m_musicGameplay.isPlaying)
-            m_musicGameplay.Stop();
-        if (onFinishLevel != null)
-            onFinishLevel();
-        if (Gameplay_events.onFinishEpilogue != null)
-            Gameplay_events.onFinishEpilogue();
-    }
-
-    /// <summary>Pauses or resumes the game's clock.</summary>
-    public override void PauseLevel(bool pauseState)
-    {
-        m_isPaused = pauseState;
-        Time.timeScale = pauseState ? 0f : 1f;
-        if (onPauseLevel != null)
-            onPauseLevel(pauseState);
-        if (Gameplay_events.onPause != null)
-            Gameplay_events.onPause(pauseState);
-    }
-    #endregion
-
-    #region Tools
-    private void RecordRacersOrder()
-    {
-        Gameplay_persist.lastRacersOrderAtEnd = new List<UserGameplayInfo_smodel>();
-        for (int i = 1; i <= m_raceStatus.racersCount; i++)
-        {
-            IPlayerStatus playerStatus = m_raceStatus.GetRacerStatus(i).racerPositionOverPath.GetComponent<IPlayerStatus>();
-            if (playerStatus != null)
-            {
-                playerStatus.userGameInfo.racePosition = i;
-                Gameplay_persist.lastRacersOrderAtEnd.Add(playerStatus.userGameInfo);
-            }
-        }
-    }
-
-    private void ForEachRacer(Action<CarMaster3_ctrl> action)
-    {
-        action(m_player);
-        for (int i = 0; i < m_rivals.Count; i++)
-            action(m_rivals[i]);
-    }
-
-    private static ICarGameOrders Orders(CarMaster3_ctrl car)
-    {
-        return car.GetComponent<ICarGameOrders>();
+        EndLevel(m_musicGameplay);
     }
     #endregion
 }
