@@ -70,11 +70,11 @@ public static class CurrSession_persist
     public static AppData_smodel appData = new AppData_smodel();
 
     /// <summary>
-    /// The app data file, in the working folder.
+    /// The app data file, in the app's folder on the device.
     /// </summary>
     private static string appDataPath
     {
-        get { return Path.Combine(Directory.GetCurrentDirectory(), AppDataFileName); }
+        get { return Path.Combine(Application.persistentDataPath, AppDataFileName); }
     }
 
     public static void SaveAppData()
@@ -321,14 +321,14 @@ public static class CurrSession_persist
 
     #region Envelopes
     /// <summary>
-    /// A race envelope (garage slot) by its open id.
+    /// A race envelope by its open id: in a garage slot, or won while every slot was full.
     /// </summary>
     public static bool GetEnvelopInfo(int openId, out EnvelopInfo_smodel envelopInfo)
     {
         UserEnvelop_smodel found = null;
         if (userData != null && userData.userEnvelopes != null)
         {
-            found = FindInSlots(userData.userEnvelopes.raceEnvelopes, openId);
+            found = FindInSlots(userData.userEnvelopes.raceEnvelopes, openId) ?? MatchOpenId(userData.userEnvelopes.auxRaceEnvelope, openId);
         }
         return BuildEnvelopInfo(found, out envelopInfo);
     }

@@ -68,6 +68,12 @@ namespace Tests
             Assert.False(powerups.noCoinsUI.gameObject.activeSelf);
             Commands.Run("tap upgradePowerupUI/btnClose");
             Assert.False(powerups.upgradePowerupUI.gameObject.activeSelf);
+
+            // A power-up not owned shows its details, with no upgrade.
+            Commands.Run("tap powerupDetailsUI/btnClose");
+            Commands.Run("tap PowerUp__9/btnCardPU");
+            Assert.True(powerups.powerupDetailsUI.gameObject.activeSelf);
+            Assert.Equal("MegaRocket", GetField<Text>(powerups.powerupDetailsUI, "m_textNamePowerup").text);
         }
 
         [Fact]
@@ -120,7 +126,7 @@ namespace Tests
 
             Commands.Run("tap " + GarageCard(code) + "/btnCardCar");
             Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
-            Assert.Equal("Racer " + code, GetField<Text>(garage.selectedCarUI, "m_txtName").text);
+            Assert.Equal(CurrSession_persist.gameData.gameCharacters.Find(c => c.code == code).tagName, GetField<Text>(garage.selectedCarUI, "m_txtName").text);
             Transform showroom = GetField<GameObject>(garage.carAnim_ctrl, "m_parentContentCar").transform;
             WaitFor(() => showroom.childCount == 1 && showroom.GetChild(0).name.StartsWith("Showroom car " + code));
         }
@@ -194,9 +200,11 @@ namespace Tests
             Assert.False(UI_persist.rewardPending);
             Assert.Equal(540, CurrSession_persist.userData.status.totalCoins);
             Assert.Equal(500, garage.coinsUI.coins);
-            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("tap parentClaim/btnClaim");
             Commands.Run("wait 1");
             Assert.Equal(540, garage.coinsUI.coins);
+            // Claimed once: the button is gone with its panel.
+            Assert.Throws<ArgumentException>(() => Commands.Run("tap parentClaim/btnClaim"));
             Commands.Run("wait 5");
             Assert.Equal(25, garage.categoryBarUI.pointsLastRace);
             Assert.Equal(1, GetField<Animator>(garage.rewardUI, "m_animRewards").GetInteger("state"));
@@ -210,7 +218,7 @@ namespace Tests
             Assert.Equal(2, CurrSession_persist.userData.status.categoryCode);
 
             UICategoryBarStatus_view bar = Find<GarageHome_ctrl>().categoryBarUI;
-            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("tap parentClaim/btnClaim");
             WaitFor(() => bar.isAscent);
             Assert.True(GetField<Animator>(bar, "m_animCategoryBar").GetBool("isAscent"));
             Assert.False(bar.isDecline);
@@ -439,23 +447,19 @@ namespace Tests
         }
 
         [Fact]
-        public void SwipingTheCarsRowSelectsTheOwnedCarSwipedTo()
+        public void AFingerSwipedAcrossTheScreenMovesTheCarsRowAndLeavesTheSelectedCar()
         {
             Register("Swiper");
-            Commands.Run("call firstEnvelopeUI UIFirstEnvelopeTutorial_view.BtnInvokeOnOpenFirstEnvelope");
-            WaitFor(() => CurrSession_persist.userData.userCharacters.Count == 2);
-            int code = CurrSession_persist.userData.userCharacters[1].code;
-            Commands.Run("wait 2");
             SelectionManager swipes = Find<SelectionManager>();
-            for (int i = 1; i < code; i++)
-            {
-                swipes.OnFingerSwipe(new Lean.LeanFinger { SwipeDelta = new Vector2(300f, 0f) });
-                Assert.Equal(i + 1 == code ? code : 1, (int)CurrSession_persist.currentCharSelected);
-                WaitFor(() => swipes.GetComponentInChildren<RectTransform>().anchoredPosition.x == 1000f * i);
-            }
-            Assert.Equal("Racer " + code, GetField<Text>(Find<GarageHome_ctrl>().selectedCarUI, "m_txtName").text);
-            swipes.OnFingerSwipe(new Lean.LeanFinger { SwipeDelta = new Vector2(0f, 300f) });
-            Assert.Equal(code, (int)CurrSession_persist.currentCharSelected);
+            RectTransform row = swipes.menusParent.GetComponent<RectTransform>();
+            Commands.Run("drag 600 500 1300 520");
+            WaitFor(() => row.anchoredPosition.x == 1000f);
+            Assert.Equal(1, swipes.currentPos);
+            // A swipe up the screen does not move the row.
+            Commands.Run("drag 900 300 900 900");
+            Commands.Run("wait 1");
+            Assert.Equal(1000f, row.anchoredPosition.x);
+            Assert.Equal(1, (int)CurrSession_persist.currentCharSelected);
         }
 
         [Fact]
@@ -490,7 +494,7 @@ namespace Tests
 
             // The envelope won in a race, at the end of its reward animation.
             RaceAndBackHome(10);
-            Commands.Run("tap claimCoins/btnClaim");
+            Commands.Run("tap parentClaim/btnClaim");
             WaitFor(() => GetField<Animator>(Find<GarageHome_ctrl>().rewardUI, "m_animRewards").GetInteger("state") == 1);
             Commands.Run("call rewardUI UIPackRewards_view.EndEnvelopeReward");
             Assert.True(badge("Envelope").activeSelf);
