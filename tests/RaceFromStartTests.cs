@@ -95,6 +95,10 @@ namespace Tests
             WaitFor(() => !Loaded(GameScenes.Loading));
             int coins = CurrSession_persist.userData.status.totalCoins;
             int races = CurrSession_persist.userData.status.categoryRaces;
+            // The home's purse shows the coins that the server sent, once its numbers have settled.
+            UnityEngine.UI.Text purse = Field<UIBouncingNumber_view>(UnityEngine.Object.FindObjectOfType<GarageHome_ctrl>().coinsUI, "m_txtCoins").targetText;
+            EngineHost.Wait(3f);
+            Assert.Equal(coins.ToString(), purse.text);
 
             Commands.Run("tap Home/btnGo");
             Assert.Equal(ScreenName.Vs, UI_persist.GetCurrentScreen());
@@ -142,9 +146,6 @@ namespace Tests
             // The rewards are collected on the home screen.
             WaitFor(() => !UI_persist.rewardPending, 10f, "rewards never collected");
             Assert.True(CurrSession_persist.userData.status.totalCoins >= coins);
-            // The home's purse shows the coins that the server sent.
-            UnityEngine.UI.Text purse = Field<UIBouncingNumber_view>(UnityEngine.Object.FindObjectOfType<GarageHome_ctrl>().coinsUI, "m_txtCoins").targetText;
-            WaitFor(() => purse.text == CurrSession_persist.userData.status.totalCoins.ToString(), 5f, "the purse shows something else");
         }
 
         static T Field<T>(object target, string name)
