@@ -9,8 +9,9 @@ namespace Player
 {
     /// <summary>
     /// The one generic step of a scene build: every serialized reference the scene left empty is
-    /// filled as the scene file would hold it. A game controller is the scene's existing one of that
-    /// type; an engine part (text, image, button, transform, object) is a new child named after the
+    /// filled as the scene file would hold it. A part of an object (its trigger, position, number view)
+    /// is the object's own; a game controller is the scene's one of that type; an engine part (text,
+    /// image, button, transform, object) or a part the owner lacks is a new child named after the
     /// field; art and sound are blank placeholders; data assets come from the player's assets.
     /// </summary>
     public static class SceneFill
