@@ -130,9 +130,9 @@ namespace Player
             return scene.Count == 1 && !held.Contains(scene[0]) ? scene[0] : null;
         }
 
-        /// <summary>Game types made new for each field like engine parts, unless the owner holds one:
-        /// the engine's UI parts extended by the game (a UIButton_view is a Button), and the listed ones
-        /// (a position, a trigger, a stop system, a grid, a number view).</summary>
+        /// <summary>Game types made new for each field like engine parts: the engine's UI parts extended
+        /// by the game (a UIButton_view is a Button), and the listed ones (a position, a trigger, a stop
+        /// system, a grid, a number view), unless the owner holds one.</summary>
         public static readonly HashSet<Type> parts = new HashSet<Type> { typeof(PositionOverPath_model), typeof(TriggerRace_ctrl),
             typeof(TriggerStopSystem_ctrl), typeof(RaceStartingPositions_model), typeof(UIBouncingNumber_view) };
 
