@@ -5,7 +5,6 @@ using System.Reflection;
 using Player;
 using RSP;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -73,11 +72,10 @@ namespace Tests
         /// <summary>Holds the burnout pedal into the good zone as the counter runs.</summary>
         static void HoldPedal()
         {
-            EventTrigger pedal = Commands.Find("Burnout/Pedal").GetComponent<EventTrigger>();
             EngineHost.Wait(1.8f);
-            pedal.OnPointerDown(new PointerEventData(null));
+            Commands.Run("press Burnout/Pedal");
             EngineHost.Wait(1.4f);
-            pedal.OnPointerUp(new PointerEventData(null));
+            Commands.Run("release Burnout/Pedal");
         }
 
         /// <summary>The tutorial's guide button, found by its path.</summary>
@@ -97,6 +95,10 @@ namespace Tests
             WaitFor(() => !Loaded(GameScenes.Loading));
             int coins = CurrSession_persist.userData.status.totalCoins;
             int races = CurrSession_persist.userData.status.categoryRaces;
+            // The home's purse shows the coins that the server sent, once its numbers have settled.
+            UnityEngine.UI.Text purse = Field<UIBouncingNumber_view>(UnityEngine.Object.FindObjectOfType<GarageHome_ctrl>().coinsUI, "m_txtCoins").targetText;
+            EngineHost.Wait(3f);
+            Assert.Equal(coins.ToString(), purse.text);
 
             Commands.Run("tap Home/btnGo");
             Assert.Equal(ScreenName.Vs, UI_persist.GetCurrentScreen());
@@ -112,22 +114,30 @@ namespace Tests
             // The player steers by typed keys while the race runs; the rivals drive on their own.
             HoldPedal();
             Commands.Run("key RightArrow");
-            // The driver (the racer's skin) leans as the car steers into the lane; the car's
+            // The car steers from its grid slot's lane (the middle) into the right lane, its driver
+            // (the racer's skin) leaning; the car's
             // effects, which the master inits, made a trail and smoke per wheel and run the engine sound.
-            EngineHost.Wait(0.2f);
+            EngineHost.Wait(0.9f);
             Animator driver = player.GetComponentInChildren<CharacterAnimation_ctrl>().GetComponent<Animator>();
             Assert.True(Mathf.Abs(driver.GetFloat("IdleX_blend")) > 0.05f, "driver lean " + driver.GetFloat("IdleX_blend"));
             Assert.Equal(8, player.transform.Find("Effects").childCount);
             Assert.True(player.GetComponent<AudioSource>().isPlaying);
-            Commands.Run("wait 0.8");
+            Assert.InRange(player.transform.position.x, RaceScenes.LaneX(2) - 0.5f, RaceScenes.LaneX(2) + 0.5f);
             Commands.Run("key LeftArrow");
-            WaitFor(() => Gameplay_persist.lastRacersOrderAtEnd.Count == 4, 40f, "the player never finished");
-            Assert.Contains(player.GetComponent<IPlayerStatus>().userGameInfo, Gameplay_persist.lastRacersOrderAtEnd);
+            // The race runs until the cars cross the finish line; the place is the order they crossed it in.
+            List<CarMaster3_ctrl> finished = new List<CarMaster3_ctrl>();
+            float playerFinishZ = 0f;
+            Gameplay_events.onRacerCrossesFinishLine += car =>
+            {
+                finished.Add(car);
+                if (car == player) playerFinishZ = car.transform.position.z;
+            };
+            WaitFor(() => finished.Contains(player), 40f, "the player never finished");
+            Assert.InRange(playerFinishZ, RaceScenes.FinishZ - 3f, RaceScenes.FinishZ + 1f);
 
             // The summary sends the result and shows the ranking, then the way home.
             WaitFor(() => GameObject.Find("goHomeUI") != null, 20f, "no summary");
-            Assert.Equal(Gameplay_persist.lastRaceResult.position,
-                Gameplay_persist.lastRacersOrderAtEnd.IndexOf(player.GetComponent<IPlayerStatus>().userGameInfo) + 1);
+            Assert.Equal(finished.IndexOf(player) + 1, Gameplay_persist.lastRaceResult.position);
             Assert.Equal(races + 1, CurrSession_persist.userData.status.categoryRaces);
             Commands.Run("tap goHomeUI");
             WaitFor(AtHome, 20f, "not home after the race");
