@@ -43,7 +43,6 @@ namespace Tests
             CarMaster3RacerLanes_ctrl player = RaceTests.Player();
             CarPowerLauncher_ctrl launcher = player.GetComponent<CarPowerLauncher_ctrl>();
             CarPowerLauncher_ctrl.PowerCartridge_smodel cartridge = launcher.powers[0];
-            RaceTests.TestPower power = (RaceTests.TestPower)cartridge.powerMaster;
             UIPowerButton_view button = race.powersPanel.powerButtons[0];
             Button press = button.GetComponent<Button>();
             // The game data's cost (30) over the power prefab's own (3).
@@ -56,25 +55,20 @@ namespace Tests
             Assert.Equal(0f, Energy(launcher));
 
             RaceTests.StartRace(race);
-            // An energy pick-up 20 m ahead of the player in its lane; it does not come back.
-            EngineHost.Wait(0.5f);
-            Vector3 at = player.transform.position;
-            BoxCollider pickUpBox = TriggerAcross("Energy", at.x, at.z + 20f, new Vector3(2f, 2f, 1f));
-            ItemEnergy_ctrl pickUp = pickUpBox.gameObject.AddComponent<ItemEnergy_ctrl>();
-            SetField(pickUp, "m_collider", (Collider)pickUpBox);
-            SetField(pickUp, "m_energyBonus", 20f);
-            SetField(pickUp, "m_respawnDelay", 0f);
-            pickUpBox.gameObject.SetActive(true);
+            // The track's energy pick-up in the player's lane, 25 m on; it comes back a second later.
+            BoxCollider pickUpBox = GameObject.Find("EnergyItem1_25").GetComponent<BoxCollider>();
             float before = 0f, after = 0f;
             Assert.True(EngineHost.WaitUntil(() =>
             {
                 if (pickUpBox.enabled) { before = Energy(launcher); return false; }
                 after = Energy(launcher);
                 return true;
-            }, 5f), "nobody took the pick-up; player at " + player.transform.position + " energy " + Energy(launcher) + " box " + pickUpBox.transform.position + " " + pickUpBox.gameObject.activeInHierarchy);
-            // The pick-up's 20 over one frame's recharge (10 a second).
-            Assert.InRange(after - before, 20f, 20.2f);
-            Assert.InRange(player.transform.position.z, at.z + 17f, at.z + 23f);
+            }, 5f), "the player never took the pick-up");
+            // The pick-up's 1 over one frame's recharge.
+            Assert.InRange(after - before, 1f, 1f + Time.deltaTime / launcher.rechargePeriod + 0.01f);
+            Assert.InRange(player.transform.position.z, 22f, 28f);
+            EngineHost.Wait(1.3f);
+            Assert.True(pickUpBox.enabled);
 
             // Short of the cost the button does not launch; spend down to under the cost first if
             // the pick-up left enough.
@@ -83,17 +77,17 @@ namespace Tests
                 EngineHost.Step(1);
                 Assert.Equal(UIPowerButton_view.PowerBtnState.Available, button.state);
                 press.onClick.Invoke();
-                Assert.Equal(1, power.launches);
+                Assert.Equal(1, player.userGameInfo.powersLaunchedCount);
                 uses--;
                 Assert.Equal(uses, cartridge.leftUses);
                 EngineHost.Step(1);
             }
-            int launched = power.launches;
+            int launched = player.userGameInfo.powersLaunchedCount;
             float short1 = Energy(launcher);
             Assert.True(short1 < 30f, "energy " + short1);
             Assert.Equal(UIPowerButton_view.PowerBtnState.Cooldown, button.state);
             press.onClick.Invoke();
-            Assert.Equal(launched, power.launches);
+            Assert.Equal(launched, player.userGameInfo.powersLaunchedCount);
             Assert.InRange(Energy(launcher), short1 - 0.001f, short1 + 0.001f);
 
             // Recharging: 10 a second, the button turns available as the cost is reached.
@@ -102,14 +96,14 @@ namespace Tests
             Assert.InRange(Time.time - t0, (30f - short1) / 10f - 0.1f, (30f - short1) / 10f + 0.1f);
             float full = Energy(launcher);
             press.onClick.Invoke();
-            Assert.Equal(launched + 1, power.launches);
+            Assert.Equal(launched + 1, player.userGameInfo.powersLaunchedCount);
             Assert.Equal(uses - 1, cartridge.leftUses);
             Assert.InRange(Energy(launcher), full - 30.01f, full - 29.99f);
             // The energy spent, the button waits again.
             EngineHost.Step(1);
             Assert.Equal(UIPowerButton_view.PowerBtnState.Cooldown, button.state);
             press.onClick.Invoke();
-            Assert.Equal(launched + 1, power.launches);
+            Assert.Equal(launched + 1, player.userGameInfo.powersLaunchedCount);
             Assert.Equal(1 + launched, player.userGameInfo.powersLaunchedCount);
         }
 
@@ -140,10 +134,6 @@ namespace Tests
                 int n;
                 launched.TryGetValue(rival, out n);
                 CarPowerLauncher_ctrl launcher = rival.GetComponent<CarPowerLauncher_ctrl>();
-                int powersLaunched = 0;
-                foreach (CarPowerLauncher_ctrl.PowerCartridge_smodel cartridge in launcher.powers)
-                    powersLaunched += ((RaceTests.TestPower)cartridge.powerMaster).launches;
-                Assert.Equal(n, powersLaunched);
                 Assert.Equal(n, rival.userGameInfo.powersLaunchedCount);
                 if (launches)
                 {

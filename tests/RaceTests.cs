@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BWRoadPath3;
 using LorbeNix;
+using Player;
 using RSP;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,21 +17,6 @@ namespace Tests
     /// </summary>
     public class RaceTests : SessionTest, System.IDisposable
     {
-        /// <summary>A power that only counts its launches (it costs 3 energy): the race carries it.</summary>
-        internal class TestPower : PowerMaster_ctrl
-        {
-            PowerSharedStats_smodel m_stats = new PowerSharedStats_smodel { energyCost = 3f };
-            public int launches;
-            public override PowerUpTag powerupTag { get { return PowerUpTag.Turbo; } }
-            public override PowerUpType powerupType { get { return PowerUpType.Speedy; } }
-            public override PowerSharedStats_smodel powerStats { get { return m_stats; } set { m_stats = value; } }
-            public override bool isAlive { get { return false; } }
-            public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus) { }
-            public override void Launch() { launches++; }
-            public override void VirtualCreate(Vector3 position, Quaternion rotation) { }
-            public override void VirtualDestroy() { }
-        }
-
         internal const float FinishZ = 150f;
 
         internal class LaneRace
@@ -80,68 +66,6 @@ namespace Tests
         }
 
         /// <summary>
-        /// The functional car as the prefab has it, under an inactive holder (not in the race).
-        /// </summary>
-        internal static CarMaster3RacerLanes_ctrl CarPrefab(Transform holder)
-        {
-            CarMoveCartoon8Follower_ctrl move = (CarMoveCartoon8Follower_ctrl)CarTests.WheeledCar(typeof(CarMoveCartoon8Follower_ctrl), Vector3.zero);
-            GameObject car = move.gameObject;
-            car.name = "FunctionalCar";
-            car.transform.SetParent(holder, false);
-            car.SetActive(true);
-            // Leads powers and pick-ups from the car's colliders to the car.
-            car.AddComponent<MainObjectsAccess>();
-
-            PositionOverPath_model pos = car.AddComponent<PositionOverPath_model>();
-            CarMoveAssistLanes_ctrl assist = car.AddComponent<CarMoveAssistLanes_ctrl>();
-            SetField(assist, "m_carMoveCtrl", (CarMove3_ctrl)move);
-            SetField(assist, "m_posOverPath", pos);
-            CarDriverLanes_ctrl driver = car.AddComponent<CarDriverLanes_ctrl>();
-            SetField(driver, "m_moveAssist", assist);
-            CarSpecialMoveToon_ctrl special = car.AddComponent<CarSpecialMoveToon_ctrl>();
-            CarBuilderRacer carBuilder = car.AddComponent<CarBuilderRacer>();
-            ItemsBag_model bag = car.AddComponent<ItemsBag_model>();
-
-            CarMaster3RacerLanes_ctrl master = car.AddComponent<CarMaster3RacerLanes_ctrl>();
-            // The launcher sits on the car (the energy pick-ups find it from the car's collider);
-            // its powers are pooled in a child and launched from a pivot ahead of the car.
-            CarPowerLauncher_ctrl launcher = car.AddComponent<CarPowerLauncher_ctrl>();
-            SetField(launcher, "m_carMaster", (CarMaster3_ctrl)master);
-            Transform pool = new GameObject("Powers").transform;
-            pool.SetParent(car.transform, false);
-            SetField(launcher, "m_poolParent", pool);
-            Transform pivot = new GameObject("LaunchPivot").transform;
-            pivot.SetParent(car.transform, false);
-            pivot.localPosition = new Vector3(0f, 0.8f, 2.5f);
-            SetField(launcher, "m_launchPivot", pivot);
-            // The game data's powers cost 30 energy: a bar of 100 that gains 10 a second.
-            SetField(launcher, "m_maxEnergy", 100);
-            SetField(launcher, "m_rechargePeriod", 0.1f);
-            CarPowerAIBasic_ctrl ai = Child<CarPowerAIBasic_ctrl>(car.transform, "PowersAI");
-            // One feature per power type, in the order the AI reads them.
-            PowerUpType[] types = { PowerUpType.Ahead, PowerUpType.Area, PowerUpType.Fixed, PowerUpType.Speedy, PowerUpType.Defensive };
-            ai.powerFeatures = new CarPowerAIBasic_ctrl.PowersAIFeatures[types.Length];
-            for (int i = 0; i < types.Length; i++)
-            {
-                ai.powerFeatures[i] = new CarPowerAIBasic_ctrl.PowersAIFeatures();
-                SetField(ai.powerFeatures[i], "m_powerUpType", types[i]);
-            }
-            CarPowersDetector_ctrl detector = Child<CarPowersDetector_ctrl>(car.transform, "Detector");
-            SetField(detector, "m_parentUIDetector", detector.transform);
-
-            SetField(master, "m_posOverPath", pos);
-            SetField(master, "m_carMoveCtrl", (CarMove3_ctrl)move);
-            SetField(master, "m_carSpecialMoveCtrl", special);
-            SetField(master, "m_moveAssistCtrl", assist);
-            SetField(master, "m_driverCtrl", driver);
-            SetField(master, "m_carBuilder", carBuilder);
-            SetField(master, "m_powerLauncher", launcher);
-            SetField(master, "m_powerAICtrl", ai);
-            SetField(master, "m_coinsBag", bag);
-            return master;
-        }
-
-        /// <summary>
         /// The rivals' power AI: every curve flat at the probability given, the smartness and the
         /// revision periods (min..max seconds) the same for each power type.
         /// </summary>
@@ -177,19 +101,19 @@ namespace Tests
             return categories;
         }
 
-        internal static HEPersistBuilder PersistBuilder()
+        internal static HEPersistBuilder PersistBuilder(PowerUpTag[] playerPowers = null, PowerUpTag[] rivalPowers = null)
         {
             HEPersistBuilder persist = new GameObject("HEPersist").AddComponent<HEPersistBuilder>();
             SetField(persist, "m_writePersistBaseIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
             SetField(persist, "m_writeOpponentsIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
             HEPersistBuilder.PlayerSelection player = new HEPersistBuilder.PlayerSelection();
             player.carSelected = (CharacterTag)2;
-            player.powerSelected = new[] { PowerUpTag.Turbo, PowerUpTag.Bubble, PowerUpTag.Shield, PowerUpTag.OilSplash };
+            player.powerSelected = playerPowers ?? new[] { PowerUpTag.Turbo, PowerUpTag.Bubble, PowerUpTag.Shield, PowerUpTag.OilSplash };
             SetField(persist, "playerSelection", player);
             SetField(persist, "editorPlayersName", new List<string> { "Ana", "Bea", "Cai" });
             HEPersistBuilder.PlayerSelection rival = new HEPersistBuilder.PlayerSelection();
             rival.carSelected = (CharacterTag)3;
-            rival.powerSelected = new[] { PowerUpTag.Turbo };
+            rival.powerSelected = rivalPowers ?? new[] { PowerUpTag.Turbo };
             SetField(persist, "opponentsSelection", new List<HEPersistBuilder.PlayerSelection> { rival, rival, rival });
             return persist;
         }
@@ -230,7 +154,7 @@ namespace Tests
         /// <summary>
         /// Puts the lane race's scene together as the track scene has it, and lets it build.
         /// </summary>
-        internal static LaneRace BuildLaneRace(bool jumpPrologue = true, GameplayCategoriesDifficulty_scrObj categorySetup = null)
+        internal static LaneRace BuildLaneRace(bool jumpPrologue = true, GameplayCategoriesDifficulty_scrObj categorySetup = null, PowerUpTag[] playerPowers = null, PowerUpTag[] rivalPowers = null)
         {
             LaneRace race = new LaneRace();
             RoadPath_model road = Road();
@@ -259,6 +183,9 @@ namespace Tests
             Child<TriggerStopSystem_ctrl>(finish.transform, "StopSystem");
 
             TrackMaster_ctrl track = new GameObject("Track").AddComponent<TrackMaster_ctrl>();
+            // The track's energy pick-ups on the road and its respawn triggers past the road's edges.
+            RaceScenes.EnergyPickUps();
+            RaceScenes.Respawn(400f);
 
             // Race controllers.
             GameObject raceGo = new GameObject("Race");
@@ -280,19 +207,11 @@ namespace Tests
 
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            CarMaster3RacerLanes_ctrl carPrefab = CarPrefab(prefabs.transform);
-            UIPowersDetector_view detectorPrefab = Child<UIPowersDetector_view>(prefabs.transform, "DetectorView");
-            GameObject powerPrefab = new GameObject("TestPower");
-            powerPrefab.transform.SetParent(prefabs.transform, false);
-            powerPrefab.AddComponent<TestPower>();
-
-            PowerupManager_scrObj powerups = ScriptableObject.CreateInstance<PowerupManager_scrObj>();
-            powerups.defaultPowerUp = new PowerUp_smodel { gameplayPrefab = powerPrefab };
-            powerups.powerups = new List<PowerUp_smodel>
-            {
-                new PowerUp_smodel { id = (int)PowerUpTag.Turbo, gameplayPrefab = powerPrefab },
-                new PowerUp_smodel { id = (int)PowerUpTag.Shield, gameplayPrefab = powerPrefab },
-            };
+            CarMaster3RacerLanes_ctrl carPrefab = RaceScenes.CarPrefab(prefabs.transform);
+            UIPowersDetector_view detectorPrefab = RaceScenes.DetectorView(prefabs.transform);
+            // The powers' prefabs as the player holds them.
+            Assets.Clear();
+            PowerupManager_scrObj powerups = Assets.Get<PowerupManager_scrObj>();
             CharacterManager_scrObj characters = ScriptableObject.CreateInstance<CharacterManager_scrObj>();
             characters.defaultCharacter = new Character_smodel();
             characters.characters = new List<Character_smodel>();
@@ -317,7 +236,7 @@ namespace Tests
             SetField(race.builder, "m_parentHUD", hudGo.transform);
             SetField(race.builder, "m_hudMaster", race.hud);
             SetField(race.builder, "m_prefabUIPowersDetector", detectorPrefab);
-            SetField(race.builder, "m_persistBuilder", PersistBuilder());
+            SetField(race.builder, "m_persistBuilder", PersistBuilder(playerPowers, rivalPowers));
 
             race.builder.onBuildComplete += () => race.built = true;
             race.master.onFinishLevel += () => race.finished = true;
@@ -511,7 +430,7 @@ namespace Tests
             RoadPath_model road = Road();
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            CarMaster3RacerLanes_ctrl prefab = CarPrefab(prefabs.transform);
+            CarMaster3RacerLanes_ctrl prefab = RaceScenes.CarPrefab(prefabs.transform);
             GameObject cars = new GameObject("Cars");
             CarGameStats_smodel stats = new CarGameStats_smodel { standardSpeedKmh = 54f };
             CarMaster3RacerLanes_ctrl player = Object.Instantiate(prefab, new Vector3(CarTests.LaneX(0), 0.6f, 0f), Quaternion.identity, cars.transform);
