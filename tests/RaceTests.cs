@@ -17,8 +17,6 @@ namespace Tests
     /// </summary>
     public class RaceTests : SessionTest, System.IDisposable
     {
-        internal const float FinishZ = 150f;
-
         internal class LaneRace
         {
             public LevelBuilderLanes_ctrl builder;
@@ -159,28 +157,12 @@ namespace Tests
             LaneRace race = new LaneRace();
             RoadPath_model road = Road();
 
-            // Start line: trigger over the road, the grid of four slots behind it.
-            TrackObjLineStart_ctrl start = new GameObject("LineStart").AddComponent<TrackObjLineStart_ctrl>();
-            PositionOverPath_model startPos = Child<PositionOverPath_model>(start.transform, "StartTrigger");
-            startPos.transform.position = new Vector3(0f, 1f, 10f);
-            startPos.gameObject.AddComponent<TriggerRace_ctrl>();
-            BoxCollider startBox = startPos.gameObject.AddComponent<BoxCollider>();
-            startBox.isTrigger = true;
-            startBox.size = new Vector3(12f, 4f, 1f);
-            RaceStartingPositions_model grid = Child<RaceStartingPositions_model>(start.transform, "Grid");
-            Vector3[] slots = { new Vector3(CarTests.LaneX(0), 0.6f, 0f), new Vector3(CarTests.LaneX(1), 0.6f, 0f), new Vector3(CarTests.LaneX(2), 0.6f, 0f), new Vector3(CarTests.LaneX(1), 0.6f, -8f) };
-            for (int i = 0; i < slots.Length; i++)
-                Child<Transform>(grid.transform, "Slot" + i).position = slots[i];
-
-            // Finish line: trigger and stop system.
-            TrackObjLineFinish_ctrl finish = new GameObject("LineFinish").AddComponent<TrackObjLineFinish_ctrl>();
-            PositionOverPath_model finishPos = Child<PositionOverPath_model>(finish.transform, "FinishTrigger");
-            finishPos.transform.position = new Vector3(0f, 1f, FinishZ);
-            finishPos.gameObject.AddComponent<TriggerRace_ctrl>();
-            BoxCollider finishBox = finishPos.gameObject.AddComponent<BoxCollider>();
-            finishBox.isTrigger = true;
-            finishBox.size = new Vector3(12f, 4f, 1f);
-            Child<TriggerStopSystem_ctrl>(finish.transform, "StopSystem");
+            // The track's start and finish lines, as the player's track has them.
+            PositionOverPath_model trigger;
+            RaceStartingPositions_model grid;
+            TriggerStopSystem_ctrl stop;
+            RaceScenes.StartLine(0f, out trigger, out grid).transform.parent.gameObject.AddComponent<TrackObjLineStart_ctrl>();
+            RaceScenes.FinishLine(RaceScenes.FinishZ, out trigger, out stop).transform.parent.gameObject.AddComponent<TrackObjLineFinish_ctrl>();
 
             TrackMaster_ctrl track = new GameObject("Track").AddComponent<TrackMaster_ctrl>();
             // The track's energy pick-ups on the road and its respawn triggers past the road's edges.
@@ -390,12 +372,11 @@ namespace Tests
             LaneRace race = BuildLaneRace();
             int changes = 0;
             race.status.onPositionsChange += () => changes++;
-            StartRace(race);
             CarMaster3RacerLanes_ctrl player = Player();
-            // The player got the burnout turbo and starts from the second row: it passes others.
             int first = race.status.GetPositionInTheRaceOf(player.carPos);
-            changes = 0;
-            EngineHost.Wait(6f);
+            // The pedal not held: the rivals' burnout turbo takes them past the player.
+            race.master.StartLevel();
+            EngineHost.Wait(9f);
             int later = race.status.GetPositionInTheRaceOf(player.carPos);
             Assert.True(changes > 0);
             Assert.NotEqual(first, later);
