@@ -118,12 +118,12 @@ namespace Player
             else if (asset is PowerUpsAI_scrObj powersAI)
             {
                 // Rivals that launch a power of each kind they carry as soon as its energy allows
-                // (the curves flat at 1, full smartness), looking again every 2 to 4 s.
+                // (the curves flat at 1, full smartness), looking again every 3 to 6 s.
                 powersAI.rivalsPowerUpsSetup = new PowerUpsAI_scrObj.RivalSetup[4];
                 for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
                     powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
                     {
-                        rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 2f, maxRevPeriod = 4f, smartness = 1f }),
+                        rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 3f, maxRevPeriod = 6f, smartness = 1f }),
                         positionVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
                         raceAmountVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
                         contextVsProbability = AnimationCurve.Linear(0f, 1f, 1f, 1f),
