@@ -3,20 +3,21 @@ using UnityEngine;
 /// <summary>
 /// Pooled oil patch: thrown ahead of the owner car onto the road, where it lies as a patch until its
 /// lifetime ends; every rival that drives over it gets the car effect (a side slip) and the hit
-/// effect.
+/// effect. What a rival's touch does is its own (Touched), the rest is shared with the bodies laid
+/// on the road the same way (PowerMainBhvExplosiveEggContact_ctrl).
 /// </summary>
 public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
 {
     #region Members
     [Header("Oil behaviour")]
-    [SerializeField] private float m_oilLifetime;
+    [SerializeField] private float m_lifetime;
     [SerializeField] private float m_timeToLocate = 0.5f;
     [SerializeField] private PowerBhvMoveLocate_ctrl m_powerBhvMove;
-    [SerializeField] private RemoteTrigger_Ctrl m_collDetector;
-    [SerializeField] private RemoteTrigger_Ctrl m_collTarget;
-    [SerializeField] private GameObject m_prefabVFXOilBody;
-    [SerializeField] private GameObject m_prefabVFXOilPatch;
-    [SerializeField] private GameObject m_prefabVFXOilPatchHit;
+    [SerializeField] protected RemoteTrigger_Ctrl m_collDetector;
+    [SerializeField] protected RemoteTrigger_Ctrl m_collTarget;
+    [SerializeField] private GameObject m_prefabVFXBody;
+    [SerializeField] private GameObject m_prefabVFXOnGround;
+    [SerializeField] private GameObject m_prefabVFXHit;
 
     [Header("Car effect")]
     [SerializeField] private PowerBhvCarEffect_ctrl m_prefabBhvCarEffect;
@@ -32,13 +33,13 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
     [SerializeField, ReadOnly] private bool m_isBhvRunning;
 
     private RSP.PowerSharedStats_smodel m_powerStats;
-    private CarMaster3_ctrl m_carOwner;
-    private PowerMaster_ctrl m_powerMaster;
+    protected CarMaster3_ctrl m_carOwner;
+    protected PowerMaster_ctrl m_powerMaster;
     private Transform m_projectileParent;
 
     private IVFXPlayable m_vfxProjBody;
     private IVFXPlayable m_vfxProjPatch;
-    private IVFXPlayable m_vfxProjHit;
+    protected IVFXPlayable m_vfxProjHit;
     private IVFXPlayable m_vfxProjInhibit;
     #endregion
 
@@ -49,18 +50,18 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
         m_collDetector.onTriggerEnter += OnTriggerEnterRemote;
     }
 
-    public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float timeToLocate, float oilLifetime, GameObject prefabVFXOilBody, GameObject prefabVFXOilPatch, GameObject prefabVFXOilPatchHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
+    public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float timeToLocate, float lifetime, GameObject prefabVFXBody, GameObject prefabVFXOnGround, GameObject prefabVFXHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
     {
         m_powerStats = powerStats;
         m_carOwner = carOwner;
         m_powerMaster = powerMaster;
         m_projectileParent = projectileParent;
         m_timeToLocate = timeToLocate;
-        m_oilLifetime = oilLifetime;
+        m_lifetime = lifetime;
 
-        m_prefabVFXOilBody = prefabVFXOilBody;
-        m_prefabVFXOilPatch = prefabVFXOilPatch;
-        m_prefabVFXOilPatchHit = prefabVFXOilPatchHit;
+        m_prefabVFXBody = prefabVFXBody;
+        m_prefabVFXOnGround = prefabVFXOnGround;
+        m_prefabVFXHit = prefabVFXHit;
         m_prefabBhvCarEffect = prefabBhvCarEffect;
         m_prefabVFXStartCarfx = prefabVFXStartCarfx;
         m_prefabVFXIdleCarfx = prefabVFXIdleCarfx;
@@ -72,12 +73,12 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
         // Starts hidden; only VirtualCreateBhv shows it.
         gameObject.SetActive(false);
 
-        if (m_prefabVFXOilBody != null)
-            m_vfxProjBody = PowerUtil.InstantiateVFX(m_prefabVFXOilBody, transform, new LorbeNix.DVirtualTransform(transform));
-        if (m_prefabVFXOilPatch != null)
-            m_vfxProjPatch = PowerUtil.InstantiateVFX(m_prefabVFXOilPatch, transform, new LorbeNix.DVirtualTransform(transform));
-        if (m_prefabVFXOilPatchHit != null)
-            m_vfxProjHit = PowerUtil.InstantiateVFX(m_prefabVFXOilPatchHit, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXBody != null)
+            m_vfxProjBody = PowerUtil.InstantiateVFX(m_prefabVFXBody, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXOnGround != null)
+            m_vfxProjPatch = PowerUtil.InstantiateVFX(m_prefabVFXOnGround, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXHit != null)
+            m_vfxProjHit = PowerUtil.InstantiateVFX(m_prefabVFXHit, transform, new LorbeNix.DVirtualTransform(transform));
         if (m_prefabVFXInhibit != null)
             m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
     }
@@ -92,6 +93,12 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
         if (carTarget == null || carTarget == m_carOwner)
             return;
 
+        Touched(carTarget);
+    }
+
+    /// <summary>A rival drove over the patch.</summary>
+    protected virtual void Touched(CarMaster3_ctrl carTarget)
+    {
         IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
         if (playerStatus != null && (playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove))
             return;
@@ -112,6 +119,12 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
 
     public void LaunchBhv(float distance)
     {
+        LaunchBhv(0f, distance);
+    }
+
+    /// <summary>Thrown the distance given ahead of the owner, to the road's side given (-1 to 1).</summary>
+    public void LaunchBhv(float xOffset, float distance)
+    {
         m_isBhvRunning = true;
         transform.SetParent(null);
 
@@ -121,7 +134,7 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
         ICarPhysics carPhysics = m_carOwner.GetComponent<ICarPhysics>();
         if (carPhysics != null)
             ownerSpeedMs = carPhysics.speedMs;
-        m_powerBhvMove.StartPowerBhv(transform.position, transform.rotation, ownerSpeedMs, distance, 0f, OnCompleteLocation);
+        m_powerBhvMove.StartPowerBhv(transform.position, transform.rotation, ownerSpeedMs, distance, xOffset, OnCompleteLocation);
 
         // Asleep while it flies, so no car slips before it lands.
         m_collDetector.SleepTrigger();
@@ -135,10 +148,10 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
 
         // The lifetime counts from launch, the flight included.
         CancelInvoke();
-        if (m_oilLifetime > 0f)
+        if (m_lifetime > 0f)
         {
-            Invoke("StopBhv", m_oilLifetime);
-            Invoke("VirtualDestroyBhv", m_oilLifetime + 0.2f);
+            Invoke("StopBhv", m_lifetime);
+            Invoke("VirtualDestroyBhv", m_lifetime + 0.2f);
         }
     }
 

@@ -24,11 +24,11 @@ namespace Tests
         readonly List<CarMaster3_ctrl> m_hit = new List<CarMaster3_ctrl>();
 
         /// <summary>A lane race, started, whose player carries a speed power, a bubble, a shield
-        /// and oil and whose rivals carry the freeze and the stun wave, their AI still; the hits
-        /// the powers report are counted.</summary>
+        /// and oil and whose rivals carry the freeze, the stun wave and grenades, their AI still;
+        /// the hits the powers report are counted.</summary>
         RaceTests.LaneRace Race()
         {
-            RaceTests.LaneRace race = RaceTests.BuildLaneRace(rivalPowers: new[] { PowerUpTag.Freeze, PowerUpTag.Wave });
+            RaceTests.LaneRace race = RaceTests.BuildLaneRace(rivalPowers: new[] { PowerUpTag.Freeze, PowerUpTag.Wave, PowerUpTag.Grenada });
             Gameplay_events.onStunRacer += (owner, target, power) => m_hit.Add(target);
             RaceTests.StartRace(race);
             return race;
@@ -96,6 +96,25 @@ namespace Tests
             Assert.True(EngineHost.WaitUntil(() => Has<PowerBhvCarEffectSlip_ctrl>(behind), 5f), "the rival behind never slipped");
             Assert.Equal(new CarMaster3_ctrl[] { behind }, m_hit);
             Assert.False(Has<PowerBhvCarEffectSlip_ctrl>(player));
+        }
+
+        [Fact]
+        public void TheRivalAlongsidesGrenadeLiesInThePlayersLaneUntilTouchedThenBlastsTheCarsAroundItAfterItsCharge()
+        {
+            Race();
+            CarMaster3RacerLanes_ctrl player = RaceTests.Player();
+            CarMaster3RacerLanes_ctrl behind = Behind(player);
+            CarMaster3RacerLanes_ctrl left = RaceTests.Cars().Find(c => c.transform.position.x < player.transform.position.x - 2f);
+            EngineHost.Wait(0.5f);
+            Launch(left, PowerUpTag.Grenada);
+
+            // Laid in the road's middle 10 m on: the player touches it and is gone when the blast
+            // comes a second later; the rival following in its lane is blasted, not the owner.
+            Assert.True(EngineHost.WaitUntil(() => m_hit.Count > 0, 4f), "nobody was blasted");
+            Assert.Equal(new CarMaster3_ctrl[] { behind }, m_hit);
+            Assert.True(behind.isUnderSpecialMove && Has<PowerBhvCarEffectStun_ctrl>(behind));
+            Assert.False(player.isUnderSpecialMove);
+            Assert.False(left.isUnderSpecialMove);
         }
 
         [Fact]
