@@ -48,7 +48,7 @@ namespace Player
 
         #region MASTER
         /// <summary>The master with its tag, its type, its stats at the first level's, its car
-        /// effect, its main behaviour or area (the field named first), and its visual effects.</summary>
+        /// effect, its main behaviour or area (into the field named), and its visual effects.</summary>
         static GameObject Master<T>(PowerUpTag tag, PowerBhvCarEffect_ctrl carEffect, string partField = null, Component part = null, string lifetimeField = null) where T : PowerMaster_ctrl
         {
             GameObject go = SceneFill.NewPrefab(tag + "Power");
