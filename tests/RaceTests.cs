@@ -17,21 +17,6 @@ namespace Tests
     /// </summary>
     public class RaceTests : SessionTest, System.IDisposable
     {
-        /// <summary>A power that only counts its launches (it costs 3 energy): the race carries it.</summary>
-        internal class TestPower : PowerMaster_ctrl
-        {
-            PowerSharedStats_smodel m_stats = new PowerSharedStats_smodel { energyCost = 3f };
-            public int launches;
-            public override PowerUpTag powerupTag { get { return PowerUpTag.Turbo; } }
-            public override PowerUpType powerupType { get { return PowerUpType.Speedy; } }
-            public override PowerSharedStats_smodel powerStats { get { return m_stats; } set { m_stats = value; } }
-            public override bool isAlive { get { return false; } }
-            public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus) { }
-            public override void Launch() { launches++; }
-            public override void VirtualCreate(Vector3 position, Quaternion rotation) { }
-            public override void VirtualDestroy() { }
-        }
-
         internal class LaneRace
         {
             public LevelBuilderLanes_ctrl builder;
@@ -114,19 +99,19 @@ namespace Tests
             return categories;
         }
 
-        internal static HEPersistBuilder PersistBuilder()
+        internal static HEPersistBuilder PersistBuilder(PowerUpTag[] playerPowers = null, PowerUpTag[] rivalPowers = null)
         {
             HEPersistBuilder persist = new GameObject("HEPersist").AddComponent<HEPersistBuilder>();
             SetField(persist, "m_writePersistBaseIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
             SetField(persist, "m_writeOpponentsIn", HEPersistBuilder.ExecutionMode.EditorAndBuilds);
             HEPersistBuilder.PlayerSelection player = new HEPersistBuilder.PlayerSelection();
             player.carSelected = (CharacterTag)2;
-            player.powerSelected = new[] { PowerUpTag.Turbo, PowerUpTag.Bubble, PowerUpTag.Shield, PowerUpTag.OilSplash };
+            player.powerSelected = playerPowers ?? new[] { PowerUpTag.Turbo, PowerUpTag.Bubble, PowerUpTag.Shield, PowerUpTag.OilSplash };
             SetField(persist, "playerSelection", player);
             SetField(persist, "editorPlayersName", new List<string> { "Ana", "Bea", "Cai" });
             HEPersistBuilder.PlayerSelection rival = new HEPersistBuilder.PlayerSelection();
             rival.carSelected = (CharacterTag)3;
-            rival.powerSelected = new[] { PowerUpTag.Turbo };
+            rival.powerSelected = rivalPowers ?? new[] { PowerUpTag.Turbo };
             SetField(persist, "opponentsSelection", new List<HEPersistBuilder.PlayerSelection> { rival, rival, rival });
             return persist;
         }
@@ -167,7 +152,7 @@ namespace Tests
         /// <summary>
         /// Puts the lane race's scene together as the track scene has it, and lets it build.
         /// </summary>
-        internal static LaneRace BuildLaneRace(bool jumpPrologue = true, GameplayCategoriesDifficulty_scrObj categorySetup = null)
+        internal static LaneRace BuildLaneRace(bool jumpPrologue = true, GameplayCategoriesDifficulty_scrObj categorySetup = null, PowerUpTag[] playerPowers = null, PowerUpTag[] rivalPowers = null)
         {
             LaneRace race = new LaneRace();
             RoadPath_model road = Road();
@@ -180,6 +165,9 @@ namespace Tests
             RaceScenes.FinishLine(RaceScenes.FinishZ, out trigger, out stop).transform.parent.gameObject.AddComponent<TrackObjLineFinish_ctrl>();
 
             TrackMaster_ctrl track = new GameObject("Track").AddComponent<TrackMaster_ctrl>();
+            // The track's energy pick-ups on the road and its respawn triggers past the road's edges.
+            RaceScenes.EnergyPickUps();
+            RaceScenes.Respawn(400f);
 
             // Race controllers.
             GameObject raceGo = new GameObject("Race");
@@ -202,18 +190,10 @@ namespace Tests
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             CarMaster3RacerLanes_ctrl carPrefab = RaceScenes.CarPrefab(prefabs.transform);
-            UIPowersDetector_view detectorPrefab = Child<UIPowersDetector_view>(prefabs.transform, "DetectorView");
-            GameObject powerPrefab = new GameObject("TestPower");
-            powerPrefab.transform.SetParent(prefabs.transform, false);
-            powerPrefab.AddComponent<TestPower>();
-
-            PowerupManager_scrObj powerups = ScriptableObject.CreateInstance<PowerupManager_scrObj>();
-            powerups.defaultPowerUp = new PowerUp_smodel { gameplayPrefab = powerPrefab };
-            powerups.powerups = new List<PowerUp_smodel>
-            {
-                new PowerUp_smodel { id = (int)PowerUpTag.Turbo, gameplayPrefab = powerPrefab },
-                new PowerUp_smodel { id = (int)PowerUpTag.Shield, gameplayPrefab = powerPrefab },
-            };
+            UIPowersDetector_view detectorPrefab = RaceScenes.DetectorView(prefabs.transform);
+            // The powers' prefabs as the player holds them.
+            Assets.Clear();
+            PowerupManager_scrObj powerups = Assets.Get<PowerupManager_scrObj>();
             CharacterManager_scrObj characters = ScriptableObject.CreateInstance<CharacterManager_scrObj>();
             characters.defaultCharacter = new Character_smodel();
             characters.characters = new List<Character_smodel>();
@@ -238,7 +218,7 @@ namespace Tests
             SetField(race.builder, "m_parentHUD", hudGo.transform);
             SetField(race.builder, "m_hudMaster", race.hud);
             SetField(race.builder, "m_prefabUIPowersDetector", detectorPrefab);
-            SetField(race.builder, "m_persistBuilder", PersistBuilder());
+            SetField(race.builder, "m_persistBuilder", PersistBuilder(playerPowers, rivalPowers));
 
             race.builder.onBuildComplete += () => race.built = true;
             race.master.onFinishLevel += () => race.finished = true;
