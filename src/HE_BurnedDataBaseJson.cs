@@ -110,11 +110,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 1,
         ""type"": ""Speedy"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -125,11 +125,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 1,
         ""type"": ""Defensive"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -140,11 +140,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 1,
         ""type"": ""Fixed"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -155,11 +155,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 1,
         ""type"": ""Fixed"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -170,11 +170,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 2,
         ""type"": ""Ahead"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -185,11 +185,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 2,
         ""type"": ""Fixed"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -200,11 +200,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 2,
         ""type"": ""Ahead"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -215,11 +215,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 2,
         ""type"": ""Ahead"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -230,11 +230,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 3,
         ""type"": ""Ahead"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -245,11 +245,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 3,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -260,11 +260,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 3,
         ""type"": ""Ahead"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -275,11 +275,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 3,
         ""type"": ""Fixed"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -290,11 +290,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 3,
         ""type"": ""Ahead"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -305,11 +305,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 4,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -320,11 +320,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 4,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -335,11 +335,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 4,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -350,11 +350,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 4,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -365,11 +365,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 4,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       },
       {
@@ -380,11 +380,11 @@ public static class HE_BurnedDataBaseJson
         ""rarityCode"": 4,
         ""type"": ""Area"",
         ""levels"": [
-          { ""code"": 1, ""costInRays"": 30.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 2, ""costInRays"": 30.0, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 3, ""costInRays"": 30.0, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 4, ""costInRays"": 30.0, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
-          { ""code"": 5, ""costInRays"": 30.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
+          { ""code"": 1, ""costInRays"": 3.0, ""cooldown"": 4.0, ""effectDuration"": 2.0, ""damageOnSpeed"": 0.5, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 2, ""costInRays"": 2.75, ""cooldown"": 3.75, ""effectDuration"": 2.25, ""damageOnSpeed"": 0.55, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 3, ""costInRays"": 2.5, ""cooldown"": 3.5, ""effectDuration"": 2.5, ""damageOnSpeed"": 0.6, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 4, ""costInRays"": 2.25, ""cooldown"": 3.25, ""effectDuration"": 2.75, ""damageOnSpeed"": 0.65, ""moveSpeedKmh"": 120.0 },
+          { ""code"": 5, ""costInRays"": 2.0, ""cooldown"": 3.0, ""effectDuration"": 3.0, ""damageOnSpeed"": 0.7, ""moveSpeedKmh"": 120.0 }
         ]
       }
     ],

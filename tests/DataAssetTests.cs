@@ -96,7 +96,7 @@ namespace Tests
             Assert.Equal(10, power.availableUses);
             Assert.Equal(3.5f, power.powerStats.cooldown);
             Assert.Equal(2.5f, power.powerStats.effectInCarDuration);
-            Assert.Equal(30f, power.powerStats.energyCost);
+            Assert.Equal(2.5f, power.powerStats.energyCost);
             Assert.Same(prefab, power.gameplayPrefab);
         }
     }
