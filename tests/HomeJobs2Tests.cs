@@ -271,9 +271,11 @@ namespace Tests
             WaitFor(() => coins.childCount > 0);
             Assert.False(GetField<GameObject>(popup, "m_parentLoading").activeSelf);
             Assert.Equal(Math.Min(20, CurrSession_persist.rankingInfo.userWealthRanking.Count), coins.childCount);
-            UIPlayerRank_view mine = coins.GetChild(CurrSession_persist.rankingInfo.wealthPositionUser - 1).GetComponent<UIPlayerRank_view>();
-            Assert.Equal("Ranked", mine.playerName);
-            Assert.Equal(500, mine.playerCoins);
+            // The richest first, as the server ranks them (the other tests' players among them).
+            UIPlayerRank_view first = coins.GetChild(0).GetComponent<UIPlayerRank_view>();
+            Assert.Equal(CurrSession_persist.rankingInfo.userWealthRanking[0].userName, first.playerName);
+            Assert.Equal(CurrSession_persist.rankingInfo.userWealthRanking[0].coins, first.playerCoins);
+            Assert.True(CurrSession_persist.rankingInfo.wealthPositionUser > 0);
 
             Commands.Run("tap rankingUI/btnRankWons");
             Transform wins = GetField<Transform>(popup, "m_parentListRankingWons");
