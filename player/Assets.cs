@@ -13,7 +13,7 @@ namespace Player
     public static class Assets
     {
         public const int CharacterCount = 16;
-        const int CategoryCount = 8;
+        const int CategoryCount = 9;
         const int EnvelopeCount = 6;
 
         static readonly Dictionary<Type, ScriptableObject> s_assets = new Dictionary<Type, ScriptableObject>();
@@ -37,7 +37,7 @@ namespace Player
         }
 
         /// <summary>Rivals that launch a power of each kind they carry as soon as its energy allows
-        /// (the curves flat at the probability, full smartness), looking again every 2 to 4 s; at 0
+        /// (the curves flat at the probability, full smartness), looking again every 3 to 6 s; at 0
         /// they never launch. A setup per rival of the largest grid (the tutorial's five).</summary>
         public static PowerUpsAI_scrObj RivalsAI(PowerUpsAI_scrObj powersAI, float probability)
         {
@@ -45,7 +45,7 @@ namespace Player
             for (int i = 0; i < powersAI.rivalsPowerUpsSetup.Length; i++)
                 powersAI.rivalsPowerUpsSetup[i] = new PowerUpsAI_scrObj.RivalSetup
                 {
-                    rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 2f, maxRevPeriod = 4f, smartness = 1f }),
+                    rivalSetup = Array.ConvertAll(RaceScenes.AIPowerTypes, t => new PowerUpsAI_scrObj.RivalSetup.PowersSetup { powerUpType = t, minRevPeriod = 3f, maxRevPeriod = 6f, smartness = 1f }),
                     positionVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability),
                     raceAmountVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability),
                     contextVsProbability = AnimationCurve.Linear(0f, probability, 1f, probability),

@@ -9,8 +9,9 @@ namespace Player
 {
     /// <summary>
     /// The one generic step of a scene build: every serialized reference the scene left empty is
-    /// filled as the scene file would hold it. A game controller is the scene's existing one of that
-    /// type; an engine part (text, image, button, transform, object) is a new child named after the
+    /// filled as the scene file would hold it. A part of an object (its trigger, position, number view)
+    /// is the object's own; a game controller is the scene's one of that type; an engine part (text,
+    /// image, button, transform, object) or a part the owner lacks is a new child named after the
     /// field; art and sound are blank placeholders; data assets come from the player's assets.
     /// </summary>
     public static class SceneFill
@@ -129,9 +130,9 @@ namespace Player
             return scene.Count == 1 && !held.Contains(scene[0]) ? scene[0] : null;
         }
 
-        /// <summary>Game types made new for each field like engine parts, unless the owner holds one:
-        /// the engine's UI parts extended by the game (a UIButton_view is a Button), and the listed ones
-        /// (a position, a trigger, a stop system, a grid, a number view).</summary>
+        /// <summary>Game types made new for each field like engine parts: the engine's UI parts extended
+        /// by the game (a UIButton_view is a Button), and the listed ones (a position, a trigger, a stop
+        /// system, a grid, a number view), unless the owner holds one.</summary>
         public static readonly HashSet<Type> parts = new HashSet<Type> { typeof(PositionOverPath_model), typeof(TriggerRace_ctrl),
             typeof(TriggerStopSystem_ctrl), typeof(RaceStartingPositions_model), typeof(UIBouncingNumber_view) };
 

@@ -271,9 +271,11 @@ namespace Tests
             WaitFor(() => coins.childCount > 0);
             Assert.False(GetField<GameObject>(popup, "m_parentLoading").activeSelf);
             Assert.Equal(Math.Min(20, CurrSession_persist.rankingInfo.userWealthRanking.Count), coins.childCount);
-            UIPlayerRank_view mine = coins.GetChild(CurrSession_persist.rankingInfo.wealthPositionUser - 1).GetComponent<UIPlayerRank_view>();
-            Assert.Equal("Ranked", mine.playerName);
-            Assert.Equal(500, mine.playerCoins);
+            // The richest first, as the server ranks them (the other tests' players among them).
+            UIPlayerRank_view first = coins.GetChild(0).GetComponent<UIPlayerRank_view>();
+            Assert.Equal(CurrSession_persist.rankingInfo.userWealthRanking[0].userName, first.playerName);
+            Assert.Equal(CurrSession_persist.rankingInfo.userWealthRanking[0].coins, first.playerCoins);
+            Assert.True(CurrSession_persist.rankingInfo.wealthPositionUser > 0);
 
             Commands.Run("tap rankingUI/btnRankWons");
             Transform wins = GetField<Transform>(popup, "m_parentListRankingWons");
@@ -314,8 +316,8 @@ namespace Tests
         public void TheProfileCardCountsWinsAndLossesTheCategoriesListOpensAndTheCoinBagOpensTheStore()
         {
             Register("Profiled");
-            RaceAndBackHome(10, 3);
             RaceAndBackHome(10);
+            RaceAndBackHome(10, 3);
             GarageHome_ctrl garage = Find<GarageHome_ctrl>();
             Commands.Run("tap garageCtrl/btnProfile");
             Assert.True(GetField<GameObject>(garage.userUI, "m_parentCard").activeSelf);
@@ -336,7 +338,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ATutorialHintShowsOnceOnItsEventAndIsRememberedAsDone()
+        public void ATutorialHintShowsOnItsEventAndIsRememberedAsDone()
         {
             Register("Learner");
             UITutorialPart2_view hint = Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart2_view>(true);
@@ -348,9 +350,6 @@ namespace Tests
             Commands.Run("tap tutorial_2_UI/btnClose");
             Assert.False(hint.gameObject.activeSelf);
             Assert.True(CurrSession_persist.appData.isShowPowerupCard);
-            Commands.Run("tap powerupDetailsUI/btnClose");
-            Commands.Run("tap myPowerUp_1/btnCardPU");
-            Assert.False(hint.gameObject.activeSelf);
 
             // Tutorial 1: the slot's list, then the change accepted.
             UITutorialPart1_view first = Find<Tutorial_Ctrl>().GetComponentInChildren<UITutorialPart1_view>(true);

@@ -95,6 +95,10 @@ namespace Tests
             WaitFor(() => !Loaded(GameScenes.Loading));
             int coins = CurrSession_persist.userData.status.totalCoins;
             int races = CurrSession_persist.userData.status.categoryRaces;
+            // The home's purse shows the coins that the server sent, once its numbers have settled.
+            UnityEngine.UI.Text purse = Field<UIBouncingNumber_view>(UnityEngine.Object.FindObjectOfType<GarageHome_ctrl>().coinsUI, "m_txtCoins").targetText;
+            EngineHost.Wait(3f);
+            Assert.Equal(coins.ToString(), purse.text);
 
             Commands.Run("tap Home/btnGo");
             Assert.Equal(ScreenName.Vs, UI_persist.GetCurrentScreen());
