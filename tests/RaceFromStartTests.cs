@@ -265,14 +265,14 @@ namespace Tests
             // The powers' own hits: the rockets at the racers ahead, the rivals' rockets on the shield, the wave.
             Assert.True(hits.Count(h => h == "2 Ahead") >= 3 && hits.Count(h => h == "3 Defensive") >= 3 && hits.Count(h => h == "4 Area") >= 5, string.Join(", ", hits));
 
-            // The summary sends the tutorial's result; its exit leads home.
+            // The summary sends the tutorial's result, then shows its end; its exit leads home.
             Assert.False(Gameplay_persist.tutorialSkipped);
+            WaitFor(() => CurrSession_persist.userData.statistics.tutorialRealized, 20f, "the tutorial's result was never sent");
             WaitFor(() => GameObject.Find("btnExitTutorial") != null && GameObject.Find("parentEndTutorial") != null, 20f, "no end of tutorial summary");
             Commands.Run("tap btnExitTutorial");
             WaitFor(AtHome, 20f, "not home after the tutorial");
             WaitFor(() => !Loaded(GameScenes.Tutorial) && !Loaded(GameScenes.Loading));
             Assert.Equal(1f, Time.timeScale);
-            Assert.True(CurrSession_persist.userData.statistics.tutorialRealized, "the tutorial's result was never sent");
         }
     }
 }
