@@ -196,7 +196,8 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
             m_carRigid.isKinematic = true;
         }
 
-        // A ghost car goes through the others: its body colliders are off for the move.
+        // A ghost car goes through the others: its body colliders are triggers for the move, so
+        // it still meets the track's triggers (the finish line, the pick-ups).
         m_ghostColliders = null;
         if (ghost)
         {
@@ -206,7 +207,7 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
                 if (m_ghostColliders[i] is WheelCollider || m_ghostColliders[i].isTrigger)
                     m_ghostColliders[i] = null;
                 else
-                    m_ghostColliders[i].enabled = false;
+                    m_ghostColliders[i].isTrigger = true;
             }
         }
     }
@@ -233,7 +234,7 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
             for (int i = 0; i < m_ghostColliders.Length; i++)
             {
                 if (m_ghostColliders[i] != null)
-                    m_ghostColliders[i].enabled = true;
+                    m_ghostColliders[i].isTrigger = false;
             }
             m_ghostColliders = null;
         }

@@ -160,6 +160,20 @@ namespace Tests
         }
 
         [Fact]
+        public void APlayerFlyingOverTheFinishLineUnderTheTurboFinishes()
+        {
+            Race();
+            CarMaster3RacerLanes_ctrl player = RaceTests.Player();
+            float? crossedAt = null;
+            Gameplay_events.onRacerCrossesFinishLine += car => { if (car == player) crossedAt = car.transform.position.y; };
+            Assert.True(EngineHost.WaitUntil(() => player.transform.position.z > Player.RaceScenes.FinishZ - 10f, 20f));
+            Launch(player, PowerUpTag.Turbo);
+
+            Assert.True(EngineHost.WaitUntil(() => crossedAt.HasValue, 5f), "the player flew over the finish line without finishing");
+            Assert.True(crossedAt > 3f, "height " + crossedAt);
+        }
+
+        [Fact]
         public void ACarThrownOffTheRoadIsPutBackOnIt()
         {
             Race();
