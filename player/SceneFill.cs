@@ -25,7 +25,6 @@ namespace Player
         /// inactive holder, out of play.</summary>
         public static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type>();
 
-
         /// <summary>References the scene leaves empty ("Type.field"): what lives in another scene.</summary>
         public static readonly HashSet<string> empty = new HashSet<string>();
 

@@ -38,10 +38,6 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
     [Tooltip("Length in seconds of each hop of a repeated kinematic jump.")]
     [SerializeField]
     private float m_repeatHopDuration = 1f;
-
-    [Header("Status")]
-    [SerializeField, ReadOnly]
-    private bool m_isShieldOn;
     #endregion
 
     #region Variables
@@ -159,7 +155,6 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
     #region Shield
     public void StartShield(float duration)
     {
-        m_isShieldOn = true;
         if (m_shieldObj != null)
             m_shieldObj.SetActive(true);
 
@@ -171,7 +166,6 @@ public class CarSpecialMoveToon_ctrl : CarSpecialMove_ctrl
     public void StopShield()
     {
         CancelInvoke(nameof(StopShield));
-        m_isShieldOn = false;
         if (m_shieldObj != null)
             m_shieldObj.SetActive(false);
     }

@@ -6,15 +6,13 @@ using UnityEngine;
 /// effect. What a rival's touch does is its own (Touched), the rest is shared with the bodies laid
 /// on the road the same way (PowerMainBhvExplosiveEggContact_ctrl).
 /// </summary>
-public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
+public class PowerMainBhvOilPatch_ctrl : PowerMainBhvPooled_ctrl
 {
     #region Members
     [Header("Oil behaviour")]
     [SerializeField] private float m_lifetime;
     [SerializeField] private float m_timeToLocate = 0.5f;
     [SerializeField] private PowerBhvMoveLocate_ctrl m_powerBhvMove;
-    [SerializeField] protected RemoteTrigger_Ctrl m_collDetector;
-    [SerializeField] protected RemoteTrigger_Ctrl m_collTarget;
     [SerializeField] private GameObject m_prefabVFXBody;
     [SerializeField] private GameObject m_prefabVFXOnGround;
     [SerializeField] private GameObject m_prefabVFXHit;
@@ -28,27 +26,12 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
     [Header("Inhibit")]
     [SerializeField] private GameObject m_prefabVFXInhibit;
 
-    [Header("Current status")]
-    [SerializeField, ReadOnly] private bool m_isAlive;
-    [SerializeField, ReadOnly] private bool m_isBhvRunning;
-
     private RSP.PowerSharedStats_smodel m_powerStats;
-    protected CarMaster3_ctrl m_carOwner;
-    protected PowerMaster_ctrl m_powerMaster;
-    private Transform m_projectileParent;
-
-    private IVFXPlayable m_vfxProjBody;
     private IVFXPlayable m_vfxProjPatch;
-    protected IVFXPlayable m_vfxProjHit;
-    private IVFXPlayable m_vfxProjInhibit;
     #endregion
 
     #region Implementation
-    private void Awake()
-    {
-        // Subscribed once; pool reuse does not run Awake again.
-        m_collDetector.onTriggerEnter += OnTriggerEnterRemote;
-    }
+    protected override PowerBhvMove_ctrl bhvMove { get { return m_powerBhvMove; } }
 
     public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float timeToLocate, float lifetime, GameObject prefabVFXBody, GameObject prefabVFXOnGround, GameObject prefabVFXHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
     {
@@ -83,21 +66,8 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
             m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
     }
 
-    private void OnTriggerEnterRemote(Collider coll)
-    {
-        MainObjectsAccess objAccess = coll.GetComponent<MainObjectsAccess>();
-        if (objAccess == null)
-            return;
-
-        CarMaster3_ctrl carTarget = objAccess.GetComponentOptim<CarMaster3_ctrl>();
-        if (carTarget == null || carTarget == m_carOwner)
-            return;
-
-        Touched(carTarget);
-    }
-
     /// <summary>A rival drove over the patch.</summary>
-    protected virtual void Touched(CarMaster3_ctrl carTarget)
+    protected override void Touched(CarMaster3_ctrl carTarget)
     {
         IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
         if (playerStatus != null && (playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove))
@@ -109,12 +79,6 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
         // The patch stays on the road for the cars behind.
         if (m_vfxProjHit != null)
             m_vfxProjHit.PlayVFX();
-    }
-
-    private void StunRacerAccomplished(CarMaster3_ctrl carOwner, CarMaster3_ctrl carTarget)
-    {
-        if (Gameplay_events.onStunRacer != null)
-            Gameplay_events.onStunRacer(carOwner, carTarget, m_powerMaster);
     }
 
     public void LaunchBhv(float distance)
@@ -166,59 +130,14 @@ public class PowerMainBhvOilPatch_ctrl : MonoBehaviour, IPowerInhibitable
         m_collTarget.WakeupTrigger();
     }
 
-    public void StopBhv()
+    public override void StopBhv()
     {
-        m_powerBhvMove.StopMove();
-        m_collDetector.SleepTrigger();
-        m_collTarget.SleepTrigger();
-
-        m_isBhvRunning = false;
+        base.StopBhv();
 
         if (m_vfxProjHit != null)
             m_vfxProjHit.StopVFX();
         if (m_vfxProjPatch != null)
             m_vfxProjPatch.StopVFX();
-        if (m_vfxProjBody != null)
-            m_vfxProjBody.StopVFX();
     }
-
-    public void VirtualCreateBhv(Vector3 position, Quaternion rotation)
-    {
-        transform.position = position;
-        transform.rotation = rotation;
-        gameObject.SetActive(true);
-
-        m_isAlive = true;
-    }
-
-    public void VirtualDestroyBhv()
-    {
-        CancelInvoke();
-        if (m_isBhvRunning)
-            StopBhv();
-
-        m_isAlive = false;
-
-        transform.SetParent(m_projectileParent);
-        gameObject.SetActive(false);
-    }
-
-    public void Inhibit()
-    {
-        if (m_vfxProjInhibit != null)
-            m_vfxProjInhibit.PlayVFX();
-
-        StopBhv();
-        Invoke("VirtualDestroyBhv", 2f);
-    }
-    #endregion
-
-    #region IPowerInhibitable
-    public GameObject GetObjOwner()
-    {
-        return m_carOwner.gameObject;
-    }
-
-    GameObject IPowerInhibitable.gameObject { get { return gameObject; } }
     #endregion
 }

@@ -4,14 +4,12 @@ using UnityEngine;
 /// Pooled projectile that runs along the road after the cars ahead; the first rival it reaches gets
 /// the car effect and the hit effect, then it goes back to the pool (fireball, gum, freeze).
 /// </summary>
-public abstract class PowerMainBhvRoadProjectile_ctrl : MonoBehaviour, IPowerInhibitable
+public abstract class PowerMainBhvRoadProjectile_ctrl : PowerMainBhvPooled_ctrl
 {
     #region Members
     [Header("Projectile behaviour")]
     [SerializeField] private float m_lifetime;
     [SerializeField] private PowerBhvMoveFollower_ctrl m_powerBhvMove;
-    [SerializeField] private RemoteTrigger_Ctrl m_collDetector;
-    [SerializeField] private RemoteTrigger_Ctrl m_collTarget;
     [SerializeField] private GameObject m_prefabVFXBody;
     [SerializeField] private GameObject m_prefabVFXHit;
 
@@ -24,26 +22,11 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : MonoBehaviour, IPowerInh
     [Header("Inhibit")]
     [SerializeField] private GameObject m_prefabVFXInhibit;
 
-    [Header("Current status")]
-    [SerializeField, ReadOnly] private bool m_isAlive;
-    [SerializeField, ReadOnly] private bool m_isBhvRunning;
-
     private RSP.PowerSharedStats_smodel m_powerStats;
-    private CarMaster3_ctrl m_carOwner;
-    private PowerMaster_ctrl m_powerMaster;
-    private Transform m_projectileParent;
-
-    private IVFXPlayable m_vfxProjBody;
-    private IVFXPlayable m_vfxProjHit;
-    private IVFXPlayable m_vfxProjInhibit;
     #endregion
 
     #region Implementation
-    private void Awake()
-    {
-        // Subscribed once; pool reuse does not run Awake again.
-        m_collDetector.onTriggerEnter += OnTriggerEnterRemote;
-    }
+    protected override PowerBhvMove_ctrl bhvMove { get { return m_powerBhvMove; } }
 
     public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float moveSpeedKmh, float lifetime, GameObject prefabVFXProjectileBody, GameObject prefabVFXProjectileHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
     {
@@ -74,16 +57,8 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : MonoBehaviour, IPowerInh
             m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
     }
 
-    private void OnTriggerEnterRemote(Collider coll)
+    protected override void Touched(CarMaster3_ctrl carTarget)
     {
-        MainObjectsAccess objAccess = coll.GetComponent<MainObjectsAccess>();
-        if (objAccess == null)
-            return;
-
-        CarMaster3_ctrl carTarget = objAccess.GetComponentOptim<CarMaster3_ctrl>();
-        if (carTarget == null || carTarget == m_carOwner)
-            return;
-
         // Protected racers are passed by without using the projectile up.
         IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
         if (playerStatus != null && (playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove))
@@ -97,12 +72,6 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : MonoBehaviour, IPowerInh
         if (m_vfxProjHit != null)
             m_vfxProjHit.PlayVFX();
         Invoke("VirtualDestroyBhv", 2f);
-    }
-
-    private void StunRacerAccomplished(CarMaster3_ctrl carOwner, CarMaster3_ctrl carTarget)
-    {
-        if (Gameplay_events.onStunRacer != null)
-            Gameplay_events.onStunRacer(carOwner, carTarget, m_powerMaster);
     }
 
     public void LaunchBhv()
@@ -129,57 +98,5 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : MonoBehaviour, IPowerInh
             Invoke("VirtualDestroyBhv", m_lifetime + 0.2f);
         }
     }
-
-    public void StopBhv()
-    {
-        m_powerBhvMove.StopMove();
-        m_collDetector.SleepTrigger();
-        m_collTarget.SleepTrigger();
-
-        m_isBhvRunning = false;
-
-        if (m_vfxProjBody != null)
-            m_vfxProjBody.StopVFX();
-    }
-
-    public void VirtualCreateBhv(Vector3 position, Quaternion rotation)
-    {
-        transform.position = position;
-        transform.rotation = rotation;
-        gameObject.SetActive(true);
-
-        m_isAlive = true;
-    }
-
-    public void VirtualDestroyBhv()
-    {
-        CancelInvoke();
-        if (m_isBhvRunning)
-            StopBhv();
-
-        m_isAlive = false;
-
-        // Back under the pool parent, ready for the next launch.
-        transform.SetParent(m_projectileParent);
-        gameObject.SetActive(false);
-    }
-
-    public void Inhibit()
-    {
-        if (m_vfxProjInhibit != null)
-            m_vfxProjInhibit.PlayVFX();
-
-        StopBhv();
-        Invoke("VirtualDestroyBhv", 2f);
-    }
-    #endregion
-
-    #region IPowerInhibitable
-    public GameObject GetObjOwner()
-    {
-        return m_carOwner.gameObject;
-    }
-
-    GameObject IPowerInhibitable.gameObject { get { return gameObject; } }
     #endregion
 }
