@@ -134,18 +134,28 @@ namespace Tests
             };
             WaitFor(() => finished.Contains(player), 40f, "the player never finished");
             Assert.InRange(playerFinishZ, RaceScenes.FinishZ - 3f, RaceScenes.FinishZ + 1f);
+            // The coins that the player's car took on the track, which the HUD counted.
+            int collected = player.GetComponent<ItemsBag_model>().itemsCount;
+            Assert.True(collected > 0, "no coins taken");
+            Assert.Equal(collected.ToString(), UnityEngine.Object.FindObjectOfType<UICoinsInGame_view>().coinsNumber.targetText.text);
 
             // The summary sends the result and shows the ranking, then the way home.
             WaitFor(() => GameObject.Find("goHomeUI") != null, 20f, "no summary");
             Assert.Equal(finished.IndexOf(player) + 1, Gameplay_persist.lastRaceResult.position);
+            Assert.Equal(collected, Gameplay_persist.lastRaceResult.collectedCoins);
             Assert.Equal(races + 1, CurrSession_persist.userData.status.categoryRaces);
             Commands.Run("tap goHomeUI");
             WaitFor(AtHome, 20f, "not home after the race");
             WaitFor(() => !Loaded(GameScenes.TrackName(CurrSession_persist.currentLevel)) && !Loaded(GameScenes.Loading));
 
-            // The rewards are collected on the home screen.
+            // The server added the race's coins; the home's claim adds them to the purse once.
             WaitFor(() => !UI_persist.rewardPending, 10f, "rewards never collected");
-            Assert.True(CurrSession_persist.userData.status.totalCoins >= coins);
+            Assert.Equal(coins + collected, CurrSession_persist.userData.status.totalCoins);
+            purse = Field<UIBouncingNumber_view>(UnityEngine.Object.FindObjectOfType<GarageHome_ctrl>().coinsUI, "m_txtCoins").targetText;
+            Assert.Equal(coins.ToString(), purse.text);
+            Commands.Run("tap parentClaim/btnClaim");
+            EngineHost.Wait(3f);
+            Assert.Equal((coins + collected).ToString(), purse.text);
         }
 
         static T Field<T>(object target, string name)
