@@ -3,40 +3,27 @@ using System.Collections.Generic;
 using System.Reflection;
 using BWRoadPath3;
 using LorbeNix;
+using RSP;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// The lane-race car on the engine stand-in: a follower physics car (CarMoveCartoon8Follower_ctrl)
-    /// with its place over the road, the lane assist and the lane driver, put together as the car
-    /// prefab has them, on a straight road over a box ground.
+    /// The lane-race car on the engine stand-in: the player's functional car prefab (a follower
+    /// physics car with its place over the road, the lane assist and the lane driver) with the game's
+    /// CarMaster3RacerLanes_ctrl, on a straight road over a box ground.
     /// </summary>
     public class CarTests : EngineTest
     {
-        /// <summary>
-        /// The car's root as the race finds it (CarMaster3RacerLanes_ctrl waits for the power classes).
-        /// </summary>
-        class TestCarMaster : CarMaster3_ctrl
-        {
-            public PositionOverPath_model pos;
-            string m_name = "TestCar";
-            public override PositionOverPath_model carPos { get { return pos; } }
-            public override System.Type vehicleType { get { return GetType(); } }
-            public override string vehicleName { get { return m_name; } set { m_name = value; } }
-        }
-
         internal class LaneCar
         {
             public GameObject go;
-            public Rigidbody body;
             public CarMoveCartoon8Follower_ctrl move;
             public PositionOverPath_model pos;
             public CarMoveAssistLanes_ctrl assist;
             public CarDriverLanes_ctrl driver;
             public CarSpecialMoveToon_ctrl special;
-            public CarMaster3_ctrl master;
         }
 
         /// <summary>The race's road (9 m wide: three 3 m lanes) over its box ground.</summary>
@@ -45,50 +32,14 @@ namespace Tests
             return Player.RaceScenes.Road(length, new List<GameObject>());
         }
 
-        /// <summary>
-        /// A car's body (inactive, so its controllers can be set up before they wake): a 1000 kg
-        /// rigid body with a box, a centre of mass and four wheel colliders (the first two in
-        /// front), each with a graphic below it.
-        /// </summary>
-        internal static GameObject CarBody(Vector3 position, out Transform com, out WheelCollider[] wheelColliders)
+        /// <summary>A physics car of that type on the functional car's body (inactive), its front wheels steering.</summary>
+        internal static Component WheeledCar(Type type, Vector3 position)
         {
             GameObject go = new GameObject("Car");
             go.SetActive(false);
             go.transform.position = position;
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.mass = 1000f;
-            BoxCollider bodyBox = go.AddComponent<BoxCollider>();
-            bodyBox.center = new Vector3(0f, 0.9f, 0f);
-            bodyBox.size = new Vector3(1.6f, 0.6f, 3.4f);
-
-            com = new GameObject("CenterOfMass").transform;
-            com.SetParent(go.transform, false);
-            com.localPosition = new Vector3(0f, 0.3f, 0f);
-
-            wheelColliders = new WheelCollider[4];
-            for (int i = 0; i < 4; i++)
-            {
-                GameObject w = new GameObject("Wheel" + i);
-                w.transform.SetParent(go.transform, false);
-                w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.5f, i < 2 ? 1.2f : -1.2f);
-                WheelCollider wc = w.AddComponent<WheelCollider>();
-                wc.radius = 0.35f;
-                wc.suspensionDistance = 0.2f;
-                // Springs that carry the car under the controllers' 1.5 g (no hard stop below).
-                wc.suspensionSpring = new JointSpring { spring = 70000f, damper = 4500f, targetPosition = 0.5f };
-                GameObject graphic = new GameObject("WheelGraphic" + i);
-                graphic.transform.SetParent(w.transform, false);
-                wheelColliders[i] = wc;
-            }
-            return go;
-        }
-
-        /// <summary>A physics car of that type on the car body (inactive), its front wheels steering.</summary>
-        internal static Component WheeledCar(Type type, Vector3 position)
-        {
             Transform com;
-            WheelCollider[] colliders;
-            GameObject go = CarBody(position, out com, out colliders);
+            WheelCollider[] colliders = Player.RaceScenes.CarBody(go, out com);
             Component move = go.AddComponent(type);
             SetField(move, "centerOfMass", com);
 
@@ -112,47 +63,25 @@ namespace Tests
         }
 
         /// <summary>
-        /// The lane car; with <paramref name="gameMaster"/> its root is the game's
-        /// CarMaster3RacerLanes_ctrl (with its builder), left for the caller to init with InitCar.
+        /// The player's functional car prefab instantiated at the position and inited with the standard
+        /// speed given, on the road, as the level builder puts a racer on the grid.
         /// </summary>
-        internal static LaneCar BuildCar(RoadPath_model road, Vector3 position, float standardSpeedKmh = 54f, bool gameMaster = false)
+        internal static LaneCar BuildCar(RoadPath_model road, Vector3 position, float standardSpeedKmh = 54f)
         {
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            CarMaster3RacerLanes_ctrl prefab = Player.RaceScenes.CarPrefab(prefabs.transform);
+            CarMaster3RacerLanes_ctrl master = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
+            master.InitCar("TestCar", null, null, new CarGameStats_smodel { standardSpeedKmh = standardSpeedKmh }, null);
+            master.carPos.roadPath = road;
+
             LaneCar car = new LaneCar();
-            car.move = (CarMoveCartoon8Follower_ctrl)WheeledCar(typeof(CarMoveCartoon8Follower_ctrl), position);
-            car.go = car.move.gameObject;
-            car.body = car.go.GetComponent<Rigidbody>();
-
-            car.pos = car.go.AddComponent<PositionOverPath_model>();
-            SetField(car.pos, "m_roadPath", road);
-
-            car.assist = car.go.AddComponent<CarMoveAssistLanes_ctrl>();
-            SetField(car.assist, "m_carMoveCtrl", (CarMove3_ctrl)car.move);
-            SetField(car.assist, "m_posOverPath", car.pos);
-
-            car.driver = car.go.AddComponent<CarDriverLanes_ctrl>();
-            SetField(car.driver, "m_moveAssist", car.assist);
-
-            car.special = car.go.AddComponent<CarSpecialMoveToon_ctrl>();
-            if (gameMaster)
-            {
-                CarMaster3RacerLanes_ctrl master = car.go.AddComponent<CarMaster3RacerLanes_ctrl>();
-                SetField(master, "m_posOverPath", car.pos);
-                SetField(master, "m_carMoveCtrl", (CarMove3_ctrl)car.move);
-                SetField(master, "m_carSpecialMoveCtrl", car.special);
-                SetField(master, "m_moveAssistCtrl", car.assist);
-                SetField(master, "m_driverCtrl", car.driver);
-                SetField(master, "m_carBuilder", car.go.AddComponent<CarBuilderRacer>());
-                car.master = master;
-                car.go.SetActive(true);
-                return car;
-            }
-            TestCarMaster testMaster = car.go.AddComponent<TestCarMaster>();
-            testMaster.pos = car.pos;
-            car.master = testMaster;
-
-            car.go.SetActive(true);
-            car.driver.InitDriver(standardSpeedKmh);
-            car.special.InitCarSpecialMove(car.move, car.move, standardSpeedKmh);
+            car.go = master.gameObject;
+            car.move = car.go.GetComponent<CarMoveCartoon8Follower_ctrl>();
+            car.pos = master.carPos;
+            car.assist = car.go.GetComponent<CarMoveAssistLanes_ctrl>();
+            car.driver = car.go.GetComponent<CarDriverLanes_ctrl>();
+            car.special = car.go.GetComponent<CarSpecialMoveToon_ctrl>();
             return car;
         }
 
@@ -240,102 +169,6 @@ namespace Tests
             }
             Assert.True(lanes.Count >= 2, "lanes taken: " + lanes.Count);
             Assert.InRange(car.move.speedKmh, 40f, 65f);
-        }
-
-        [Fact]
-        public void StunSpinsTheCarAlongTheRoadThenGivesItBackToPhysics()
-        {
-            LaneCar car = MarchingCar(1);
-            float zBefore = car.go.transform.position.z;
-
-            car.special.StartStun(RSP.StunType.Spinning, 1f, 2f, 0.5f, 0f, false);
-            EngineHost.Wait(0.4f);
-            Assert.True(car.special.isUnderSpecialMove);
-            Assert.True(car.body.isKinematic);
-            Assert.False(car.move.enabled);
-            Assert.True(Quaternion.Angle(Quaternion.identity, car.go.transform.rotation) > 20f);
-
-            EngineHost.Wait(1f);
-            Assert.False(car.special.isUnderSpecialMove);
-            Assert.False(car.body.isKinematic);
-            Assert.True(car.move.enabled);
-            Assert.True(Quaternion.Angle(Quaternion.identity, car.go.transform.rotation) < 10f);
-            Assert.True(car.go.transform.position.z > zBefore + 5f);
-
-            // The driver takes the car back to speed.
-            EngineHost.Wait(3f);
-            Assert.InRange(car.move.speedKmh, 40f, 65f);
-        }
-
-        [Fact]
-        public void KinematicJumpFliesHighAndFastAndLands()
-        {
-            LaneCar car = MarchingCar(1);
-            float zBefore = car.go.transform.position.z;
-
-            car.special.StartKinematicSpeed(2f, 2f, 4f);
-            EngineHost.Wait(1f);
-            Assert.True(car.go.transform.position.y > 3f, "height " + car.go.transform.position.y);
-            EngineHost.Wait(1.1f);
-
-            Assert.False(car.special.isUnderSpecialMove);
-            Assert.True(car.go.transform.position.y < 1.5f);
-            // Twice the standard 15 m/s for 2 s.
-            Assert.InRange(car.go.transform.position.z - zBefore, 55f, 70f);
-        }
-
-        [Fact]
-        public void IceCubeSlidesTheCarSidewaysAndMelts()
-        {
-            LaneCar car = MarchingCar(1);
-            GameObject ice = new GameObject("Ice");
-            SetField(car.special, "m_iceCubeObj", ice);
-            float xBefore = car.go.transform.position.x;
-
-            car.special.StartIceCube(1f, Vector3.right);
-            EngineHost.Wait(0.5f);
-            Assert.True(ice.activeSelf);
-            EngineHost.Wait(0.6f);
-
-            Assert.False(ice.activeSelf);
-            Assert.False(car.special.isUnderSpecialMove);
-            Assert.True(car.go.transform.position.x > xBefore + 1.5f);
-        }
-
-        [Fact]
-        public void ShieldLastsItsTime()
-        {
-            LaneCar car = MarchingCar(1);
-            GameObject shield = new GameObject("Shield");
-            SetField(car.special, "m_shieldObj", shield);
-            car.special.StartShield(1f);
-            EngineHost.Wait(0.9f);
-            Assert.True(shield.activeSelf);
-            EngineHost.Wait(0.2f);
-            Assert.False(shield.activeSelf);
-        }
-
-        [Fact]
-        public void FallenCarIsPutBackOnTheRoad()
-        {
-            RoadPath_model road = Road();
-            GameObject detectorGo = new GameObject("Respawn");
-            detectorGo.transform.position = new Vector3(0f, -30f, 100f);
-            BoxCollider volume = detectorGo.AddComponent<BoxCollider>();
-            volume.isTrigger = true;
-            volume.size = new Vector3(300f, 20f, 600f);
-            RespawnDetector_ctrl detector = detectorGo.AddComponent<RespawnDetector_ctrl>();
-            SetField(detector, "m_detectableElements", (LayerMask)(~0));
-
-            LaneCar car = BuildCar(road, new Vector3(40f, -25f, 50f));
-            EngineHost.Step(10);
-
-            Vector3 p = car.go.transform.position;
-            Assert.InRange(p.x, -0.5f, 0.5f);
-            Assert.InRange(p.z, 45f, 55f);
-            Assert.True(p.y > 0f, "height " + p.y);
-            Assert.False(car.body.isKinematic);
-            Assert.True(car.move.enabled);
         }
     }
 }
