@@ -1,19 +1,18 @@
 using System.Collections.Generic;
-using BWRoadPath3;
-using LorbeNix;
 using Player;
 using RSP;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// The lane race through the game's classes: a track built from a straight road spline (start
-    /// line with its grid, finish line with its stop system), the player and three rivals spawned
-    /// by LevelBuilderLanes_ctrl from one car prefab, the HUD, the burnout, the race and its end.
+    /// The lane race through the game's classes on the player's track scene (a straight road spline,
+    /// start line with its grid, finish line with its stop system, the HUD): the player and three
+    /// rivals spawned by LevelBuilderLanes_ctrl from one car prefab, the burnout, the race and its end.
     /// </summary>
     public class RaceTests : SessionTest, System.IDisposable
     {
@@ -49,11 +48,6 @@ namespace Tests
             Gameplay_persist.lastRaceResult = null;
             Gameplay_persist.lastRacersOrderAtEnd = new List<UserGameplayInfo_smodel>(0);
             Time.timeScale = 1f;
-        }
-
-        internal static RoadPath_model Road(float length = 400f)
-        {
-            return CarTests.Road(length);
         }
 
         internal static T Child<T>(Transform parent, string name) where T : Component
@@ -116,115 +110,38 @@ namespace Tests
             return persist;
         }
 
-        internal static UIHudMaster_ctrl Hud(Transform parent, LaneRace race)
-        {
-            UIHudMaster_ctrl hud = parent.gameObject.AddComponent<UIHudMaster_ctrl>();
-
-            UIForeground_view foreground = Child<UIForeground_view>(parent, "Foreground");
-            SetField(foreground, "m_imgForeground", foreground.gameObject.AddComponent<Image>());
-            SetField(foreground, "m_btnForeground", foreground.gameObject.AddComponent<Button>());
-
-            UIEnergyBar_view energy = Child<UIEnergyBar_view>(parent, "EnergyBar");
-            SetField(energy, "m_refBarRect", energy.gameObject.AddComponent<RectTransform>());
-
-            race.powersPanel = Child<UIPowersPanel_view>(parent, "PowersPanel");
-            Transform panelView = Child<Transform>(race.powersPanel.transform, "Panel");
-            SetField(race.powersPanel, "m_panelView", panelView.gameObject);
-            UIPowerButton_view[] buttons = new UIPowerButton_view[2];
-            for (int i = 0; i < buttons.Length; i++)
-                buttons[i] = Child<Button>(panelView, "Btn" + i).gameObject.AddComponent<UIPowerButton_view>();
-            SetField(race.powersPanel, "m_powerButtons", buttons);
-
-            Child<UICoinsInGame_view>(parent, "Coins");
-            Child<UIStartCounter_view>(parent, "Counter");
-            Child<UIRacerPosition_view>(parent, "RacerPosition");
-
-            GameObject burnoutGo = new GameObject("Burnout");
-            burnoutGo.SetActive(false);
-            burnoutGo.transform.SetParent(parent, false);
-            UIBurnout_view burnout = burnoutGo.AddComponent<UIBurnout_view>();
-            race.pedal = Child<EventTrigger>(burnoutGo.transform, "Pedal");
-            SetField(burnout, "m_accelInput", race.pedal);
-            SetField(burnout, "m_pivot", Child<RectTransform>(burnoutGo.transform, "Pivot"));
-            SetField(burnout, "m_AccelPedal", race.pedal.transform);
-            burnoutGo.SetActive(true);
-            return hud;
-        }
-
         /// <summary>
-        /// Puts the lane race's scene together as the track scene has it, and lets it build.
+        /// Loads the player's track scene as its registration builds it and lets it build, with
+        /// what the editor's path adds: the persist builder that stands for the signed-in session,
+        /// the rivals' category setup and whether the prologue is jumped, set once the scene is
+        /// loaded and before the builder's Start.
         /// </summary>
         internal static LaneRace BuildLaneRace(bool jumpPrologue = true, GameplayCategoriesDifficulty_scrObj categorySetup = null, PowerUpTag[] playerPowers = null, PowerUpTag[] rivalPowers = null)
         {
             LaneRace race = new LaneRace();
-            RoadPath_model road = Road();
-
-            // The track's start and finish lines, as the player's track has them.
-            PositionOverPath_model trigger;
-            RaceStartingPositions_model grid;
-            TriggerStopSystem_ctrl stop;
-            RaceScenes.StartLine(0f, out trigger, out grid).transform.parent.gameObject.AddComponent<TrackObjLineStart_ctrl>();
-            RaceScenes.FinishLine(RaceScenes.FinishZ, out trigger, out stop).transform.parent.gameObject.AddComponent<TrackObjLineFinish_ctrl>();
-
-            TrackMaster_ctrl track = new GameObject("Track").AddComponent<TrackMaster_ctrl>();
-            // The track's energy pick-ups on the road and its respawn triggers past the road's edges.
-            RaceScenes.EnergyPickUps();
-            RaceScenes.Respawn(400f);
-
-            // Race controllers.
-            GameObject raceGo = new GameObject("Race");
-            race.status = raceGo.AddComponent<RaceStatus_model>();
-            race.burnout = raceGo.AddComponent<RaceBurnout_ctrl>();
-            CameraMaster_ctrl cameras = Child<CameraMaster_ctrl>(raceGo.transform, "Cameras");
-            Camera camera = Child<Camera>(cameras.transform, "MainCamera");
-            SetField(cameras, "m_mainCameraRace", camera);
-            SetField(cameras, "m_prologueDuration", 2f);
-            race.master = raceGo.AddComponent<LevelMasterLanes_ctrl>();
-            SetField(race.master, "m_raceStatus", race.status);
-            SetField(race.master, "m_raceBurnout", race.burnout);
-            SetField(race.master, "m_cameraMaster", cameras);
-            SetField(race.master, "m_jumpPrologue", jumpPrologue);
-            CarInputHuTap_ctrl input = Child<CarInputHuTap_ctrl>(raceGo.transform, "HumanInput");
-
-            GameObject hudGo = new GameObject("HUD");
-            race.hud = Hud(hudGo.transform, race);
-
-            GameObject prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            CarMaster3RacerLanes_ctrl carPrefab = RaceScenes.CarPrefab(prefabs.transform);
-            UIPowersDetector_view detectorPrefab = RaceScenes.DetectorView(prefabs.transform);
-            // The powers' prefabs as the player holds them.
-            Assets.Clear();
-            PowerupManager_scrObj powerups = Assets.Get<PowerupManager_scrObj>();
-            CharacterManager_scrObj characters = ScriptableObject.CreateInstance<CharacterManager_scrObj>();
-            characters.defaultCharacter = new Character_smodel();
-            characters.characters = new List<Character_smodel>();
-
-            race.builder = new GameObject("LevelBuilder").AddComponent<LevelBuilderLanes_ctrl>();
-            SetField(race.builder, "m_carGameStats", new CarGameStats_smodel { standardSpeedKmh = 54f, burnoutTurboSpeedKmh = 20f, burnoutEffectDuration = 2f, crashDownSpeedKmh = 10f, crashDownSpeedDuration = 1f });
-            SetField(race.builder, "m_levelMaster", race.master);
-            SetField(race.builder, "m_raceStatus", race.status);
-            SetField(race.builder, "m_raceBurnout", race.burnout);
-            SetField(race.builder, "m_inputHumanCtrl", (CarInputHu_ctrl)input);
-            SetField(race.builder, "m_cameraMaster", cameras);
-            SetField(race.builder, "m_mainCamera", camera);
-            SetField(race.builder, "m_roadPath", road);
-            SetField(race.builder, "m_trackMaster", track);
-            SetField(race.builder, "m_carsParent", new GameObject("Cars").transform);
-            SetField(race.builder, "m_characterManager", characters);
-            SetField(race.builder, "m_prefabFunctionalCar", (CarMaster3_ctrl)carPrefab);
-            SetField(race.builder, "m_rivalsCount", 3);
-            SetField(race.builder, "m_playerStartPos", 1);
-            SetField(race.builder, "m_powerupManager", powerups);
-            SetField(race.builder, "m_categorySetup", categorySetup ?? CategorySetup());
-            SetField(race.builder, "m_parentHUD", hudGo.transform);
-            SetField(race.builder, "m_hudMaster", race.hud);
-            SetField(race.builder, "m_prefabUIPowersDetector", detectorPrefab);
-            SetField(race.builder, "m_persistBuilder", PersistBuilder(playerPowers, rivalPowers));
-
-            race.builder.onBuildComplete += () => race.built = true;
-            race.master.onFinishLevel += () => race.finished = true;
-            // The builder builds on its first frame.
+            // The player's scenes as it registers them at launch (the track's fill takes the
+            // summary's prefab from there); the track loaded beside what the test put in the world.
+            GameScenes.Register(null);
+            UnityAction<Scene, LoadSceneMode> loaded = null;
+            loaded = (scene, mode) =>
+            {
+                SceneManager.sceneLoaded -= loaded;
+                race.builder = Object.FindObjectOfType<LevelBuilderLanes_ctrl>();
+                race.master = Object.FindObjectOfType<LevelMasterLanes_ctrl>();
+                race.status = Object.FindObjectOfType<RaceStatus_model>();
+                race.burnout = Object.FindObjectOfType<RaceBurnout_ctrl>();
+                race.hud = Object.FindObjectOfType<UIHudMaster_ctrl>();
+                race.powersPanel = Object.FindObjectOfType<UIPowersPanel_view>();
+                race.pedal = Object.FindObjectOfType<UIBurnout_view>().accelInput;
+                SetField(race.builder, "m_persistBuilder", PersistBuilder(playerPowers, rivalPowers));
+                SetField(race.builder, "m_categorySetup", categorySetup ?? CategorySetup());
+                SetField(race.master, "m_jumpPrologue", jumpPrologue);
+                race.builder.onBuildComplete += () => race.built = true;
+                race.master.onFinishLevel += () => race.finished = true;
+            };
+            SceneManager.sceneLoaded += loaded;
+            SceneManager.LoadScene(GameScenes.TrackName(1), LoadSceneMode.Additive);
+            // The scene loads on the next frame, and the builder builds on its first.
             EngineHost.Step(2);
             return race;
         }
@@ -263,10 +180,10 @@ namespace Tests
             Assert.Contains("Racer4_Rival", names);
             Assert.Contains(cars, c => c.transform.position.z < -7f);
 
-            // Powers: the player's four powers sit in the launcher, the first two on the panel's buttons.
+            // Powers: the player's four powers sit in the launcher and on the panel's four buttons.
             CarPowerLauncher_ctrl launcher = player.GetComponentInChildren<CarPowerLauncher_ctrl>();
             Assert.Equal(4, launcher.powersCount);
-            Assert.Same(race.powersPanel.powerButtons[1], launcher.powers[1].uiButton);
+            Assert.Equal(race.powersPanel.powerButtons, launcher.powers.ConvertAll(p => p.uiButton));
             // The panel stays hidden until driving starts; the race camera follows the player.
             Assert.False(race.powersPanel.powerButtons[0].gameObject.activeInHierarchy);
             Assert.Equal("Player", CurrSession_persist.userData.profile.userName);
@@ -410,7 +327,7 @@ namespace Tests
         [Fact]
         public void TheDuelRaceGivesItsResultByTimeAndTheRacersOrder()
         {
-            RoadPath_model road = Road();
+            CarTests.Road(400f);
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             CarMaster3RacerLanes_ctrl prefab = RaceScenes.CarPrefab(prefabs.transform);
@@ -452,8 +369,9 @@ namespace Tests
             master.finishAudioWin = new BWGameUtilities.Audio_smodel();
             master.finishAudioLose = new BWGameUtilities.Audio_smodel();
             SetField(master, "m_jumpPrologue", true);
-            GameObject hudGo = new GameObject("HUD");
-            UIHudMaster_ctrl hud = Hud(hudGo.transform, new LaneRace());
+            GameObject hudGo = new GameObject("HUD", typeof(RectTransform));
+            UIHudMaster_ctrl hud = hudGo.AddComponent<UIHudMaster_ctrl>();
+            RaceScenes.HudViews(hudGo.transform);
             hud.InitHudMaster();
             raceGo.SetActive(true);
 
