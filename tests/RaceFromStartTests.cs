@@ -15,7 +15,7 @@ namespace Tests
     /// server stand-in: GO on the home screen to a track and back home, and a new player's
     /// registration to the tutorial race and home.
     /// </summary>
-    public class RaceFromStartTests : SessionTest
+    public class RaceFromStartTests : SessionTest, IDisposable
     {
         public RaceFromStartTests()
         {
@@ -35,14 +35,7 @@ namespace Tests
 
         public new void Dispose()
         {
-            Gameplay_events.ClearAllEvents();
-            Gameplay_events.onRacerCrossesFinishLine = null;
-            Gameplay_events.onRacerFinishStop = null;
-            LevelMaster_ctrl.onInitilizationDoneGlobal = null;
-            Gameplay_persist.currlevelMaster = null;
-            Gameplay_persist.currLevelHUD = null;
-            Gameplay_persist.isLevelLoadedAndReady = false;
-            Time.timeScale = 1f;
+            RaceTests.ClearRace();
             base.Dispose();
         }
 
