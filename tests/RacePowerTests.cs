@@ -105,7 +105,6 @@ namespace Tests
             Assert.Equal(UIPowerButton_view.PowerBtnState.Cooldown, button.state);
             press.onClick.Invoke();
             Assert.Equal(launched + 1, player.userGameInfo.powersLaunchedCount);
-            Assert.Equal(1 + launched, player.userGameInfo.powersLaunchedCount);
         }
 
         [Theory]
