@@ -181,8 +181,10 @@ namespace Tests
             EngineHost.Wait(1f);
             // Thrown past the road's right edge.
             player.transform.position += new Vector3(9f, 1f, 0f);
-            EngineHost.Wait(1f);
-            Assert.InRange(player.transform.position.x, -4.5f, 4.5f);
+            // Put back at once over the road's path (the middle lane), far quicker than its lane
+            // assist steers.
+            EngineHost.Wait(0.1f);
+            Assert.InRange(player.transform.position.x, -1.5f, 1.5f);
             Assert.False(player.GetComponent<Rigidbody>().isKinematic);
         }
     }
