@@ -13,20 +13,8 @@ public class PowerMainBhvOilPatch_ctrl : PowerMainBhvPooled_ctrl
     [SerializeField] private float m_lifetime;
     [SerializeField] private float m_timeToLocate = 0.5f;
     [SerializeField] private PowerBhvMoveLocate_ctrl m_powerBhvMove;
-    [SerializeField] private GameObject m_prefabVFXBody;
     [SerializeField] private GameObject m_prefabVFXOnGround;
-    [SerializeField] private GameObject m_prefabVFXHit;
 
-    [Header("Car effect")]
-    [SerializeField] private PowerBhvCarEffect_ctrl m_prefabBhvCarEffect;
-    [SerializeField] private GameObject m_prefabVFXStartCarfx;
-    [SerializeField] private GameObject m_prefabVFXIdleCarfx;
-    [SerializeField] private GameObject m_prefabVFXStopCarfx;
-
-    [Header("Inhibit")]
-    [SerializeField] private GameObject m_prefabVFXInhibit;
-
-    private RSP.PowerSharedStats_smodel m_powerStats;
     private IVFXPlayable m_vfxProjPatch;
     #endregion
 
@@ -35,35 +23,15 @@ public class PowerMainBhvOilPatch_ctrl : PowerMainBhvPooled_ctrl
 
     public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float timeToLocate, float lifetime, GameObject prefabVFXBody, GameObject prefabVFXOnGround, GameObject prefabVFXHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
     {
-        m_powerStats = powerStats;
-        m_carOwner = carOwner;
-        m_powerMaster = powerMaster;
-        m_projectileParent = projectileParent;
         m_timeToLocate = timeToLocate;
         m_lifetime = lifetime;
-
-        m_prefabVFXBody = prefabVFXBody;
         m_prefabVFXOnGround = prefabVFXOnGround;
-        m_prefabVFXHit = prefabVFXHit;
-        m_prefabBhvCarEffect = prefabBhvCarEffect;
-        m_prefabVFXStartCarfx = prefabVFXStartCarfx;
-        m_prefabVFXIdleCarfx = prefabVFXIdleCarfx;
-        m_prefabVFXStopCarfx = prefabVFXStopCarfx;
-        m_prefabVFXInhibit = prefabVFXInhibit;
 
         m_powerBhvMove.InitPowerBhv(raceStatus, carOwner, m_timeToLocate);
 
-        // Starts hidden; only VirtualCreateBhv shows it.
-        gameObject.SetActive(false);
-
-        if (m_prefabVFXBody != null)
-            m_vfxProjBody = PowerUtil.InstantiateVFX(m_prefabVFXBody, transform, new LorbeNix.DVirtualTransform(transform));
+        InitPooled(carOwner, powerMaster, projectileParent, powerStats, prefabVFXBody, prefabVFXHit, prefabBhvCarEffect, prefabVFXStartCarfx, prefabVFXIdleCarfx, prefabVFXStopCarfx, prefabVFXInhibit);
         if (m_prefabVFXOnGround != null)
             m_vfxProjPatch = PowerUtil.InstantiateVFX(m_prefabVFXOnGround, transform, new LorbeNix.DVirtualTransform(transform));
-        if (m_prefabVFXHit != null)
-            m_vfxProjHit = PowerUtil.InstantiateVFX(m_prefabVFXHit, transform, new LorbeNix.DVirtualTransform(transform));
-        if (m_prefabVFXInhibit != null)
-            m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
     }
 
     /// <summary>A rival drove over the patch.</summary>
@@ -73,8 +41,7 @@ public class PowerMainBhvOilPatch_ctrl : PowerMainBhvPooled_ctrl
         if (playerStatus != null && (playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove))
             return;
 
-        StunRacerAccomplished(m_carOwner, carTarget);
-        PowerUtil.CreateCarEffect(true, m_prefabBhvCarEffect, carTarget, m_powerStats, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx);
+        HitCar(carTarget);
 
         // The patch stays on the road for the cars behind.
         if (m_vfxProjHit != null)

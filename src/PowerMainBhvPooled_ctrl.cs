@@ -3,18 +3,31 @@ using UnityEngine;
 /// <summary>
 /// A pooled power body's part that the bodies on the road share (PowerMainBhvOilPatch_ctrl, laid on
 /// it, and PowerMainBhvRoadProjectile_ctrl, running along it): the rival that its detector finds,
-/// its stop, its show at the launch point, its way back to the pool, and its inhibition by a shield.
+/// the car effect that it gives, its stop, its show at the launch point, its way back to the pool,
+/// and its inhibition by a shield.
 /// </summary>
 public abstract class PowerMainBhvPooled_ctrl : MonoBehaviour, IPowerInhibitable
 {
     #region Members
     [SerializeField] protected RemoteTrigger_Ctrl m_collDetector;
     [SerializeField] protected RemoteTrigger_Ctrl m_collTarget;
+    [SerializeField] private GameObject m_prefabVFXBody;
+    [SerializeField] private GameObject m_prefabVFXHit;
+
+    [Header("Car effect")]
+    [SerializeField] private PowerBhvCarEffect_ctrl m_prefabBhvCarEffect;
+    [SerializeField] private GameObject m_prefabVFXStartCarfx;
+    [SerializeField] private GameObject m_prefabVFXIdleCarfx;
+    [SerializeField] private GameObject m_prefabVFXStopCarfx;
+
+    [Header("Inhibit")]
+    [SerializeField] private GameObject m_prefabVFXInhibit;
 
     [Header("Current status")]
     [SerializeField, ReadOnly] private bool m_isAlive;
     [SerializeField, ReadOnly] protected bool m_isBhvRunning;
 
+    private RSP.PowerSharedStats_smodel m_powerStats;
     protected CarMaster3_ctrl m_carOwner;
     protected PowerMaster_ctrl m_powerMaster;
     protected Transform m_projectileParent;
@@ -27,6 +40,34 @@ public abstract class PowerMainBhvPooled_ctrl : MonoBehaviour, IPowerInhibitable
     #region Implementation
     /// <summary>The body's move along the road.</summary>
     protected abstract PowerBhvMove_ctrl bhvMove { get; }
+
+    /// <summary>The owner, the pool, the car effect and the effects that the body shows; the body
+    /// starts hidden.</summary>
+    protected void InitPooled(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, GameObject prefabVFXBody, GameObject prefabVFXHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
+    {
+        m_powerStats = powerStats;
+        m_carOwner = carOwner;
+        m_powerMaster = powerMaster;
+        m_projectileParent = projectileParent;
+
+        m_prefabVFXBody = prefabVFXBody;
+        m_prefabVFXHit = prefabVFXHit;
+        m_prefabBhvCarEffect = prefabBhvCarEffect;
+        m_prefabVFXStartCarfx = prefabVFXStartCarfx;
+        m_prefabVFXIdleCarfx = prefabVFXIdleCarfx;
+        m_prefabVFXStopCarfx = prefabVFXStopCarfx;
+        m_prefabVFXInhibit = prefabVFXInhibit;
+
+        // Starts hidden; only VirtualCreateBhv shows it.
+        gameObject.SetActive(false);
+
+        if (m_prefabVFXBody != null)
+            m_vfxProjBody = PowerUtil.InstantiateVFX(m_prefabVFXBody, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXHit != null)
+            m_vfxProjHit = PowerUtil.InstantiateVFX(m_prefabVFXHit, transform, new LorbeNix.DVirtualTransform(transform));
+        if (m_prefabVFXInhibit != null)
+            m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
+    }
 
     private void Awake()
     {
@@ -50,7 +91,14 @@ public abstract class PowerMainBhvPooled_ctrl : MonoBehaviour, IPowerInhibitable
     /// <summary>A rival reached the body.</summary>
     protected abstract void Touched(CarMaster3_ctrl carTarget);
 
-    protected void StunRacerAccomplished(CarMaster3_ctrl carOwner, CarMaster3_ctrl carTarget)
+    /// <summary>The rival gets the car effect, and the hit is told.</summary>
+    protected void HitCar(CarMaster3_ctrl carTarget)
+    {
+        StunRacerAccomplished(m_carOwner, carTarget);
+        PowerUtil.CreateCarEffect(true, m_prefabBhvCarEffect, carTarget, m_powerStats, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx);
+    }
+
+    private void StunRacerAccomplished(CarMaster3_ctrl carOwner, CarMaster3_ctrl carTarget)
     {
         if (Gameplay_events.onStunRacer != null)
             Gameplay_events.onStunRacer(carOwner, carTarget, m_powerMaster);

@@ -10,19 +10,6 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : PowerMainBhvPooled_ctrl
     [Header("Projectile behaviour")]
     [SerializeField] private float m_lifetime;
     [SerializeField] private PowerBhvMoveFollower_ctrl m_powerBhvMove;
-    [SerializeField] private GameObject m_prefabVFXBody;
-    [SerializeField] private GameObject m_prefabVFXHit;
-
-    [Header("Car effect")]
-    [SerializeField] private PowerBhvCarEffect_ctrl m_prefabBhvCarEffect;
-    [SerializeField] private GameObject m_prefabVFXStartCarfx;
-    [SerializeField] private GameObject m_prefabVFXIdleCarfx;
-    [SerializeField] private GameObject m_prefabVFXStopCarfx;
-
-    [Header("Inhibit")]
-    [SerializeField] private GameObject m_prefabVFXInhibit;
-
-    private RSP.PowerSharedStats_smodel m_powerStats;
     #endregion
 
     #region Implementation
@@ -30,31 +17,11 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : PowerMainBhvPooled_ctrl
 
     public void Init(CarMaster3_ctrl carOwner, PowerMaster_ctrl powerMaster, RaceStatus_model raceStatus, Transform projectileParent, RSP.PowerSharedStats_smodel powerStats, float moveSpeedKmh, float lifetime, GameObject prefabVFXProjectileBody, GameObject prefabVFXProjectileHit, PowerBhvCarEffect_ctrl prefabBhvCarEffect, GameObject prefabVFXStartCarfx, GameObject prefabVFXIdleCarfx, GameObject prefabVFXStopCarfx, GameObject prefabVFXInhibit)
     {
-        m_powerStats = powerStats;
-        m_carOwner = carOwner;
-        m_powerMaster = powerMaster;
-        m_projectileParent = projectileParent;
         m_lifetime = lifetime;
-
-        m_prefabVFXBody = prefabVFXProjectileBody;
-        m_prefabVFXHit = prefabVFXProjectileHit;
-        m_prefabBhvCarEffect = prefabBhvCarEffect;
-        m_prefabVFXStartCarfx = prefabVFXStartCarfx;
-        m_prefabVFXIdleCarfx = prefabVFXIdleCarfx;
-        m_prefabVFXStopCarfx = prefabVFXStopCarfx;
-        m_prefabVFXInhibit = prefabVFXInhibit;
 
         m_powerBhvMove.InitPowerBhv(raceStatus, carOwner, moveSpeedKmh, false);
 
-        // Starts hidden; only VirtualCreateBhv shows it.
-        gameObject.SetActive(false);
-
-        if (m_prefabVFXBody != null)
-            m_vfxProjBody = PowerUtil.InstantiateVFX(m_prefabVFXBody, transform, new LorbeNix.DVirtualTransform(transform));
-        if (m_prefabVFXHit != null)
-            m_vfxProjHit = PowerUtil.InstantiateVFX(m_prefabVFXHit, transform, new LorbeNix.DVirtualTransform(transform));
-        if (m_prefabVFXInhibit != null)
-            m_vfxProjInhibit = PowerUtil.InstantiateVFX(m_prefabVFXInhibit, transform, new LorbeNix.DVirtualTransform(transform));
+        InitPooled(carOwner, powerMaster, projectileParent, powerStats, prefabVFXProjectileBody, prefabVFXProjectileHit, prefabBhvCarEffect, prefabVFXStartCarfx, prefabVFXIdleCarfx, prefabVFXStopCarfx, prefabVFXInhibit);
     }
 
     protected override void Touched(CarMaster3_ctrl carTarget)
@@ -64,8 +31,7 @@ public abstract class PowerMainBhvRoadProjectile_ctrl : PowerMainBhvPooled_ctrl
         if (playerStatus != null && (playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove))
             return;
 
-        StunRacerAccomplished(m_carOwner, carTarget);
-        PowerUtil.CreateCarEffect(true, m_prefabBhvCarEffect, carTarget, m_powerStats, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx);
+        HitCar(carTarget);
 
         // One hit: the projectile stops, shows its hit and goes back to the pool.
         StopBhv();
