@@ -127,9 +127,9 @@ public class AnalyticsManager : MonoBehaviour {
 
 		int currCoins = CurrSession_persist.userData.status.totalCoins;
 
-		if (currCoins > 50 && currCoins <= 50) {
+		if (currCoins <= 50) {
 			MarkEventWithCategory (EVENT_COINS_50);
-		} else if (currCoins < 1000 && currCoins >= 1000) {
+		} else if (currCoins >= 1000) {
 			MarkEventWithCategory (EVENT_COINS_1000);
 		}
 
