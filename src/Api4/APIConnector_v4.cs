@@ -58,6 +58,8 @@ namespace Api4
 
         private IEnumerator c_checkTimeoutCorout;
         private IEnumerator c_waitForRequestCorout;
+        private WWW m_pendingWww;
+        private Action<string> m_pendingOnComplete;
 
         private void Awake()
         {
@@ -87,6 +89,7 @@ namespace Api4
                 StopCoroutine(c_checkTimeoutCorout);
             }
             requestEnded = true;
+            m_pendingOnComplete = null;
             Debug.Log("apiconnector forced to stop");
         }
 
@@ -173,7 +176,13 @@ namespace Api4
             if (c_waitForRequestCorout != null)
             {
                 StopCoroutine(c_waitForRequestCorout);
+                if (m_pendingOnComplete != null)
+                {
+                    StartCoroutine(FinishDetachedRequest(m_pendingWww, m_pendingOnComplete));
+                }
             }
+            m_pendingWww = www;
+            m_pendingOnComplete = onComplete;
             c_waitForRequestCorout = WaitForRequest(www, onComplete);
             StartCoroutine(c_waitForRequestCorout);
 
@@ -205,6 +214,7 @@ namespace Api4
                 {
                     StopCoroutine(c_checkTimeoutCorout);
                 }
+                m_pendingOnComplete = null;
                 onComplete("timeout");
                 requestEnded = true;
             }
@@ -226,6 +236,7 @@ namespace Api4
             yield return www;
 
             Debug.Log("STOP GOING!");
+            m_pendingOnComplete = null;
             requestEnded = true;
 
             if (c_checkTimeoutCorout != null)
@@ -254,6 +265,12 @@ namespace Api4
         }
 
 
+
+        private IEnumerator FinishDetachedRequest(WWW www, Action<string> onComplete)
+        {
+            yield return www;
+            onComplete(www.error == null ? www.text : www.error);
+        }
 
         #region DEBUG UTILS
 
