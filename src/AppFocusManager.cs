@@ -140,6 +140,7 @@ public class AppFocusManager : MonoBehaviour
             }
             validOutOfFocus = true;
             counterValue += (int) minimizedSeconds;
+            pauseCounter = 0;
         }
     }
 }
