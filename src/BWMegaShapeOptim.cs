@@ -30,7 +30,7 @@ public class BWMegaShapeOptim : MonoBehaviour
 	void Start () 
 	{
 		MegaShape megaShape = this.GetComponent<MegaShape>();
-		if(megaShape != null)
+		if(m_destroyOnStart == true && megaShape != null)
 		{
 			Destroy(megaShape);
 		}
