@@ -22,9 +22,9 @@ public class CameraFollowAerea : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Offset is taken in the reference's local space but later added in world space, so the
-		// reference's rotation and scale affect it once here only.
-		m_relativePos = referencePoint.InverseTransformPoint(transform.position);
+		// Offset is taken in world space and later added in world space, so the
+		// reference's rotation and scale do not affect it.
+		m_relativePos = transform.position - referencePoint.position;
 		m_followPosition = transform.position;
 
 		// Unparented after the offset is captured so the parent stops moving the camera directly.
