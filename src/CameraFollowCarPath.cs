@@ -121,7 +121,10 @@ public class CameraFollowCarPath : MonoBehaviour
 
     public void RestartPosition()
     {
-        m_followPosition = referencePoint.position + m_relativePos;
+        Quaternion currRot = m_pathRotDistanceOffset != 0
+            ? targetCarPos.roadPath.mainPath.GetRotationByDistance(targetCarPos.fromStartMeters + m_pathRotDistanceOffset)
+            : targetCarPos.pointOverPath.rotation;
+        m_followPosition = referencePoint.position + currRot * m_relativePos;
         transform.position = m_followPosition;
     }
 
