@@ -192,6 +192,10 @@ public class CarEffectsBasic_ctrl : MonoBehaviour
             if (m_iCarPhysics.GetWheel(i).wCollid.isGrounded && m_iCarPhysics.GetWheel(i).slip >= 5f)
             {
                 this.trails[i].time = this.trailTime;
+                if (!this.useParcleDynamics && !this.smokeEffect[i].isPlaying)
+                {
+                    this.smokeEffect[i].Play();
+                }
                 if (this.skidAudioS != null && !this.skidAudioS.isPlaying)
 				{
 					this.skidAudioS.Play();
