@@ -369,9 +369,9 @@ public class CarInputTapLanes_ctrl : CarInput_ctrl, ICarController
         // Recentres the lane on every enable or disable. For example, 3 lanes give index 1.
         m_currLaneIx = m_lanesCount / 2;
 
-        // This is a direction scaled by distance, not a world position. It stays until the next
+        // This is a world position ahead of the car. It stays until the next
         // lane guide update.
-        m_guidePoint = m_carPosition.transform.forward * m_guidePointDistance;
+        m_guidePoint = m_carPosition.transform.position + m_carPosition.transform.forward * m_guidePointDistance;
     }
 
     System.Type ICarController.GetAttachedType()
