@@ -174,9 +174,9 @@ public class CarMaster3RacerLanes_ctrl : CarMaster3_ctrl, IPlayerStatus, ISpawna
 
         if (m_uiRacerInfo != null)
         {
-            // This reads userProfile from ownerUserInfo, so a null owner throws here whenever
-            // m_uiRacerInfo is set. The Start path passes null for the owner.
-            m_uiRacerInfo.InitUIRacerInfo(m_userGameInfo.userInfo.userProfile.userName, 0);
+            // This reads userProfile from ownerUserInfo; with a null owner the vehicle name is
+            // shown instead. The Start path passes null for the owner.
+            m_uiRacerInfo.InitUIRacerInfo(m_userGameInfo.userInfo != null ? m_userGameInfo.userInfo.userProfile.userName : m_vehicleName, 0);
             m_uiRacerInfo.ShowUIRacerInfo();
         }
 
@@ -405,11 +405,11 @@ public class CarMaster3RacerLanes_ctrl : CarMaster3_ctrl, IPlayerStatus, ISpawna
     {
         // The boost is scaled from the global reference speed, not from this car's standard speed.
         // For example, a speedReference of 100 and a factor of 0.5 give +50 for the duration.
-        m_driverCtrl.ApplyExtraSpeed(Gameplay_persist.speedReference * speedFactor, duration);
-
-        // The boost is applied first and then negative effects are cleared. StopSideSlip also
+        // Negative effects are cleared first and then the boost is applied. StopSideSlip also
         // calls StopExtraSpeed, so the order of these calls decides which extra speed survives.
         InhibitNegativeEffects();
+
+        m_driverCtrl.ApplyExtraSpeed(Gameplay_persist.speedReference * speedFactor, duration);
     }
 
     public void StopTurbo()
