@@ -290,7 +290,7 @@ public class CarMoveAssistLanes_ctrl : MonoBehaviour {
             // The lane drift ends once the smoothed offset is within a tenth of a lane width of
             // the target. With 4 m lanes that is under 0.4 m. This assumes m_currlaneWidth was
             // set, which UpdateLaneGuide skips when there is one lane or fewer.
-            if (Mathf.Abs(m_currWantedOffset - m_currRealOffset)/m_currlaneWidth < 0.1f) {
+            if (m_currLaneIx == m_oldLaneIx && Mathf.Abs(m_currWantedOffset - m_currRealOffset)/m_currlaneWidth < 0.1f) {
                 m_isDriftingLane = false;
             }
         }
@@ -322,11 +322,11 @@ public class CarMoveAssistLanes_ctrl : MonoBehaviour {
             }
         }
 
-        // The old index is stored before clamping. A press past the edge of the road still counts
+        // The old index is stored after clamping. A press past the edge of the road still counts
         // as a lane change on that frame, so it can start a drift or earn a curve bonus or
         // penalty, but the clamp stops it from moving the target lane.
-        m_oldLaneIx = m_currLaneIx;
         m_currLaneIx = Mathf.Clamp(m_currLaneIx, 0, m_lanesCount - 1);
+        m_oldLaneIx = m_currLaneIx;
 
         if (m_isDriftingCurve) {
             outsideDriftCurveAmount = CalcCurveOutsideAmount(m_currLaneIx, m_lanesCount, m_currDriftCurveSign);

@@ -110,7 +110,7 @@ namespace Tests
             // The car steers from its grid slot's lane (the middle) into the right lane, its driver
             // (the racer's skin) leaning; the car's
             // effects, which the master inits, made a trail and smoke per wheel and run the engine sound.
-            EngineHost.Wait(0.9f);
+            EngineHost.Wait(1.1f);
             Animator driver = player.GetComponentInChildren<CharacterAnimation_ctrl>().GetComponent<Animator>();
             Assert.True(Mathf.Abs(driver.GetFloat("IdleX_blend")) > 0.05f, "driver lean " + driver.GetFloat("IdleX_blend"));
             Assert.Equal(8, player.transform.Find("Effects").childCount);
