@@ -1174,9 +1174,8 @@ public class CarMoveCartoon2_ctrl : CarMove_ctrl
         }
         else
         {
-            // Almost stopped: the car yaws by the sign of the desired speed, one degree per step.
-            // This can be +1 or -1, or 0 when the desired speed is exactly zero.
-            newRotation = transform.rotation * Quaternion.Euler(0, moveDirection, 0);
+            // Almost stopped: the car keeps its current rotation.
+            newRotation = transform.rotation;
         }
 
 
@@ -1401,6 +1400,7 @@ public class CarMoveCartoon2_ctrl : CarMove_ctrl
         else
         {
             m_rigid.position = position;
+            m_rigid.rotation = rotation;
         }
 
 

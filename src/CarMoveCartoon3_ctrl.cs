@@ -1180,8 +1180,9 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 		}
 		else
 		{
-			// Without a reset, only the Rigidbody position is set; rotation and velocity are kept.
+			// Without a reset, the Rigidbody position and rotation are set; velocity is kept.
 			m_rigid.position = position;
+			m_rigid.rotation = rotation;
 		}
 
 		

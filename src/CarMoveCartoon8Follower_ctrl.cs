@@ -1394,8 +1394,8 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
     /// <summary>
     /// Teleport runs across frames: Update and FixedUpdate skip all work while m_teleporting is
     /// true, so no drive forces fight the move. With resetPhysics the body goes kinematic and the
-    /// Transform is written directly; without it only the rigidbody position is set and velocity is
-    /// kept.
+    /// Transform is written directly; without it the rigidbody position and rotation are set and
+    /// velocity is kept.
     /// </summary>
     private IEnumerator TeleportCoroutine(Vector3 position, Quaternion rotation, Boolean resetPhysics)
     {
@@ -1415,6 +1415,7 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
         else
         {
             m_rigid.position = position;
+            m_rigid.rotation = rotation;
         }
 
         //force physics engine to update position

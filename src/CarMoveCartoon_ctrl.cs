@@ -1560,9 +1560,9 @@ public class CarMoveCartoon_ctrl : CarMove_ctrl
           }
           else
           {
-               // Without a reset only the rigidbody position is set, keeping velocity and
-               // rotation; the rotation argument is not applied here.
+               // Without a reset the rigidbody position and rotation are set, keeping velocity.
                m_rigid.position = position;
+               m_rigid.rotation = rotation;
           }
 
           bool isInPosition = false;
