@@ -1512,6 +1512,10 @@ public class CarMoveCartoon2_ctrl : CarMove_ctrl
         {
             StopCoroutine(m_execTeleportCoroutine);
         }
+        if (m_teleporting)
+        {
+            m_rigid.isKinematic = m_isKinematic;
+        }
         m_execTeleportCoroutine = TeleportCoroutine(position, rotation, false);
         StartCoroutine(m_execTeleportCoroutine);
     }

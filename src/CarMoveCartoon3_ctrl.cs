@@ -909,7 +909,7 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 		// STEP 4: Calc final rotation
 		Quaternion nextCarRot = transform.rotation;
 		// At near-zero desired speed there is no usable move direction for LookRotation, so the
-		// current rotation gets a yaw of rotMagnitudeSign (plus or minus 1 degree) instead.
+		// current rotation is kept instead.
 		if(Mathf.Abs(m_desiredSpeed)  > m_stopSpeed)
 		{
 			if(rotMagnitudeSign > 0)
@@ -923,7 +923,7 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 		}
 		else
 		{
-			nextCarRot = transform.rotation * Quaternion.Euler(0,rotMagnitudeSign,0);
+			nextCarRot = transform.rotation;
 		}
 
 
@@ -1294,8 +1294,8 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 	public override void Spawn(Vector3 position, Quaternion rotation)
 	{
 		// Spawn is refused while any teleport is running. Teleport, by contrast, stops the running
-		// coroutine and restarts it, which can leave m_teleporting set or the body kinematic if it
-		// is interrupted mid-way.
+		// coroutine and restarts it, first restoring the body's kinematic state if it was
+		// interrupted mid-way.
 		if(m_teleporting)
 		{
 			Debug.Log("Spawn fails. The car is teleporting right now.");
@@ -1316,6 +1316,11 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 		if(m_execTeleportCoroutine != null)
 		{
 			StopCoroutine(m_execTeleportCoroutine);
+		}
+
+		if(m_teleporting)
+		{
+			m_rigid.isKinematic = m_isKinematic;
 		}
 
 		m_execTeleportCoroutine = TeleportCoroutine(position,rotation,false);
