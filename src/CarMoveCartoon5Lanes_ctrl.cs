@@ -272,7 +272,7 @@ public class CarMoveCartoon5Lanes_ctrl : MonoBehaviour, ICarPhysics, ICarStats,I
 
 	void OnEnable(){
 		// Original gravity setting is saved and restored in OnDisable. Gravity is applied by
-		// ApplyMoveForces2 instead.
+		// hand in FixedUpdate instead.
 		m_iniUseGravity = m_rigid.useGravity;
 		m_rigid.useGravity = false;
 		SetDriveEnable(m_startCarOnEnableFunction);
@@ -741,6 +741,7 @@ public class CarMoveCartoon5Lanes_ctrl : MonoBehaviour, ICarPhysics, ICarStats,I
 		// m_handbrakeAmount is above zero.
 		if(!m_isDriveEnable){
 			ApplyHandBrakeForces();
+			m_rigid.AddForce(Physics.gravity * (m_isInAir ? m_airGravityScale : m_groundGravityScale) * Time.deltaTime, ForceMode.VelocityChange);
 		}
 		UpdateWheelSteering();
 		UpdateGraphicWheelTransform();
