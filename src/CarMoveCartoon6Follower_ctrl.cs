@@ -817,6 +817,7 @@ public class CarMoveCartoon6Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
         if(!m_isDriveEnable)
         {
             ApplyHandBrakeForces();
+            m_rigid.AddForce(Physics.gravity * (m_isInAir ? m_airGravityScale : m_groundGravityScale) * Time.deltaTime, ForceMode.VelocityChange);
         }
         
         UpdateWheelSteering();
