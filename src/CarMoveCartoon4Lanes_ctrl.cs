@@ -549,7 +549,7 @@ public class CarMoveCartoon4Lanes_ctrl : MonoBehaviour, ICarPhysics, ICarStats, 
         m_rigVelocity = m_rigid.velocity;
         m_rigVelocityFilter = DVector.LowPassFilter(m_rigVelocity, ref m_velocityBuffer, ref m_velocityBufferIx);
 
-        Debug.DrawRay(this.worldCenterOfMass + centerOfMass.up * 1.5f, m_rigVelocityFilter);
+        Debug.DrawRay(this.worldCenterOfMass + (centerOfMass ? centerOfMass.up : transform.up) * 1.5f, m_rigVelocityFilter);
         m_rigSpeedFilterKmh = m_rigVelocityFilter.magnitude * 3.6f; //from ms to km/h
 
 

@@ -648,7 +648,7 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
         // derived, smoothing out contact jitter.
         m_rigVelocity = m_rigid.velocity;
         m_rigVelocityFilter = DVector.LowPassFilter(m_rigVelocity, ref m_velocityBuffer, ref m_velocityBufferIx);
-        Debug.DrawRay(worldCenterOfMass + centerOfMass.up * 1.5f, m_rigVelocityFilter);
+        Debug.DrawRay(worldCenterOfMass + (centerOfMass ? centerOfMass.up : transform.up) * 1.5f, m_rigVelocityFilter);
         m_rigSpeedFilterKmh = m_rigVelocityFilter.magnitude * 3.6f;
 
 
