@@ -1181,11 +1181,9 @@ public class CarMoveCartoon_ctrl : CarMove_ctrl
           }
           else
           {
-               // With the desired speed inside the stop band the car only turns in place by
-               // carMoveDir degrees per step, which is plus or minus one degree because Mathf.Sign
-               // returns 1 for zero; a zero desired speed therefore still yaws the target one
-               // degree per physics step.
-               rotation = transform.rotation * Quaternion.Euler(0f, carMoveDir, 0f);
+               // With the desired speed inside the stop band the target keeps the current
+               // rotation, so the car does not turn in place.
+               rotation = transform.rotation;
           }
 
           /* set car next and temporal position  */
@@ -1444,6 +1442,8 @@ public class CarMoveCartoon_ctrl : CarMove_ctrl
      {
           if (m_execTeleportCoroutine != null)
                StopCoroutine(m_execTeleportCoroutine);
+          if (m_teleporting && !m_isKinematic)
+               m_rigid.isKinematic = false;
           /* Teleport car in the desired position without resetting physics. */
           m_execTeleportCoroutine = TeleportCoroutine(position, rotation, false);
           StartCoroutine(m_execTeleportCoroutine);
