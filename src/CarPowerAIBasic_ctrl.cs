@@ -187,9 +187,9 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 	{
 		if (!m_isInitialized) { return; }
 
-		// Stops no coroutines; they end at their next check of the running flag once their wait
-		// has passed.
+		// Stops the running coroutines so a later StartAI does not run them twice.
 		CancelInvoke();
+		StopAllCoroutines();
 		m_isRunning = false;
 	}
 
@@ -477,6 +477,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 				// type for this cycle instead of trying another.
 				if (m_powerLauncher.powers[m_aheadAttackPups[index]].leftUses <= 0)
 				{
+					m_lastPupAhead = index;
 					// There is no more uses left: discard power up type
 					return false;
 				}
@@ -485,7 +486,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 					// Power up is being cooled down: discard power up type
 					return false;
 				}
-				// The pick is only remembered as last once it passes the checks.
+				// The pick is remembered as last once it passes the checks, or when it is used up.
 				m_lastPupAhead = powerUpIndex = index;
 
 				break;
@@ -517,6 +518,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 				}
 				if (m_powerLauncher.powers[m_areaAttackPups[index]].leftUses <= 0)
 				{
+					m_lastPupArea = index;
 					// There is no more uses left: discard power up type
 					return false;
 				}
@@ -555,6 +557,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 				}
 				if (m_powerLauncher.powers[m_fixedAttackPups[index]].leftUses <= 0)
 				{
+					m_lastPupFixed = index;
 					// There is no more uses left: discard power up type
 					return false;
 				}
@@ -586,6 +589,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 				}
 				if (m_powerLauncher.powers[m_speedyPups[index]].leftUses <= 0)
 				{
+					m_lastPupSpeedy = index;
 					// There is no more uses left: discard power up type
 					return false;
 				}
@@ -628,6 +632,7 @@ public class CarPowerAIBasic_ctrl : MonoBehaviour
 				}
 				if (m_powerLauncher.powers[m_defensivePups[index]].leftUses <= 0)
 				{
+					m_lastPupDefensive = index;
 					// There is no more uses left: discard power up type
 					return false;
 				}
