@@ -221,8 +221,8 @@ public class CarPowerAIStatistical_ctrl : MonoBehaviour
 	{
 		if (!m_isInitialized) { return; }
 		
-		// Launch data is recorded only while the AI loop is not running.
-		if (m_isRunning) { return; }
+		// Launch data is recorded only while the AI loop is running.
+		if (!m_isRunning) { return; }
 		
 		if (carLauncher != m_carMaster) { return; }
 		
@@ -257,7 +257,7 @@ public class CarPowerAIStatistical_ctrl : MonoBehaviour
 	{
 		if (!m_isInitialized) { return; }
 		
-		if (m_isRunning) { return; }
+		if (!m_isRunning) { return; }
 			
 		if (carLauncher != m_carMaster) { return; }
 			
