@@ -121,9 +121,9 @@ public class CharacterAnimation_ctrl : MonoBehaviour {
 		if ( !m_initialized )
 			return;
 			
-		// Random.Range with ints excludes the upper bound, so with m_introAnims = 3 this picks 1
-		// or 2. A count of 1 always yields 1.
-		m_animator.SetInteger("Intro_num", Random.Range(1, m_introAnims));
+		// Random.Range with ints excludes the upper bound, so with m_introAnims = 3 this picks 1,
+		// 2 or 3. A count of 1 always yields 1.
+		m_animator.SetInteger("Intro_num", Random.Range(1, m_introAnims + 1));
 		m_animator.SetTrigger("Intro_state");
 	}
 
@@ -136,12 +136,12 @@ public class CharacterAnimation_ctrl : MonoBehaviour {
 		if ( isWinner )
 		{
 			// Variant number is set before the trigger so the transition reads the new value.
-			m_animator.SetInteger("Win_num", Random.Range(1, m_winAnims));
+			m_animator.SetInteger("Win_num", Random.Range(1, m_winAnims + 1));
 			m_animator.SetTrigger("Win_state");
 		}
 		else
 		{
-			m_animator.SetInteger("Lose_num", Random.Range(1, m_loseAnims));
+			m_animator.SetInteger("Lose_num", Random.Range(1, m_loseAnims + 1));
 			m_animator.SetTrigger("Lose_state");
 		}
 	}
@@ -151,7 +151,7 @@ public class CharacterAnimation_ctrl : MonoBehaviour {
 		if ( !m_initialized )
 			return;
 
-		m_animator.SetInteger("Jump_num", Random.Range(1, m_jumpAnims));
+		m_animator.SetInteger("Jump_num", Random.Range(1, m_jumpAnims + 1));
 		m_animator.SetTrigger("Jump_state");
 	}
 
@@ -168,7 +168,7 @@ public class CharacterAnimation_ctrl : MonoBehaviour {
 		if ( !m_initialized )
 			return;
 
-		m_animator.SetInteger("Stun_num", Random.Range(1, m_stunAnims));
+		m_animator.SetInteger("Stun_num", Random.Range(1, m_stunAnims + 1));
 		m_animator.SetTrigger("Stun_state");
 	}
 
@@ -177,7 +177,7 @@ public class CharacterAnimation_ctrl : MonoBehaviour {
 		if ( !m_initialized )
 			return;
 
-		m_animator.SetInteger("Glad_num", Random.Range(1, m_gladAnims));
+		m_animator.SetInteger("Glad_num", Random.Range(1, m_gladAnims + 1));
 		m_animator.SetTrigger("Glad_state");
 	}
 
@@ -187,7 +187,7 @@ public class CharacterAnimation_ctrl : MonoBehaviour {
 		if ( !m_initialized )
 			return;
 
-		m_animator.SetInteger("LetDown_num", Random.Range(1, m_letDownAnims));
+		m_animator.SetInteger("LetDown_num", Random.Range(1, m_letDownAnims + 1));
 		m_animator.SetTrigger("LetDown_state");
 	}
 

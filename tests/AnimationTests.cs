@@ -32,7 +32,7 @@ namespace Tests
             Assert.Equal(1f, animator.GetFloat("IdleX_blend"));
             Assert.Equal(-0.5f, animator.GetFloat("IdleZ_blend"));
             Assert.True(animator.GetBool("Win_state"));
-            Assert.Equal(1, animator.GetInteger("Win_num"));
+            Assert.InRange(animator.GetInteger("Win_num"), 1, 2);
             Assert.False(animator.GetBool("Lose_state"));
         }
 
