@@ -31,7 +31,7 @@ public class Controller_VFX : MonoBehaviour
     public VFX_Launch       vfx_WaveLaunch;
     public VFX_Hit          vfx_WaveHit;
 
-    [Header("Tornado N-M")]
+    [Header("Tornado U-M")]
     public VFX_Projectile   vfx_tornadoProjectile;
     public VFX_Idle         vfx_twisterIdle;
 
@@ -155,7 +155,7 @@ public class Controller_VFX : MonoBehaviour
             vfx_WaveLaunch.PlayVFX();
         }
 
-        else if(Input.GetKeyDown(KeyCode.N))
+        else if(Input.GetKeyDown(KeyCode.U))
         {
             // Tornado projectile and twister idle are mutually exclusive, and each key swaps one
             // for the other.
