@@ -68,5 +68,7 @@ public class Gameplay_events : MonoBehaviour
         onChangeRacePositions       = null;
         onLaunchPower               = null;
         onStunRacer                 = null;
+        onRacerCrossesFinishLine    = null;
+        onRacerFinishStop           = null;
     }
 }
