@@ -412,9 +412,8 @@ public class GarageHome_ctrl : MonoBehaviour
             cardDetailsUI.OnCloseDetails();
             UI_persist.secundarySelected = null;
         }
-        // The background button is shown again even after the else branch hid it, so it ends up
-        // shown in both branches.
-        btnBgSecundary.ShowBgButton();
+        // The background button stays shown only while a detail card is selected.
+        if (UI_persist.secundarySelected != null) { btnBgSecundary.ShowBgButton(); }
 
     }
 
