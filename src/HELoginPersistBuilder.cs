@@ -47,11 +47,13 @@ public class HELoginPersistBuilder : MonoBehaviour
 
     private void Awake()
     {
-        // Only EditorAndBuilds writes here; EditorOnly and Neither do nothing in Awake.
+        // EditorAndBuilds always writes here; EditorOnly writes only in the editor; Neither does nothing.
         if (executeIn == ExecutionMode.EditorAndBuilds)
             WritePersistence();
         else if (executeIn == ExecutionMode.EditorOnly)
         {
+            if (Application.isEditor)
+                WritePersistence();
         }
     }
 
