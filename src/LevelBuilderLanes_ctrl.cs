@@ -226,7 +226,7 @@ public class LevelBuilderLanes_ctrl : LevelBuilder_ctrl
                     }
 
                     //- get power Info
-                    int carPowerNr = (rivalCategory/9) * m_categorySetup.opponentsRacerBehaviour[0].powerIABehaviour.rivalsPowerUpsSetup.Length; // * 0,1,2,3 - 4 steps of up motivation
+                    int carPowerNr = Mathf.Min((rivalCategory/9) * m_categorySetup.opponentsRacerBehaviour[0].powerIABehaviour.rivalsPowerUpsSetup.Length, behaviour.powerIABehaviour.rivalsPowerUpsSetup.Length - 1); // * 0,1,2,3 - 4 steps of up motivation
                     PowerUpsAI_scrObj.RivalSetup rivalPowerUpSetup = behaviour.powerIABehaviour.rivalsPowerUpsSetup[carPowerNr];
 
 					CarPowerAIBasic_ctrl carPowerAICtrl = m_carRivals[i].GetComponentInChildren<CarPowerAIBasic_ctrl>();

@@ -157,6 +157,22 @@ namespace Tests
         }
 
         [Fact]
+        public void APlayerOfTheTopCategoryGetsARaceBuilt()
+        {
+            Register("Champion");
+            WaitFor(() => Loaded(GameScenes.Tutorial) && Gameplay_persist.isLevelLoadedAndReady, 20f, "no tutorial");
+            WaitFor(() => !Loaded(GameScenes.Loading));
+            TapGuide("btnSkip");
+            WaitFor(AtHome, 20f, "not home after the skip");
+            WaitFor(() => !Loaded(GameScenes.Loading));
+            // The rivals' power setup is chosen by the player's category; the top one has the last setup.
+            CurrSession_persist.userData.status.categoryCode = CurrSession_persist.gameData.gameCategories.Max(c => c.code);
+            Commands.Run("tap Home/btnGo");
+            WaitFor(() => UI_persist.GetCurrentScreen() == ScreenName.Gameplay, 20f, "no race");
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CarMaster3RacerLanes_ctrl>().Length);
+        }
+
+        [Fact]
         public void RegistrationLeadsToTheTutorialRaceWhoseStagesAdvanceAndWhoseSkippedResultLeadsHome()
         {
             Register("Learner");
