@@ -114,14 +114,15 @@ public class MessagesPopups_Ctrl : MonoBehaviour
 
     private void OnHideAlertMessage()
     {
-        if (onCompleteMessage != null)
-        {
-            // The callback runs before the canvas hides; it is cleared after the call, so an alert
-            // it opens loses its callback, and HideCanvas then hides it.
-            onCompleteMessage();
-            onCompleteMessage = null;
-        }
+        System.Action callback = onCompleteMessage;
+        onCompleteMessage = null;
         HideCanvas();
+        if (callback != null)
+        {
+            // The callback runs after the canvas hides; it is cleared before the call, so an alert
+            // it opens keeps its callback and stays visible.
+            callback();
+        }
     }
 
     #endregion
