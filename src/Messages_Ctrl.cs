@@ -62,15 +62,17 @@ public class Messages_Ctrl : MonoBehaviour
     public void HideAlertMessage()
     {
         Debug.Log("Hide message");
-        if (OnClicked != null)
-        {
-            // The callback runs before the hide animation starts; it is cleared after the call, so
-            // if it opens a new alert, that alert's callback is lost.
-            OnClicked();
-            OnClicked = null;
-        }
+        ClickAction callback = OnClicked;
+        OnClicked = null;
 
         animatorMessage.SetBool("boolToMessageOut", true);
+
+        if (callback != null)
+        {
+            // The callback runs after it is cleared and the hide animation starts, so if it opens
+            // a new alert, that alert keeps its own callback.
+            callback();
+        }
     }
 
     #endregion
