@@ -121,8 +121,8 @@ public class PowerBhvAreaSphereDetect_ctrl : PowerBhvArea_ctrl
                 // tmpStatus is null when there is no car; the condition below checks tmpCar first
                 // so it is only read for real cars.
                 IPlayerStatus tmpStatus = tmpCar != null ? tmpCar.GetComponent<IPlayerStatus>() : null;
-                // A car with several colliders inside the sphere is hit once for each collider.
-                if (tmpCar != null && tmpCar != m_carOwner && !tmpStatus.isUnderSpecialMove)
+                // A car with several colliders inside the sphere is hit only once.
+                if (tmpCar != null && tmpCar != m_carOwner && !tmpStatus.isUnderSpecialMove && !IsCarHitBefore(tmpCar, i))
                 {
                     // The stun is attempted even on invulnerable cars; only the car effect below
                     // is withheld from them.
@@ -142,6 +142,16 @@ public class PowerBhvAreaSphereDetect_ctrl : PowerBhvArea_ctrl
         if (Gameplay_events.onStunRacer != null)
             Gameplay_events.onStunRacer(carOwner, carTarget, m_powerMaster);
     }    
+
+    private bool IsCarHitBefore(CarMaster3_ctrl car, int index)
+    {
+        for (int j = 0; j < index; j++)
+        {
+            if (PowerUtil.GetComponentOptim<CarMaster3_ctrl>(m_collsDetected[j]) == car)
+                return true;
+        }
+        return false;
+    }
     #endregion
     /*********************************************************/
     #region COROUTINES
