@@ -163,13 +163,15 @@ public class PowerBhvAreaSphereHoldDetect_ctrl : PowerBhvArea_ctrl
 
         if (detectedCount > 0)
         {
+            List<CarMaster3_ctrl> tmpCarsHit = new List<CarMaster3_ctrl>();
             for (int i = 0; i < detectedCount; i++)
             {
                 CarMaster3_ctrl tmpCar = PowerUtil.GetComponentOptim<CarMaster3_ctrl>(m_collsDetected[i]);
 
                 IPlayerStatus tmpStatus = tmpCar != null ? tmpCar.GetComponent<IPlayerStatus>() : null;
-                if (tmpCar != null && tmpCar != m_carOwner && !tmpStatus.isUnderSpecialMove)
+                if (tmpCar != null && tmpCar != m_carOwner && !tmpStatus.isUnderSpecialMove && !tmpCarsHit.Contains(tmpCar))
                 {
+                    tmpCarsHit.Add(tmpCar);
                     StunRacerAttempt(m_carOwner, tmpCar);
 
                     if (!tmpStatus.isInvulnerable)
@@ -243,7 +245,8 @@ public class PowerBhvAreaSphereHoldDetect_ctrl : PowerBhvArea_ctrl
                 tmpTargetDetected = m_targetsDetected.Find((f) => f.carTarget == tmpCarTarget);
                 if (tmpTargetDetected != null)
                 {
-                    tmpTargetDetected.insideTime += deltaTime;
+                    if (!tmpTargetDetected.flagUpdated)
+                        tmpTargetDetected.insideTime += deltaTime;
                     tmpTargetDetected.flagUpdated = true;                    
                 }
                 //no existe y lo agrego
