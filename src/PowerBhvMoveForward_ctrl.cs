@@ -38,7 +38,7 @@ public class PowerBhvMoveForward_ctrl : PowerBhvMove_ctrl
     #endregion
 
     #region Properties
-    public override bool isBhvRunning { get { return m_isBhvRunning; } }
+    public override bool isBhvRunning { get { return m_isBehaviourRunning; } }
     public override RSP.PowerUpType powerUpType { get { return RSP.PowerUpType.None; } }
     public override bool isChaser { get { return false; } }
     public override float offsetValue { get { return 0f; } }
