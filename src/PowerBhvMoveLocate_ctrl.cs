@@ -216,7 +216,7 @@ public class PowerBhvMoveLocate_ctrl : PowerBhvMove_ctrl
         }
         else
         {
-            offsetDir *= (m_xOffset * m_roadPath.GetWidthAtDistance(m_traveledDistance));
+            offsetDir *= (m_xOffset * (m_roadPath.GetWidthAtDistance(m_traveledDistance) / 2f));
         }
 
         Quaternion rot = m_nextPointOverPath.rotation;
