@@ -278,7 +278,7 @@ public class PowerBhvMoveThreefold_ctrl : PowerBhvMove_ctrl
                 continue;
             }
             CarMaster3_ctrl carCtrl = mAccess.GetComponentOptim< CarMaster3_ctrl >();
-            if ( carCtrl == null ) {
+            if ( carCtrl == null || carCtrl == m_carOwner ) {
                 continue;
             }
             IPlayerStatus carStatus = carCtrl.GetComponent< IPlayerStatus >();
