@@ -395,9 +395,9 @@ public class PowerUpHome_ctrl1 : MonoBehaviour
             UI_persist.secundarySelected = null;
         }
 
-        // Runs on both branches, so the secondary background ends up shown even right after the
-        // close branch hid it.
-        btnBgSecundary.ShowBgButton();
+        // Shows the secondary background only while a card detail is selected.
+        if (UI_persist.secundarySelected != null)
+            btnBgSecundary.ShowBgButton();
     }
 
     #region UPDATES
