@@ -119,8 +119,8 @@ public class Register_Ctrl : MonoBehaviour
         else
         {
             DDebug.Log("Register: ApiResponse(message:" + message + " status:" + status + ")", this);
-            // An "already exists" reply falls through silently: no alert, no retry, and the
-            // loading indicator stays up.
+            // An "already exists" reply signs in the user that this device made, with the id that
+            // the create request sent.
             if (message != "User already exists")
             //En caso de error se vuelve a interntar hasta que exista conecion o se cancele.
             {
@@ -147,6 +147,10 @@ public class Register_Ctrl : MonoBehaviour
                     }
                 }
                 );
+            }
+            else
+            {
+                APIDataBase_Ctrl.ValidateUser_Req(CurrSession_persist.isRunningOnEditor ? CurrSession_persist.deviceId : SystemInfo.deviceUniqueIdentifier, OnUpdatePersistFromApi);
             }
         }
     }
