@@ -94,6 +94,7 @@ public class Rival_Search_Ctrl : MonoBehaviour
         {
             // Requires at least one opponent at oponentSelected, or the indexer throws.
             Api4.ChallengeOpponent_pRes _UserOponent = CurrSession_persist.opponents[CurrSession_persist.oponentSelected];
+            OnUpdateOponent(CurrSession_persist.oponentSelected);
 
             // Guardamos la info de los puntos del jugador.
             UI_persist.userOldPoints = CurrSession_persist.userData.status;
