@@ -179,11 +179,14 @@ public class SceneManager_Ctrl : MonoBehaviour
                 Invoke("LoadUIScene", 0.5f);
             }
         }
-        // Reset after every unload, so a resync suppresses a single chained step.
-        isResync = false;
     }
     private void OnCompleteLoadScene(Scene scene, LoadSceneMode mode)
     {
+        // Reset once the single-mode load is done, after all of its scene unloads have run.
+        if (mode == LoadSceneMode.Single)
+        {
+            isResync = false;
+        }
         if (scene.name == m_nameLoadingScene)
         {
             Debug.Log("Loading_Ctrl: Escena LoadingScene Cargada");
