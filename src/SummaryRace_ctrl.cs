@@ -314,7 +314,7 @@ public class SummaryRace_ctrl : MonoBehaviour
 			RSP.UserGameplayInfo_smodel ecPlayer = Gameplay_persist.lastRacersOrderAtEnd[playerNumber];
 			// Points come from oldInfoCategory, the category as it was before the race.
 			// pointsPerPosition needs an entry for every racer row.
-			endRaceUI.CreatePlayerStatistics(playerNumber + 1, ecPlayer.userInfo.userProfile.userName, UI_persist.oldInfoCategory.pointsPerPosition[playerNumber]);
+			endRaceUI.CreatePlayerStatistics(playerNumber + 1, ecPlayer.userInfo.userProfile.userName, UI_persist.oldInfoCategory != null ? UI_persist.oldInfoCategory.pointsPerPosition[playerNumber] : 0);
 			
 			playerNumber++;
 			
