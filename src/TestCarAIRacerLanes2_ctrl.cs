@@ -246,7 +246,7 @@ public class TestCarAIRacerLanes2_ctrl : MonoBehaviour
         // DRIFT CURVE
 
         // Start Drift CORNER
-        if( !m_driftingCurve && !m_driftCurveDetecting  && m_currCurve >= m_curveAngleForStartDrift) {
+        if( !m_driftingCurve && !m_driftCurveDetecting  && Mathf.Abs(m_currCurve) >= m_curveAngleForStartDrift) {
             m_driftCurveDetecting = true;            
             m_driftCurveDetectTime = 0f;
         }
@@ -281,7 +281,7 @@ public class TestCarAIRacerLanes2_ctrl : MonoBehaviour
        // Simulate drifiting effect --------------------
         if(m_driftingCurve) {
             m_currDriftCurveAmount = 1f;
-            if(m_currCurve <=  m_curveAngleForEndDrift){
+            if(Mathf.Abs(m_currCurve) <=  m_curveAngleForEndDrift){
                 m_driftCurveDetecting = false;
                 m_driftingCurve = false;
             }
