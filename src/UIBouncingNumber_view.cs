@@ -269,6 +269,8 @@ public class UIBouncingNumber_view : MonoBehaviour
         m_numberValue = newValue;
 
         if (m_numberValue != m_oldValue) {
+            if (c_changeTextCorout != null)
+                StopCoroutine(c_changeTextCorout);
             targetText.text = newValue.ToString(TextNumberFormat(m_decimalCount));
             var isIncrement = (m_numberValue - m_oldValue) > 0;
             StartScaleTween(bounceDuration, isIncrement);
