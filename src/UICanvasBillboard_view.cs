@@ -63,6 +63,8 @@ public class UICanvasBillboard_view : MonoBehaviour {
     void Awake()
     {
         m_canvas = GetComponent<Canvas>();
+        if (m_globalTargetCamera != null)
+            targetCamera = m_globalTargetCamera;
         // Reads the field, so this may be null before any camera is resolved. Update reassigns it
         // every frame.
         m_canvas.worldCamera = m_targetCamera;
