@@ -75,6 +75,7 @@ public class UICardCarDetails_view : MonoBehaviour {
 		}
 
         ShowDetails();
+        m_closeCardDetails.gameObject.SetActive(true);
         FillCategoryPlayerBar();
     }
     
