@@ -23,6 +23,7 @@ public class UICardFaceCar_view : MonoBehaviour
     public bool m_isUnlocked = false;
     public bool isCarSelected = false;
     private bool m_btnIsActive = false;
+    private Vector2 m_startBorderPos;
     
     [Header("Components")]
     [SerializeField]private CharacterManager_scrObj m_characterManager;
@@ -93,9 +94,10 @@ public class UICardFaceCar_view : MonoBehaviour
         m_btnCardCar.onClick.RemoveListener(OnSelectCar);
         m_btnCardCar.onClick.AddListener(OnSelectCar);
 
-        // This stores the same RectTransform, not a copy, so UpdatePossBorder reads the position
-        // it is moving.
+        // This stores the same RectTransform, not a copy; its starting position is kept separately
+        // for UpdatePossBorder.
         startPossBorder = m_borderChar;
+        m_startBorderPos = m_borderChar.anchoredPosition;
     }
 
     public void Init()
@@ -131,12 +133,11 @@ public class UICardFaceCar_view : MonoBehaviour
     }
 
     /// <summary>
-    /// Because startPossBorder is the border itself, each call adds offset to the current x, so
-    /// repeated calls accumulate.
+    /// Each call adds offset to the border's starting x, so repeated calls do not accumulate.
     /// </summary>
     public void UpdatePossBorder(int offset)
     {
-        m_borderChar.anchoredPosition = new Vector2(startPossBorder.anchoredPosition.x + offset , startPossBorder.anchoredPosition.y);
+        m_borderChar.anchoredPosition = new Vector2(m_startBorderPos.x + offset , m_startBorderPos.y);
     }
 
     /// <summary>
