@@ -19,6 +19,7 @@ public class UIChallengeCardOpened_view : MonoBehaviour
     private int levelSpeed;
     private int levelAcce;
     private int levelTurbo;
+    private bool m_raceWon;
     public string textWin;
     public string textLose;
 
@@ -115,6 +116,7 @@ public class UIChallengeCardOpened_view : MonoBehaviour
     public void ShowSummaryChallenge(bool raceResult)
     {
         m_coinsCollected.text = coinsCollected.ToString();
+        m_raceWon = raceResult;
 
         // The shine and the lock materials both follow the race result.
         m_cardBossDetails.ActivateShine(raceResult);
@@ -140,8 +142,11 @@ public class UIChallengeCardOpened_view : MonoBehaviour
 
     private void OnExitSummary()
     {
-        // This runs on every exit from the summary, won or lost.
-        garage_ctrl.UnlockCardCar(carID);
+        // The boss car is unlocked only when the race was won.
+        if (m_raceWon)
+        {
+            garage_ctrl.UnlockCardCar(carID);
+        }
 
         m_summaryChall.SetActive(false);
 
