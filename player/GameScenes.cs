@@ -244,8 +244,10 @@ namespace Player
             Set(ranking, "m_parentListRankingCoins", Get<Transform>(rankingUI, "m_parentListRankingCoins"));
             Set(ranking, "m_parentListRankingWons", Get<Transform>(rankingUI, "m_parentListRankingWons"));
             Hide(rankingUI);
-            // Settings (sliders to the mixer, credits), the profile card, the categories list, the store popup.
+            // Settings (sliders to the mixer, the publisher's page for its links, credits), the profile card,
+            // the categories list, the store popup.
             GarageHome_ctrl garage = Object.FindObjectOfType<GarageHome_ctrl>();
+            garage.configUI.urlPrivacity = garage.configUI.urlTyC = garage.configUI.urlHelp = "http://www.gamepublisher.example";
             Get<Slider>(garage.configUI, "m_musicSlide").onValueChanged.AddListener(garage.configUI.SetMusicLevel);
             Get<Slider>(garage.configUI, "m_sfxSlide").onValueChanged.AddListener(garage.configUI.SetSFXLevel);
             garage.parentCategoriesList = Get<RectTransform>(garage.categoriesInfoListUI, "m_parentCategories");

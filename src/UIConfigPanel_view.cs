@@ -105,21 +105,21 @@ public class UIConfigPanel_view : MonoBehaviour {
 
     private void ShowPrivacityOnWeb()
     {
-        Application.OpenURL("http://www.gamepublisher.example");
+        Application.OpenURL(urlPrivacity);
 
         RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.PAGE_CONFIGURATION_PRIVACY_POLICIES);
     }
 
     private void ShowTermAndConditionsOnWeb()
     {
-        Application.OpenURL("http://www.gamepublisher.example");
+        Application.OpenURL(urlTyC);
 
         RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.PAGE_CONFIGURATION_CONDITIONS_SERVICE);
     }
 
     private void ShowHelpOnWeb()
     {
-        Application.OpenURL("http://www.gamepublisher.example");
+        Application.OpenURL(urlHelp);
 
         RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.PAGE_CONFIGURATION_HELP);
     }
