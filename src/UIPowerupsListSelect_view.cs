@@ -50,9 +50,9 @@ public class UIPowerupsListSelect_view : MonoBehaviour
         powerupCardsUI = new List<UICardPowerup_view>(0);
 
         int indexPowerUpCard = 0;
-        // The list is built only when the user owns more than 4 power-ups. Otherwise only the
+        // The list is built when the user owns any power-up. If no card is created, only the
         // empty message is shown.
-        if (CurrSession_persist.userData.userPowerUps.Count > 4)
+        if (CurrSession_persist.userData.userPowerUps.Count > 0)
         {
             for (int i = 0; i < CurrSession_persist.gameData.gamePowerUps.Count; i++)
             {
@@ -80,6 +80,7 @@ public class UIPowerupsListSelect_view : MonoBehaviour
                     }
                 }
             }
+            m_textNoPowerups.gameObject.SetActive(powerupCardsUI.Count == 0);
         }
         else
         {
