@@ -60,6 +60,7 @@ public class VFX_Hit : MonoBehaviour, IVFXPlayable
             PlaySound.PlayOneShot(audioSource, audioHit.GetAudio());
         }
 
+        StopCoroutine("CheckIfAlive");
         StartCoroutine("CheckIfAlive");
     }
 
