@@ -83,8 +83,9 @@ public class VFX_Charge : MonoBehaviour ,IVFXPlayable
                 audioSource.Play();
             }
 
-            // A watcher coroutine is started on every play. Each one checks every m_effectDuration
+            // The watcher coroutine is restarted on every play. It checks every m_effectDuration
             // seconds.
+            StopCoroutine("CheckIfAlive");
             StartCoroutine("CheckIfAlive");
         }
     #endregion

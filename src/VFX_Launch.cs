@@ -67,6 +67,7 @@ public class VFX_Launch : MonoBehaviour, IVFXPlayable
                 PlaySound.PlayOneShot(audioSource, audioLaunch.GetAudio());
             }
 
+            StopCoroutine("CheckIfAlive");
             StartCoroutine("CheckIfAlive");
         }
     #endregion
