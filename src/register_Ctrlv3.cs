@@ -113,8 +113,8 @@ public class register_Ctrlv3 : MonoBehaviour {
 			// sent to the server.
 			CurrSession_persist.deviceId	= userSend.deviceId;
 
- 			// tokenSent makes the create request one-shot; it stays true even if the request
- 			// fails, so a retry from this instance sends nothing.
+ 			// tokenSent blocks a second create request while one is pending; it is cleared if the
+ 			// request fails, so a retry from this instance sends a new request.
  			if(!tokenSent)
 			{
                 tokenSent = true;
@@ -136,6 +136,7 @@ public class register_Ctrlv3 : MonoBehaviour {
             home_Ctrl.GoToIdle();
         }
         else {
+            tokenSent = false;
             messages_Ctrl.ShowAlertmessage ("Ha ocurrido un error al crear tu usuario ", null);
         }
     }
