@@ -56,8 +56,7 @@ namespace Api4
         public void GetOpponentData_Req()
         {
             string jsonData = string.Empty;
-            Action<string> oasd = GetOpponentData_Res;
-            api.POST(api.serverUrl + "challenge/get-opponent", jsonData, oasd);
+            api.POST(api.serverUrl + "challenge/get-opponent", jsonData, GetOpponentData_Res);
         }
 
         public void GetOpponentData_Res(string result)
@@ -88,8 +87,7 @@ namespace Api4
         public void AfterRace_Req(APIModelChallengeAfterRace_Req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = AfterRace_Res;
-            api.POST(api.serverUrl + "challenge/after-race", jsonData, oasd);
+            api.POST(api.serverUrl + "challenge/after-race", jsonData, AfterRace_Res);
         }
 
         public void AfterRace_Res(string result)
@@ -120,8 +118,7 @@ namespace Api4
         public void TutorialAfterRace_Req(APITutorialRaceResult_req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = TutorialAfterRace_Res;
-            api.POST(api.serverUrl + "challenge/tutorial-after-race", jsonData, oasd);
+            api.POST(api.serverUrl + "challenge/tutorial-after-race", jsonData, TutorialAfterRace_Res);
         }
 
         public void TutorialAfterRace_Res(string result)
@@ -152,8 +149,7 @@ namespace Api4
         public void EnvelopOpen_Req(APIOpenEnvelop_Req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = EnvelopOpen_Res;
-            api.POST(api.serverUrl + "envelope/open", jsonData, oasd);
+            api.POST(api.serverUrl + "envelope/open", jsonData, EnvelopOpen_Res);
         }
 
         public void EnvelopOpen_Res(string result)

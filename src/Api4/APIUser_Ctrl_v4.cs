@@ -61,8 +61,7 @@ namespace Api4
         {
 
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = APIUserCtrlValidateUser_Res;
-            api.POST(api.serverUrl + "user/login", jsonData, oasd);
+            api.POST(api.serverUrl + "user/login", jsonData, APIUserCtrlValidateUser_Res);
         }
 
         public void APIUserCtrlValidateUser_Res(string result)
@@ -99,8 +98,7 @@ namespace Api4
         public void ADTAPIRanking_Req()
         {
             string jsonData = string.Empty;
-            Action<string> oasd = ADTAPIRanking_Res;
-            api.POST(api.serverUrl + "ranking/get-ranking", jsonData, oasd);
+            api.POST(api.serverUrl + "ranking/get-ranking", jsonData, ADTAPIRanking_Res);
         }
 
         public void ADTAPIRanking_Res(string result)
@@ -134,8 +132,7 @@ namespace Api4
         public void APIUserCtrlCreateUser_Req(APIModelUserCreate_Req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = APIUserCtrlCreateUser_Res;
-            api.POST(api.serverUrl + "user/register", jsonData, oasd);
+            api.POST(api.serverUrl + "user/register", jsonData, APIUserCtrlCreateUser_Res);
         }
 
         public void APIUserCtrlCreateUser_Res(string result)
@@ -175,8 +172,7 @@ namespace Api4
         public void APIUserCtrlUpdateUserData_Req(APIModelUserUpdateData_Req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = APIUserCtrlUpdateUserData_Res;
-            api.POST(api.serverUrl + "user/update-profile", jsonData, oasd);
+            api.POST(api.serverUrl + "user/update-profile", jsonData, APIUserCtrlUpdateUserData_Res);
         }
 
         public void APIUserCtrlUpdateUserData_Res(string result)
@@ -216,8 +212,7 @@ namespace Api4
         public void GetApiInApp_Req(APIInApps_Req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = GetApiInApp_Res;
-            api.POST(api.serverUrl + "store/buy-inapp", jsonData, oasd);
+            api.POST(api.serverUrl + "store/buy-inapp", jsonData, GetApiInApp_Res);
         }
 
         public void GetApiInApp_Res(string result)
@@ -249,8 +244,7 @@ namespace Api4
         public void UpgradePowerUp_Req(PowerUpUpgrade_req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = UpgradePowerUp_Res;
-            api.POST(api.serverUrl + "powerup/upgrade", jsonData, oasd);
+            api.POST(api.serverUrl + "powerup/upgrade", jsonData, UpgradePowerUp_Res);
         }
 
 
@@ -281,8 +275,7 @@ namespace Api4
 
         public void GetApiVideoCoins_Req(string req)
         {
-            Action<string> oasd = GetApiVideoCoins_Res;
-            api.POST(api.serverUrl + "store/i_need_two_hundred_coins", req, oasd);
+            api.POST(api.serverUrl + "store/i_need_two_hundred_coins", req, GetApiVideoCoins_Res);
         }
 
         public void GetApiVideoCoins_Res(string result)
@@ -321,8 +314,7 @@ namespace Api4
         public void GetApiVideoCoinsGameplay_Req(APICoinsVideoGameplay_Req req)
         {
             string jsonData = JsonUtility.ToJson(req);
-            Action<string> oasd = GetApiVideoCoinsGameplay_Res;
-            api.POST(api.serverUrl + "store/add-coins-by-ad", jsonData, oasd);
+            api.POST(api.serverUrl + "store/add-coins-by-ad", jsonData, GetApiVideoCoinsGameplay_Res);
         }
 
         public void GetApiVideoCoinsGameplay_Res(string result)
