@@ -73,9 +73,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIModelChallengeGetOpponent_Res helperRes = new APIModelChallengeGetOpponent_Res();
-                helperRes = JsonUtility.FromJson<APIModelChallengeGetOpponent_Res>(result);
-                onGetOpponent.Invoke(apiErrorMsg, helperRes);
+                onGetOpponent.Invoke(apiErrorMsg, JsonUtility.FromJson<APIModelChallengeGetOpponent_Res>(result));
             }
         }
         #endregion
@@ -104,9 +102,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIModelChallengeResultAfterRace_Res helperRes = new APIModelChallengeResultAfterRace_Res();
-                helperRes = JsonUtility.FromJson<APIModelChallengeResultAfterRace_Res>(result);
-                onResultAfterRace.Invoke(apiErrorMsg, helperRes);
+                onResultAfterRace.Invoke(apiErrorMsg, JsonUtility.FromJson<APIModelChallengeResultAfterRace_Res>(result));
             }
         }
         #endregion
@@ -135,9 +131,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APITutorialRaceResult_res helperRes = new APITutorialRaceResult_res();
-                helperRes = JsonUtility.FromJson<APITutorialRaceResult_res>(result);
-                onTutorialResultAfterRace.Invoke(apiErrorMsg, helperRes);
+                onTutorialResultAfterRace.Invoke(apiErrorMsg, JsonUtility.FromJson<APITutorialRaceResult_res>(result));
             }
         }
         #endregion
@@ -166,9 +160,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIModelEnvelopContent_Res helperRes = new APIModelEnvelopContent_Res();
-                helperRes = JsonUtility.FromJson<APIModelEnvelopContent_Res>(result);
-                onEnvelopOpen.Invoke(apiErrorMsg, helperRes);
+                onEnvelopOpen.Invoke(apiErrorMsg, JsonUtility.FromJson<APIModelEnvelopContent_Res>(result));
             }
         }
         #endregion

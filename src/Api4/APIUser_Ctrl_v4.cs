@@ -80,10 +80,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIModelUserData_Res helperRes = new APIModelUserData_Res();
-                helperRes = JsonUtility.FromJson<APIModelUserData_Res>(result);
-
-                onValidateUserData.Invoke(apiErrorMsg, helperRes);
+                onValidateUserData.Invoke(apiErrorMsg, JsonUtility.FromJson<APIModelUserData_Res>(result));
             }
         }
 
@@ -115,9 +112,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                Ranking_Res helperRes = new Ranking_Res();
-                helperRes = JsonUtility.FromJson<Ranking_Res>(result);
-                onGetRanking.Invoke(apiErrorMsg, helperRes);
+                onGetRanking.Invoke(apiErrorMsg, JsonUtility.FromJson<Ranking_Res>(result));
             }
         }
 
@@ -151,9 +146,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIModelUserData_Res helperRes = new APIModelUserData_Res();
-                helperRes = JsonUtility.FromJson<APIModelUserData_Res>(result);
-                onCreateUser.Invoke(apiErrorMsg, helperRes);
+                onCreateUser.Invoke(apiErrorMsg, JsonUtility.FromJson<APIModelUserData_Res>(result));
 
 
 
@@ -191,9 +184,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIModelUpdateUser_Res helperRes = new APIModelUpdateUser_Res();
-                helperRes = JsonUtility.FromJson<APIModelUpdateUser_Res>(result);
-                onUpdateUserData.Invoke(apiErrorMsg, helperRes);
+                onUpdateUserData.Invoke(apiErrorMsg, JsonUtility.FromJson<APIModelUpdateUser_Res>(result));
 
 
             }
@@ -231,9 +222,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIInApps_Res helperRes = new APIInApps_Res();
-                helperRes = JsonUtility.FromJson<APIInApps_Res>(result);
-                onGetInApp.Invoke(apiErrorMsg, helperRes);
+                onGetInApp.Invoke(apiErrorMsg, JsonUtility.FromJson<APIInApps_Res>(result));
             }
         }
         #endregion
@@ -262,9 +251,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                PowerUpUpgrade_res helperRes = new PowerUpUpgrade_res();
-                helperRes = JsonUtility.FromJson<PowerUpUpgrade_res>(result);
-                onUpgradePowerUp.Invoke(apiErrorMsg, helperRes);
+                onUpgradePowerUp.Invoke(apiErrorMsg, JsonUtility.FromJson<PowerUpUpgrade_res>(result));
             }
         }
         #endregion
@@ -295,9 +282,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APIInApps_Res helperRes = new APIInApps_Res();
-                helperRes = JsonUtility.FromJson<APIInApps_Res>(result);
-                onGetVideoCoins.Invoke(apiErrorMsg, helperRes);
+                onGetVideoCoins.Invoke(apiErrorMsg, JsonUtility.FromJson<APIInApps_Res>(result));
 
 
             }
@@ -334,9 +319,7 @@ namespace Api4
                     apiErrorMsg.message = "sussefull";
                     apiErrorMsg.status = true;
                 }
-                APICoinsVideoGameplay_Res helperRes = new APICoinsVideoGameplay_Res();
-                helperRes = JsonUtility.FromJson<APICoinsVideoGameplay_Res>(result);
-                onGetVideoCoinsGameplay.Invoke(apiErrorMsg, helperRes);
+                onGetVideoCoinsGameplay.Invoke(apiErrorMsg, JsonUtility.FromJson<APICoinsVideoGameplay_Res>(result));
 
 
             }
