@@ -47,7 +47,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
 
         if (homeCtrl == null)
         {
-            homeCtrl = FindObjectOfType<Home_Ctrl>() as Home_Ctrl;
+            homeCtrl = FindObjectOfType<Home_Ctrl>();
         }
 
         // Unsubscribing first keeps a single handler on the popup's accept callback, so one accept
@@ -187,7 +187,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
 
     private UIEnvelopes_view CreateEnvelopView(string objName, RSP.EnvelopInfo_smodel carInfo)
     {
-        GameObject newEnvelop = Instantiate(envelopUIPrefab) as GameObject;
+        GameObject newEnvelop = Instantiate(envelopUIPrefab);
         newEnvelop.transform.SetParent(parentGridEnvelops, false);
         newEnvelop.name = objName;
 

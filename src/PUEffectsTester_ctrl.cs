@@ -75,15 +75,15 @@ public class PUEffectsTester_ctrl : MonoBehaviour
 			}
 		}
 
-		GameObject idleIce = (GameObject)Instantiate(prefab_idleIce, vfx_parentIce);
-		GameObject hitIce = (GameObject)Instantiate(prefab_hitIce, vfx_parentIce);
-		GameObject destroyIce = (GameObject)Instantiate(prefab_destroyIce, vfx_parentIce);
-		GameObject idleShield = (GameObject)Instantiate(prefab_idleShield, vfx_parentShield);
-		GameObject launchShield = (GameObject)Instantiate(prefab_launchShield, vfx_parentShield);
-		GameObject destroyShield = (GameObject)Instantiate(prefab_destroyShield, vfx_parentShield);
-		GameObject launchTurbo = (GameObject)Instantiate(prefab_launchTurbo, vfx_parentTurbo);
-		GameObject projectileTurbo = (GameObject)Instantiate(prefab_projectileTurbo, vfx_parentTurbo);
-		GameObject hitMisile = (GameObject)Instantiate(prefab_hitMisile, vfx_parentMisile);
+		GameObject idleIce = Instantiate(prefab_idleIce, vfx_parentIce);
+		GameObject hitIce = Instantiate(prefab_hitIce, vfx_parentIce);
+		GameObject destroyIce = Instantiate(prefab_destroyIce, vfx_parentIce);
+		GameObject idleShield = Instantiate(prefab_idleShield, vfx_parentShield);
+		GameObject launchShield = Instantiate(prefab_launchShield, vfx_parentShield);
+		GameObject destroyShield = Instantiate(prefab_destroyShield, vfx_parentShield);
+		GameObject launchTurbo = Instantiate(prefab_launchTurbo, vfx_parentTurbo);
+		GameObject projectileTurbo = Instantiate(prefab_projectileTurbo, vfx_parentTurbo);
+		GameObject hitMisile = Instantiate(prefab_hitMisile, vfx_parentMisile);
 
 		vfx_idleIce = idleIce.GetComponent<VFX_Idle>();
 		vfx_hitIce = hitIce.GetComponent<VFX_Hit>();

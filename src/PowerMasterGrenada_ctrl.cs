@@ -65,7 +65,7 @@ public class PowerMasterGrenada_ctrl : PowerMaster_ctrl
         {
             // Each projectile is a child of this power, so it is toggled with this object instead
             // of being spawned on each use.
-            PowerMainBhvGrenada_ctrl projectile = (PowerMainBhvGrenada_ctrl)Instantiate(m_prefabGrenadaBody, transform.position, transform.rotation, transform);
+            PowerMainBhvGrenada_ctrl projectile = Instantiate(m_prefabGrenadaBody, transform.position, transform.rotation, transform);
             projectile.Init(carOwner, this, raceStatus, transform, m_powerStats, m_timeToLocate, m_grenadaLifetime, m_chargeTime, m_areaRadius, m_prefabVFXGrenadaBody, m_prefabVFXGrenadaExplosion, m_prefabVFXGrenadaHit, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx, m_prefabVFXInhibit);
             m_grenadaProjectiles.Add(projectile);
         }

@@ -52,7 +52,7 @@ public class PowerMasterGum_ctrl : PowerMaster_ctrl
     public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus)
     {
         // The projectile is a child of this power, so toggling the power also toggles it.
-        m_gumProjectile = (PowerMainBhvGum_ctrl)Instantiate(m_prefabGumProjectile, transform.position, transform.rotation, transform);
+        m_gumProjectile = Instantiate(m_prefabGumProjectile, transform.position, transform.rotation, transform);
         m_gumProjectile.Init(carOwner, this, raceStatus, transform, m_powerStats, m_moveSpeedKmh, m_gumLifetime, m_prefabVFXGumBody, m_prefabVFXGumHit, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx, m_prefabVFXInhibit);
 
         // The launch VFX is optional. Without a prefab, Launch still fires the gum.

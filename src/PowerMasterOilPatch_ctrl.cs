@@ -58,7 +58,7 @@ public class PowerMasterOilPatch_ctrl : PowerMaster_ctrl
         for (int i=0;i< m_oilPatchsCount; ++i)
         {
             // Each patch is a child of this power and is toggled with it.
-            PowerMainBhvOilPatch_ctrl projectile = (PowerMainBhvOilPatch_ctrl)Instantiate(m_prefabOilPatchBody, transform.position, transform.rotation, transform);
+            PowerMainBhvOilPatch_ctrl projectile = Instantiate(m_prefabOilPatchBody, transform.position, transform.rotation, transform);
             projectile.Init(carOwner, this, raceStatus, transform, m_powerStats, m_timeToLocate, m_oilPatchLifetime, m_prefabVFXOilBody, m_prefabVFXOilPatch, m_prefabVFXOilPatchHit, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx, m_prefabVFXInhibit);
             m_oilPatchProjectiles.Add(projectile);
         }

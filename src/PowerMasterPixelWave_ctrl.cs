@@ -50,7 +50,7 @@ public class PowerMasterPixelWave_ctrl : PowerMaster_ctrl
 
     public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus)
     {
-        m_pixelWaveProjectile = (PowerMainBhvPixelWave_ctrl)Instantiate(m_prefabPixelWaveProjectile, transform.position, transform.rotation, transform);
+        m_pixelWaveProjectile = Instantiate(m_prefabPixelWaveProjectile, transform.position, transform.rotation, transform);
         // The pixel wave gets a body VFX but no hit VFX, unlike the gum projectile.
         m_pixelWaveProjectile.Init(carOwner, this, raceStatus, transform, m_powerStats, m_moveSpeedKmh, m_pixelWaveLifetime, m_prefabVFXPixelWaveBody, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx, m_prefabVFXInhibit);
 

@@ -44,7 +44,7 @@ public class PowerMasterStunWave_ctrl : PowerMaster_ctrl
 
         // The detector is a child of this power, not of the car, so it does not follow the car by
         // itself.
-        m_areaBhv = (PowerBhvAreaSphereDetect_ctrl)Instantiate(m_prefabAreaDetector, carOwner.transform.position, carOwner.transform.rotation, transform);
+        m_areaBhv = Instantiate(m_prefabAreaDetector, carOwner.transform.position, carOwner.transform.rotation, transform);
         // Reads the powerStats property, so stats assigned through its setter before Init are the
         // ones passed on.
         m_areaBhv.Init(carOwner, this, powerStats, m_chargeTime, m_areaRadius, m_prefabVFXCharge, m_prefabVFXExplosion, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx);

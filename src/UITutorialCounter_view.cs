@@ -62,7 +62,7 @@ public class UITutorialCounter_view : MonoBehaviour
         m_viewEnabled = enable;
 
         // Clamp max icons
-        m_currActiveIcons = (int)Mathf.Clamp(totalCount, 0, m_imgIcon.Length);
+        m_currActiveIcons = Mathf.Clamp(totalCount, 0, m_imgIcon.Length);
         
         // Fill window vars
         if (enable)

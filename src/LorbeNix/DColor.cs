@@ -553,7 +553,7 @@ namespace LorbeNix
       float s = 0;
       // For black, max is 0, so saturation is set to 0 rather than dividing by zero.
       if(max == 0) s = 0;
-      else s = (max - min) / (float) max;
+      else s = (max - min) / max;
       float v = 0;
       v = max;
       // Hue is stored divided by 360, in the range 0 to 1, so the result can be passed straight
