@@ -303,8 +303,7 @@ public class CarMaster3RacerLanes_ctrl : CarMaster3_ctrl, IPlayerStatus, ISpawna
     public float EndBurnoutAction()
     {
         // The burnout value is fixed at 1, whatever happened during the burnout.
-        float turboSpeedping = 1;
-        return turboSpeedping;
+        return 1;
     }
 
     public void StartDriveAction(float burnoutValue)

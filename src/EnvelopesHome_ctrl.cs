@@ -483,8 +483,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
     private void ActivateBtnEnvelopes()
     {
         DDebug.Log("EnvelopeHome: Activando botones..  ", LorbeNix.DHTMLColor.Yellow_Palegoldenrod);
-        int slotsCount2 = m_envelopesUI.Count;
-        for (int i = 0; i < slotsCount2; i++)
+        for (int i = 0; i < m_envelopesUI.Count; i++)
         {
 
             m_envelopesUI[i].ActiveButtonsEnvelopes();
@@ -494,8 +493,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
     private void DisableBtnEnvelopes()
     {
         DDebug.Log("EnvelopeHome: Desativando botones..  ", LorbeNix.DHTMLColor.Yellow_Palegoldenrod);
-        int slotsCount2 = m_envelopesUI.Count;
-        for (int i = 0; i < slotsCount2; i++)
+        for (int i = 0; i < m_envelopesUI.Count; i++)
         {
             m_envelopesUI[i].DisableButtonsEnvelopes();
         }

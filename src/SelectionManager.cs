@@ -149,9 +149,7 @@ public class SelectionManager : MonoBehaviour
 	/// </summary>
 	private bool SwipedInThisDirection(Vector2 swipe, Vector2 direction)
 	{
-		var a = Vector2.Dot(swipe.normalized, direction.normalized);
-		var b = Mathf.Cos(Mathf.Deg2Rad * 22.5f);
-		return a >= b;
+		return Vector2.Dot(swipe.normalized, direction.normalized) >= Mathf.Cos(Mathf.Deg2Rad * 22.5f);
 	}
 
 	public RSP.CharacterTag GetSelectedCharName()

@@ -41,8 +41,7 @@ public class UICategoriesInfoList_view : MonoBehaviour
         {
             for (int i = 0; i < m_parentCategories.childCount; i++)
             {
-                Transform g = m_parentCategories.GetChild(i);
-                Destroy(g.gameObject);
+                Destroy(m_parentCategories.GetChild(i).gameObject);
             }      
         }
         gameObject.SetActive(false);
