@@ -185,14 +185,14 @@ public class EnvelopesHome_ctrl : MonoBehaviour
 
 
 
-    private UIEnvelopes_view CreateEnvelopView(string objName, RSP.EnvelopInfo_smodel carInfo)
+    private UIEnvelopes_view CreateEnvelopView(string objName, RSP.EnvelopInfo_smodel envelopInfo)
     {
         GameObject newEnvelop = Instantiate(envelopUIPrefab);
         newEnvelop.transform.SetParent(parentGridEnvelops, false);
         newEnvelop.name = objName;
 
         UIEnvelopes_view view = newEnvelop.GetComponent<UIEnvelopes_view>();
-        view.envelopeInfo = carInfo;
+        view.envelopeInfo = envelopInfo;
 
         view.onAccelTimeForOpen.RemoveListener(OnAccelTimeForOpen);
         view.onAccelTimeForOpen.AddListener(OnAccelTimeForOpen);

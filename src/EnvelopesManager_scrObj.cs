@@ -12,18 +12,18 @@ public class EnvelopesManager_scrObj : ScriptableObject
 
     //=================================================================
 
-    public bool Exists(int characterId)
+    public bool Exists(int envelopeCode)
     {
-        int index = envelopes.FindIndex((RSP.Envelope_smodel f) => { return (int)f.envelopeTag == characterId; });
+        int index = envelopes.FindIndex((RSP.Envelope_smodel f) => { return (int)f.envelopeTag == envelopeCode; });
         return (index >= 0);
     }
 
     /// <summary>
     /// True on match; otherwise envelope is set to defaultEnvelope and false is returned.
     /// </summary>
-    public bool GetEnvelopeProperties(int characterId, out RSP.Envelope_smodel envelope)
+    public bool GetEnvelopeProperties(int envelopeCode, out RSP.Envelope_smodel envelope)
     {
-        envelope = envelopes.Find((RSP.Envelope_smodel f) => { return (int)f.envelopeTag == characterId; });
+        envelope = envelopes.Find((RSP.Envelope_smodel f) => { return (int)f.envelopeTag == envelopeCode; });
         if (envelope != null)
             return true;
 

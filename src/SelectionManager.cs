@@ -73,7 +73,7 @@ public class SelectionManager : MonoBehaviour
 		var swipe = finger.SwipeDelta;
 	
 		// Left
-		var up = new Vector2(-1.0f, 0.0f);
+		var left = new Vector2(-1.0f, 0.0f);
 
 		// Right
 		var right = new Vector2(1.0f, 0.0f);
@@ -87,7 +87,7 @@ public class SelectionManager : MonoBehaviour
 		// Swipes during a slide are ignored, so currentPos and endPoint move one step at a time.
 		if (!lerping)
 		{
-			if (SwipedInThisDirection(swipe, up))
+			if (SwipedInThisDirection(swipe, left))
 			{
 				Debug.Log("You swiped left!");
 				StartCarsMovement(LEFT);
