@@ -229,52 +229,51 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 		{
 			return;
 		}
-		float num = 0f;
-		Vector3 a = base.transform.position + base.transform.forward;
-		Vector3 b = Vector3.zero;
+		float carFromStartMeters = 0f;
+		Vector3 steerTarget = base.transform.position + base.transform.forward;
+		Vector3 roadRight = Vector3.zero;
 		pointReference.position = base.transform.position;
 		if (this.carPos != null)
 		{
-			num = this.carPos.fromStartMeters;
+			carFromStartMeters = this.carPos.fromStartMeters;
 			// Project a point m_guidePointDistance ahead of last update's spline pose, so the car
 			// steers toward road slightly ahead of it rather than at its own position.
 			pointReference.position += pointReference.forward * this.m_guidePointDistance;
 			LorbeNix.DPointOverSpline3D positionOverSpline = this.carPos.roadPath.mainPath.GetPositionOverSpline(pointReference);
-			b = positionOverSpline.rotation * Vector3.right;
-			float num2 = this.carPos.roadPath.mainPath.GetCurveAngleOverSurfaceAt(positionOverSpline.continuousIndex, 2f, Vector2.up);
-			float num3 = this.carPos.currRoadWidth / 2f;
+			roadRight = positionOverSpline.rotation * Vector3.right;
+			float curveAngle = this.carPos.roadPath.mainPath.GetCurveAngleOverSurfaceAt(positionOverSpline.continuousIndex, 2f, Vector2.up);
+			float halfRoadWidth = this.carPos.currRoadWidth / 2f;
 			if (this.m_curveByInsideFactor > 0f)
 			{
-				Debug.DrawRay(positionOverSpline.position, b * 3f, Color.magenta);
+				Debug.DrawRay(positionOverSpline.position, roadRight * 3f, Color.magenta);
 				// Curve angle over m_minCurveForMaxSteer, clamped to -1..1, scales half the road
 				// width. Example: 5 degrees of curve with a 10 degree limit, 8 m road and factor
 				// 0.5 gives 0.5 * 4 * 0.5 = 1 m of lateral offset.
-				this.m_desiredOffset = Mathf.Clamp(num2 / Mathf.Max(0.1f, this.m_minCurveForMaxSteer), -1f, 1f) * num3 * this.m_curveByInsideFactor;
+				this.m_desiredOffset = Mathf.Clamp(curveAngle / Mathf.Max(0.1f, this.m_minCurveForMaxSteer), -1f, 1f) * halfRoadWidth * this.m_curveByInsideFactor;
 			}
 			// A car ahead overrides the curve offset and sends the target fully to the road edge
 			// on the curve's side.
 			if (this.AreACarInFront(positionOverSpline.rotation * Vector3.forward))
 			{
-				float num4 = Mathf.Sign(num2);
-				this.m_desiredOffset = num4 * num3;
+				this.m_desiredOffset = Mathf.Sign(curveAngle) * halfRoadWidth;
 			}
-			a = positionOverSpline.position + b * this.m_desiredOffset;
+			steerTarget = positionOverSpline.position + roadRight * this.m_desiredOffset;
 			// Store this update's spline pose so the next update projects forward along the road
 			// direction.
 			pointReference.position = positionOverSpline.position;
 			pointReference.rotation = positionOverSpline.rotation;
-			Debug.DrawRay(a, Vector3.up * 10f, Color.red);
+			Debug.DrawRay(steerTarget, Vector3.up * 10f, Color.red);
 		}
 		if (this.m_runningForTargets)
 		{
 			this.m_currTime += Time.deltaTime;
-			float num5 = Mathf.Abs(this.m_currTargetPathPos - num);
+			float metersToTarget = Mathf.Abs(this.m_currTargetPathPos - carFromStartMeters);
 			// Clamped at zero, so once the scheduled time has passed the division gives infinity
 			// and the speed is then capped by the clamp below.
-			float num6 = Mathf.Max(this.m_currTargetTime - this.m_currTime, 0f);
+			float secondsToTarget = Mathf.Max(this.m_currTargetTime - this.m_currTime, 0f);
 			// Meters per second times 3.6 gives km/h. Example: 100 m left with 5 s left gives 20
 			// m/s, which is 72 km/h.
-			this.m_desiredSpeedKmh = 3.6f * num5 / num6;
+			this.m_desiredSpeedKmh = 3.6f * metersToTarget / secondsToTarget;
 			// The further the required speed sits above the standard speed toward
 			// m_maxSegmentSpeed, the likelier it is to go for nitro and the wider the turning
 			// angle it accepts to reach it.
@@ -283,23 +282,23 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 		}
 		if (this.m_running)
 		{
-			float num7 = 0f;
+			float throttle = 0f;
 			// A non-positive performance value makes throttle pulse on and off: full for the
 			// second half of each m_badAccelDelay period, none for the first half.
 			if (this.m_autoAccelPerformance > 0f)
 			{
-				num7 = Mathf.Clamp01(this.m_autoAccelPerformance);
+				throttle = Mathf.Clamp01(this.m_autoAccelPerformance);
 			}
 			else
 			{
 				this.m_badAccelTime += Time.deltaTime;
 				if (Mathf.Repeat(this.m_badAccelTime / this.m_badAccelDelay, 1f) > 0.5f)
 				{
-					num7 = 1f;
+					throttle = 1f;
 				}
 				else
 				{
-					num7 = 0f;
+					throttle = 0f;
 				}
 			}
 			if (!this.m_runningForTargets)
@@ -314,7 +313,7 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 					// cap above m_standarSpeedKmh.
 					this.carMove.maxForwardSpeedKmh = Mathf.Clamp(this.m_desiredSpeedKmh, this.m_minForwardSpeedKmh, this.m_standarSpeedKmh);
 				}
-				this.carMove.accelAmount = 1f * num7;
+				this.carMove.accelAmount = 1f * throttle;
 				this.carMove.brakeAmount = 0f;
 			}
 			else if (this.m_desiredSpeedKmh < 0f)
@@ -323,7 +322,7 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 				{
 					this.carMove.maxRearSpeedKmh = Mathf.Max(this.m_desiredSpeedKmh, this.m_maxRearSpeedKmh);
 				}
-				this.carMove.accelAmount = -1f * num7;
+				this.carMove.accelAmount = -1f * throttle;
 				this.carMove.brakeAmount = 0f;
 			}
 			else
@@ -339,7 +338,7 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 				if (Vector3.Angle(to, base.transform.forward) > this.m_currAngleForCatchTurbo)
 				{
 					this.m_targetTurbo = null;
-					this.m_desiredSteerAngle = LorbeNix.DVector.SignedAngleOverSurface(base.transform.forward, a - base.transform.position, base.transform.up);
+					this.m_desiredSteerAngle = LorbeNix.DVector.SignedAngleOverSurface(base.transform.forward, steerTarget - base.transform.position, base.transform.up);
 				}
 				else
 				{
@@ -348,7 +347,7 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 			}
 			else
 			{
-				this.m_desiredSteerAngle = LorbeNix.DVector.SignedAngleOverSurface(base.transform.forward, (a - base.transform.position).normalized, Vector3.up);
+				this.m_desiredSteerAngle = LorbeNix.DVector.SignedAngleOverSurface(base.transform.forward, (steerTarget - base.transform.position).normalized, Vector3.up);
 			}
 			float steerAmount = this.m_desiredSteerAngle / this.carMove.maxSteerAngle;
 			this.carMove.steerAmount = steerAmount;
@@ -373,13 +372,13 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 		{
 			return;
 		}
-		PowerNitro_ctrl component = _otherColl.GetComponent<PowerNitro_ctrl>();
-		if (component != null)
+		PowerNitro_ctrl nitro = _otherColl.GetComponent<PowerNitro_ctrl>();
+		if (nitro != null)
 		{
 			if (UnityEngine.Random.value < this.m_catchTurboProbability)
 			{
 				Debug.Log("TurboRadar");
-				this.m_targetTurbo = component.transform;
+				this.m_targetTurbo = nitro.transform;
 			}
 			else
 			{
@@ -408,10 +407,10 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 
 	private bool AreACarInFront(Vector3 direction)
 	{
-		int num = Physics.RaycastNonAlloc(base.transform.position + this.m_rayOffset, direction, this.m_hits, this.m_detectionDistance, this.m_carDetectableLayers, QueryTriggerInteraction.Ignore);
-		if (num > 0)
+		int hitCount = Physics.RaycastNonAlloc(base.transform.position + this.m_rayOffset, direction, this.m_hits, this.m_detectionDistance, this.m_carDetectableLayers, QueryTriggerInteraction.Ignore);
+		if (hitCount > 0)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
 				if (this.m_hits[i].collider.GetComponentsInParent<CarMaster3_ctrl>().Length > 0)
 				{
@@ -430,36 +429,36 @@ public class CarAIRacerDuel1_ctrl : CarInput_ctrl {
 	/// </summary>
 	public void InitializeAI(PositionOverPath_model startpoint, PositionOverPath_model[] checkpoints, RaceRecord_smodel chronoRecords)
 	{
-		List<ChronoInfo_smodel> list = new List<ChronoInfo_smodel>(chronoRecords.records);
+		List<ChronoInfo_smodel> records = new List<ChronoInfo_smodel>(chronoRecords.records);
 		this.racerTargets = new List<RacerTargets>(checkpoints.Length);
 		for (int i = 0; i < checkpoints.Length; i++)
 		{
-			PositionOverPath_model positionOverPath_model = checkpoints[i];
-			if (positionOverPath_model != null)
+			PositionOverPath_model checkpoint = checkpoints[i];
+			if (checkpoint != null)
 			{
 				float pointFromStartMeters = Mathf.Abs(checkpoints[i].fromStartMeters - startpoint.fromStartMeters);
 				// Last sample at or before the checkpoint distance; if none exists, a zero origin
 				// at 0 m and 0 s is used.
-				ChronoInfo_smodel chronoInfo_smodel = list.FindLast((ChronoInfo_smodel f) => f.distanceTotal <= pointFromStartMeters);
-				if (chronoInfo_smodel == null)
+				ChronoInfo_smodel sampleBefore = records.FindLast((ChronoInfo_smodel f) => f.distanceTotal <= pointFromStartMeters);
+				if (sampleBefore == null)
 				{
-					chronoInfo_smodel = new ChronoInfo_smodel(0f, 0f, 0f, 0f);
+					sampleBefore = new ChronoInfo_smodel(0f, 0f, 0f, 0f);
 				}
-				ChronoInfo_smodel chronoInfo_smodel2 = list.Find((ChronoInfo_smodel f) => f.distanceTotal >= pointFromStartMeters);
-				if (chronoInfo_smodel2 == null)
+				ChronoInfo_smodel sampleAfter = records.Find((ChronoInfo_smodel f) => f.distanceTotal >= pointFromStartMeters);
+				if (sampleAfter == null)
 				{
 					// Past the last sample, extrapolate at the record's average speed. Example: 50
 					// m past a sample at 30 s, averaging 10 m/s, gives 35 s.
-					float num = Mathf.Abs(pointFromStartMeters - chronoInfo_smodel.distanceTotal);
-					float num2 = chronoInfo_smodel.timeTotal + num / chronoRecords.speedAverage;
-					this.racerTargets.Add(new RacerTargets(positionOverPath_model, num2));
+					float metersPastSample = Mathf.Abs(pointFromStartMeters - sampleBefore.distanceTotal);
+					float timeForReachChekpoint = sampleBefore.timeTotal + metersPastSample / chronoRecords.speedAverage;
+					this.racerTargets.Add(new RacerTargets(checkpoint, timeForReachChekpoint));
 				}
 				else
 				{
 					// Between two samples the time is interpolated linearly by distance.
-					float t = Mathf.InverseLerp(chronoInfo_smodel.distanceTotal, chronoInfo_smodel2.distanceTotal, pointFromStartMeters);
-					float timeForReachChekpoint = Mathf.Lerp(chronoInfo_smodel.timeTotal, chronoInfo_smodel2.timeTotal, t);
-					this.racerTargets.Add(new RacerTargets(positionOverPath_model, timeForReachChekpoint));
+					float t = Mathf.InverseLerp(sampleBefore.distanceTotal, sampleAfter.distanceTotal, pointFromStartMeters);
+					float timeForReachChekpoint = Mathf.Lerp(sampleBefore.timeTotal, sampleAfter.timeTotal, t);
+					this.racerTargets.Add(new RacerTargets(checkpoint, timeForReachChekpoint));
 				}
 			}
 		}
