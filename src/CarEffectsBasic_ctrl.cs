@@ -84,18 +84,18 @@ public class CarEffectsBasic_ctrl : MonoBehaviour
 		{
 			// Effects sit 0.2 m above the wheel's contact point, and the smoke faces backward
 			// along the wheel.
-			Vector3 a = carPhysics.GetWheel(i).basePoint + carPhysics.GetWheel(i).wUp * 0.2f;
-			trails[i].transform.position = a;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.smokePrefab);
+			Vector3 effectPos = carPhysics.GetWheel(i).basePoint + carPhysics.GetWheel(i).wUp * 0.2f;
+			trails[i].transform.position = effectPos;
+			GameObject smoke = UnityEngine.Object.Instantiate(this.smokePrefab);
 			useParcleDynamics = (this.smokePrefab.GetComponentInChildren<ParticleDynamics_ctrl>() != null);
 			if (this.useParcleDynamics)
 			{
-				smokeEffectDyc[i] = gameObject.GetComponentInChildren<ParticleDynamics_ctrl>();
+				smokeEffectDyc[i] = smoke.GetComponentInChildren<ParticleDynamics_ctrl>();
 			}
-			gameObject.transform.parent = this.effectsParent;
-			gameObject.transform.position = a;
-			gameObject.transform.rotation = Quaternion.LookRotation(-carPhysics.GetWheel(i).wForward, carPhysics.GetWheel(i).wUp);
-			smokeEffect[i] = gameObject.GetComponent<ParticleSystem>();
+			smoke.transform.parent = this.effectsParent;
+			smoke.transform.position = effectPos;
+			smoke.transform.rotation = Quaternion.LookRotation(-carPhysics.GetWheel(i).wForward, carPhysics.GetWheel(i).wUp);
+			smokeEffect[i] = smoke.GetComponent<ParticleSystem>();
 		}
 		m_isInitialized = true;
 	}
@@ -110,17 +110,17 @@ public class CarEffectsBasic_ctrl : MonoBehaviour
             {
                 // Half the curve amplitude, as a sine at engineShakeFrequency Hz, offsets the body
                 // along its rest up axis.
-                float num = this.engineShakeAmplitudeBySpeed.Evaluate(Mathf.Abs(m_iCarPhysics.desiredSpeedKmh)) * 0.5f;
-                float d = num * Mathf.Sin(Time.time * 2f * 3.14159274f * this.engineShakeFrequency);
-                this.graphicBody.localPosition = this.refTranf.position + this.refTranf.up * d;
-                float num2 = 0f;
+                float shakeAmplitude = this.engineShakeAmplitudeBySpeed.Evaluate(Mathf.Abs(m_iCarPhysics.desiredSpeedKmh)) * 0.5f;
+                float shakeOffset = shakeAmplitude * Mathf.Sin(Time.time * 2f * 3.14159274f * this.engineShakeFrequency);
+                this.graphicBody.localPosition = this.refTranf.position + this.refTranf.up * shakeOffset;
+                float targetWheelieAngle = 0f;
                 // Lean from acceleration only applies with at least three wheels grounded;
                 // otherwise it eases back to zero over about 0.2 s.
                 if (m_iCarPhysics.groundedWheels >= 3)
                 {
-                    num2 = this.wheelieAngleByAccel.Evaluate(m_iCarPhysics.accelerationMs2);
+                    targetWheelieAngle = this.wheelieAngleByAccel.Evaluate(m_iCarPhysics.accelerationMs2);
                 }
-                this.currWheelieXRot = Mathf.SmoothDampAngle(this.currWheelieXRot, num2, ref this.currWheelieXRotSpeed, 0.2f, 360f);
+                this.currWheelieXRot = Mathf.SmoothDampAngle(this.currWheelieXRot, targetWheelieAngle, ref this.currWheelieXRotSpeed, 0.2f, 360f);
                 this.graphicBody.localRotation = this.refTranf.rotation * Quaternion.Euler(this.currWheelieXRot, 0f, 0f);
                 if (Mathf.Abs(m_iCarPhysics.desiredSpeedKmh) > 0.2f)
                 {
