@@ -52,10 +52,10 @@ public class CarEffectsBodyInertia_ctrl : MonoBehaviour
 		this.m_rigid.centerOfMass = this.centerOfMass;
 		this.m_joint.autoConfigureConnectedAnchor = false;
 		this.origAnchor = this.m_joint.anchor;
-		Transform transform = this.m_joint.connectedBody.transform;
+		Transform connectedTransform = this.m_joint.connectedBody.transform;
 		// The connected anchor is fixed from the current pose, so the body rests where it was
 		// placed instead of snapping to an auto-configured anchor.
-		this.origConnectAnchor = transform.InverseTransformPoint(base.transform.TransformPoint(this.m_joint.anchor));
+		this.origConnectAnchor = connectedTransform.InverseTransformPoint(base.transform.TransformPoint(this.m_joint.anchor));
 		this.m_joint.connectedAnchor = this.origConnectAnchor;
 
         m_carPhysics = carTarget.GetComponent<ICarPhysics>();
@@ -73,30 +73,30 @@ public class CarEffectsBodyInertia_ctrl : MonoBehaviour
             return;
         }
         this.currAngleCurve = m_carPhysics.moveCurveAngle;
-        Vector3 vector;
+        Vector3 desiredAnchorOffset;
         // In a curve beyond the limit, the pivot shifts to the side opposite the turn sign.
         if (this.currAngleCurve < -this.angleCurveLimit)
         {
-            vector = new Vector3(this.anchorSideOffset, 0f, 0f);
+            desiredAnchorOffset = new Vector3(this.anchorSideOffset, 0f, 0f);
         }
         else if (this.currAngleCurve > this.angleCurveLimit)
         {
-            vector = new Vector3(-this.anchorSideOffset, 0f, 0f);
+            desiredAnchorOffset = new Vector3(-this.anchorSideOffset, 0f, 0f);
         }
         else
         {
-            vector = new Vector3(0f, 0f, 0f);
+            desiredAnchorOffset = new Vector3(0f, 0f, 0f);
         }
         // A fade only restarts when the target side changes, and it restarts from the current
         // offset so motion stays continuous.
-        if (vector != this.OldDesiredAnchorOffset)
+        if (desiredAnchorOffset != this.OldDesiredAnchorOffset)
         {
-            this.OldDesiredAnchorOffset = vector;
+            this.OldDesiredAnchorOffset = desiredAnchorOffset;
             if (this.coroutFadeRotAxis != null)
             {
                 base.StopCoroutine(this.coroutFadeRotAxis);
             }
-            this.coroutFadeRotAxis = this.FadeRotAxis(this.currAnchorOffset, vector, this.anchorChangeSpeed);
+            this.coroutFadeRotAxis = this.FadeRotAxis(this.currAnchorOffset, desiredAnchorOffset, this.anchorChangeSpeed);
             base.StartCoroutine(this.coroutFadeRotAxis);
         }
         this.m_rigid.centerOfMass = this.centerOfMass + this.currAnchorOffset;
