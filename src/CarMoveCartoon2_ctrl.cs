@@ -910,7 +910,7 @@ public class CarMoveCartoon2_ctrl : CarMove_ctrl
         float accelSpeed = m_maxForwardSpeedKmh * 0.2777778f / m_accelTime;
         float brakeSpeed = m_maxForwardSpeedKmh * 0.2777778f / m_brakeTime;
         float driveBreakSpeed = m_maxForwardSpeedKmh * 0.2777778f / m_freewheelBrakeTime;
-        float m_accelAmountAbs = Mathf.Abs(m_accelAmount);
+        float absAccelAmount = Mathf.Abs(m_accelAmount);
 
         //Brake -------------------
         if (m_brakeAmount > 0)
@@ -937,11 +937,11 @@ public class CarMoveCartoon2_ctrl : CarMove_ctrl
         {
             if (m_desiredSpeed >= 0)
             {
-                m_desiredSpeed += m_accelAmountAbs * accelSpeed * Time.deltaTime;
+                m_desiredSpeed += absAccelAmount * accelSpeed * Time.deltaTime;
             }
             else
             {
-                m_desiredSpeed += m_accelAmountAbs * brakeSpeed * Time.deltaTime;
+                m_desiredSpeed += absAccelAmount * brakeSpeed * Time.deltaTime;
             }
 
         }
@@ -950,11 +950,11 @@ public class CarMoveCartoon2_ctrl : CarMove_ctrl
         {
             if (m_desiredSpeed <= 0)
             {
-                m_desiredSpeed -= m_accelAmountAbs * accelSpeed * Time.deltaTime;
+                m_desiredSpeed -= absAccelAmount * accelSpeed * Time.deltaTime;
             }
             else
             {
-                m_desiredSpeed -= m_accelAmountAbs * brakeSpeed * Time.deltaTime;
+                m_desiredSpeed -= absAccelAmount * brakeSpeed * Time.deltaTime;
             }
         }
         else

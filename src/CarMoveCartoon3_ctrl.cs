@@ -624,7 +624,7 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 		float freewheelSpeed = m_maxForwardSpeedKmh*0.2777778f / m_freewheelBrakeTime;
 
 
-		float accelAmount = Mathf.Abs(m_accelAmount);
+		float absAccelAmount = Mathf.Abs(m_accelAmount);
 
 		if(m_brakeAmount > 0)
 		{
@@ -644,24 +644,24 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 		{
 			if(m_desiredSpeed >= 0)
 			{
-				m_desiredSpeed += accelAmount*accelSpeed * Time.deltaTime;
+				m_desiredSpeed += absAccelAmount*accelSpeed * Time.deltaTime;
 			}
 			else
 			{
-				m_desiredSpeed += accelAmount*brakeSpeed * Time.deltaTime;
+				m_desiredSpeed += absAccelAmount*brakeSpeed * Time.deltaTime;
 			}
 		}
 		else if(m_accelAmount < 0)
 		{
 			if(m_desiredSpeed <= 0)
 			{
-				m_desiredSpeed -= accelAmount*accelSpeed * Time.deltaTime;
+				m_desiredSpeed -= absAccelAmount*accelSpeed * Time.deltaTime;
 			}
 			else
 			{
 				// Pressing the opposite direction while moving uses the brake rate, so turning
 				// around is faster than accelerating.
-				m_desiredSpeed -= accelAmount*brakeSpeed * Time.deltaTime;
+				m_desiredSpeed -= absAccelAmount*brakeSpeed * Time.deltaTime;
 			}
 		}
 		else
@@ -1085,12 +1085,12 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 				}
 				else // point wheel to near move direction
 				{
-					float aux = 1;
+					float steerMult = 1;
 					if(wheels[i].isInverseSteer)
 					{
-						aux = -1;
+						steerMult = -1;
 					}
-					wheels[i].m_wCollid.steerAngle = aux * m_steerAmount *  m_maxGraphicSteer;
+					wheels[i].m_wCollid.steerAngle = steerMult * m_steerAmount *  m_maxGraphicSteer;
 				}
 			}
 			else
@@ -1124,12 +1124,12 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 					}
 					else
 					{
-						float aux = 1;
+						float steerMult = 1;
 						if(wheels[i].isInverseSteer)
 						{
-							aux = -1;
+							steerMult = -1;
 						}
-						wheels[i].m_steerAngle = aux * m_steerAmount * m_maxGraphicSteer;
+						wheels[i].m_steerAngle = steerMult * m_steerAmount * m_maxGraphicSteer;
 					}
 				}
 				else
@@ -1229,12 +1229,12 @@ public class CarMoveCartoon3_ctrl : CarMove_ctrl
 
 	private void TestInputs()
 	{
-		float mag = Input.GetAxis("Horizontal");
+		float steer = Input.GetAxis("Horizontal");
 
 		float accel = Input.GetAxis("Vertical");
 
 
-		steerAmount = mag;
+		steerAmount = steer;
 
 		accelAmount = accel;
 
