@@ -1091,7 +1091,7 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
                     // A small motor torque is set only when the body is nearly still (below 0.2
                     // m/s), which keeps a parked WheelCollider from locking. Clamping
                     // m_desiredSpeed*4 to [-1, 1] keeps it a nudge: 0.1 m/s gives 0.4.
-                    if (m_rigid.velocity.sqrMagnitude <= (0.2f * 0.2f))
+                    if (m_rigid.velocity.sqrMagnitude <= (StopSpeed * StopSpeed))
                     {
                         wheels[i].m_wCollid.motorTorque = Mathf.Clamp(m_desiredSpeed * 4, -1, 1);
                         Debug.DrawRay(transform.position + transform.up, transform.forward * m_desiredSpeed, colorSomeWheelGrounded, 10);
@@ -1119,12 +1119,12 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
             // Handbrake wheels get up to 0.5 extra stiffness and a brake torque scaled by the
             // square of the current speed.
             float handbrakeK = m_handbrakeAmount * 0.5f;
-            float handbrakeAmount = m_handbrakeAmount * (0.01f + Mathf.Abs(speedMs * speedMs));
+            float handbrakeTorque = m_handbrakeAmount * (0.01f + Mathf.Abs(speedMs * speedMs));
 
             if (wheels[i].isHandbrake)
             {
                 wheels[i].SetStiffness(speedStiffK + handbrakeK, speedStiffK + handbrakeK);
-                wheels[i].m_wCollid.brakeTorque = wheelMicroBrake + handbrakeAmount;
+                wheels[i].m_wCollid.brakeTorque = wheelMicroBrake + handbrakeTorque;
             }
             else
             {
@@ -1256,14 +1256,14 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
         {
             if (wheels[i].m_graphicTransform != null)
             {
-                Transform cachedTransform = wheels[i].m_graphicTransform;
+                Transform graphicWheel = wheels[i].m_graphicTransform;
 
-                Quaternion hitRotation = Quaternion.identity;
-                Vector3 hitPosition = Vector3.zero;
+                Quaternion wheelRot = Quaternion.identity;
+                Vector3 wheelPos = Vector3.zero;
 
-                wheels[i].m_wCollid.GetWorldPose(out hitPosition, out hitRotation);
+                wheels[i].m_wCollid.GetWorldPose(out wheelPos, out wheelRot);
 
-                cachedTransform.position = hitPosition;
+                graphicWheel.position = wheelPos;
 
                 if (wheels[i].isSteer)
                 {
@@ -1292,7 +1292,7 @@ public class CarMoveCartoon8Follower_ctrl : CarMove3_ctrl, ICarPhysics, ICarStat
                 // The WheelCollider transform rotation is used rather than the GetWorldPose
                 // rotation, so the mesh spin comes only from m_currSpinAngle, plus the steer
                 // angle.
-                cachedTransform.rotation = wheels[i].m_wCollid.transform.rotation * Quaternion.Euler((Mathf.Rad2Deg) * wheels[i].m_currSpinAngle, wheels[i].m_steerAngle, 0);
+                graphicWheel.rotation = wheels[i].m_wCollid.transform.rotation * Quaternion.Euler((Mathf.Rad2Deg) * wheels[i].m_currSpinAngle, wheels[i].m_steerAngle, 0);
             }
         }
     }

@@ -1345,11 +1345,11 @@ public class CarMoveCartoon_ctrl : CarMove_ctrl
                     /* Set position transform of grahpic model */
                     Transform gTransform = wheels[i].m_graphicTransform;
                     Quaternion gRotationDummy = Quaternion.identity;
-                    Vector3 gPositionDummy = Vector3.zero;
+                    Vector3 wheelPos = Vector3.zero;
                     // The graphic takes the collider's position, which includes suspension travel,
                     // but its rotation is rebuilt below from the collider transform.
-                    wheels[i].m_wCollid.GetWorldPose(out gPositionDummy, out gRotationDummy);
-                    gTransform.position = gPositionDummy;
+                    wheels[i].m_wCollid.GetWorldPose(out wheelPos, out gRotationDummy);
+                    gTransform.position = wheelPos;
 
                     /* Set steer angle */
                     if (wheels[i].m_steer)
@@ -1759,9 +1759,9 @@ public class CarMoveCartoon_ctrl : CarMove_ctrl
                     // With no hit, the base point is the bottom of the wheel at rest length,
                     // centre minus radius plus the unextended suspension, shifted up by the force
                     // application distance.
-                    Vector3 dummy = m_wCollid.center - Vector3.up * (m_wCollid.radius + m_wCollid.suspensionDistance *
+                    Vector3 localBasePoint = m_wCollid.center - Vector3.up * (m_wCollid.radius + m_wCollid.suspensionDistance *
                            (1 - m_wCollid.suspensionSpring.targetPosition) - m_wCollid.forceAppPointDistance);
-                    m_basePoint = m_wCollid.transform.TransformPoint(dummy);
+                    m_basePoint = m_wCollid.transform.TransformPoint(localBasePoint);
                }
           }
           #endregion
