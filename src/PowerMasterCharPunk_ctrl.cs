@@ -78,15 +78,15 @@ public class PowerMasterCharPunk_ctrl : PowerMaster_ctrl
         m_spikesProjectiles = new List<PowerMainBhvSpikes_ctrl>();
         for(int i=0; i<m_spikesCount; ++i) {
             // Spawned as children of this launcher, so they follow it and share its active state.
-            PowerMainBhvSpikes_ctrl shootingStarBhv = GameObject.Instantiate(m_prefabSpikesBody, transform.position, transform.rotation, transform);
-            shootingStarBhv.Init(carOwner, this, raceStatus, 
+            PowerMainBhvSpikes_ctrl spikesBhv = GameObject.Instantiate(m_prefabSpikesBody, transform.position, transform.rotation, transform);
+            spikesBhv.Init(carOwner, this, raceStatus, 
                 transform, 
                 m_powerStats,
                 m_timeToLocate,
                 m_spikesLifetime,
                 m_prefabVFXSpikesBody,
                 m_prefabVFXSpikesHit, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx, m_prefabVFXInhibit);
-            m_spikesProjectiles.Add(shootingStarBhv);
+            m_spikesProjectiles.Add(spikesBhv);
         }
         // The launch VFX is optional; a missing prefab leaves m_vfxProjLaunch null, which Launch
         // checks.

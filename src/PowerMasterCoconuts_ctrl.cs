@@ -40,7 +40,7 @@ public class PowerMasterCoconuts_ctrl : PowerMaster_ctrl
     /// </summary>
     [SerializeField]                private int m_coconutsCount = 3;
 
-    private List<PowerMainBhvCoconut_ctrl> m_cocoProjectile;
+    private List<PowerMainBhvCoconut_ctrl> m_cocoProjectiles;
     private IVFXPlayable m_vfxProjLaunch;
 
     public override RSP.PowerUpTag powerupTag { 
@@ -71,17 +71,17 @@ public class PowerMasterCoconuts_ctrl : PowerMaster_ctrl
     /// lifetime and VFX prefabs.
     /// </summary>
     public override void Init(CarMaster3_ctrl carOwner, RaceStatus_model raceStatus) {
-        m_cocoProjectile = new List<PowerMainBhvCoconut_ctrl>();
+        m_cocoProjectiles = new List<PowerMainBhvCoconut_ctrl>();
         for(int i=0; i<m_coconutsCount; ++i) {
-            PowerMainBhvCoconut_ctrl shootingStarBhv = GameObject.Instantiate(m_prefabCocoProjectile, transform.position, transform.rotation, transform);
-            shootingStarBhv.Init(carOwner, this, raceStatus, 
+            PowerMainBhvCoconut_ctrl coconutBhv = GameObject.Instantiate(m_prefabCocoProjectile, transform.position, transform.rotation, transform);
+            coconutBhv.Init(carOwner, this, raceStatus, 
                 transform, 
                 m_powerStats,
                 m_moveSpeedKmh,
                 m_coconutLifetime,
                 m_prefabVFXCocoBody,
                 m_prefabVFXCocoHit, m_prefabBhvCarEffect, m_prefabVFXStartCarfx, m_prefabVFXIdleCarfx, m_prefabVFXStopCarfx, m_prefabVFXInhibit);
-            m_cocoProjectile.Add(shootingStarBhv);
+            m_cocoProjectiles.Add(coconutBhv);
         }
         // Optional launch VFX; left null when no prefab is assigned.
         if(m_prefabVFXLaunch) {
@@ -102,11 +102,11 @@ public class PowerMasterCoconuts_ctrl : PowerMaster_ctrl
 
         //Start and activate motor bhv
         float totalDelay = 0.6f;
-        for(int i=0; i<m_cocoProjectile.Count; ++i) {
-            m_cocoProjectile[i].VirtualCreateBhv(transform.position, transform.rotation);
+        for(int i=0; i<m_cocoProjectiles.Count; ++i) {
+            m_cocoProjectiles[i].VirtualCreateBhv(transform.position, transform.rotation);
             // Delay is i*0.6 minus 0.6: with 3 coconuts the delays are -0.6, 0 and 0.6, so one
             // starts with a negative value.
-            m_cocoProjectile[i].LaunchBhv((((float)i*totalDelay)-totalDelay));
+            m_cocoProjectiles[i].LaunchBhv((((float)i*totalDelay)-totalDelay));
         }
     }
 
