@@ -187,13 +187,10 @@ public class PowerUpHome_ctrl : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Takes a power-up code from a card despite the parameter name.
-    /// </summary>
-    void OnShowCardDetails(int requestedCarID)
+    void OnShowCardDetails(int requestedPowerupID)
     {
         PowerUpInfo_smodel powerupInfo;
-        if (CurrSession_persist.GetPowerUpInfo(requestedCarID, out powerupInfo))
+        if (CurrSession_persist.GetPowerUpInfo(requestedPowerupID, out powerupInfo))
         {
             powerupDetailsUI.SetPowerupInfo(powerupInfo);
             powerupDetailsUI.isUserPowerup = true;

@@ -611,16 +611,16 @@ public class PowerUpHome_ctrl1 : MonoBehaviour
         popStoreUI.Init();
     }
 
-    private void OnShowCardDetails(int requestedCarID)
+    private void OnShowCardDetails(int requestedPowerupID)
     {
         RSP.PowerUpInfo_smodel powerupInfo;
 
-        if (CurrSession_persist.GetPowerUpInfo(requestedCarID, out powerupInfo))
+        if (CurrSession_persist.GetPowerUpInfo(requestedPowerupID, out powerupInfo))
         {
             cardDetailsUI.SetPowerupInfo(powerupInfo);
             // Set even when lookup fails, so the details view always opens, possibly with stale
             // info.
-            cardDetailsUI.powerupID = requestedCarID;
+            cardDetailsUI.powerupID = requestedPowerupID;
         }
 
         cardDetailsUI.Init();

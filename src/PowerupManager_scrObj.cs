@@ -30,12 +30,9 @@ public class PowerupManager_scrObj : ScriptableObject
         return false;
     }
 
-    /// <summary>
-    /// Matches on the power-up tag despite the parameter name.
-    /// </summary>
-    public bool GetPowerUp(RSP.PowerUpTag charTag, out RSP.PowerUp_smodel powerup)
+    public bool GetPowerUp(RSP.PowerUpTag powerupTag, out RSP.PowerUp_smodel powerup)
     {
-        powerup = powerups.Find((RSP.PowerUp_smodel f) => { return f.powerUpTag == charTag; });
+        powerup = powerups.Find((RSP.PowerUp_smodel f) => { return f.powerUpTag == powerupTag; });
         if (powerup != null)
             return true;
 
