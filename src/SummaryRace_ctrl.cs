@@ -70,10 +70,10 @@ public class SummaryRace_ctrl : MonoBehaviour
 	{
 		DDebug.Log( "Summary: Mostrando summary..." );
 
-		Dfx_SlowMotion sloWMotionFxCoin =  FindObjectOfType<Dfx_SlowMotion>();
-		if (sloWMotionFxCoin != null)
+		Dfx_SlowMotion slowMotionFx =  FindObjectOfType<Dfx_SlowMotion>();
+		if (slowMotionFx != null)
 		{
-			sloWMotionFxCoin.Stop();
+			slowMotionFx.Stop();
 		}
 
 		m_parentSummary.gameObject.SetActive(true);
@@ -311,10 +311,10 @@ public class SummaryRace_ctrl : MonoBehaviour
 	{
 		if(playerNumber < Gameplay_persist.lastRacersOrderAtEnd.Count)
 		{
-			RSP.UserGameplayInfo_smodel ecPlayer = Gameplay_persist.lastRacersOrderAtEnd[playerNumber];
+			RSP.UserGameplayInfo_smodel racerInfo = Gameplay_persist.lastRacersOrderAtEnd[playerNumber];
 			// Points come from oldInfoCategory, the category as it was before the race.
 			// pointsPerPosition needs an entry for every racer row.
-			endRaceUI.CreatePlayerStatistics(playerNumber + 1, ecPlayer.userInfo.userProfile.userName, UI_persist.oldInfoCategory != null ? UI_persist.oldInfoCategory.pointsPerPosition[playerNumber] : 0);
+			endRaceUI.CreatePlayerStatistics(playerNumber + 1, racerInfo.userInfo.userProfile.userName, UI_persist.oldInfoCategory != null ? UI_persist.oldInfoCategory.pointsPerPosition[playerNumber] : 0);
 			
 			playerNumber++;
 			

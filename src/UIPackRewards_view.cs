@@ -171,11 +171,11 @@ public class UIPackRewards_view : MonoBehaviour {
         // openId is the key passed to GetAuxEnvelopInfo. If the lookup fails, m_lastEnvelopeInfo
         // and the popup's envelopeInfo keep whatever they held before.
         if (envelopSlotFull && isGarage) {
-            UserEnvelop_smodel userFreeEnvelope = CurrSession_persist.userData.userEnvelopes.auxRaceEnvelope;
-            int priceCoins = userFreeEnvelope.openId;
-            DDebug.Log("PackReward: userFreeEnvelope ID: " + userFreeEnvelope.openId, Color.cyan);
+            UserEnvelop_smodel userAuxEnvelope = CurrSession_persist.userData.userEnvelopes.auxRaceEnvelope;
+            int auxEnvelopeOpenId = userAuxEnvelope.openId;
+            DDebug.Log("PackReward: userFreeEnvelope ID: " + userAuxEnvelope.openId, Color.cyan);
             EnvelopInfo_smodel infoAuxEnvelop;
-            if (CurrSession_persist.GetAuxEnvelopInfo(priceCoins, out infoAuxEnvelop)) {
+            if (CurrSession_persist.GetAuxEnvelopInfo(auxEnvelopeOpenId, out infoAuxEnvelop)) {
                 m_envelopeFullSlots.envelopeInfo = infoAuxEnvelop;
                 m_lastEnvelopeInfo = infoAuxEnvelop;
             } else {
