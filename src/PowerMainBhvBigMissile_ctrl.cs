@@ -108,9 +108,9 @@ public class PowerMainBhvBigMissile_ctrl : MonoBehaviour, IPowerInhibitable
     #region Private Methods
     private void OnTriggerEnterRemote( Collider coll )
     {
-        MainObjectsAccess carTarget = coll.GetComponent< MainObjectsAccess >();
-        if( carTarget != null ) {
-            CarMaster3_ctrl carCtrl = carTarget.GetComponentOptim< CarMaster3_ctrl >();
+        MainObjectsAccess targetAccess = coll.GetComponent< MainObjectsAccess >();
+        if( targetAccess != null ) {
+            CarMaster3_ctrl carCtrl = targetAccess.GetComponentOptim< CarMaster3_ctrl >();
             // The owner's own car is never stunned; invulnerable cars or cars under a special move
             // make the missile pass by and keep flying.
             if( carCtrl != null && carCtrl != m_carOwner ) {

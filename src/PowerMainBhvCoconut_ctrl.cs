@@ -65,7 +65,7 @@ public class PowerMainBhvCoconut_ctrl : MonoBehaviour, IPowerInhibitable
         Transform projectileParent,
         RSP.PowerSharedStats_smodel powerStats,
         float moveSpeedKmh,
-        float twisterLifetime,
+        float cocoLifetime,
         GameObject prefabVFXProjectileBody,
         GameObject prefabVFXProjectileHit,
         PowerBhvCarEffect_ctrl prefabBhvCarEffect, 
@@ -81,9 +81,7 @@ public class PowerMainBhvCoconut_ctrl : MonoBehaviour, IPowerInhibitable
 
         m_projectileParent = projectileParent;
 
-        // The lifetime arrives through the parameter twisterLifetime and is used as the coconut's
-        // lifetime.
-        m_cocoLifetime = twisterLifetime;
+        m_cocoLifetime = cocoLifetime;
         m_prefabVFXCocoBody = prefabVFXProjectileBody;
         m_prefabVFXCocoHit = prefabVFXProjectileHit;
 

@@ -98,11 +98,11 @@ public class PowerMainBhvPixelWave_ctrl : MonoBehaviour, IPowerInhibitable {
 			// The owner's own car is never hit by its wave.
 			if(carTarget != null && carTarget != m_carOwner) {
 
-				IPlayerStatus pc = carTarget.GetComponent<IPlayerStatus>();
-				if( pc != null) {
+				IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
+				if( playerStatus != null) {
 
 					// If is invulnerable return
-					if( pc.isInvulnerable || pc.isUnderSpecialMove) {
+					if( playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove) {
 						return;
 					}
 				}

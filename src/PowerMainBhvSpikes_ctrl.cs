@@ -95,11 +95,11 @@ public class PowerMainBhvSpikes_ctrl : MonoBehaviour, IPowerInhibitable {
 			
 			if(carTarget != null && carTarget != m_carOwner) {
 
-				IPlayerStatus pc = carTarget.GetComponent<IPlayerStatus>();
-				if( pc != null) {
+				IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
+				if( playerStatus != null) {
 
 					// If is invulnerable return
-					if( pc.isInvulnerable || pc.isUnderSpecialMove) {
+					if( playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove) {
 						return;
 					}
 				}
@@ -140,9 +140,9 @@ public class PowerMainBhvSpikes_ctrl : MonoBehaviour, IPowerInhibitable {
 		// Get speed
 		float ownerSpeedMs = 0f;
 		// Speed stays 0 when the owner has no ICarPhysics.
-		ICarPhysics ph = m_carOwner.GetComponent<ICarPhysics>();
-		if( ph != null) {
-			ownerSpeedMs = ph.speedMs;
+		ICarPhysics carPhysics = m_carOwner.GetComponent<ICarPhysics>();
+		if( carPhysics != null) {
+			ownerSpeedMs = carPhysics.speedMs;
 		}
 
 		// The owner's speed is passed so the spikes can be placed ahead of a moving car;

@@ -126,11 +126,11 @@ public class PowerMainBhvThunderStorm_ctrl : MonoBehaviour, IPowerInhibitable {
 			
 			if(carTarget != null && carTarget != m_carOwner) {
 
-				IPlayerStatus pc = carTarget.GetComponent<IPlayerStatus>();
-				if( pc != null) {
+				IPlayerStatus playerStatus = carTarget.GetComponent<IPlayerStatus>();
+				if( playerStatus != null) {
 					
 					// If is invulnerable return
-					if( pc.isInvulnerable || pc.isUnderSpecialMove) {
+					if( playerStatus.isInvulnerable || playerStatus.isUnderSpecialMove) {
 						return;
 					}
 				}

@@ -169,15 +169,15 @@ public class PowerMainBhvTotem_ctrl : MonoBehaviour, IPowerInhibitable
 		//----------
 		transform.SetParent(null);// quit parent		
 
-		var moveSpeedKmh = 0f;
+		var ownerSpeedMs = 0f;
 		var carPhysics = m_carOwner.GetComponent<ICarPhysics>();
 		if(carPhysics != null)
-			moveSpeedKmh = carPhysics.speedMs;
+			ownerSpeedMs = carPhysics.speedMs;
 
 		// Lateral position normalised by half the road width: a car 2 m right of centre on an 8 m
 		// road gives 2 / 4 = 0.5.
 		var offsetX = m_carOwner.carPos.pointOverPath.localOffset.x / (m_carOwner.carPos.currRoadWidth*0.5f);
-		m_powerBhvMoveLocate.StartPowerBhv(transform.position, transform.rotation, moveSpeedKmh, distance, 
+		m_powerBhvMoveLocate.StartPowerBhv(transform.position, transform.rotation, ownerSpeedMs, distance, 
 			offsetX, OnCompleteLocation);
 
 		// The detector stays asleep while underground; OnCompleteLocation wakes it once the totem
