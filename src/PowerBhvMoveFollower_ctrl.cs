@@ -178,10 +178,10 @@ public class PowerBhvMoveFollower_ctrl : PowerBhvMove_ctrl {
         if(m_applyXoffset) {
             // The launch offset fades out over m_adaptingDistance while the requested offset fades
             // in; with a zero adapting distance the division is not guarded.
-            float a = m_initOffset * m_distanceVsOffset.Evaluate(Mathf.Clamp01(1f - (m_traveledDistance - m_initDistance) / m_adaptingDistance));
+            float initOffsetFactor = m_initOffset * m_distanceVsOffset.Evaluate(Mathf.Clamp01(1f - (m_traveledDistance - m_initDistance) / m_adaptingDistance));
             
-            float b = m_xOffset * (m_roadPath.GetWidthAtDistance(m_traveledDistance) / 2f) * (m_distanceVsOffset.Evaluate(Mathf.Clamp01((m_traveledDistance - m_initDistance) / m_adaptingDistance)));
-            m_offsetValue = a + b;
+            float targetOffsetFactor = m_xOffset * (m_roadPath.GetWidthAtDistance(m_traveledDistance) / 2f) * (m_distanceVsOffset.Evaluate(Mathf.Clamp01((m_traveledDistance - m_initDistance) / m_adaptingDistance)));
+            m_offsetValue = initOffsetFactor + targetOffsetFactor;
         } else {
             m_offsetValue = m_initOffset;
         }

@@ -172,7 +172,7 @@ public class PowerBhvMoveStepAside_ctrl : PowerBhvMove_ctrl
         float roadWidth = m_roadPath.GetWidthAtDistance(m_traveledDistance);
 
         Vector3 offsetDir = m_initOffset * (nextPointOverPath.rotation * Vector3.right);
-        float cCarSensorRadius = m_extSensorRadius;
+        float nearestDistance = m_extSensorRadius;
 
         if (m_carTarget == null)
         {
@@ -198,13 +198,13 @@ public class PowerBhvMoveStepAside_ctrl : PowerBhvMove_ctrl
 
                 float distance = otherCar.carPos.fromStartMeters - m_traveledDistance;
 
-                if (distance < cCarSensorRadius)
+                if (distance < nearestDistance)
                 {
-                    cCarSensorRadius = distance;
+                    nearestDistance = distance;
                     m_carTarget = otherCar;
                     // Chasing means the nearest target was found beyond the inner radius. A target
                     // found already inside it is homed on directly by the branch below.
-                    m_chasingTarget = !(cCarSensorRadius <= m_intSensorRadius);
+                    m_chasingTarget = !(nearestDistance <= m_intSensorRadius);
                 }
             }
         }
@@ -256,8 +256,8 @@ public class PowerBhvMoveStepAside_ctrl : PowerBhvMove_ctrl
                 DPointOverSpline3D targetPointOverPath = m_roadPath.mainPath.GetPositionOverSpline(m_carTarget.transform);
                 m_offsetAmount = -(targetPointOverPath.localOffset.x - powerPointOverPath.localOffset.x) / (roadWidth / 2);
                 float targetOffset = targetPointOverPath.localOffset.x * m_distanceVsOffsetTarget.Evaluate(1f - (distanceToTarget / m_intSensorRadius));
-                float tempOffset = m_targetOffsetSign * (roadWidth / 2f) * m_distanceVsOffset.Evaluate(1f - (distanceToTarget / m_intSensorRadius));
-                offsetDir = (initOffset + targetOffset + tempOffset) * (nextPointOverPath.rotation * Vector3.right);
+                float sidestepOffset = m_targetOffsetSign * (roadWidth / 2f) * m_distanceVsOffset.Evaluate(1f - (distanceToTarget / m_intSensorRadius));
+                offsetDir = (initOffset + targetOffset + sidestepOffset) * (nextPointOverPath.rotation * Vector3.right);
             }
         }
         else if (m_carTarget != null)

@@ -304,7 +304,7 @@ public class PowerBhvMoveThreefold_ctrl : PowerBhvMove_ctrl
         transform.position = transf.position + heightDir + offsetDir;
 
         // update threefold local position
-        float currentTimeParameter = m_rotationRadius * m_timeVsRadius.Evaluate( m_duration / m_rotationTime );
+        float orbitRadius = m_rotationRadius * m_timeVsRadius.Evaluate( m_duration / m_rotationTime );
         // Projectile i chases m_currentTargets[i]; with more targets than projectiles the extra
         // ones are never chased.
         for( int i = 0; i < m_powerUp.Length; i++ ) {
@@ -334,8 +334,8 @@ public class PowerBhvMoveThreefold_ctrl : PowerBhvMove_ctrl
             // Each projectile is shifted by an equal share of the period; with three and
             // m_rotationTime 3 s, phases are 0, 1 and 2 s.
             float dtime = Mathf.Repeat( m_duration + ( m_rotationTime / m_powerUp.Length ) * i, m_rotationTime );
-            Vector3 offX = currentTimeParameter * m_distanceVsLocalXOffset.Evaluate( dtime / m_rotationTime ) * Vector3.right;
-            Vector3 offY = currentTimeParameter * m_distanceVsLocalYOffset.Evaluate( dtime / m_rotationTime ) * Vector3.up;
+            Vector3 offX = orbitRadius * m_distanceVsLocalXOffset.Evaluate( dtime / m_rotationTime ) * Vector3.right;
+            Vector3 offY = orbitRadius * m_distanceVsLocalYOffset.Evaluate( dtime / m_rotationTime ) * Vector3.up;
             m_powerUp[ i ].transform.localPosition = offX + offY;
         } 
     }

@@ -196,7 +196,7 @@ public class PowerBhvMoveZigzag_ctrl : PowerBhvMove_ctrl
         // Samples the offset curve at 21 points (step 0.05) to find the phase whose normalised
         // offset best matches the launch offset, so weaving starts near the launch lane instead of
         // jumping.
-        float bestChange = 0f;
+        float bestPhase = 0f;
         if( !m_linedUp ) {
             float minDistance = currRoadWidth;
             for ( float t = 0f; t <= 1f; t += 0.05f ) {
@@ -204,10 +204,10 @@ public class PowerBhvMoveZigzag_ctrl : PowerBhvMove_ctrl
                 // scale as the curve; a zero road width divides by zero.
                 if( Mathf.Abs( m_distanceVsOffset.Evaluate( t ) - m_initOffset * 2f / currRoadWidth ) < minDistance ) {
                     minDistance = Mathf.Abs( m_distanceVsOffset.Evaluate( t ) - m_initOffset * 2f / currRoadWidth );
-                    bestChange = t;
+                    bestPhase = t;
                 }
             }
-            m_adaptCurveValue = bestChange * m_frequency;
+            m_adaptCurveValue = bestPhase * m_frequency;
             m_linedUp = true;
         }
         DVirtualTransform transf = m_carOwner.carPos.roadPath.mainPath.GetPosAndRotByDistance( m_traveledDistance );
