@@ -33,31 +33,31 @@ public class PUTTester_ctrl : MonoBehaviour
             car = GetComponent<CarMaster3_ctrl>();
         }
 
-		GameObject go1 = (GameObject)Instantiate(prefab1);
-		GameObject go2 = (GameObject)Instantiate(prefab2);
-		GameObject go3 = (GameObject)Instantiate(prefab3);
-		GameObject go4 = (GameObject)Instantiate(prefab4);
-		GameObject go5 = (GameObject)Instantiate(prefab5);
-		GameObject go6 = (GameObject)Instantiate(prefab6);
+		GameObject followerObj = Instantiate(prefab1);
+		GameObject zigzagObj = Instantiate(prefab2);
+		GameObject stepAsideObj = Instantiate(prefab3);
+		GameObject locateObj = Instantiate(prefab4);
+		GameObject parabolicObj = Instantiate(prefab5);
+		GameObject threefoldObj = Instantiate(prefab6);
 
-		roadFollower = go1.GetComponent<PowerBhvMoveFollower_ctrl > ();
+		roadFollower = followerObj.GetComponent<PowerBhvMoveFollower_ctrl > ();
 		// The move behaviours are initialised in Awake so they are ready before any key press in
 		// Update.
 		roadFollower.InitPowerBhv(raceStatus, car, 130, false);
 
-		roadZigzag = go2.GetComponent<PowerBhvMoveZigzag_ctrl > ();
+		roadZigzag = zigzagObj.GetComponent<PowerBhvMoveZigzag_ctrl > ();
 		roadZigzag.InitPowerBhv(raceStatus, car);
 
-		stepAside = go3.GetComponent<PowerBhvMoveStepAside_ctrl > ();
+		stepAside = stepAsideObj.GetComponent<PowerBhvMoveStepAside_ctrl > ();
 		stepAside.InitPowerBhv(raceStatus, car, 130f);
 
-		roadLocate = go4.GetComponent<PowerBhvMoveLocate_ctrl> ();
+		roadLocate = locateObj.GetComponent<PowerBhvMoveLocate_ctrl> ();
 		roadLocate.InitPowerBhv(raceStatus, car, 0.5f);
 
-		parabolicThrow = go5.GetComponent<PowerBhvMoveParabolic_ctrl> ();
+		parabolicThrow = parabolicObj.GetComponent<PowerBhvMoveParabolic_ctrl> ();
 		parabolicThrow.InitPowerBhv(raceStatus, car);
 
-		threefold = go6.GetComponent<PowerBhvMoveThreefold_ctrl > ();
+		threefold = threefoldObj.GetComponent<PowerBhvMoveThreefold_ctrl > ();
 		threefold.InitPowerBhv(raceStatus, car, 130f);
 	}
 
