@@ -412,8 +412,6 @@ public class GarageHome_ctrl : MonoBehaviour
             cardDetailsUI.OnCloseDetails();
             UI_persist.secundarySelected = null;
         }
-        // The background button stays shown only while a detail card is selected.
-        if (UI_persist.secundarySelected != null) { btnBgSecundary.ShowBgButton(); }
 
     }
 

@@ -1,4 +1,5 @@
 using RSP;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -114,6 +115,7 @@ public class PowerBhvAreaSphereDetect_ctrl : PowerBhvArea_ctrl
 
         if (detectedCount > 0)
         {
+            List<CarMaster3_ctrl> tmpCarsHit = new List<CarMaster3_ctrl>();
             for (int i = 0; i < detectedCount; i++)
             {
                 CarMaster3_ctrl tmpCar = PowerUtil.GetComponentOptim<CarMaster3_ctrl>(m_collsDetected[i]);
@@ -122,8 +124,9 @@ public class PowerBhvAreaSphereDetect_ctrl : PowerBhvArea_ctrl
                 // so it is only read for real cars.
                 IPlayerStatus tmpStatus = tmpCar != null ? tmpCar.GetComponent<IPlayerStatus>() : null;
                 // A car with several colliders inside the sphere is hit only once.
-                if (tmpCar != null && tmpCar != m_carOwner && !tmpStatus.isUnderSpecialMove && !IsCarHitBefore(tmpCar, i))
+                if (tmpCar != null && tmpCar != m_carOwner && !tmpStatus.isUnderSpecialMove && !tmpCarsHit.Contains(tmpCar))
                 {
+                    tmpCarsHit.Add(tmpCar);
                     // The stun is attempted even on invulnerable cars; only the car effect below
                     // is withheld from them.
                     StunRacerAttempt(m_carOwner, tmpCar);
@@ -142,16 +145,6 @@ public class PowerBhvAreaSphereDetect_ctrl : PowerBhvArea_ctrl
         if (Gameplay_events.onStunRacer != null)
             Gameplay_events.onStunRacer(carOwner, carTarget, m_powerMaster);
     }    
-
-    private bool IsCarHitBefore(CarMaster3_ctrl car, int index)
-    {
-        for (int j = 0; j < index; j++)
-        {
-            if (PowerUtil.GetComponentOptim<CarMaster3_ctrl>(m_collsDetected[j]) == car)
-                return true;
-        }
-        return false;
-    }
     #endregion
     /*********************************************************/
     #region COROUTINES

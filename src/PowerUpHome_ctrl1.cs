@@ -394,10 +394,6 @@ public class PowerUpHome_ctrl1 : MonoBehaviour
 
             UI_persist.secundarySelected = null;
         }
-
-        // Shows the secondary background only while a card detail is selected.
-        if (UI_persist.secundarySelected != null)
-            btnBgSecundary.ShowBgButton();
     }
 
     #region UPDATES
