@@ -34,6 +34,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
     [SerializeField]                [ReadOnly] private int                                 m_lastCostOrTime;
     [SerializeField]                [ReadOnly] private bool                                m_isOtherUnlock;
     [SerializeField]                [ReadOnly] private RSP.EnvelopInfo_smodel.EnvelopeState m_lastEnvelopState;
+    [SerializeField]                [ReadOnly] private int                                 m_lastCoinsTaken;
 
     public int slotsCount = 4;
 
@@ -238,6 +239,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
                          costOrTime, OnRequestOpenEnvelopComplete);
 
                         CurrSession_persist.userData.status.totalCoins -= costOrTime;
+                        m_lastCoinsTaken = costOrTime;
 
                         DDebug.Log("EnvelopeHome: ABRIR SOBRE YA DIRECTAMENTE....  "
                                                 , LorbeNix.DHTMLColor.Yellow_Palegoldenrod);
@@ -300,6 +302,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
 
 
                 CurrSession_persist.userData.status.totalCoins -= costOrTime;
+                m_lastCoinsTaken = costOrTime;
 
                 DDebug.Log("EnvelopeHome: ABRIR SOBRE YA...  " 
                     , LorbeNix.DHTMLColor.Yellow_Palegoldenrod);
@@ -373,6 +376,7 @@ public class EnvelopesHome_ctrl : MonoBehaviour
                     currentCost,OnRequestOpenEnvelopComplete);
 
                 CurrSession_persist.userData.status.totalCoins -= currentCost;
+                m_lastCoinsTaken = currentCost;
 
                 DDebug.Log("EnvelopeHome: ABRIENDO SOBRE....  ");
             }
@@ -416,12 +420,14 @@ public class EnvelopesHome_ctrl : MonoBehaviour
 
     /// <summary>
     /// On success, slots and home views refresh from the session, and openEnvelopCtrl.Init stops
-    /// the loading text. On failure, the alert's retry runs again whatever matches the envelope's
-    /// state at the time of the retry.
+    /// the loading text. On failure, the coins taken before the reply go back to the local total,
+    /// and the alert's retry runs again whatever matches the envelope's state at the time of the
+    /// retry.
     /// </summary>
     private void OnRequestOpenEnvelopComplete(bool status, string message)
     {
         DDebug.Log("EnvelopeHome: SOBRE ABIERTO: "+ message);
+        if (!status) CurrSession_persist.userData.status.totalCoins += m_lastCoinsTaken;
 
         if (status)
         {
