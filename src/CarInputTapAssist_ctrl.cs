@@ -160,10 +160,8 @@ public class CarInputTapAssist_ctrl : CarInput_ctrl, ICarController {
 			}else if(LorbeNix.DMathf.SameSign(wrongDirAngle, m_AxisHorizontal)){ // horizontalAxis assist on inputs
 				m_assistInputScale = Mathf.Clamp01(assistScaleByWrongDir.Evaluate(Mathf.Abs(wrongDirAngle)));
 			}
-			// m_RealAxisHorizontal is only updated when assistance is enabled; with it off,
-			// steering stays at its last value except for the brake reset.
-			m_RealAxisHorizontal = Mathf.SmoothDamp(m_RealAxisHorizontal, m_assistedAxisHorizontal * m_assistInputScale, ref m_AxisHorizontalSmoothSpeed, m_AxisHorizontalSmoothTime, m_AxisHorizontalSmoothMaxSpeed, Time.unscaledDeltaTime);
 		}
+		m_RealAxisHorizontal = Mathf.SmoothDamp(m_RealAxisHorizontal, m_assistedAxisHorizontal * m_assistInputScale, ref m_AxisHorizontalSmoothSpeed, m_AxisHorizontalSmoothTime, m_AxisHorizontalSmoothMaxSpeed, Time.unscaledDeltaTime);
 
         // brake is on mouse right button
         if(Input.GetMouseButton(1) ){

@@ -97,6 +97,23 @@ namespace Tests
         }
 
         [Fact]
+        public void WithItsAssistOffTheTapAssistCarStillTurnsRightOnAHoldOnTheRightHalf()
+        {
+            Transform car = InputCar<CarInputTapAssist_ctrl>((i, move, pos) =>
+            {
+                SetField(i, "m_carMove", move);
+                SetField(i, "m_carPosition", pos);
+                SetField(i, "enableAssist", false);
+            });
+
+            Touch(0.8f, TouchPhase.Began);
+            EngineHost.Wait(0.1f);
+            Touch(0.8f, TouchPhase.Ended);
+            EngineHost.Wait(0.4f);
+            Assert.True(Heading(car) > 5f, "heading after the touch " + Heading(car));
+        }
+
+        [Fact]
         public void DragOfTheSteeringWheelToTheRightTurnsTheCarRight()
         {
             RectTransform wheel = null;
