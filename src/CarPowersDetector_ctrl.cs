@@ -96,16 +96,16 @@ public class CarPowersDetector_ctrl : MonoBehaviour
 				if (m_gapRight == 0 || distanceForDetection < m_gapRight)
 				{
 					m_gapRight = distanceForDetection;
-					continue;
 				}
+				continue;
 			}
 			if (powerUp.offsetValue < -m_minLaneOffset)
 			{
 				if (m_gapLeft == 0 || distanceForDetection < m_gapLeft)
 				{
 					m_gapLeft = distanceForDetection;
-					continue;
 				}
+				continue;
 			}
 			
 			if (m_gapCenter == 0 || distanceForDetection < m_gapCenter)

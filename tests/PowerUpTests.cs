@@ -85,6 +85,32 @@ namespace Tests
         }
 
         [Fact]
+        public void TwoPowersComingUpTheRightLaneShowOnTheDetectorsRightAndNotOnItsCenter()
+        {
+            RaceTests.StartRace(RaceTests.BuildLaneRace(rivalPowers: new[] { PowerUpTag.Bubble, PowerUpTag.Wave, PowerUpTag.Grenada }));
+            CarMaster3RacerLanes_ctrl player = RaceTests.Player();
+            CarMaster3RacerLanes_ctrl behind = Behind(player);
+            CarMaster3RacerLanes_ctrl right = RaceTests.Cars().Find(c => c.transform.position.x > player.transform.position.x + 2f);
+            behind.GetComponentInChildren<CarMoveAssistLanes_ctrl>().currLaneIx = 2;
+            EngineHost.Wait(1.5f);
+            UIPowersDetector_view detector = player.GetComponentInChildren<UIPowersDetector_view>();
+            Image rightLane = GetField<Image>(detector, "m_imgRight");
+            Image center = GetField<Image>(detector, "m_imgCenter");
+
+            // The right lane's rivals, one just behind the player and one far behind, launch their
+            // bubbles, which keep to the lane.
+            Launch(right, PowerUpTag.Bubble);
+            Launch(behind, PowerUpTag.Bubble);
+            // Past the frame of their launch, while both are behind the player.
+            EngineHost.Step(2);
+            for (int i = 0; i < 5; i++, EngineHost.Step())
+            {
+                Assert.True(rightLane.gameObject.activeSelf);
+                Assert.False(center.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
         public void OilLeftOnTheRoadMakesTheRivalBehindSlipButNotItsOwner()
         {
             Race();
