@@ -141,9 +141,8 @@ public class UIPopupRanking_view : MonoBehaviour
 			scrollRangeCoins = initScrollRangeCoins;
 			initScrollRangeWons = (int)(m_scrollRankingWons.offsetMin.y * (-0.5f)) - 30;
 			scrollRangeWons = initScrollRangeWons;
-
-			isRankingActive = true;
 		}
+		isRankingActive = true;
 
 		// Both boards start hidden behind the loading panel until ShowRanking runs.
 		m_parentRankingWons.gameObject.SetActive (false);
