@@ -379,11 +379,11 @@ namespace LorbeNix
         // The index is handled the same way here: negatives give entry 0, and anything above 4
         // gives entry 4.
         switch(Mathf.Max(colorIndex, 0)) {
-          case 0: return new Color(0.26f, 0.06f, 0.07f, alpha);
-          case 1: return new Color(0.58f, 0.12f, 0.17f, alpha);
-          case 2: return new Color(0.82f, 0.23f, 0.23f, alpha);
-          case 3: return new Color(1.0f, 0.5f, 0.26f, alpha);
-          default: case 4: return new Color(1.0f, 0.71f, 0.29f, alpha);
+          case 0: return new Color(0.07f, 0.06f, 0.26f, alpha);
+          case 1: return new Color(0.17f, 0.12f, 0.58f, alpha);
+          case 2: return new Color(0.23f, 0.23f, 0.82f, alpha);
+          case 3: return new Color(0.26f, 0.5f, 1.0f, alpha);
+          default: case 4: return new Color(0.29f, 0.71f, 1.0f, alpha);
         }
       }
       // Any palette value not matched above returns opaque black, and the alpha argument is
