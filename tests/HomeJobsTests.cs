@@ -186,6 +186,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedSkipGivesItsCoinsBackAndTheAlertsRetryOpensTheEnvelope()
+        {
+            PlayerAfterRaces(1, 0, 0);
+            Commands.Run("tap envelopesUI0/btnOpen");
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.startTime > 0);
+            Api4.APIConnector_v4 api = GameObject.FindObjectOfType<Api4.APIConnector_v4>();
+            string url = api.serverUrl;
+            api.serverUrl = "http://127.0.0.1:" + GameServerFixture.FreePort() + "/api/";
+
+            Commands.Run("tap envelopesUI0/btnAccelTime");
+            int cost = int.Parse(Text("unlockEnvelope/txtCost"));
+            Commands.Run("tap unlockEnvelope/btnAccept");
+            WaitFor(() => Alert() == "Failed to connect to server. Verify your connection.");
+            Assert.Equal(500, Coins());
+
+            api.serverUrl = url;
+            Commands.Run("tap MessagesPopups/btnMessage");
+            WaitFor(() => CurrSession_persist.userData.userEnvelopes.raceEnvelopes[0].envelope.code == 0);
+            Assert.InRange(Coins(), 500 - cost + 15, 500 - cost + 60);
+        }
+
+        [Fact]
         public void AStartedRaceEnvelopeOpensForNothingOnceItsTimerIsDone()
         {
             // The second server's wood envelope unlocks in 8 s.
@@ -240,6 +263,28 @@ namespace Tests
             Commands.Run("wait 1");
             Assert.Equal(0, Coins());
             Assert.NotEqual(0, CurrSession_persist.userData.userEnvelopes.raceEnvelopes[1].envelope.code);
+        }
+
+        [Fact]
+        public void TheRankingReopenedKeepsItsBoardWhichStillGrowsByAPageWhenScrolledDown()
+        {
+            // Three players, so the wealth board has more than the first two one-row pages.
+            PlayerAfterRaces(0, 0, 0);
+            PlayerAfterRaces(0, 0, 0);
+            PlayerAfterRaces(0, 0, 0);
+            RankingHome_ctrl ranking = GameObject.FindObjectOfType<RankingHome_ctrl>();
+            ranking.rowsPerPage = 1;
+            Transform coins = GetField<Transform>(ranking, "m_parentListRankingCoins");
+            Commands.Run("tap Ranking/btnRanking");
+            WaitFor(() => coins.childCount == 1);
+            Commands.Run("tap rankingUI/btnClose");
+
+            // Shown again, the kept board adds its next page.
+            Commands.Run("tap Ranking/btnRanking");
+            Assert.Equal(2, coins.childCount);
+            GetField<RectTransform>(GetField<UIPopupRanking_view>(ranking, "m_rankingUI"), "m_scrollRankingCoins").anchoredPosition = new Vector2(0f, 1000f);
+            Commands.Run("wait 0.1");
+            Assert.Equal(3, coins.childCount);
         }
 
         const string SmallPack = "com.welratra.readysetparty.coins.0";
