@@ -427,7 +427,6 @@ public class EnvelopesHome_ctrl : MonoBehaviour
     private void OnRequestOpenEnvelopComplete(bool status, string message)
     {
         DDebug.Log("EnvelopeHome: SOBRE ABIERTO: "+ message);
-        if (!status) CurrSession_persist.userData.status.totalCoins += m_lastCoinsTaken;
 
         if (status)
         {
@@ -436,23 +435,27 @@ public class EnvelopesHome_ctrl : MonoBehaviour
             homeCtrl.UpdateAllViews();
             RSPGameAnalytics_EventNames.NewDesignEventWithCategory(RSPGameAnalytics_EventNames.BTN_ENVELOPE_OPEN_NOW);
         }
-        else if (UI_persist.onAlertMessage != null)
+        else
         {
-            UI_persist.onAlertMessage("Failed to connect to server. Verify your connection.", () =>
+            CurrSession_persist.userData.status.totalCoins += m_lastCoinsTaken;
+            if (UI_persist.onAlertMessage != null)
             {
-                RSP.EnvelopInfo_smodel.EnvelopeState envelopState = m_lastEnvelopeInfo.GetEnvelopeState(CurrSession_persist.currentUnixTime);
+                UI_persist.onAlertMessage("Failed to connect to server. Verify your connection.", () =>
+                {
+                    RSP.EnvelopInfo_smodel.EnvelopeState envelopState = m_lastEnvelopeInfo.GetEnvelopeState(CurrSession_persist.currentUnixTime);
 
-                // If the timer ran out while the request failed, the retry goes through the ready
-                // path instead of the stored speed-up.
-                if (envelopState == RSP.EnvelopInfo_smodel.EnvelopeState.ReadyForOpen)
-                {
-                    OnOpenEnvelop(m_lastEnvelopeInfo);
-                }
-                else
-                {
-                    AcceptAccelEnvelope(m_lastCostOrTime, m_lastEnvelopState, m_isOtherUnlock);
-                }
-            });
+                    // If the timer ran out while the request failed, the retry goes through the
+                    // ready path instead of the stored speed-up.
+                    if (envelopState == RSP.EnvelopInfo_smodel.EnvelopeState.ReadyForOpen)
+                    {
+                        OnOpenEnvelop(m_lastEnvelopeInfo);
+                    }
+                    else
+                    {
+                        AcceptAccelEnvelope(m_lastCostOrTime, m_lastEnvelopState, m_isOtherUnlock);
+                    }
+                });
+            }
         }
     }
 

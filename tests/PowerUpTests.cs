@@ -91,6 +91,7 @@ namespace Tests
             CarMaster3RacerLanes_ctrl player = RaceTests.Player();
             CarMaster3RacerLanes_ctrl behind = Behind(player);
             CarMaster3RacerLanes_ctrl right = RaceTests.Cars().Find(c => c.transform.position.x > player.transform.position.x + 2f);
+            // The rival behind takes the right lane.
             behind.GetComponentInChildren<CarMoveAssistLanes_ctrl>().currLaneIx = 2;
             EngineHost.Wait(1.5f);
             UIPowersDetector_view detector = player.GetComponentInChildren<UIPowersDetector_view>();
